@@ -1,0 +1,7 @@
+using HarborMaster;
+using System.Collections.Generic;
+
+public class CBoughtItemsDialogParams : CLogicParams
+{
+	public List<CGarageEntity> entities = new List<CGarageEntity>();
+}

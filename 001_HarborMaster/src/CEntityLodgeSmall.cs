@@ -1,0 +1,6 @@
+/// <summary>
+/// Lodge size variant with no behaviour beyond CEntityLodge.
+/// </summary>
+public class CEntityLodgeSmall : CEntityLodge
+{
+}

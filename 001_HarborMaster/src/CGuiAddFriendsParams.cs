@@ -1,0 +1,6 @@
+/// <summary>
+/// Empty parameter type for the add-friend dialog.
+/// </summary>
+public class CGuiAddFriendsParams : CLogicParams
+{
+}

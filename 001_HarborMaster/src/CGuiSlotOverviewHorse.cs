@@ -1,0 +1,94 @@
+using UnityEngine;
+using CRTypes;
+
+[SlotType(ESlotType.HORSE)]
+[GuiStatePanel(0, "Locked", typeof(CSlotStatePanelLocked))]
+[GuiStatePanel(1, "Free", typeof(CSlotStatePanelAccomodationHorseFree))]
+[GuiStatePanel(2, "Ready", typeof(CSlotStatePanelAccomodationHorseReady))]
+[GuiStatePanel(3, "Buy", typeof(CSlotStatePanelBuy))]
+[GuiStatePanel(4, "Busy", typeof(CSlotStatePanelAccomodationHorseBusy))]
+[GuiStatePanel(5, "Wish_available", typeof(CSlotStatePanelAccomodationHorseWishAvailable))]
+[GuiStatePanel(6, "Wish_not_available", typeof(CSlotStatePanelAccomodationHorseWishNotAvailable))]
+[GuiStatePanel(7, "Claimable", typeof(CSlotStatePanelAccomodationHorseClaimable))]
+public class CGuiSlotOverviewHorse : CGuiCharacterSlotBase {
+    protected override void OnActivate() {
+        base.OnActivate();
+
+        if (SlotCharacter != null)
+        {
+            CBuildingActionProducer producer = GetCurrentBuildingWishProducer();
+            if (producer != null) {
+                producer.delegateStateChanged += OnProducerStateChange;
+            }
+        }
+    }
+    
+    protected override void OnDeactivate() {
+        base.OnDeactivate();
+
+        if (SlotCharacter != null)
+        {
+            CBuildingActionProducer producer = GetCurrentBuildingWishProducer();
+            if (producer != null) {
+                producer.delegateStateChanged -= OnProducerStateChange;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Same order as the accommodation slot: busy, then claimable, then wish, then ready.
+    /// </summary>
+    protected override EGuiSlotState DetermineGuiStateForUsedSlot() {
+		// check if horse is producing
+		CBuildingActionProducer accommodationProducer = GetCurrentBuildingWishProducer();
+		if (accommodationProducer != null) {
+			if (accommodationProducer.IsRunning) {
+                return EGuiSlotState.BUSY;
+            }
+			if (accommodationProducer.IsClaimable()) {
+                return EGuiSlotState.CLAIMABLE;
+            }
+        }
+
+        // check if if horse has wish active that is not currently being produced
+        if( SlotCharacter.WishActive && !SlotCharacter.BuildingWishProducingActive ) {
+            if( SlotCharacter.IsCurrentWishGrantable() ) {
+                return EGuiSlotState.WISH_AVAILABLE;
+            }
+            return EGuiSlotState.WISH_NOT_AVAILABLE;
+        }
+
+        return EGuiSlotState.READY;
+    }
+
+    public override void OnUpdate() {
+        base.OnUpdate();
+
+        if(SlotData.IsUsed && m_lastWish.IsWishValid && !SlotCharacter.BuildingWishProducingActive) {
+            UpdateSlotData();
+        }
+    }
+
+    public void OnProducerStateChange( CRProducerBase _producer ) {
+        if (SlotCharacter == null)
+        {
+            return;
+        }
+
+        CBuildingActionProducer accommodationProducer = GetCurrentBuildingWishProducer();
+        if (accommodationProducer == null)
+        {
+            return;
+        }
+
+        if(accommodationProducer != _producer) {
+            throw new GameConfigException("Invalid Producer in OnProducerStateChange");
+        }
+
+        if(_producer.IsClaimable()) {
+            UpdateSlotData();
+            // Unsubscribes once claimable; it is hooked up again on the next OnActivate.
+            _producer.delegateStateChanged -= OnProducerStateChange;
+        }
+    }
+}

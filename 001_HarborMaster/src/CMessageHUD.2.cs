@@ -1,0 +1,18 @@
+using UnityEngine;
+using Dralavia;
+
+public enum MessageHUDStyle
+{
+	MessageBox,
+	MessageBoxQuestHint,
+	MessageBoxError
+}
+
+/// <summary>
+/// Values start at 1, so a zero value is none of these types.
+/// </summary>
+public enum MessageHUDType
+{
+	QUEUED = 1,
+	INSTANT = 2
+}

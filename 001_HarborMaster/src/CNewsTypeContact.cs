@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[ContactFactory("News Type Contact")]
+public class CNewsTypeContact : CGenericNodeContactValue<ENewsType>
+{
+
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Carries the caller's identifier back.
+/// </summary>
+public class CResourcesInfoDialogResult : CLogicResult
+{
+    public string   identifier;
+}

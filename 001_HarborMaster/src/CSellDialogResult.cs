@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CSellDialogResult : CDialogResult
+{
+    /// <summary>
+    /// Adds no fields of its own; both arguments go unchanged to the base.
+    /// </summary>
+    public CSellDialogResult(CCostDialogParams _DialogParams,
+                            bool _Ok) :
+    base(_DialogParams, _Ok) { }
+}

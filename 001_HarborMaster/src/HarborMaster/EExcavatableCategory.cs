@@ -1,0 +1,12 @@
+namespace HarborMaster
+{
+	/// <summary>
+	/// EOL marks the end and counts the real categories, so new ones go before it.
+	/// </summary>
+	public enum EExcavatableCategory
+	{
+		Obstacles,
+		Trash,
+		EOL
+	}
+}

@@ -1,0 +1,7 @@
+namespace HorseFarm
+{
+	public enum ECharacterEvent
+	{
+		Linked
+	}
+}

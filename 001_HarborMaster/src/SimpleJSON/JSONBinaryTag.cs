@@ -1,0 +1,17 @@
+namespace SimpleJSON
+{
+	/// <summary>
+	/// Tags for the binary form; the numbers are written to data, so existing values must not
+	/// change.
+	/// </summary>
+	public enum JSONBinaryTag
+	{
+		Array = 1,
+		Class = 2,
+		Value = 3,
+		IntValue = 4,
+		DoubleValue = 5,
+		BoolValue = 6,
+		FloatValue = 7
+	}
+}

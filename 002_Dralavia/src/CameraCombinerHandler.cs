@@ -1,0 +1,91 @@
+using System;
+using UnityEngine;
+
+/**
+ * Description:
+ * Provides access to the current Camera-Combiner and
+ * holds camera-combiner global variables like Camera-Combiner-Name
+ **/
+public class CameraCombinerHandler
+{
+    // static variables: 
+    // ---------------------
+    private static Camera ms_Camera;
+    /// <summary>
+    /// Nothing in this class ever assigns the combiner, so every forwarding method below does
+    /// nothing while it is null.
+    /// </summary>
+    private static ICameraCombiner m_Combiner;
+    // Camera-Combiner
+    private static String m_CameraCombinerName = "CCameraCombiner";
+    /// <summary>
+    /// Only holds the name; nothing here looks the combiner up by it.
+    /// </summary>
+    public static String CameraCombinerName { get { return CameraCombinerHandler.m_CameraCombinerName; } set { CameraCombinerHandler.m_CameraCombinerName = value; } }
+    
+    // static accessor:
+    // ---------------------
+
+    // Camera
+    public static Camera Camera
+    {
+        get
+        {
+            return CameraCombinerHandler.ms_Camera; //only use this directly at editor time
+        }
+    }
+
+    // Combiner
+    private static ICameraCombiner Combiner
+    {
+        get
+        {
+            return CameraCombinerHandler.m_Combiner;
+        }
+    }
+    
+    // static functions:
+    // ---------------------
+    public static void RegisterCamera(Camera _Camera)
+    {
+        // Each forwarder drops the call silently when no combiner exists, so callers need no null
+        // check of their own.
+        ICameraCombiner lCombiner = CameraCombinerHandler.Combiner;
+        if (lCombiner != null)
+        {
+            lCombiner.RegisterCamera(_Camera);
+        }
+        
+    }
+    public static void DeregisterCamera(Camera _Camera)
+    {
+        ICameraCombiner lCombiner = CameraCombinerHandler.Combiner;
+        if (lCombiner != null)
+        {
+            lCombiner.DeregisterCamera(_Camera);
+        }
+    }
+    //--------------------------    
+    // Rendering
+    //--------------------------    
+    public static void EnableRendering(bool _bEnable)
+    {
+        ICameraCombiner lCombiner = CameraCombinerHandler.Combiner;
+        if (lCombiner != null)
+        {
+            lCombiner.EnableRendering(_bEnable);            
+        }
+    }
+    //--------------------------
+    // Fading
+    //--------------------------
+    public static void SetFadeValue(float _Fade)
+    {
+        // Passed through unchanged; this class applies no range check to the fade value.
+        ICameraCombiner lCombiner = CameraCombinerHandler.Combiner;
+        if (lCombiner != null)
+        {
+            lCombiner.SetFadeValue(_Fade);
+        }
+    }
+}

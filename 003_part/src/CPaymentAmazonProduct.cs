@@ -1,0 +1,7 @@
+using System;
+
+public class CPaymentAmazonProduct : CPaymentProduct
+{
+    public string SmallIconUrl;
+    public string Type;
+}

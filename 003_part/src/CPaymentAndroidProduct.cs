@@ -1,0 +1,4 @@
+public class CPaymentAndroidProduct : CPaymentProduct
+{
+    public string Type;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Dummy product class fot CPaymentDummyManager
+/// extends from base class
+/// </summary>
+public class CPaymentDummyProduct : CPaymentProduct
+{
+}
