@@ -119,8 +119,8 @@ public class CGenericNodeContactValue<T>
             CGenericNodeContactValue<int> Int = this as CGenericNodeContactValue<int>;
             CGenericNodeContactValue<float> Float = this as CGenericNodeContactValue<float>;
             CGenericNodeContactValue<string> String = this as CGenericNodeContactValue<string>;
-            CGenericNodeContactValue<Vector3> Vector3 = this as CGenericNodeContactValue<Vector3>;
-            CGenericNodeContactValue<Vector2> Vector2 = this as CGenericNodeContactValue<Vector2>;
+            CGenericNodeContactValue<UnityEngine.Vector3> Vector3 = this as CGenericNodeContactValue<UnityEngine.Vector3>;
+            CGenericNodeContactValue<UnityEngine.Vector2> Vector2 = this as CGenericNodeContactValue<UnityEngine.Vector2>;
             CImageContact Image = this as CImageContact;
             if (Bool != null)
             {
@@ -154,13 +154,13 @@ public class CGenericNodeContactValue<T>
             }
             else if (Vector3 != null)
             {
-                Vector3 Value;
+                UnityEngine.Vector3 Value;
                 XmlHelper.ParseVector3(myNode, "defaultValue", out Value);
                 Vector3.DefaultValue = Value;
             }
             else if (Vector2 != null)
             {
-                Vector2 Value;
+                UnityEngine.Vector2 Value;
                 XmlHelper.ParseVector2(myNode, "defaultValue", out Value);
                 Vector2.DefaultValue = Value;
             }

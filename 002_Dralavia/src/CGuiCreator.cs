@@ -174,7 +174,7 @@ public class CGuiCreator
 		go.AddComponent<CGuiBackButton>();
 	}
 
-	public static GameObject CreateGuiTextBox(GameObject parent)
+	public static GameObject CreateGuiTextBox(GameObject parent = null)
 	{
 		GameObject go = new GameObject("GuiTextBox");
 		

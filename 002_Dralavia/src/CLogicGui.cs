@@ -2,7 +2,6 @@
 
 using UnityEngine;
 using System.Collections.Generic;
-using CommonUnityBase;
 using CommonUnity;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

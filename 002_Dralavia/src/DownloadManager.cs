@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Threading;
 using System.Collections.Generic;
 
-using SharpCompress.Compressor.BZip2;
+using SharpCompress.Compressors.BZip2;
 
 using UnityEngine;
 
@@ -815,13 +815,13 @@ public class DownloadManager : MonoBehaviour
 
         byte[] cacheText = param as byte[];
 
-        CBZip2InputStream bzipStream = null;
+        BZip2Stream bzipStream = null;
         FileStream writer = null;
         byte[] buffer;
 
         try
         {
-            bzipStream = new CBZip2InputStream(new MemoryStream(cacheText), false, false);
+            bzipStream = new BZip2Stream(new MemoryStream(cacheText), SharpCompress.Compressors.CompressionMode.Decompress, false);
 
             writer = File.Create(m_Datapath + m_Filelist[0]);
             buffer = new byte[4096];

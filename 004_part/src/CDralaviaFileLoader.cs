@@ -10,6 +10,7 @@ public class CDralaviaFileLoader : CSingleton<CDralaviaFileLoader>
     {
         Resources, //Loads the file in the Resourcefolder in Unity
         WWW,
+        DEFAULT = Resources, RESOURCES = Resources, eResources = Resources,
     }
 
     public CDralaviaFileLoader()

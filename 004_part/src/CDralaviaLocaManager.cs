@@ -46,6 +46,8 @@ public class CDralaviaLocaManager
         CreateIOManager();
     }
 
+    public static CDralaviaLocaManager Instance { get { return GetInstance(); } }
+
     /// <summary>
     /// Returns an instance of CLocaManager.
     /// </summary>

@@ -8,4 +8,6 @@ public class CDralaviaMaxHeap<T> : CDralaviaHeap<T> where T : System.IComparable
 	/// </summary>
 	public CDralaviaMaxHeap () : base () {}
 	public CDralaviaMaxHeap (int capacity) : base (capacity) {}
+
+	protected override int CompareObjects (int pos1, int pos2) { return m_Data[pos2].CompareTo (m_Data[pos1]); }
 }

@@ -8,4 +8,6 @@ public class CDralaviaMinHeap<T> : CDralaviaHeap<T> where T : System.IComparable
 	/// </summary>
 	public CDralaviaMinHeap () {}
 	public CDralaviaMinHeap (int capacity) : base (capacity) {}
+
+	protected override int CompareObjects (int pos1, int pos2) { return m_Data[pos1].CompareTo (m_Data[pos2]); }
 }

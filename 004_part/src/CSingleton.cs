@@ -7,6 +7,8 @@ public class CSingleton<T> where T : class, new()
 {
 	protected static T instance;
 
+	public static T Instance { get { return GetInstance(); } }
+
 	public static T GetInstance()
 	{
 		// The check is not synchronized; concurrent first calls may construct T more than once.

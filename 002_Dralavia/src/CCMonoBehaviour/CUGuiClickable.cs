@@ -1,4 +1,3 @@
-using CCCore;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;

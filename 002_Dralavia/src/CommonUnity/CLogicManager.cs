@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using CommonUnityBase;
 using CommonUnity;
 
 namespace CommonUnity
@@ -344,6 +343,12 @@ namespace CommonUnity
 							continue;
 						}
                     }
+					if (cLogic.m_bScreenInit && !cLogic.m_bStartedReported)
+					{
+						cLogic.m_bStartedReported = true;
+						OnAction(cLogic, EAction.STARTED);
+						OnAction(cLogic, EAction.STOP);
+					}
 					if (forceUpdate)
 					{
 		                OnUpdate(cLogic);
@@ -1059,6 +1064,7 @@ namespace CommonUnity
                     m_LogicList.Remove(_Logic);
                     _Logic.OnEnd();
                     OnAction(_Logic, EAction.END);
+                    OnAction(_Logic, EAction.STOP);
                 }
 				
 			}
@@ -1144,6 +1150,7 @@ namespace CommonUnity
 	                m_LogicList.Remove(cNode);
 	                cNode.Value.OnEnd();    	            
                     OnAction(cNode.Value, EAction.END);
+                    OnAction(cNode.Value, EAction.STOP);
 				}
 			}
 
@@ -1238,6 +1245,7 @@ namespace CommonUnity
                     CDralaviaDebug.LogError(e.ToString());
                 }
                 OnAction(lstLogics[i], EAction.END);
+                OnAction(lstLogics[i], EAction.STOP);
             }
 
             // Listeners get a single ENDALL with a null logic after the individual END events.
@@ -1314,7 +1322,16 @@ namespace CommonUnity
             ADD,
             START,
             END,
-            ENDALL
+            ENDALL,
+            // A started logic has its screen set up too: it is fully on the stack.
+            STARTED,
+            // The manager is done with a logic's change: told after STARTED, and after END.
+            STOP,
+            OPEN = START,
+            DEACTIVATED = STOP,
+            CLOSE = END,
+            REMOVE = END,
+            eReleasing = END
         };
 
         /// <summary>

@@ -1,4 +1,3 @@
-using Dralavia.Utils;
 
 namespace Dralavia.VSL
 {

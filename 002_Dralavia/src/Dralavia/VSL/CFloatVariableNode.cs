@@ -1,5 +1,4 @@
 using Dralavia.Xml;
-using Dralavia.Expression.Tokens;
 
 namespace Dralavia.VSL
 {

@@ -1,5 +1,4 @@
 using System.Reflection;
-using Dralavia.Utils;
 using Dralavia.Xml;
 
 namespace Dralavia.VSL

@@ -1,0 +1,8 @@
+/// <summary>
+/// Volume category of a sound.
+/// </summary>
+public enum AudioCategory
+{
+	SOUND,
+	MUSIC
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Fade state of a sound.
+/// </summary>
+public enum FadeType
+{
+	NONE,
+	IN,
+	OUT
+}

@@ -1,0 +1,622 @@
+// Stand-in for UnityEngine.GameObject: a named object with a tag, a layer, an active flag, a transform and components; no rendering.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public enum SendMessageOptions
+	{
+		RequireReceiver = 0,
+		DontRequireReceiver = 1
+	}
+
+	public enum PrimitiveType
+	{
+		Sphere = 0,
+		Capsule = 1,
+		Cylinder = 2,
+		Cube = 3,
+		Plane = 4,
+		Quad = 5
+	}
+
+	public sealed partial class GameObject : Object
+	{
+		static readonly List<GameObject> s_All = new List<GameObject>();
+
+		internal readonly List<Component> m_Components = new List<Component>();
+		internal Transform m_Transform;
+		internal bool m_ActiveSelf = true;
+		internal bool m_DontDestroyOnLoad;
+		internal bool m_IsAsset;
+		string m_Tag = "Untagged";
+
+		public int layer { get; set; }
+		public bool isStatic { get; set; }
+
+		public GameObject() : this("New Game Object")
+		{
+		}
+
+		public GameObject(string name) : this(name, false)
+		{
+		}
+
+		public GameObject(string name, params Type[] components) : this(name, false)
+		{
+			foreach (Type t in components)
+				AddComponent(t);
+		}
+
+		internal GameObject(string name, bool withoutTransform)
+		{
+			this.name = name;
+			s_All.Add(this);
+			if (!withoutTransform)
+			{
+				m_Transform = new Transform();
+				m_Transform.m_GameObject = this;
+				m_Components.Add(m_Transform);
+			}
+		}
+
+		// A loaded asset (prefab): kept out of the scene; it is never active and runs no script.
+		internal static GameObject MakeAsset(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.m_IsAsset = true;
+			s_All.Remove(go);
+			return go;
+		}
+
+		internal static List<GameObject> AllLive()
+		{
+			return new List<GameObject>(s_All);
+		}
+
+		internal static void Unregister(GameObject go)
+		{
+			s_All.Remove(go);
+		}
+
+		public GameObject gameObject
+		{
+			get { return this; }
+		}
+
+		public Transform transform
+		{
+			get { return m_Transform; }
+		}
+
+		public string tag
+		{
+			get { return m_Tag; }
+			set { m_Tag = value; }
+		}
+
+		public bool CompareTag(string tag)
+		{
+			return m_Tag == tag;
+		}
+
+		// ---- activation ----
+
+		public bool activeSelf
+		{
+			get { return m_ActiveSelf; }
+		}
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (m_Destroyed)
+					return false;
+				GameObject top = this;
+				for (Transform t = m_Transform; t != null; t = t.m_Parent)
+				{
+					top = t.m_GameObject;
+					if (!top.m_ActiveSelf)
+						return false;
+				}
+				return !top.m_IsAsset;
+			}
+		}
+
+		[Obsolete("GameObject.active is obsolete. Use GameObject.SetActive(), GameObject.activeSelf or GameObject.activeInHierarchy.")]
+		public bool active
+		{
+			get { return activeInHierarchy; }
+			set { SetActive(value); }
+		}
+
+		public void SetActive(bool value)
+		{
+			if (m_Destroyed || m_ActiveSelf == value)
+				return;
+			bool was = activeInHierarchy;
+			m_ActiveSelf = value;
+			bool now = activeInHierarchy;
+			if (was != now)
+				PropagateActivation(now);
+		}
+
+		[Obsolete("gameObject.SetActiveRecursively() is obsolete. Use GameObject.SetActive(), which is now inherited by children.")]
+		public void SetActiveRecursively(bool state)
+		{
+			foreach (Transform child in m_Transform.m_Children.ToArray())
+				child.gameObject.SetActiveRecursively(state);
+			SetActive(state);
+		}
+
+		// Runs Awake/OnEnable (or OnDisable) down the part of the hierarchy whose activeInHierarchy just changed.
+		internal void PropagateActivation(bool nowActive)
+		{
+			if (m_Destroyed)
+				return;
+			foreach (Component c in m_Components.ToArray())
+			{
+				Behaviour b = c as Behaviour;
+				if (b == null || b.m_Destroyed)
+					continue;
+				if (nowActive)
+					b.OnBecameActive();
+				else
+					b.OnBecameInactive();
+			}
+			foreach (Transform child in m_Transform.m_Children.ToArray())
+				if (child.m_GameObject.m_ActiveSelf)
+					child.m_GameObject.PropagateActivation(nowActive);
+		}
+
+		// ---- components ----
+
+		public T AddComponent<T>() where T : Component
+		{
+			return (T)AddComponent(typeof(T));
+		}
+
+		public Component AddComponent(Type componentType)
+		{
+			if (m_Destroyed)
+				return null;
+			if (componentType == typeof(Transform))
+				return m_Transform;
+			if (componentType == typeof(RectTransform))
+				return MakeRectTransform();
+			if (componentType.IsAbstract || componentType.IsInterface || !typeof(Component).IsAssignableFrom(componentType))
+			{
+				Debug.LogError("AddComponent asking for invalid type " + componentType.Name);
+				return null;
+			}
+			if (componentType.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(componentType) != null)
+			{
+				Debug.LogError("Can't add component '" + componentType.Name + "' to " + name + " because such a component is already added to the game object!");
+				return null;
+			}
+			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+					if (t != null && GetComponent(t) == null)
+						AddComponent(t);
+			}
+			Component c = (Component)Activator.CreateInstance(componentType, true);
+			Attach(c);
+			return c;
+		}
+
+		internal void Attach(Component c)
+		{
+			c.m_GameObject = this;
+			m_Components.Add(c);
+			Behaviour b = c as Behaviour;
+			if (b != null)
+			{
+				PlayerLoop.Register(b);
+				if (activeInHierarchy)
+					b.OnBecameActive();
+			}
+		}
+
+		internal RectTransform MakeRectTransform()
+		{
+			RectTransform rt = m_Transform as RectTransform;
+			if (rt != null)
+				return rt;
+			Transform old = m_Transform;
+			rt = new RectTransform();
+			rt.m_GameObject = this;
+			if (old != null)
+			{
+				rt.TakeOver(old);
+				int idx = m_Components.IndexOf(old);
+				m_Components[idx] = rt;
+				old.m_Destroyed = true;
+			}
+			else
+				m_Components.Insert(0, rt);
+			m_Transform = rt;
+			return rt;
+		}
+
+		public T GetComponent<T>()
+		{
+			return (T)(object)GetComponent(typeof(T));
+		}
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && type.IsInstanceOfType(c))
+					return c;
+			if (m_Placeholder)
+				return PlaceholderComponent(type);
+			return null;
+		}
+
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
+					return c;
+			return null;
+		}
+
+		// A placeholder (missing asset) answers a lookup with a blank component, made once and kept.
+		Component PlaceholderComponent(Type type)
+		{
+			if (!type.IsInterface && !typeof(Component).IsAssignableFrom(type))
+				return null;
+			Type concrete = type;
+			if (type.IsAbstract || type.IsInterface)
+				concrete = PlaceholderTypes.Concrete(type);
+			if (concrete == null || concrete.IsAbstract || concrete.ContainsGenericParameters)
+				return null;
+			return AddComponent(concrete);
+		}
+
+		public T[] GetComponents<T>()
+		{
+			List<T> list = new List<T>();
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && c is T)
+					list.Add((T)(object)c);
+			return list.ToArray();
+		}
+
+		public void GetComponents<T>(List<T> results)
+		{
+			results.Clear();
+			results.AddRange(GetComponents<T>());
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			List<Component> list = new List<Component>();
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && type.IsInstanceOfType(c))
+					list.Add(c);
+			return list.ToArray();
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			return (T)(object)GetComponentInChildren(typeof(T), false);
+		}
+
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			return GetComponentInChildren(type, false);
+		}
+
+		public Component GetComponentInChildren(Type type, bool includeInactive)
+		{
+			Component found = FindInChildren(type, includeInactive);
+			if (found == null && m_Placeholder && (includeInactive || activeInHierarchy))
+				found = PlaceholderComponent(type);
+			return found;
+		}
+
+		Component FindInChildren(Type type, bool includeInactive)
+		{
+			if (!includeInactive && !activeInHierarchy)
+				return null;
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && type.IsInstanceOfType(c))
+					return c;
+			foreach (Transform child in m_Transform.m_Children)
+			{
+				Component c = child.m_GameObject.FindInChildren(type, includeInactive);
+				if (c != null)
+					return c;
+			}
+			return null;
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return GetComponentsInChildren<T>(false);
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			List<T> list = new List<T>();
+			CollectInChildren(typeof(T), includeInactive, list);
+			return list.ToArray();
+		}
+
+		public void GetComponentsInChildren<T>(List<T> results)
+		{
+			GetComponentsInChildren<T>(false, results);
+		}
+
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+		{
+			results.Clear();
+			CollectInChildren(typeof(T), includeInactive, results);
+		}
+
+		public Component[] GetComponentsInChildren(Type type)
+		{
+			return GetComponentsInChildren(type, false);
+		}
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			List<Component> list = new List<Component>();
+			CollectInChildren(type, includeInactive, list);
+			return list.ToArray();
+		}
+
+		void CollectInChildren<T>(Type type, bool includeInactive, List<T> list)
+		{
+			if (!includeInactive && !activeInHierarchy)
+				return;
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && type.IsInstanceOfType(c))
+					list.Add((T)(object)c);
+			foreach (Transform child in m_Transform.m_Children)
+				child.m_GameObject.CollectInChildren(type, includeInactive, list);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			return (T)(object)GetComponentInParent(typeof(T));
+		}
+
+		public T GetComponentInParent<T>(bool includeInactive)
+		{
+			return (T)(object)GetComponentInParent(typeof(T), includeInactive);
+		}
+
+		public Component GetComponentInParent(Type type)
+		{
+			return GetComponentInParent(type, false);
+		}
+
+		public Component GetComponentInParent(Type type, bool includeInactive)
+		{
+			for (Transform t = m_Transform; t != null; t = t.m_Parent)
+			{
+				GameObject go = t.m_GameObject;
+				if (!includeInactive && !go.activeInHierarchy)
+					continue;
+				foreach (Component c in go.m_Components)
+					if (!c.m_Destroyed && type.IsInstanceOfType(c))
+						return c;
+			}
+			if (m_Placeholder)
+				return PlaceholderComponent(type);
+			return null;
+		}
+
+		public T[] GetComponentsInParent<T>()
+		{
+			return GetComponentsInParent<T>(false);
+		}
+
+		public T[] GetComponentsInParent<T>(bool includeInactive)
+		{
+			List<T> list = new List<T>();
+			for (Transform t = m_Transform; t != null; t = t.m_Parent)
+			{
+				GameObject go = t.m_GameObject;
+				if (!includeInactive && !go.activeInHierarchy)
+					continue;
+				foreach (Component c in go.m_Components)
+					if (!c.m_Destroyed && c is T)
+						list.Add((T)(object)c);
+			}
+			return list.ToArray();
+		}
+
+		// ---- messages ----
+
+		public void SendMessage(string methodName)
+		{
+			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			SendMessage(methodName, null, options);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = Deliver(methodName, value);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		public void SendMessageUpwards(string methodName)
+		{
+			SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessageUpwards(string methodName, object value)
+		{
+			SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessageUpwards(string methodName, SendMessageOptions options)
+		{
+			SendMessageUpwards(methodName, null, options);
+		}
+
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			for (Transform t = m_Transform; t != null; t = t.m_Parent)
+				received |= t.m_GameObject.Deliver(methodName, value);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		public void BroadcastMessage(string methodName)
+		{
+			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter)
+		{
+			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
+		}
+
+		public void BroadcastMessage(string methodName, SendMessageOptions options)
+		{
+			BroadcastMessage(methodName, null, options);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			bool received = Broadcast(methodName, parameter);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+		}
+
+		bool Broadcast(string methodName, object parameter)
+		{
+			if (!activeInHierarchy)
+				return false;
+			bool received = Deliver(methodName, parameter);
+			foreach (Transform child in m_Transform.m_Children.ToArray())
+				received |= child.m_GameObject.Broadcast(methodName, parameter);
+			return received;
+		}
+
+		// Calls the method of that name on every behaviour of this object (messages do not reach inactive objects).
+		internal bool Deliver(string methodName, object value)
+		{
+			if (!activeInHierarchy)
+				return false;
+			bool received = false;
+			foreach (Component c in m_Components.ToArray())
+			{
+				if (c.m_Destroyed || !(c is MonoBehaviour))
+					continue;
+				MethodInfo m = Messages.FindForMessage(c.GetType(), methodName, value);
+				if (m == null)
+					continue;
+				received = true;
+				Messages.Call(c, m, m.GetParameters().Length == 0 ? null : new object[] { value });
+			}
+			return received;
+		}
+
+		// ---- static lookups ----
+
+		public static GameObject Find(string name)
+		{
+			if (string.IsNullOrEmpty(name))
+				return null;
+			string trimmed = name.TrimStart('/');
+			string[] parts = trimmed.Split('/');
+			bool rootOnly = name.StartsWith("/");
+			foreach (GameObject go in s_All)
+			{
+				if (go.m_Destroyed || go.name != parts[0] || !go.activeInHierarchy)
+					continue;
+				if (rootOnly && go.m_Transform.m_Parent != null)
+					continue;
+				if (parts.Length == 1)
+					return go;
+				Transform t = go.m_Transform.FindExisting(trimmed.Substring(parts[0].Length + 1));
+				if (t != null && t.gameObject.activeInHierarchy)
+					return t.gameObject;
+			}
+			return null;
+		}
+
+		public static GameObject FindWithTag(string tag)
+		{
+			return FindGameObjectWithTag(tag);
+		}
+
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in s_All)
+				if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy)
+					return go;
+			return null;
+		}
+
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			List<GameObject> list = new List<GameObject>();
+			foreach (GameObject go in s_All)
+				if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy)
+					list.Add(go);
+			return list.ToArray();
+		}
+
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject go = new GameObject(type.ToString());
+			go.AddComponent<MeshFilter>();
+			go.AddComponent<MeshRenderer>();
+			return go;
+		}
+
+		// ---- destruction ----
+
+		internal override void DestroyNow()
+		{
+			if (m_Destroyed)
+				return;
+			bool wasActive = activeInHierarchy;
+			if (wasActive)
+				PropagateActivation(false);
+			DestroyTree();
+			if (m_Transform != null && m_Transform.m_Parent != null)
+				m_Transform.m_Parent.m_Children.Remove(m_Transform);
+		}
+
+		void DestroyTree()
+		{
+			foreach (Transform child in m_Transform.m_Children.ToArray())
+				child.m_GameObject.DestroyTree();
+			foreach (Component c in m_Components.ToArray())
+			{
+				Behaviour b = c as Behaviour;
+				if (b != null)
+					b.RunOnDestroy();
+				c.m_Destroyed = true;
+			}
+			m_Destroyed = true;
+			s_All.Remove(this);
+		}
+	}
+}

@@ -1,0 +1,305 @@
+// Stand-in for UnityEngine.Input: mouse, keys, touches and axes as the host sets them through StandIn; Down/Up are true only in the frame of the change.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum TouchPhase
+	{
+		Began = 0,
+		Moved = 1,
+		Stationary = 2,
+		Ended = 3,
+		Canceled = 4
+	}
+
+	public enum TouchType
+	{
+		Direct = 0,
+		Indirect = 1,
+		Stylus = 2
+	}
+
+	public partial struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 rawPosition { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+		public float pressure { get; set; }
+		public float maximumPossiblePressure { get; set; }
+		public TouchType type { get; set; }
+		public float radius { get; set; }
+	}
+
+	public enum DeviceOrientation
+	{
+		Unknown = 0,
+		Portrait = 1,
+		PortraitUpsideDown = 2,
+		LandscapeLeft = 3,
+		LandscapeRight = 4,
+		FaceUp = 5,
+		FaceDown = 6
+	}
+
+	public partial class Input
+	{
+		static Vector3 s_MousePosition;
+		static readonly bool[] s_Mouse = new bool[3];
+		static readonly bool[] s_MousePrev = new bool[3];
+		static readonly bool[] s_MousePending = new bool[3];
+		static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_KeysPrev = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_KeysPending = new HashSet<KeyCode>();
+		static Touch[] s_Touches = new Touch[0];
+		internal static string s_InputString = "";
+		internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
+
+		public static bool touchSupported { get { return false; } }
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static bool simulateMouseWithTouches { get; set; } = true;
+		public static bool mousePresent { get { return true; } }
+		public static Vector3 acceleration { get { return Vector3.zero; } }
+		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Unknown; } }
+		public static bool imeIsSelected { get { return false; } }
+		public static string compositionString { get { return ""; } }
+		public static Vector2 mouseScrollDelta { get { return new Vector2(0f, GetAxis("Mouse ScrollWheel")); } }
+
+		public static Vector3 mousePosition
+		{
+			get { return s_MousePosition; }
+		}
+
+		public static string inputString
+		{
+			get { return s_InputString; }
+		}
+
+		public static int touchCount
+		{
+			get { return s_Touches.Length; }
+		}
+
+		public static Touch[] touches
+		{
+			get { return (Touch[])s_Touches.Clone(); }
+		}
+
+		public static Touch GetTouch(int index)
+		{
+			return s_Touches[index];
+		}
+
+		public static bool anyKey
+		{
+			get { return s_Keys.Count > 0 || s_Mouse[0] || s_Mouse[1] || s_Mouse[2]; }
+		}
+
+		public static bool anyKeyDown
+		{
+			get
+			{
+				foreach (KeyCode k in s_Keys)
+					if (!s_KeysPrev.Contains(k))
+						return true;
+				for (int i = 0; i < 3; i++)
+					if (s_Mouse[i] && !s_MousePrev[i])
+						return true;
+				return false;
+			}
+		}
+
+		public static bool GetMouseButton(int button)
+		{
+			return button >= 0 && button < 3 && s_Mouse[button];
+		}
+
+		public static bool GetMouseButtonDown(int button)
+		{
+			return button >= 0 && button < 3 && s_Mouse[button] && !s_MousePrev[button];
+		}
+
+		public static bool GetMouseButtonUp(int button)
+		{
+			return button >= 0 && button < 3 && !s_Mouse[button] && s_MousePrev[button];
+		}
+
+		public static bool GetKey(KeyCode key)
+		{
+			if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2)
+				return GetMouseButton(key - KeyCode.Mouse0);
+			return s_Keys.Contains(key);
+		}
+
+		public static bool GetKeyDown(KeyCode key)
+		{
+			if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2)
+				return GetMouseButtonDown(key - KeyCode.Mouse0);
+			return s_Keys.Contains(key) && !s_KeysPrev.Contains(key);
+		}
+
+		public static bool GetKeyUp(KeyCode key)
+		{
+			if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2)
+				return GetMouseButtonUp(key - KeyCode.Mouse0);
+			return !s_Keys.Contains(key) && s_KeysPrev.Contains(key);
+		}
+
+		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
+		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
+		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
+
+		static KeyCode KeyFromName(string name)
+		{
+			string n = name.Replace(" ", "").ToLowerInvariant();
+			switch (n)
+			{
+				case "enter": return KeyCode.KeypadEnter;
+				case "leftshift": return KeyCode.LeftShift;
+				case "rightshift": return KeyCode.RightShift;
+				case "leftctrl": return KeyCode.LeftControl;
+				case "rightctrl": return KeyCode.RightControl;
+				case "leftalt": return KeyCode.LeftAlt;
+				case "rightalt": return KeyCode.RightAlt;
+				case "esc": return KeyCode.Escape;
+			}
+			if (n.Length == 1 && n[0] >= '0' && n[0] <= '9')
+				return KeyCode.Alpha0 + (n[0] - '0');
+			KeyCode k;
+			if (Enum.TryParse(n, true, out k))
+				return k;
+			throw new ArgumentException("Input Key named: " + name + " is unknown");
+		}
+
+		// The virtual buttons of Unity's default input settings.
+		static KeyCode[] ButtonKeys(string buttonName)
+		{
+			switch (buttonName)
+			{
+				case "Fire1": return new KeyCode[] { KeyCode.LeftControl, KeyCode.Mouse0 };
+				case "Fire2": return new KeyCode[] { KeyCode.LeftAlt, KeyCode.Mouse1 };
+				case "Fire3": return new KeyCode[] { KeyCode.LeftShift, KeyCode.Mouse2 };
+				case "Jump": return new KeyCode[] { KeyCode.Space };
+				case "Submit": return new KeyCode[] { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Space };
+				case "Cancel": return new KeyCode[] { KeyCode.Escape };
+				default: return new KeyCode[0];
+			}
+		}
+
+		public static bool GetButton(string buttonName)
+		{
+			foreach (KeyCode k in ButtonKeys(buttonName))
+				if (GetKey(k))
+					return true;
+			return false;
+		}
+
+		public static bool GetButtonDown(string buttonName)
+		{
+			foreach (KeyCode k in ButtonKeys(buttonName))
+				if (GetKeyDown(k))
+					return true;
+			return false;
+		}
+
+		public static bool GetButtonUp(string buttonName)
+		{
+			foreach (KeyCode k in ButtonKeys(buttonName))
+				if (GetKeyUp(k))
+					return true;
+			return false;
+		}
+
+		public static float GetAxis(string axisName)
+		{
+			float v;
+			if (s_Axes.TryGetValue(axisName, out v))
+				return v;
+			switch (axisName)
+			{
+				case "Horizontal":
+					return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1f : 0f);
+				case "Vertical":
+					return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1f : 0f);
+			}
+			return 0f;
+		}
+
+		public static float GetAxisRaw(string axisName)
+		{
+			return GetAxis(axisName);
+		}
+
+		public static void ResetInputAxes()
+		{
+			s_Axes.Clear();
+		}
+
+		// ---- state set by StandIn ----
+
+		internal static void SetMouse(Vector3 position, bool buttonDown)
+		{
+			s_MousePosition = position;
+			s_MousePending[0] = buttonDown;
+		}
+
+		// The pointer of a click sent by StandIn.Click stays where the click was, as a real mouse would.
+		internal static void MoveMouse(Vector2 position)
+		{
+			s_MousePosition = new Vector3(position.x, position.y, 0f);
+		}
+
+		internal static void SetKey(KeyCode key, bool down)
+		{
+			if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2)
+			{
+				s_MousePending[key - KeyCode.Mouse0] = down;
+				return;
+			}
+			if (down)
+				s_KeysPending.Add(key);
+			else
+				s_KeysPending.Remove(key);
+		}
+
+		internal static void SetTouches(Touch[] touches)
+		{
+			s_Touches = touches ?? new Touch[0];
+		}
+
+		internal static void BeginFrame()
+		{
+			for (int i = 0; i < 3; i++)
+			{
+				s_MousePrev[i] = s_Mouse[i];
+				s_Mouse[i] = s_MousePending[i];
+			}
+			s_KeysPrev.Clear();
+			s_KeysPrev.UnionWith(s_Keys);
+			s_Keys.Clear();
+			s_Keys.UnionWith(s_KeysPending);
+		}
+
+		internal static void EndFrame()
+		{
+			s_InputString = "";
+		}
+
+		internal static void Reset()
+		{
+			s_MousePosition = Vector3.zero;
+			for (int i = 0; i < 3; i++)
+				s_Mouse[i] = s_MousePrev[i] = s_MousePending[i] = false;
+			s_Keys.Clear();
+			s_KeysPrev.Clear();
+			s_KeysPending.Clear();
+			s_Touches = new Touch[0];
+			s_InputString = "";
+			s_Axes.Clear();
+		}
+	}
+}

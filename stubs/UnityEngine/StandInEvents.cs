@@ -1,0 +1,154 @@
+// Engine control for the host and the tests (no Unity counterpart): a click or typed text delivered as Unity's event system and input module would deliver it.
+using System;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+	public static partial class StandIn
+	{
+		internal static GameObject s_PointerOver;
+
+		// The screen position of an object's centre (UI in a screen-space canvas: its world position; else through the main camera).
+		static Vector2 ScreenPositionOf(GameObject target)
+		{
+			RectTransform rt = target.transform as RectTransform;
+			Vector3 world;
+			if (rt != null)
+			{
+				Rect r = rt.rect;
+				world = rt.TransformPoint(new Vector3(r.center.x, r.center.y, 0f));
+				Canvas canvas = target.GetComponentInParent<Canvas>();
+				if (canvas == null || canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay)
+					return world;
+				Camera cam = canvas.rootCanvas.worldCamera;
+				return cam != null ? (Vector2)cam.WorldToScreenPoint(world) : (Vector2)world;
+			}
+			world = target.transform.position;
+			Camera main = Camera.main;
+			return main != null ? (Vector2)main.WorldToScreenPoint(world) : (Vector2)world;
+		}
+
+		// A pointer click on target: enter, down, (select), up, click, exit, sent to the target or the first parent that handles each event.
+		public static void Click(GameObject target)
+		{
+			if (target == null || !target.activeInHierarchy)
+			{
+				Debug.LogWarning("StandIn.Click: " + (target == null ? "no object" : target.name + " is inactive"));
+				return;
+			}
+			EventSystem es = EventSystem.current;
+			PointerEventData data = new PointerEventData(es);
+			data.button = PointerEventData.InputButton.Left;
+			data.pointerId = -1;
+			data.position = ScreenPositionOf(target);
+			data.pressPosition = data.position;
+			Input.MoveMouse(data.position);
+			RaycastResult hit = new RaycastResult();
+			hit.gameObject = target;
+			hit.screenPosition = data.position;
+			data.pointerCurrentRaycast = hit;
+			data.pointerPressRaycast = hit;
+			s_PointerOver = target;
+			try
+			{
+				data.pointerEnter = target;
+				for (Transform t = target.transform; t != null; t = t.parent)
+				{
+					data.hovered.Add(t.gameObject);
+					ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerEnterHandler);
+				}
+
+				data.eligibleForClick = true;
+				data.delta = Vector2.zero;
+				data.dragging = false;
+				GameObject pressed = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+				if (pressed == null)
+					pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+				if (es != null)
+				{
+					GameObject selectable = ExecuteEvents.GetEventHandler<ISelectHandler>(target);
+					if (selectable != es.currentSelectedGameObject)
+						es.SetSelectedGameObject(null, data);
+				}
+				data.pointerPress = pressed;
+				data.rawPointerPress = target;
+				data.clickCount = 1;
+				data.clickTime = Time.unscaledTime;
+				data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
+				if (data.pointerDrag != null)
+					ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+
+				ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+				GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+				if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
+					ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+				data.eligibleForClick = false;
+				data.pointerPress = null;
+				data.rawPointerPress = null;
+				data.pointerDrag = null;
+
+				foreach (GameObject h in data.hovered)
+					ExecuteEvents.Execute(h, data, ExecuteEvents.pointerExitHandler);
+				data.hovered.Clear();
+				data.pointerEnter = null;
+			}
+			finally
+			{
+				s_PointerOver = null;
+			}
+		}
+
+		// A drag from the object's centre by delta (screen pixels): begin drag, drag, end drag, then drop on the same object.
+		public static void Drag(GameObject target, Vector2 delta)
+		{
+			if (target == null || !target.activeInHierarchy)
+				return;
+			PointerEventData data = new PointerEventData(EventSystem.current);
+			data.button = PointerEventData.InputButton.Left;
+			data.position = ScreenPositionOf(target);
+			data.pressPosition = data.position;
+			GameObject handler = ExecuteEvents.GetEventHandler<IDragHandler>(target);
+			if (handler == null)
+				return;
+			s_PointerOver = target;
+			try
+			{
+				data.pointerDrag = handler;
+				ExecuteEvents.Execute(handler, data, ExecuteEvents.initializePotentialDrag);
+				ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+				ExecuteEvents.Execute(handler, data, ExecuteEvents.beginDragHandler);
+				data.dragging = true;
+				data.delta = delta;
+				data.position += delta;
+				ExecuteEvents.Execute(handler, data, ExecuteEvents.dragHandler);
+				ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+				ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
+				ExecuteEvents.Execute(handler, data, ExecuteEvents.endDragHandler);
+				data.dragging = false;
+			}
+			finally
+			{
+				s_PointerOver = null;
+			}
+		}
+
+		// Typing into the InputField on target (or below it): the field is focused, its text replaced character by character (validated, onValueChanged each time), then left (onEndEdit).
+		public static void Type(GameObject target, string text)
+		{
+			InputField field = target == null ? null : target.GetComponentInChildren<InputField>();
+			if (field == null)
+			{
+				Debug.LogWarning("StandIn.Type: no InputField on " + (target == null ? "null" : target.name));
+				return;
+			}
+			field.ActivateInputField();
+			if (!field.isFocused)
+				return;
+			field.text = "";
+			foreach (char c in text ?? "")
+				field.Append(c);
+			field.DeactivateInputField();
+		}
+	}
+}

@@ -1,0 +1,61 @@
+// Stand-in for UnityEngine.Time: frame time advanced by StandIn.Frame; realtimeSinceStartup is the real clock.
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+	public partial class Time
+	{
+		static readonly Stopwatch s_Clock = Stopwatch.StartNew();
+		static float s_Time;
+		static float s_UnscaledTime;
+		static float s_DeltaTime;
+		static float s_UnscaledDeltaTime;
+		static float s_TimeScale = 1f;
+		static int s_FrameCount;
+		static float s_LevelLoadTime;
+
+		public static float time { get { return s_Time; } }
+		public static float unscaledTime { get { return s_UnscaledTime; } }
+		public static float deltaTime { get { return s_DeltaTime; } }
+		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
+		public static float smoothDeltaTime { get { return s_DeltaTime; } }
+		public static int frameCount { get { return s_FrameCount; } }
+		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
+		public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedTime { get { return s_Time; } }
+		public static float maximumDeltaTime { get; set; } = 0.3333333f;
+		public static int captureFramerate { get; set; }
+
+		public static float timeScale
+		{
+			get { return s_TimeScale; }
+			set { s_TimeScale = value < 0f ? 0f : value; }
+		}
+
+		internal static void Advance(float dt)
+		{
+			s_FrameCount++;
+			s_UnscaledDeltaTime = dt;
+			s_DeltaTime = dt * s_TimeScale;
+			s_UnscaledTime += dt;
+			s_Time += s_DeltaTime;
+		}
+
+		internal static void LevelLoaded()
+		{
+			s_LevelLoadTime = s_Time;
+		}
+
+		internal static void Reset()
+		{
+			s_Time = 0f;
+			s_UnscaledTime = 0f;
+			s_DeltaTime = 0f;
+			s_UnscaledDeltaTime = 0f;
+			s_TimeScale = 1f;
+			s_FrameCount = 0;
+			s_LevelLoadTime = 0f;
+		}
+	}
+}

@@ -1,0 +1,424 @@
+// Stand-in for UnityEngine.UI.Image, RawImage and Text (with TextAnchor, TextGenerator, UIVertex, LayerMask): UI visuals that hold their values (sprite, fill, text, font size, ...), nothing is drawn.
+using System;
+
+namespace UnityEngine.UI
+{
+	public partial class Image : MaskableGraphic
+	{
+		public enum Type
+		{
+			Simple = 0,
+			Sliced = 1,
+			Tiled = 2,
+			Filled = 3
+		}
+
+		public enum FillMethod
+		{
+			Horizontal = 0,
+			Vertical = 1,
+			Radial90 = 2,
+			Radial180 = 3,
+			Radial360 = 4
+		}
+
+		public enum OriginHorizontal { Left = 0, Right = 1 }
+		public enum OriginVertical { Bottom = 0, Top = 1 }
+		public enum Origin90 { BottomLeft = 0, TopLeft = 1, TopRight = 2, BottomRight = 3 }
+		public enum Origin180 { Bottom = 0, Left = 1, Top = 2, Right = 3 }
+		public enum Origin360 { Bottom = 0, Right = 1, Top = 2, Left = 3 }
+
+		[SerializeField] Sprite m_Sprite;
+		[SerializeField] Sprite m_OverrideSprite;
+		[SerializeField] Type m_Type = Type.Simple;
+		[SerializeField] bool m_PreserveAspect;
+		[SerializeField] bool m_FillCenter = true;
+		[SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
+		[SerializeField] float m_FillAmount = 1f;
+		[SerializeField] bool m_FillClockwise = true;
+		[SerializeField] int m_FillOrigin;
+
+		protected Image()
+		{
+		}
+
+		public Sprite sprite
+		{
+			get { return m_Sprite; }
+			set { m_Sprite = value; }
+		}
+
+		public Sprite overrideSprite
+		{
+			get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; }
+			set { m_OverrideSprite = value; }
+		}
+
+		public Type type
+		{
+			get { return m_Type; }
+			set { m_Type = value; }
+		}
+
+		public bool preserveAspect
+		{
+			get { return m_PreserveAspect; }
+			set { m_PreserveAspect = value; }
+		}
+
+		public bool fillCenter
+		{
+			get { return m_FillCenter; }
+			set { m_FillCenter = value; }
+		}
+
+		public FillMethod fillMethod
+		{
+			get { return m_FillMethod; }
+			set { m_FillMethod = value; }
+		}
+
+		public float fillAmount
+		{
+			get { return m_FillAmount; }
+			set { m_FillAmount = Mathf.Clamp01(value); }
+		}
+
+		public bool fillClockwise
+		{
+			get { return m_FillClockwise; }
+			set { m_FillClockwise = value; }
+		}
+
+		public int fillOrigin
+		{
+			get { return m_FillOrigin; }
+			set { m_FillOrigin = value; }
+		}
+
+		public float alphaHitTestMinimumThreshold { get; set; }
+		public float eventAlphaThreshold { get { return alphaHitTestMinimumThreshold; } set { alphaHitTestMinimumThreshold = value; } }
+
+		public bool hasBorder
+		{
+			get { return overrideSprite != null && overrideSprite.border.sqrMagnitude > 0f; }
+		}
+
+		public float pixelsPerUnit
+		{
+			get { return overrideSprite != null ? overrideSprite.pixelsPerUnit / 100f : 1f; }
+		}
+
+		public override Texture mainTexture
+		{
+			get { return overrideSprite != null ? overrideSprite.texture : null; }
+		}
+
+		public float preferredWidth
+		{
+			get { return overrideSprite != null ? overrideSprite.rect.width / pixelsPerUnit : 0f; }
+		}
+
+		public float preferredHeight
+		{
+			get { return overrideSprite != null ? overrideSprite.rect.height / pixelsPerUnit : 0f; }
+		}
+
+		public override void SetNativeSize()
+		{
+			if (overrideSprite == null)
+				return;
+			rectTransform.anchorMax = rectTransform.anchorMin;
+			rectTransform.sizeDelta = new Vector2(preferredWidth, preferredHeight);
+		}
+	}
+
+	public partial class RawImage : MaskableGraphic
+	{
+		[SerializeField] Texture m_Texture;
+		[SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
+
+		protected RawImage()
+		{
+		}
+
+		public Texture texture
+		{
+			get { return m_Texture; }
+			set { m_Texture = value; }
+		}
+
+		public Rect uvRect
+		{
+			get { return m_UVRect; }
+			set { m_UVRect = value; }
+		}
+
+		public override Texture mainTexture
+		{
+			get { return m_Texture; }
+		}
+	}
+
+	public enum HorizontalWrapMode
+	{
+		Wrap = 0,
+		Overflow = 1
+	}
+
+	public enum VerticalWrapMode
+	{
+		Truncate = 0,
+		Overflow = 1
+	}
+
+	public partial class Text : MaskableGraphic
+	{
+		[SerializeField] protected string m_Text = "";
+		[SerializeField] Font m_Font;
+		[SerializeField] int m_FontSize = 14;
+		[SerializeField] FontStyle m_FontStyle = FontStyle.Normal;
+		[SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
+		[SerializeField] bool m_RichText = true;
+		[SerializeField] bool m_BestFit;
+		[SerializeField] int m_MinSize = 10;
+		[SerializeField] int m_MaxSize = 40;
+		[SerializeField] float m_LineSpacing = 1f;
+		[SerializeField] HorizontalWrapMode m_HorizontalOverflow = HorizontalWrapMode.Wrap;
+		[SerializeField] VerticalWrapMode m_VerticalOverflow = VerticalWrapMode.Truncate;
+
+		protected Text()
+		{
+		}
+
+		public virtual string text
+		{
+			get { return m_Text; }
+			set { m_Text = value ?? ""; }
+		}
+
+		public Font font
+		{
+			get { return m_Font; }
+			set { m_Font = value; }
+		}
+
+		public int fontSize
+		{
+			get { return m_FontSize; }
+			set { m_FontSize = value; }
+		}
+
+		public FontStyle fontStyle
+		{
+			get { return m_FontStyle; }
+			set { m_FontStyle = value; }
+		}
+
+		public TextAnchor alignment
+		{
+			get { return m_Alignment; }
+			set { m_Alignment = value; }
+		}
+
+		public bool supportRichText
+		{
+			get { return m_RichText; }
+			set { m_RichText = value; }
+		}
+
+		public bool resizeTextForBestFit
+		{
+			get { return m_BestFit; }
+			set { m_BestFit = value; }
+		}
+
+		public int resizeTextMinSize
+		{
+			get { return m_MinSize; }
+			set { m_MinSize = value; }
+		}
+
+		public int resizeTextMaxSize
+		{
+			get { return m_MaxSize; }
+			set { m_MaxSize = value; }
+		}
+
+		public float lineSpacing
+		{
+			get { return m_LineSpacing; }
+			set { m_LineSpacing = value; }
+		}
+
+		public HorizontalWrapMode horizontalOverflow
+		{
+			get { return m_HorizontalOverflow; }
+			set { m_HorizontalOverflow = value; }
+		}
+
+		public VerticalWrapMode verticalOverflow
+		{
+			get { return m_VerticalOverflow; }
+			set { m_VerticalOverflow = value; }
+		}
+
+		public bool alignByGeometry { get; set; }
+
+		public float pixelsPerUnit
+		{
+			get { return 1f; }
+		}
+
+		// No font rendering: sizes are estimated from the font size (a glyph about 0.55 em wide, a line 1.15 em high).
+		public virtual float preferredWidth
+		{
+			get
+			{
+				float widest = 0f;
+				foreach (string line in StripTags(m_Text).Split('\n'))
+					widest = Mathf.Max(widest, line.Length * m_FontSize * 0.55f);
+				return widest;
+			}
+		}
+
+		public virtual float preferredHeight
+		{
+			get
+			{
+				int lines = 1;
+				float width = rectTransform.rect.width;
+				foreach (string line in StripTags(m_Text).Split('\n'))
+				{
+					float w = line.Length * m_FontSize * 0.55f;
+					if (m_HorizontalOverflow == HorizontalWrapMode.Wrap && width > 0f && w > width)
+						lines += Mathf.CeilToInt(w / width) - 1;
+				}
+				lines += StripTags(m_Text).Split('\n').Length - 1;
+				return lines * m_FontSize * 1.15f * m_LineSpacing;
+			}
+		}
+
+		public virtual float flexibleWidth { get { return -1f; } }
+		public virtual float flexibleHeight { get { return -1f; } }
+		public virtual float minWidth { get { return 0f; } }
+		public virtual float minHeight { get { return 0f; } }
+
+		static string StripTags(string s)
+		{
+			if (s == null)
+				return "";
+			return System.Text.RegularExpressions.Regex.Replace(s, "<[^>]*>", "");
+		}
+
+		public TextGenerator cachedTextGenerator
+		{
+			get { return new TextGenerator(); }
+		}
+
+		public TextGenerator cachedTextGeneratorForLayout
+		{
+			get { return new TextGenerator(); }
+		}
+
+		public override Texture mainTexture
+		{
+			get { return null; }
+		}
+
+		public void FontTextureChanged()
+		{
+		}
+	}
+}
+
+namespace UnityEngine
+{
+	public enum TextAnchor
+	{
+		UpperLeft = 0,
+		UpperCenter = 1,
+		UpperRight = 2,
+		MiddleLeft = 3,
+		MiddleCenter = 4,
+		MiddleRight = 5,
+		LowerLeft = 6,
+		LowerCenter = 7,
+		LowerRight = 8
+	}
+
+	public sealed partial class TextGenerator
+	{
+		public int lineCount { get { return 1; } }
+		public int characterCount { get { return 0; } }
+		public int vertexCount { get { return 0; } }
+	}
+
+	[Serializable]
+	public partial struct UIVertex
+	{
+		public Vector3 position;
+		public Vector3 normal;
+		public Color32 color;
+		public Vector2 uv0;
+		public Vector2 uv1;
+		public Vector4 tangent;
+
+		public static UIVertex simpleVert
+		{
+			get { return new UIVertex { color = new Color32(255, 255, 255, 255), normal = Vector3.back, tangent = new Vector4(1f, 0f, 0f, -1f) }; }
+		}
+	}
+
+	[Serializable]
+	public partial struct LayerMask
+	{
+		int m_Mask;
+
+		public int value
+		{
+			get { return m_Mask; }
+			set { m_Mask = value; }
+		}
+
+		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+		public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
+
+		static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+
+		public static string LayerToName(int layer)
+		{
+			if (layer == 2)
+				return "Ignore Raycast";
+			if (layer == 5)
+				return "UI";
+			if (layer == 0)
+				return "Default";
+			if (layer == 1)
+				return "TransparentFX";
+			if (layer == 4)
+				return "Water";
+			return "";
+		}
+
+		public static int NameToLayer(string layerName)
+		{
+			for (int i = 0; i < 32; i++)
+				if (LayerToName(i) == layerName && layerName.Length > 0)
+					return i;
+			return -1;
+		}
+
+		public static int GetMask(params string[] layerNames)
+		{
+			int mask = 0;
+			foreach (string n in layerNames)
+			{
+				int l = NameToLayer(n);
+				if (l >= 0)
+					mask |= 1 << l;
+			}
+			return mask;
+		}
+	}
+}

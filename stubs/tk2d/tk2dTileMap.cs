@@ -1,0 +1,183 @@
+// Stand-in for tk2d's tk2dTileMap: the tile grid with its layers, tile ids and position arithmetic.
+using System.Collections.Generic;
+using UnityEngine;
+using tk2dRuntime.TileMap;
+
+/// <summary>
+/// A map of width x height tiles in the object's local XY plane. Tile (x, y) is centred at
+/// ((x + s) * tileSize.x, y * tileSize.y) * m_SpacingFactor, where s is the row stagger of the
+/// map's tile type (data.GetTileOffset) on odd rows. Each layer holds tile ids in chunks of
+/// partitionSizeX x partitionSizeY tiles.
+/// </summary>
+public class tk2dTileMap : MonoBehaviour
+{
+	public struct GridPos
+	{
+		public int x;
+		public int y;
+
+		public GridPos(int _x, int _y)
+		{
+			x = _x;
+			y = _y;
+		}
+	}
+
+	public int width = 128;
+	public int height = 128;
+	public int partitionSizeX = 32;
+	public int partitionSizeY = 32;
+	public float m_SpacingFactor = 1.0f;
+
+	public tk2dTileMapData data;
+	public tk2dSpriteCollectionData spriteCollection;
+	public Layer[] Layers;
+	public ColorChannel ColorChannel;
+	public GameObject renderData;
+	public bool serializeRenderData;
+
+	private int[] m_SpriteDefinitionRemapping;
+
+	/// <summary>
+	/// Maps a tile id to the sprite definition drawn for it; tile ids are sprite ids unless set.
+	/// </summary>
+	public int[] SpriteDefinitionRemapping
+	{
+		get
+		{
+			int count = spriteCollection != null && spriteCollection.spriteDefinitions != null ? spriteCollection.spriteDefinitions.Length : 0;
+			if (m_SpriteDefinitionRemapping == null || m_SpriteDefinitionRemapping.Length != count)
+			{
+				m_SpriteDefinitionRemapping = new int[count];
+				for (int i = 0; i < count; ++i)
+				{
+					m_SpriteDefinitionRemapping[i] = i;
+				}
+			}
+			return m_SpriteDefinitionRemapping;
+		}
+		set { m_SpriteDefinitionRemapping = value; }
+	}
+
+	/// <summary>
+	/// World offset of one step along the grid's x axis.
+	/// </summary>
+	public Vector3 TileXDelta
+	{
+		get { return transform.TransformVector(new Vector3(data.tileSize.x * m_SpacingFactor, 0.0f, 0.0f)); }
+	}
+
+	/// <summary>
+	/// World offset of one step along the grid's y axis.
+	/// </summary>
+	public Vector3 TileYDelta
+	{
+		get { return transform.TransformVector(new Vector3(0.0f, data.tileSize.y * m_SpacingFactor, 0.0f)); }
+	}
+
+	public Vector3 GetTileCenterPositionLocal(int _x, int _y)
+	{
+		float offsetX, offsetY;
+		data.GetTileOffset(out offsetX, out offsetY);
+		return new Vector3((_x + (_y & 1) * offsetX) * data.tileSize.x, _y * data.tileSize.y, 0.0f) * m_SpacingFactor;
+	}
+
+	public Vector3 GetTileCenterPosition(int _x, int _y)
+	{
+		return transform.TransformPoint(GetTileCenterPositionLocal(_x, _y));
+	}
+
+	/// <summary>
+	/// The world position of a tile; tiles are placed by their centre.
+	/// </summary>
+	public Vector3 GetTilePosition(int _x, int _y)
+	{
+		return GetTileCenterPosition(_x, _y);
+	}
+
+	public Vector3 GetTileBottomRightPosition(int _x, int _y)
+	{
+		Vector3 local = GetTileCenterPositionLocal(_x, _y) + new Vector3(data.tileSize.x, -data.tileSize.y, 0.0f) * (0.5f * m_SpacingFactor);
+		return transform.TransformPoint(local);
+	}
+
+	/// <summary>
+	/// The tile whose cell holds the world position; false when that lies outside the map.
+	/// </summary>
+	public bool GetTileAtPosition(Vector3 _Position, out int _x, out int _y)
+	{
+		Vector3 local = transform.InverseTransformPoint(_Position) / m_SpacingFactor;
+		float offsetX, offsetY;
+		data.GetTileOffset(out offsetX, out offsetY);
+		_y = Mathf.RoundToInt(local.y / data.tileSize.y);
+		_x = Mathf.RoundToInt(local.x / data.tileSize.x - (_y & 1) * offsetX);
+		return _x >= 0 && _x < width && _y >= 0 && _y < height;
+	}
+
+	/// <summary>
+	/// The tile under a screen position, found where the camera's ray meets the map's plane.
+	/// </summary>
+	public bool GetTileAtScreenPosition(Camera _Camera, Vector3 _ScreenPosition, out int _x, out int _y)
+	{
+		Ray ray = _Camera.ScreenPointToRay(_ScreenPosition);
+		Plane plane = new Plane(transform.forward, transform.position);
+		float distance;
+		if (!plane.Raycast(ray, out distance))
+		{
+			_x = -1;
+			_y = -1;
+			return false;
+		}
+		return GetTileAtPosition(ray.GetPoint(distance), out _x, out _y);
+	}
+
+	public Vector2 GetViewportPositionOfTile(Camera _Camera, int _x, int _y)
+	{
+		return _Camera.WorldToViewportPoint(GetTileCenterPosition(_x, _y));
+	}
+
+	/// <summary>
+	/// Adds every position of the rectangle that lies on the map.
+	/// </summary>
+	public void GetArea(int _x, int _y, int _width, int _height, List<GridPos> _Positions)
+	{
+		for (int y = Mathf.Max(_y, 0); y < Mathf.Min(_y + _height, height); ++y)
+		{
+			for (int x = Mathf.Max(_x, 0); x < Mathf.Min(_x + _width, width); ++x)
+			{
+				_Positions.Add(new GridPos(x, y));
+			}
+		}
+	}
+
+	/// <summary>
+	/// The tile id at a position of a layer, -1 for an empty tile.
+	/// </summary>
+	public int GetTileIdAtPosition(int _Layer, int _x, int _y)
+	{
+		return Layers[_Layer].GetTile(_x, _y);
+	}
+
+	public bool GetSpriteIdByName(string _Name, ref int _SpriteId)
+	{
+		int id = spriteCollection.GetSpriteIdByName(_Name);
+		if (id < 0)
+		{
+			return false;
+		}
+		_SpriteId = id;
+		return true;
+	}
+
+	public Mesh GetOrCreateMesh()
+	{
+		return new Mesh();
+	}
+
+	/// <summary>
+	/// Marks a rebuilt chunk mesh as changed; only the editor keeps track of that.
+	/// </summary>
+	public void TouchMesh(Mesh _Mesh)
+	{
+	}
+}
