@@ -30,7 +30,7 @@ public class CBreededHorse
 		}
 		text += "\n";
 		text += "AttribValues:";
-		CRTypes.EHorseProperty[] array = CHorseParamManager.s_BaseAttribList;
+		CRTypes.EHorseProperty[] array = CHorseParamManager.s_BaseAttribList.ToArray();
 		for (int i = 0; i < array.Length; i++)
 		{
 			CRTypes.EHorseProperty attribute = array[i];

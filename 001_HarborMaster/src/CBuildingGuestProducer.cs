@@ -45,7 +45,7 @@ class CBuildingGuestProducer : CBuildingResourceProducer
     {
         if(s_SpecialInstance == null)
         {
-            s_SpecialInstance = CMainGUI.Instance.CreateOverheadTimeProgress("OverheadUI/OverheadTimeProgressBarReception", this.OwnerVisual);
+            s_SpecialInstance = CMainGUI.Instance.CreateOverheadTimeProgress("OverheadUI/OverheadTimeProgressBarReception", this.OwnerVisual) as CInsceneProducerProgress;
             s_AviableSpecials = 1;
         }
         if(s_AviableSpecials < 1)

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using Holoville.HOTween;
 using UnityEngine.UI;
+using static UnityEngine.Object;
 
 public class CBuildingHUDSlotsParam : CLogicParams
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using static UnityEngine.Object;
 
 /// <summary>
 /// Staff tab: one row per staff entity, plus a trailing buy row that has no entity.

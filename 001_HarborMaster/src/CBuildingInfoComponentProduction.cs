@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using static UnityEngine.Object;
 
 /// <summary>
 /// Production tab: one selector per product-producer slot, plus a stock panel.

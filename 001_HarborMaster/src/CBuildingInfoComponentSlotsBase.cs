@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using static UnityEngine.Object;
 
 /// <summary>
 /// Base slot list: builds one GUI slot for each defined slot of the type declared by the [SlotType]

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using System;
-using SimpleJson;
-using I2.Loc;
 
 using UnityEngine.UI;
 

@@ -93,12 +93,12 @@ class CBuyDialog : CDialog
                     {
                         helperResult.callback = m_Params.DelegateDialogResult.SystemDelegate;
                     }
-                    storeParams.DelegateDialogResultInternal.Invoke(Result, helperResult);
+                    storeParams.DelegateDialogResultInternal.Invoke((CDialogResult)Result, helperResult);
                 }
                 else if (m_Params.DelegateDialogResult != null &&
                          m_Params.DelegateDialogResult.Valid)
                 {
-                    m_Params.DelegateDialogResult.Invoke(Result);
+                    m_Params.DelegateDialogResult.Invoke((CDialogResult)Result);
                 }
             }
         }
@@ -130,12 +130,12 @@ class CBuyDialog : CDialog
                 {
                     helperResult.callback = m_Params.DelegateDialogResult.SystemDelegate;
                 }
-                storeParams.DelegateDialogResultInternal.Invoke(Result, helperResult);
+                storeParams.DelegateDialogResultInternal.Invoke((CDialogResult)Result, helperResult);
             }
             else if(m_Params.DelegateDialogResult != null && 
                     m_Params.DelegateDialogResult.Valid)
             {
-                m_Params.DelegateDialogResult.Invoke(Result);
+                m_Params.DelegateDialogResult.Invoke((CDialogResult)Result);
             }
         }
     }
@@ -315,12 +315,12 @@ class CBuyDialogAlternative : CDialog
                     {
                         helperResult.callback = m_Params.DelegateDialogResult.SystemDelegate;
                     }
-                    storeParams.DelegateDialogResultInternal.Invoke(Result, helperResult);
+                    storeParams.DelegateDialogResultInternal.Invoke((CDialogResult)Result, helperResult);
                 }
                 else if (m_Params.DelegateDialogResult != null &&
                          m_Params.DelegateDialogResult.Valid)
                 {
-                    m_Params.DelegateDialogResult.Invoke(Result);
+                    m_Params.DelegateDialogResult.Invoke((CDialogResult)Result);
                 }
             }
         }
@@ -348,12 +348,12 @@ class CBuyDialogAlternative : CDialog
                 {
                     helperResult.callback = m_Params.DelegateDialogResult.SystemDelegate;
                 }
-                storeParams.DelegateDialogResultInternal.Invoke(Result, helperResult);
+                storeParams.DelegateDialogResultInternal.Invoke((CDialogResult)Result, helperResult);
             }
             else if(m_Params.DelegateDialogResult != null && 
                     m_Params.DelegateDialogResult.Valid)
             {
-                m_Params.DelegateDialogResult.Invoke(Result);
+                m_Params.DelegateDialogResult.Invoke((CDialogResult)Result);
             }
         }
         else if(_EventIdentifier == "BtnRC")
@@ -386,12 +386,12 @@ class CBuyDialogAlternative : CDialog
                     {
                         helperResult.callback = m_Params.DelegateDialogResult.SystemDelegate;
                     }
-                    storeParams.DelegateDialogResultInternal.Invoke(Result, helperResult);
+                    storeParams.DelegateDialogResultInternal.Invoke((CDialogResult)Result, helperResult);
                 }
                 else if(m_Params.DelegateDialogResult != null && 
                         m_Params.DelegateDialogResult.Valid)
                 {
-                    m_Params.DelegateDialogResult.Invoke(Result);
+                    m_Params.DelegateDialogResult.Invoke((CDialogResult)Result);
                 }
             }
         }

@@ -265,7 +265,7 @@ public class CCombinedBuildingListEntry : CCombinedBaseListEntry
             m_ImgBldPrestige.gameObject.SetActive( true );
 
             if( desc2Stat.GetHarborValuesDescription() != null )
-                desc2Stat.GetHarborValuesDescription().GetHarborValue( CRTypes.EHarborValue.PRESTIGE, out value );
+                desc2Stat.GetHarborValuesDescription().GetHarborValue( CRTypes.EHarborValue.PRESTIGE, ref value );
         }
 
         // Prestige stays hidden when the value is zero or negative (including the -1 default when
@@ -632,7 +632,7 @@ public class CCombinedBuildingListEntryParam
         m_bPrecacheInit = true;
     }
 
-    public void InitBldEntry( CEntityDescriptionStationary _Desc, bool _bForGarage, int _garageId )
+    public void InitBldEntry( CEntityDescriptionStationary _Desc, bool _bForGarage, int _garageId = -1 )
     {
         if( _Desc == null )
             throw new GameConfigException("Building Entry Creation Failed while unexpected given Description Type (expect 'CEntityDescriptionStationary')!");

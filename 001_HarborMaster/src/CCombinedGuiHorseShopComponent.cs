@@ -87,13 +87,13 @@ public class CCombinedGuiHorseShopComponent : CGuiLogicComponent
         base.OnInitGuiElements();
 
         //add to quicklink closeable stack    
-        AddToQuicklinkCloseable(ParentLogic);
+        CGuiLogicBase.AddToQuicklinkCloseable(ParentLogic);
     }
 
     protected override void OnDeinitGuiElements()
     {
         //remove from quicklink closable stack
-        RemoveFromQuicklinkCloseable(ParentLogic);
+        CGuiLogicBase.RemoveFromQuicklinkCloseable(ParentLogic);
 
         base.OnDeinitGuiElements();
     }

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
-using DralaviaMu3rdParty;
 using System;
 
 public class CCombinedGuiPersonalShopComponent : CGuiLogicComponent
@@ -37,12 +36,12 @@ public class CCombinedGuiPersonalShopComponent : CGuiLogicComponent
 
         m_txtInfo = FindTransform("Info", true).gameObject;
 
-        AddToQuicklinkCloseable(ParentLogic);
+        CGuiLogicBase.AddToQuicklinkCloseable(ParentLogic);
     }
 
     protected override void OnDeinitGuiElements()
     {
-        RemoveFromQuicklinkCloseable(ParentLogic);
+        CGuiLogicBase.RemoveFromQuicklinkCloseable(ParentLogic);
 
         base.OnDeinitGuiElements();
     }
@@ -77,7 +76,7 @@ public class CCombinedGuiPersonalShopComponent : CGuiLogicComponent
 
         ParentLogic.AnimHelper.ChangeState(CCombinedAnimHelper.eANIM_STATE.STATE_OPEN);
 
-		CMainGUI.Instance.PremiumPackagesBar.RemoveAllButtons(EPremiumPackagesBarButtonCategory.ICONIZED_NEWS, "Werb_03");
+		CMainGUI.Instance.PremiumPackagesBar.RemoveAllButtons(EPremiumPackagesBarButtonCategory.INFOPAGE_LINKS, "Werb_03");
     }
 
     protected override void OnDeactivate()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Dralavia.Tools;
 
 /// <summary>
 /// Daily login reward popup that lists the reward table and closes on any of its buttons.

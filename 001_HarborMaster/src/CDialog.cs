@@ -1,6 +1,4 @@
 using Dralavia;
-using Dralavia.Loca;
-using Dralavia.Audio;
 using Dralavia.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 
 using HarborMaster;
-using Cyrivan;
 using HarborMaster.KPI;
 
 using UnityEngine.UI;
@@ -417,7 +416,7 @@ public class CDialogHelper
         }
     }
 
-    public static void ShowPaymentResultDialog(int _LocaIdTitle, int _LocaIdMessage, Action<CDialogResult> _OnDone)
+    public static void ShowPaymentResultDialog(int _LocaIdTitle, int _LocaIdMessage, Action<CDialogResult> _OnDone = null)
     {
         CDialogParams _params = new CDialogParams("BuildTrackDialog");
         _params.DelegateDialogResult += _OnDone;
@@ -432,7 +431,7 @@ public class CDialogHelper
     }    
 
     //build dialog dynamically
-    public static void ShowInfoDialog(int _LocaIdTitle, int _LocaIdMessage, Action<CDialogResult> _OnDone)
+    public static void ShowInfoDialog(int _LocaIdTitle, int _LocaIdMessage, Action<CDialogResult> _OnDone = null)
     {
         CDialogParams _params = new CDialogParams("BuildTrackDialog");
         _params.DelegateDialogResult += _OnDone;
@@ -480,7 +479,7 @@ public class CDialogHelper
         QueueDialogIfNotQueued<CYesNoDialog>(_params);
     }
 
-    public static void ShowLackingResourcesDialog(CResourceTable _LackingResources, CResourceTable _origResources, Action<CDialogResult> _OnDialogResult)
+    public static void ShowLackingResourcesDialog(CResourceTable _LackingResources, CResourceTable _origResources, Action<CDialogResult> _OnDialogResult = null)
     {
         CDralaviaDebug.Log("NotEnoughResources" + CheckOpenPaymentDirect(_LackingResources));
 

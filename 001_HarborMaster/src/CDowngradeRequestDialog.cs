@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using HarborMaster;
-using Cyrivan;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -219,7 +219,7 @@ public abstract class CEntityCharacter : CEntityCharacterCore
         return base.ToStringDetailed() + " F/D: " + m_iWishesFullfilled + "/" + m_iWishesDismissed + " w/l: " + WishId + "/" + WishLevel + " wlnk: " + m_iWishLinkUID;
     }
 
-    public void AbortCurrentWishProducer(bool bHardResetWish)
+    public void AbortCurrentWishProducer(bool bHardResetWish = false)
     {
         // A soft abort leaves wishes that do not allow autorefresh untouched. Only a hard reset
         // clears those.

@@ -4,10 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HorseFarm;
 using HorseFarm.Exhibitions;
-using HorseFarmPreconfig;
-using PlayerRecords;
 using HarborMaster;
-using HarborMaster.Levels;
 using HarborMaster.KPI;
 
 public class CEntityHorse : CEntityCharacter
@@ -1759,7 +1756,7 @@ public class CEntityHorse : CEntityCharacter
                 dialogParams.trainedType = trainableProperties[UnityEngine.Random.RandomRange(0, trainableProperties.Count)];
             }
 
-            if (dialogParams.trainedType != CRTypes.EHorseProperty.NO_PROP)
+            if (dialogParams.trainedType != CRTypes.EHorseProperty.NONE)
             {
                 dialogParams.preValue = m_Property.GetAttributeValue(dialogParams.trainedType);
                 int trainedValue = CStaticDataManager.Instance.GetBuildingLevelTable().GetTrainingSkillGain(training.Level);

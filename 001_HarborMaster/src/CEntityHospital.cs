@@ -1,6 +1,3 @@
-using Valteren.Util;
-using Valteren.Game;
-using Valteren.Common;
 
 
 public class CEntityHospital : CEntityBuildingFactory

@@ -1,8 +1,5 @@
 using System;
 
-using Valteren.Util;
-using Valteren.Game;
-using Valteren.Common;
 using HarborMaster;
 using UnityEngine;
 
@@ -382,7 +379,7 @@ public class CEntityHuman : CEntityCharacter
 		base.OnDragStart();
 
 		CTerrainManager.Instance.Terrain.GridRenderer.ResetColors();
-		CTerrainManager.Instance.Terrain.GridRenderer.SelectMapFlags(Valteren.Util.CGrid.EMapFlags.None, Valteren.Util.CGrid.EMapFlags.Building);
+		CTerrainManager.Instance.Terrain.GridRenderer.SelectMapFlags(CGrid.EMapFlags.None, CGrid.EMapFlags.Building);
 
 		if( LinkedEntity is CEntityMainBuilding )
 		{
@@ -400,7 +397,7 @@ public class CEntityHuman : CEntityCharacter
 		else
 		{
 			CTerrainManager.Instance.Terrain.GridRenderer.ResetColors();
-			CTerrainManager.Instance.Terrain.GridRenderer.SelectMapFlags(Valteren.Util.CGrid.EMapFlags.None, Valteren.Util.CGrid.EMapFlags.None);
+			CTerrainManager.Instance.Terrain.GridRenderer.SelectMapFlags(CGrid.EMapFlags.None, CGrid.EMapFlags.None);
 		}
 	}
 
@@ -418,7 +415,7 @@ public class CEntityHuman : CEntityCharacter
 		else
 		{
 			CTerrainManager.Instance.Terrain.GridRenderer.ResetColors();
-			CTerrainManager.Instance.Terrain.GridRenderer.SelectMapFlags(Valteren.Util.CGrid.EMapFlags.None, Valteren.Util.CGrid.EMapFlags.None);
+			CTerrainManager.Instance.Terrain.GridRenderer.SelectMapFlags(CGrid.EMapFlags.None, CGrid.EMapFlags.None);
 		}
 	}
 
@@ -911,7 +908,7 @@ public class CEntityHuman : CEntityCharacter
             }
 
 
-			InitSmallDragDialog(Valteren.Util.CRTypes.ESlotType.ACTIONHUMAN);   			
+			InitSmallDragDialog(CRTypes.ESlotType.ACTIONHUMAN);   			
 			if( m_SmallDragDialog != null && GridMover != null)
 				GridMover.StopWay(); // abort way here in case 
 
@@ -935,7 +932,7 @@ public class CEntityHuman : CEntityCharacter
             // where the guest wants to go; other errors are only reported.
             if (code.IsError(EIngameError.NO_FREE_SLOT))
 			{
-				InitSmallDragDialog(Valteren.Util.CRTypes.ESlotType.ACTIONHUMAN);   			
+				InitSmallDragDialog(CRTypes.ESlotType.ACTIONHUMAN);   			
 				if( m_SmallDragDialog != null && GridMover != null)
 					GridMover.StopWay(); // abort way here in case 
 

@@ -1,4 +1,3 @@
-using HorseFarm.Balancing;
 using UnityEngine;
 
 public class CEntityLoadingPoint : CEntityBuilding

@@ -1,5 +1,4 @@
 using HarborMaster.KPI;
-using HorseFarm.Balancing;
 using UnityEngine;
 using UnityEngine.UI;
 

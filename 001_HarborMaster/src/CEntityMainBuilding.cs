@@ -1,6 +1,5 @@
 using System;
 using HarborMaster.KPI;
-using HorseFarm.Balancing;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1264,7 +1264,7 @@ public class CEntityManager : CSerializableManagerBase
 		{
 			for( int i = 0; i < _stationaryList.Count; i++ )
 			{			
-				var _data = _stationaryList[i];
+				var _data = (CSerializedStationary)_stationaryList[i];
                 
 				CEntityDescriptionContainer _descriptionContainer = new CEntityDescriptionContainer( _data.id );
 				var _entity = CEntityFactory.Instance.CreateEntity(_descriptionContainer);

@@ -1163,7 +1163,7 @@ public class CEntityPersonal : CEntityCharacterSpecial
             {
                 if (_entity.CheckIsSpecialLodgeHomeWish)
                 {
-                    if (human.CheckPreferedHorseMatch(horse, bShowRating: false).IsSuccessed)
+                    if (human.CheckPreferedHorseMatch(horse, false).IsSuccessed)
                     {
                         matchingHorses.Add(horse);
                     }

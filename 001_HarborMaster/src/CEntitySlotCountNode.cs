@@ -4,7 +4,6 @@ using System.Xml;
 using UnityEngine;
 
 using Dralavia.Xml;
-using Dralavia.MathUtils;
 using Dralavia.VSL;
 
 using EnumExtensions;

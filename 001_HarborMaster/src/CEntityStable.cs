@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Collections.Generic;
 using UnityEngine;
 
-using DynamicPatcher;
 
 using Dralavia;
 using EnumExtensions;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using HarborMaster.KPI;
-using Dralavia.MathUtils;
 
 [System.Reflection.ObfuscationAttribute( Exclude = true )]
 public class CEntityStationary : CEntityGridObject

@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
+using static UnityEngine.Object;
 
-using XsdToolbox;
 
 public class CExhibitionAssignHorseComponent : CGuiLogicComponent
 {

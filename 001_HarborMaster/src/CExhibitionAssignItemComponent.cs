@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using HorseFarm;
 using HorseFarm.Exhibitions;
+using static UnityEngine.Object;
 
 
 /// <summary>

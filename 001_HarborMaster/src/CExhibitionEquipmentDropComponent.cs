@@ -2,10 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Dralavia.Utils;
-using HarborMaster.Options;
 using HarborMaster.KPI;
 
-using HorseFarm.Options;
 using HorseFarm.Exhibitions;
 
 /// <summary>

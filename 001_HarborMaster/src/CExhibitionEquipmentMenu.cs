@@ -5,10 +5,8 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using HarborMaster;
 using HarborMaster.KPI;
-using HarborMaster.Options;
 
 
-using HorseFarm.Options;
 using HorseFarm.Exhibitions;
 
 /// <summary>
@@ -86,13 +84,13 @@ public class CExhibitionEquipmentMenu : CGuiLogicBaseScreenSpaceCamera
         InitCategoryToggles();
 
         m_assignItemComponent = new CExhibitionAssignItemComponent();
-        m_assignItemComponent.Init(this, FindTransform("ItemShop"), onStackElements: true, useDoubleClick: false);
+        m_assignItemComponent.Init(this, FindTransform("ItemShop"));
         AddGuiComponent(m_assignItemComponent);
 
         m_assignItemComponent.delegateItemDropped += OnItemDropped;
 
         m_assignHorseComponent = new CExhibitionAssignHorseComponent();
-        m_assignHorseComponent.Init(this, FindTransform("HorseSelect"), onStackElements: true, useDoubleClick: false);
+        m_assignHorseComponent.Init(this, FindTransform("HorseSelect"));
         AddGuiComponent(m_assignHorseComponent);
 
         m_assignHorseComponent.delegateHorseDropped += OnHorseDropped;

@@ -37,7 +37,7 @@ public class CExhibitionListButton : CGuiLogicComponent
         m_IconNew.gameObject.SetActive(false);
 
         // exh category sprite
-        Image img = FindElement<Image>("Image", react_when_failed: false);
+        Image img = FindElement<Image>("Image", false);
         
         if (img != null)
         {        
@@ -45,7 +45,7 @@ public class CExhibitionListButton : CGuiLogicComponent
         }
 
         RectTransform timeElm = FindTransform("time", false);        
-        m_TxtTimer = FindElement<Text>("txt_Timer", react_when_failed: false);
+        m_TxtTimer = FindElement<Text>("txt_Timer", false);
         if(timeElm != null)
         {
             timeElm.gameObject.SetActive(Exhibition.IsTimeLimited);

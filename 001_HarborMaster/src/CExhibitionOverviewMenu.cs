@@ -632,7 +632,7 @@ public class CExhibitionProducer : CRProducerBase
         // A lost link is logged and the producer reset rather than finished.
         if(ExhibitionLink == null)
         {
-            Dralavia.CDralaviaDebug.LogError("ExhibitionProducer finished, but associated ExhibitionLink not found: " + m_exhibitionLinkUID);
+            CDralaviaDebug.LogError("ExhibitionProducer finished, but associated ExhibitionLink not found: " + m_exhibitionLinkUID);
             EnterDefaultState();
             return;
         }
@@ -646,7 +646,7 @@ public class CExhibitionProducer : CRProducerBase
 
         if(ExhibitionLink == null)
         {
-            Dralavia.CDralaviaDebug.LogError("ExhibitionProducer claimed, but associated ExhibitionLink not found: " + m_exhibitionLinkUID);
+            CDralaviaDebug.LogError("ExhibitionProducer claimed, but associated ExhibitionLink not found: " + m_exhibitionLinkUID);
             EnterDefaultState();
             return;
         }

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 
 
 using Dralavia;
-using PRGGuiElementExt;
 using HorseFarm.Exhibitions;
 
 public class CExhibitionWinLoseDialogParams : CLogicParams

@@ -8,7 +8,6 @@ using File = System.IO.File;
 using Directory = System.IO.Directory;
 using UnityEngine;
 using UnityEngine.UI;
-using AssetInfo = HarborMaster.CUpdateManagerBase.AssetInfo;
 
 /// <summary>
 /// Excluded from renaming because Unity calls Awake and Update by name.
@@ -84,9 +83,9 @@ public class CGameInit : MonoBehaviour, ILogicManagerListener
 	
 	public void OnLogicAction(CLogic _Logic, CLogicManager.EAction _Action)
 	{
-		// Loadup begins only once the loading screen logic has stopped, and listening ends at the
+		// Loadup begins only once the loading screen logic has started, and listening ends at the
 		// same time.
-		if (_Logic is CLoadingScreen && _Action == CLogicManager.EAction.STOP) {
+		if (_Logic is CLoadingScreen && _Action == CLogicManager.EAction.START) {
 			// we can stop listening
 			CLogicManager.Instance.RemoveListener(this);
 			

@@ -845,11 +845,11 @@ public class CGameLogic : CLogicBase
           }
           // On layer 2, owned tiles get the empty tile (-1) and the rest get tile 110. PostSync
           // must follow so the changes are built once.
-          tk2dRuntime.TileMap.TilePlacer.SplatTileEditor(tileMap, sGridPos.x, sGridPos.y, 2, -1);
+          tk2dRuntime.TileMap.TilePlacer.SplatTileEditor(tileMap, sGridPos.x, sGridPos.y, 2, -1, 0, false);
         }
         else
         {
-          tk2dRuntime.TileMap.TilePlacer.SplatTileEditor(tileMap, sGridPos.x, sGridPos.y, 2, 110);
+          tk2dRuntime.TileMap.TilePlacer.SplatTileEditor(tileMap, sGridPos.x, sGridPos.y, 2, 110, 0, false);
         }
       }
     }

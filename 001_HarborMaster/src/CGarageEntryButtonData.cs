@@ -113,7 +113,7 @@ public class CGarageEntryButtonData
                     {
                         Text += " x" + serializedInventoryEntry.count;
                     }
-                    CCombinedBuildingListEntry.GetUpgradeSpritesAndColorFromDesc(buildingPartDesc, null, ref Sprite, ref SpriteOverlay, ref SpriteColor);
+                    CCombinedBuildingListEntry.GetUpgradeSpritesAndColorFromDesc(buildingPartDesc, null, out Sprite, out SpriteOverlay, out SpriteColor);
                     break;
                 }
             case EGarageEntryType.CHARACTER_SPECIAL:

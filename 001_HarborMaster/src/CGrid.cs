@@ -565,7 +565,7 @@ public class CGrid
 			return (IsStreetPlaceable(_gridPos, false));
 			}
 
-	public bool TryPlaceStreet(SGridPos _gridPos, bool _ignoreGridFlags)
+	public bool TryPlaceStreet(SGridPos _gridPos, bool _ignoreGridFlags = false)
 		{
 			if (!IsStreetPlaceable(_gridPos, _ignoreGridFlags))
 			{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Dralavia.VSL;
-using Dralavia.VSL.Curving;
 
 /// <summary>
 /// Scripting event node that fires once for each guest departure whose character passes the node's

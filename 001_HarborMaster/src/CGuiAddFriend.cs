@@ -1,6 +1,5 @@
 using UnityEngine;
 using HarborMaster;
-using Dralavia.Localisation;
 using UnityEngine.UI;
 
 /// <summary>

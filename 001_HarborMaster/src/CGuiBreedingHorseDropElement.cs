@@ -1,6 +1,5 @@
 using UnityEngine;
 using HarborMaster;
-using Dralavia.VSL.DataTypes;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,6 +1,4 @@
-using Dralavia.Localisation;
 using UnityEngine;
-using Dralavia.VSL.Curving;
 using UnityEngine.UI;
 
 

@@ -23,7 +23,7 @@ public class CGuiExhibitionRequirementPanelRace : CGuiExhibitionRequirementPanel
 
         Text lbl = this.FindElement<Text>("txt_SKILL", true);
         // The breed is shown as localized text, using the localization id for the horse type.
-        lbl.text = CDralaviaLocaManager.Instance.Get(CRTypes.GetLocaIdForHorseType(Requirement.race));
+        lbl.text = CDralaviaLocaManager.GetInstance().Get(CRTypes.GetLocaIdForHorseType(Requirement.race));
     }
 
 }

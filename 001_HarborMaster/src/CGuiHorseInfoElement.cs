@@ -1,9 +1,5 @@
 using System;
 using UnityEngine;
-using PRG.Logic; 
-using PRG.Graphics;
-using PRG.Utilities; 
-using PRG.Core;
 using UnityEngine.UI;
 
 /// <summary>

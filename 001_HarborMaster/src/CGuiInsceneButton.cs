@@ -1,8 +1,4 @@
 using UnityEngine;
-using PRG.Utilities;
-using PRG.Graphics;
-using PRG.Core;
-using PRG.UI.Level8;
 using UnityEngine.UI;
 
 /// <summary>

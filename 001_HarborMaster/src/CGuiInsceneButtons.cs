@@ -1,6 +1,4 @@
 using UnityEngine;
-using PRG.Graphics;
-using PRG.Core;
 using UnityEngine.UI;
 
 public class CGuiInsceneButtons : COverheadElement

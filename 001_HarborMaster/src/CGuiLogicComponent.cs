@@ -108,7 +108,7 @@ public abstract class CGuiLogicComponent
 	//			Init of GuiElements will be deferred to the first Activate in this case if _bLazyInitGuiElements is true
 	//			Can still disable/enable based setting on Active
 	//-------------------------------------------------------------------
-	public void Init(CGuiLogicBase _guiLogic, RectTransform _rootElement, bool _bLazyInitGuiElements, bool _bInitiallyActive)
+	public void Init(CGuiLogicBase _guiLogic, RectTransform _rootElement, bool _bLazyInitGuiElements, bool _bInitiallyActive = false)
 	{
 		m_guiLogic = _guiLogic;
 		m_rootElement = _rootElement;
@@ -229,7 +229,7 @@ public abstract class CGuiLogicComponent
 		}
 	}
 
-	protected RectTransform FindTransform(string _ObjectName, bool _bCheck)
+	protected RectTransform FindTransform(string _ObjectName, bool _bCheck = false)
 	{
 		return CUnityUtils.FindScript<RectTransform>(m_rootElement.gameObject, _ObjectName, _bCheck);
 	}
@@ -271,7 +271,7 @@ public abstract class CGuiLogicComponent
 	/// Like FindTransformInComponentsParent, but starting from the parent of the screen-space
 	/// logic's root, so it only works when GuiLogic is a CGuiLogicBaseScreenSpaceCamera.
 	/// </summary>
-	protected RectTransform FindTransformInLogicsParent(string _SubParentName, string _ObjectName, bool _bCheck)
+	protected RectTransform FindTransformInLogicsParent(string _SubParentName, string _ObjectName, bool _bCheck = false)
 	{
 		CGuiLogicBaseScreenSpaceCamera parentLogic = GuiLogic as CGuiLogicBaseScreenSpaceCamera;
 		CDralaviaDebug.Assert(!_bCheck || (parentLogic != null), "Parent Logic not from Type 'CGuiLogicBaseScreenSpaceCamera'");
@@ -310,7 +310,7 @@ public abstract class CGuiLogicComponent
 		return targetElement;
 	}
 
-	protected T FindElement<T>(string _ObjectName, bool _bCheck) where T : Component
+	protected T FindElement<T>(string _ObjectName, bool _bCheck = false) where T : Component
 	{
 		return CUnityUtils.FindScript<T>(m_rootElement.gameObject, _ObjectName, _bCheck);
 	}

@@ -1,4 +1,3 @@
-using PRGDatatypes;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -61,7 +60,7 @@ class CGuiPersonalPanelReady : CGuiLogicComponent
 		CPersonalRebuyData rebuyData = personal.GetRebuyData(false);
 		// The cost is the sum of the RC and VC rows; a button is shown only when the total is
 		// above zero.
-		ulong cost = rebuyData.m_Cost.GetRowValueByTypeOrNull(CRTypes.EResourceType.RC)
+		int cost = rebuyData.m_Cost.GetRowValueByTypeOrNull(CRTypes.EResourceType.RC)
 								   + rebuyData.m_Cost.GetRowValueByTypeOrNull(CRTypes.EResourceType.VC);
 		if (cost > 0)
 		{

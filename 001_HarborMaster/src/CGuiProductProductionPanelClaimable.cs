@@ -1,5 +1,4 @@
 using UnityEngine;
-using PRGDatatypes;
 using UnityEngine.UI;
 
 public class CGuiProductProductionPanelClaimable : CGuiProductProductionPanelBase
@@ -22,7 +21,7 @@ public class CGuiProductProductionPanelClaimable : CGuiProductProductionPanelBas
 		if (parentBuildingInfoMenu != null)
 		{
 			// Product Enabled
-			if ((parentBuildingInfoMenu.QuickLinkProductInfo.internalProductId == ParentEntry.InternalProductId) && (parentBuildingInfoMenu.QuickLinkProductInfo.toResolve == CEntityBuildingFactory.CAN_PRODUCE_RESULT.ENABLED))
+			if ((parentBuildingInfoMenu.QuickLinkProductInfo.internalProductId == ParentEntry.InternalProductId) && (parentBuildingInfoMenu.QuickLinkProductInfo.toResolve == CEntityBuildingFactory.CAN_PRODUCE_RESULT.IS_CLAIMABLE))
 			{
 				CQuickLinkHandler.Instance.InitTarget(button);
 				CQuickLinkHandler.Instance.SetAutoHide(true);

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using CRTypes;
-using EventSystems;
+using static CRTypes;
 using HarborMaster;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using GUI_Smurf;
 
 //
 // The list of elements shown in the Questbar

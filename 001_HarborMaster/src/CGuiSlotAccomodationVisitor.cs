@@ -1,6 +1,6 @@
 using UnityEngine;
 using CCMonoBehaviour;
-using CRTypes;
+using static CRTypes;
 
 [SlotType(ESlotType.HUMAN)]
 [GuiStatePanel(0, "Locked", typeof(CSlotStatePanelLocked))]

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CRTypes;
+using static CRTypes;
 
 public abstract class CGuiSlotBase : CGuiLogicComponentWithStatePanels {
     private CSlotBase m_slotData;

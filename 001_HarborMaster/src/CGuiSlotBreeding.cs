@@ -1,5 +1,5 @@
 using UnityEngine;
-using CRTypes;
+using static CRTypes;
 
 [SlotType(ESlotType.HORSE)]
 [GuiStatePanel(0, "Locked", typeof(CSlotStatePanelLocked))]

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CRTypes;
+using static CRTypes;
 
 [SlotType(ESlotType.ACTIONHORSE)]
 [GuiStatePanel(0, "Locked", typeof(CSlotStatePanelLocked))]

@@ -29,7 +29,7 @@ public class CGuiTextInput
     /// <summary>
     /// Defaults to a visible cursor blinking every 0.3 seconds.
     /// </summary>
-    public CGuiTextInput(CGuiTextInputForm _InputForm, bool _startTextModification) : this(_InputForm, true, 0.3f, _startTextModification)
+    public CGuiTextInput(CGuiTextInputForm _InputForm, bool _startTextModification = false) : this(_InputForm, true, 0.3f, _startTextModification)
     {
     }
 

@@ -200,7 +200,7 @@ public class CHMPaymentHandler : CPaymentHandler
         // Cleared first so a failure or cancel does not leave purchases blocked.
         m_bRequestToAppStoreInProgress = false;
 
-        if (result == CPaymentManager.EPurchaseResult.Success && trans != null)
+        if (result == CPaymentManager.EPurchaseResult.SUCCESSFUL && trans != null)
         {
             CDralaviaDebug.Log("PurchaseFinished: " + trans.Identifier + "; " + trans.ProductIdentifier);
 
@@ -224,12 +224,12 @@ public class CHMPaymentHandler : CPaymentHandler
             e.receipt = lPendingPurchase.shopReceipt;
             CMobileAppTrackingManager.Instance.TrackEvent(EMobileAppTrackingEvent.Payment, e);
 
-            CMainGUI.Instance.PremiumPackagesBar.RemoveAllButtons(EPremiumPackagesBarButtonCategory.ICONIZED_NEWS, "first_purchase");
+            CMainGUI.Instance.PremiumPackagesBar.RemoveAllButtons(EPremiumPackagesBarButtonCategory.INFOPAGE_LINKS, "first_purchase");
             // Consumed on the store side right away; delivery is then owed through the pending
             // purchase sent to the server.
             CPaymentManager.Instance.ConsumeProduct(trans.ProductIdentifier);
         }
-        else if (result == CPaymentManager.EPurchaseResult.Canceled)
+        else if (result == CPaymentManager.EPurchaseResult.CANCELED)
         {
             // user canceled -> no error dialog
             CDialogHelper.ShowInfoDialog(11200, 94);

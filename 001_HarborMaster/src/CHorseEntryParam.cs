@@ -58,7 +58,7 @@ public class CHorseEntryParam
 		m_bPrecacheInit = true;   //  only outside way to set to PrecacheInit = true !!!
 	}
 
-	public void InitForHorseShop( CHorseRandomProperty _rndProp, CGarageHorseData _garageData, int _entryId )
+	public void InitForHorseShop( CHorseRandomProperty _rndProp, CGarageHorseData _garageData = null, int _entryId = 0 )
 	{
 		m_DisplayMode   = eDisplayMode.eModeShop;    //always shoping mode
 		m_RandomProperty= _rndProp;

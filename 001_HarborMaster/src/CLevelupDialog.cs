@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using HorseFarm.Exhibitions;
+using CCMonoBehaviour;
 
 
 // Logic for the level up screen.

@@ -22,7 +22,7 @@ public class CLogicsBulkLoader : ILogicManagerListener
 
     //----------------------------------------------------------------------------
 
-    public void Add(Type _type, CLogicParams _params)
+    public void Add(Type _type, CLogicParams _params = null)
     {
         CLogicLoadData loadData = new CLogicLoadData();
         loadData.type = _type;
@@ -92,7 +92,7 @@ public class CLogicsBulkLoader : ILogicManagerListener
 
     public void OnLogicAction( CLogic _Logic, CLogicManager.EAction _Action )
     {
-        if( _Action == CLogicManager.EAction.STARTED )
+        if( _Action == CLogicManager.EAction.START )
         {
             // Only the logic this loader is waiting on moves the chain forward; any other STARTED
             // event is ignored.

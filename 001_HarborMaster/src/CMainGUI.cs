@@ -113,9 +113,9 @@ public class CMainGUI : CGuiLogicBase
 	{		
 		base.OnStart();
 
-		RectTransform cheatContainer = FindTransform( "CheatContainer", includeInactive: true );
+		RectTransform cheatContainer = FindTransform( "CheatContainer", true );
 		cheatContainer.gameObject.SetActive( false );
-		m_cheatText = (Text)FindElement<Text>( "tb_CHEAT", includeInactive: true );
+		m_cheatText = (Text)FindElement<Text>( "tb_CHEAT", true );
 		CGuiTextInputForm form = new CGuiTextInputForm( m_cheatText );
 		m_cheatTextInput = new CGuiTextInput( form );
 		m_cheatTextInput.SetInputText( m_cheatText, "" );
@@ -160,9 +160,9 @@ public class CMainGUI : CGuiLogicBase
         AddGuiComponent(m_premiumPackagesBar);
 
         #if UNITY_ANDROID || UNITY_IOS
-        m_toggleFullscreen = FindElement<Toggle>( "BtnScreen", includeInactive: true );
+        m_toggleFullscreen = FindElement<Toggle>( "BtnScreen", true );
         m_toggleFullscreen.gameObject.SetActive(false);
-        Button btnFeedback = FindElement<Button>("BtnFeedback", includeInactive: true);
+        Button btnFeedback = FindElement<Button>("BtnFeedback", true);
         btnFeedback.gameObject.SetActive(false);
         #endif //~UNITY_IOS || UNITY_ANDROID
         
@@ -658,7 +658,7 @@ public class CMainGUI : CGuiLogicBase
 		
 		foreach ( KeyValuePair<CRTypes.EResourceType,ITweenedGuiValue> value in m_TweenedResourceValues ) {
 			int amount = CPlayerManager.Instance.GetResourceAmount( value.Key );
-			value.Value.AdjustValue( amount, immediately: false, forceChange: true );
+			value.Value.AdjustValue( amount, false, false );
 		}
 		
 		for ( int i = 0; i < ClaimIcons.Count; ++i ) {

@@ -81,7 +81,7 @@ public class CMissingResourcesDialog : CGuiLogicBase
             CResourceTable.CTableRow row = m_Parameters.missingResources.GetRow(i);
 
             // Coins and RC go to the second list; all other resources go to the first.
-            if(row.type == CRTypes.EResourceType.Coins || row.type == CRTypes.EResourceType.RC)
+            if(row.type == CRTypes.EResourceType.VC || row.type == CRTypes.EResourceType.RC)
             {
                 missingResourceListFat.AddResourceIcon(row);
             }

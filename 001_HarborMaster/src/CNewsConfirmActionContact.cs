@@ -1,5 +1,4 @@
 using System;
-using Constructs.NodeGraph;
 
 /// <summary>
 /// Node-graph contact carrying a news confirm action; the attribute gives its factory name.

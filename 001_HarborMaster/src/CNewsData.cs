@@ -3,9 +3,7 @@ using UnityEngine;
 using SimpleJSON;
 using EnumExtensions;
 
-using Fabric;
 
-using PRG.Utilities;
 
 /// <summary>
 /// One news item as loaded from JSON, plus when the player last read it, used to decide whether to

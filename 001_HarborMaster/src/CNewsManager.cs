@@ -134,11 +134,11 @@ public class CNewsManager : CSerializableManagerBase
 			MemoryStream memStream = new MemoryStream(1024);
 			// Layout is a count, then a news id and last-read pair for each entry.
 			// LoadNewsSettings reads it back in the same order.
-			memStream.WriteToStream(processedNews.Count);
+			CUtils.WriteToStream(memStream, processedNews.Count);
 			for (int i = 0; i < processedNews.Count; i++)
 			{
-				memStream.WriteToStream(processedNews[i].NewsId);
-				memStream.WriteToStream(processedNews[i].LastRead);
+				CUtils.WriteToStream(memStream, processedNews[i].NewsId);
+				CUtils.WriteToStream(memStream, processedNews[i].LastRead);
 			}
 
 			string base64Encoded = DralaviaConvert.ToBase64String(memStream.ToArray());
@@ -154,11 +154,11 @@ public class CNewsManager : CSerializableManagerBase
 			byte[] base64Decoded = DralaviaConvert.FromBase64String(PlayerPrefs.GetString("NEWS"));
 			MemoryStream memStream = new MemoryStream(base64Decoded);
 
-			int numNews = memStream.ReadFromStreamInt();
+			int numNews = CUtils.ReadFromStreamInt(memStream);
 			for (int i = 0; i < numNews; i++)
 			{
-				int newsId = memStream.ReadFromStreamInt();
-				int lastRead = memStream.ReadFromStreamInt();
+				int newsId = CUtils.ReadFromStreamInt(memStream);
+				int lastRead = CUtils.ReadFromStreamInt(memStream);
 				AddNews(newsId, new CNewsData(newsId, lastRead));
 			}
 
@@ -209,7 +209,7 @@ public class CNewsManager : CSerializableManagerBase
 				{
 					CPremiumPackagesBarButtonData data = new CPremiumPackagesBarButtonData();
 					data.Sprite = _newsData.Icon;
-					data.CategoryId = EPremiumPackagesBarButtonCategory.ICONIZED_NEWS;
+					data.CategoryId = EPremiumPackagesBarButtonCategory.INFOPAGE_LINKS;
 					data.UserData = _newsData;
 					data.Tag = _newsData.InternalTag;
 					data.Callback = OnIconizedNewsButtonPressed;

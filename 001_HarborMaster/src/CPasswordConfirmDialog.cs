@@ -49,7 +49,7 @@ public class CPasswordConfirmDialog : CGuiLogicBase
 		CGuiTextInputForm nameInputForm = new CGuiTextInputForm(m_TBDelete);
 		// The input is masked as a secret string.
 		nameInputForm.m_bEnableSecretString = true;
-		m_textInput = new CGuiTextInput(nameInputForm, bFirstObjectIsDefault: false);
+		m_textInput = new CGuiTextInput(nameInputForm, false);
 		m_textInput.SetInputText(m_TBDelete, "");
 	}
 	//////////////////////////////////////////////////////////////////////////

@@ -299,19 +299,19 @@ public class CPortalCreateAccountDialog : CGuiLogicBase {
 		bool bInputInvalid = false;
 		
 		// Username invalid: Empty or contains spaces.
-		if (username.IsNullOrEmpty() || username.Contains(" ")) {
+		if (string.IsNullOrEmpty(username) || username.Contains(" ")) {
 			UsernameError = CDralaviaLocaManager.GetInstance().Get( CDralaviaLocaManagerStringTable.STRINGID_HOMETOWNNAMEINVALID );
 			bInputInvalid = true;
 		}
 		
 		// Password invalid: Empty or contains spaces.
-		if (password.IsNullOrEmpty() || password.Contains(" ")) {
+		if (string.IsNullOrEmpty(password) || password.Contains(" ")) {
 			PasswordError = CDralaviaLocaManager.GetInstance().Get( CDralaviaLocaManagerStringTable.STRINGID_PASSWORDINVALID );
 			bInputInvalid = true;
 		}
 		
 		// Email invalid: Empty, contains spaces or does not contain "@".
-		if (email.IsNullOrEmpty() || email.Contains(" ") || !email.Contains("@")) {
+		if (string.IsNullOrEmpty(email) || email.Contains(" ") || !email.Contains("@")) {
 			MailError = CDralaviaLocaManager.GetInstance().Get( CDralaviaLocaManagerStringTable.STRINGID_MAILADRESSINVALID );
 			bInputInvalid = true;
 		}

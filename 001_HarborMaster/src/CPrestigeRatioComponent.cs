@@ -1,5 +1,4 @@
 using System;
-using PrestigeRatioType = HarborMaster.GuestGeneration.CGuestGenerationTable.EPrestigeRatio;
 
 /// <summary>
 /// Moves an arrow along a bar to show the normalized prestige ratio, easing toward the current

@@ -1,7 +1,5 @@
 using System;
 using Dralavia;
-using Dralavia.Unity;
-using Dralavia.Debug;
 using Dralavia.Xml;
 using HarborMaster;
 

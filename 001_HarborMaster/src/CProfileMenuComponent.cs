@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
 using Dralavia;
-using Dralavia.Unity;
 using HarborMaster;
 
 

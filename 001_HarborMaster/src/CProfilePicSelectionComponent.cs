@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 
 using Dralavia;
-using Dralavia.Unity;
 using Dralavia.Utils;
 using HarborMaster;
 

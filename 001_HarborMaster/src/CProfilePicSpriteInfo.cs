@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Dralavia;
-using Dralavia.Debug;
 using Dralavia.Utils;
 
 public class CProfilePicSpriteInfo : CSingletonSpriteRefStorage <CProfilePicSpriteInfo>

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using Dralavia.VSL;
 using Dralavia.Xml;
 using EnumExtensions;
-using Dralavia.VSE.Nodes;
-using CRTypes;
+using static CRTypes;
 using RailWorld.VSL;
 
 [VSLNode("Query Resource Table", "Value Provider/")]

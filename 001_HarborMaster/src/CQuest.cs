@@ -1,12 +1,10 @@
 using System.Reflection;
 using Dralavia;
-using RailWorld.Statistic;
 using UnityEngine;
 using System.Linq;
-using Dralavia.VSL.Contacts;
 using Dralavia.VSL;
 using Dralavia.Xml;
-using CRTypes;
+using static CRTypes;
 using HarborMaster.KPI;
 using RailWorld;
 using RailWorld.VSL;
@@ -143,7 +141,7 @@ public class CQuest : CVslBehaviour
             CPlayerManager.Instance.AdjustResourceAmount(items, true,
                 new CResourceKPI(HarborMaster.KPI.EKPIReason.REASON_QUEST,uid));
             // Persistent quests report a different generation cause from ordinary ones.
-            CPlayerManager.Instance.NotifyResourceGenerated((m_Perstistent) ? EResourceGenerationCause.QuestPersistentCollected : EResourceGenerationCause.QuestCollected, items);
+            CPlayerManager.Instance.NotifyResourceGenerated((m_Perstistent) ? EResourceGenerationCause.QuestGenericReward : EResourceGenerationCause.QuestReward, items);
 
             m_RewardNode.Activate();
         }

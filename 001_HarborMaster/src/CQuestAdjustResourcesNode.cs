@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Dralavia.VSL;
 using Dralavia.Xml;
-using CRTypes;
+using static CRTypes;
 using HarborMaster.KPI;
 using RailWorld.VSL;
 

@@ -1,6 +1,4 @@
-using Dralavia.VSL.Contacts;
 using Dralavia.VSL;
-using Dralavia.VSE.Nodes;
 using RailWorld.VSL;
 
 [VSLNode("Allow Empty Click", "Tutorial/")]

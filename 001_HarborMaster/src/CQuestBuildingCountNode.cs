@@ -1,8 +1,6 @@
 using System;
-using Dralavia.VSL.Contacts;
 using Dralavia.VSL;
-using Dralavia.VSE.Nodes;
-using CRTypes;
+using static CRTypes;
 using RailWorld.VSL;
 using Dralavia.Xml;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Dralavia.VSL;
-using Dralavia.VSE.Nodes;
 using RailWorld.VSL;
 using System.Collections.Generic;
 

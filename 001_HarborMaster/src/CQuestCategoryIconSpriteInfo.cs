@@ -1,6 +1,6 @@
 using Dralavia.Utils;
 using UnityEngine;
-using CRTypes;
+using static CRTypes;
 
 public class CQuestCategoryIconSpriteInfo : CSingletonSpriteRefStorage<CQuestCategoryIconSpriteInfo>
 {

@@ -2,7 +2,6 @@ using CCMonoBehaviour;
 using UnityEngine;
 using Dralavia;
 using Dralavia.VSL;
-using RailWorld.Shared.Unity;
 
 [Dralavia.VSL.VSLNode("Platform Select Image", "Sprites/")]
 public class CQuestImagePlatformSelectionNode : CVSLNode

@@ -238,7 +238,7 @@ public class CQuestManager : CSerializableManagerBase
         m_ActiveQuests[_quest.uid] = _quest;
     }
 
-    public CQuest CreateAndAddQuest(string _questPrefabName, bool _newQuest)
+    public CQuest CreateAndAddQuest(string _questPrefabName, bool _newQuest = true)
     {
         CQuest quest = this.CreateQuestFromPrefab(_questPrefabName);
         quest = DeserializeAndAddQuest(quest, _questPrefabName, _newQuest);

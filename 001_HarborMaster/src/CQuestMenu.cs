@@ -42,7 +42,7 @@ public class CQuestMenu : CGuiLogicBase
 
         RootElementClaimIcons = FindTransform("ClaimIconsRoot");
         m_questListComponent = new CQuestListComponent();
-        m_questListComponent.Init(this, FindTransform("Panel_Questbar"), allowButtonUnselect:true);
+        m_questListComponent.Init(this, FindTransform("Panel_Questbar"));
         m_questListComponent.delegateQuestButtonPressed += OnQuestButtonPressed;
         AddGuiComponent(m_questListComponent);
 

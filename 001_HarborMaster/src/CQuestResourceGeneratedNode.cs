@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Dralavia.VSL;
 using Dralavia.Xml;
-using CRTypes;
+using static CRTypes;
 
 /// <summary>
 /// Trigger node that queues each matching generated-resource event and emits one amount per update.

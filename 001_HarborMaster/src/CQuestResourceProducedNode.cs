@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Dralavia.Utils;
 using Dralavia.VSL;
 using Dralavia.Xml;
-using CRTypes;
+using static CRTypes;
 using HarborMaster;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Dralavia.Utils;
 using Dralavia.Xml;
-using Dralavia.DataSets;
 using Dralavia.VSL;
 
 /// <summary>

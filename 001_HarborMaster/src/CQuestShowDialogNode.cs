@@ -1,10 +1,8 @@
 using Dralavia.VSL;
 using Dralavia.Xml;
-using Dralavia.XML;
 using Dralavia.Utils;
 using System.Collections.Generic;
-using Dralavia.DataSets;
-using CRTypes;
+using static CRTypes;
 
 
 /// <summary>

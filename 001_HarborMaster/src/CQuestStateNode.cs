@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Dralavia.Localisation;
 using Dralavia.VSL;
 using Dralavia.Xml;
 

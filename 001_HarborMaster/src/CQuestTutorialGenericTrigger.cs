@@ -1,6 +1,5 @@
 using Dralavia.VSL;
 using Dralavia.Xml;
-using Dralavia.Debug;
 using EnumExtensions;
 using UnityEngine;
 using RailWorld;

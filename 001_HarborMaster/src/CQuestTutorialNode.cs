@@ -16,7 +16,7 @@ public class CQuestTutorialNode : Dralavia.VSL.CVSLNode
         set { m_TriggerSaving = value; }
     }
 
-    public override void Serialize(XmlNode myNode, System.Collections.Generic.Dictionary<Dralavia.VSL.CNodeContact, XmlElement> serializedContacts, bool useReflection)
+    public override void Serialize(XmlNode myNode, System.Collections.Generic.Dictionary<CNodeContact, XmlElement> serializedContacts, bool useReflection)
     {
         base.Serialize(myNode, serializedContacts, useReflection);
         XmlHelper.AddAttribute(myNode, "triggerSaving", m_TriggerSaving.ToString());

@@ -1,9 +1,6 @@
 using System;
-using Dralavia.Debug;
 using Dralavia.VSL;
-using Dralavia.Optimization;
 using Dralavia.Xml;
-using Dralavia.Lang;
 
 [VSLNode("Set Camera Target Character", "Tutorial/")]
 public class CQuestTutorialSetCameraTargetNode : CVSLNode
@@ -18,7 +15,7 @@ public class CQuestTutorialSetCameraTargetNode : CVSLNode
     {
         base.Update();
 
-        Quest.CEntity character = CCharacterManager.Instance.GetCharacter(m_CharacterUID.Value);
+        CEntity character = CCharacterManager.Instance.GetCharacter(m_CharacterUID.Value);
         // Falls back to a random character with a wish only for a real UID that is not found; -1
         // leaves the camera target null.
         if(character == null && m_CharacterUID.Value != -1 && m_SelectRandom != null && m_SelectRandom.Value)

@@ -1,11 +1,7 @@
-using Dralavia.Debug;
 using Dralavia.VSL;
-using Dralavia.Optimization;
 using Dralavia.Xml;
 using EnumExtensions;
-using Dralavia.Lang;
 using RailWorld;
-using Quest;
 using UnityEngine;
 
 [VSLNode("Set Generic Trigger", "Tutorial/", IsTriggerNode = true)]

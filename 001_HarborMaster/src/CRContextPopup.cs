@@ -153,8 +153,8 @@ public class CRContextPopup : CRPopupObjectBase
             {
                 // A button counts when it will be disabled but is not deactivated yet, or when its
                 // next state is neither disabled nor deactivated.
-                if ( (btns[i].NextState == CGuiElement.EState.DISABLED && btns[i].State != CGuiElement.EState.DEACTIVATED)  || 
-                    (btns[i].NextState != CGuiElement.EState.DISABLED && btns[i].NextState != CGuiElement.EState.DEACTIVATED))
+                if ( (btns[i].NextState == CStateObjects.EState.STATE_DISABLED && btns[i].State != CStateObjects.EState.STATE_DEACTIVATED)  || 
+                    (btns[i].NextState != CStateObjects.EState.STATE_DISABLED && btns[i].NextState != CStateObjects.EState.STATE_DEACTIVATED))
                 {
                     activeButtonsList.Add(btns[i]);
                 }

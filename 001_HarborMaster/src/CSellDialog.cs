@@ -1,5 +1,4 @@
 using UnityEngine;
-using PRG.UI;
 using HarborMaster;
 
 /// <summary>

@@ -128,13 +128,13 @@ public class CShopHorseElement
     {
         int _spotIdx = 0;
 
-        // Walks the enum in declaration order and takes single skill flags only: the Skill_All
+        // Walks the enum in declaration order and takes single skill flags only: the MASK_PROPERTY
         // mask itself and values outside the mask are skipped.
         foreach (CRTypes.EHorseProperty _property in System.Enum.GetValues(typeof(CRTypes.EHorseProperty)))
         {
-            if (System.Convert.ToInt32(_property) == (int)CRTypes.EHorseProperty.Skill_All)
+            if (System.Convert.ToInt32(_property) == (int)CRTypes.EHorseProperty.MASK_PROPERTY)
                 continue;
-            if ((System.Convert.ToInt32(_property) & (int)CRTypes.EHorseProperty.Skill_All) <= 0)
+            if ((System.Convert.ToInt32(_property) & (int)CRTypes.EHorseProperty.MASK_PROPERTY) <= 0)
                 continue;
             if (!_properies.CheckFlag(_property))
                 continue;
@@ -160,9 +160,9 @@ public class CShopHorseElement
         // exist for each one.
         foreach (CRTypes.EHorseProperty _v in System.Enum.GetValues(typeof(CRTypes.EHorseProperty)))
         {
-            if (System.Convert.ToInt32(_v) == (int)CRTypes.EHorseProperty.Attribute_All)
+            if (System.Convert.ToInt32(_v) == (int)CRTypes.EHorseProperty.MASK_ATTRIB)
                 continue;
-            if ((System.Convert.ToInt32(_v) & (int)CRTypes.EHorseProperty.Attribute_All) <= 0)
+            if ((System.Convert.ToInt32(_v) & (int)CRTypes.EHorseProperty.MASK_ATTRIB) <= 0)
                 continue;
             _attributeSpot++;
 

@@ -1,6 +1,4 @@
-using PRG.Core.Extensions;
 using UnityEngine.UI;
-using PRG.CommonGameConstants;
 using UnityEngine;
 
 /// <summary>

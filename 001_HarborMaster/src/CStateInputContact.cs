@@ -75,7 +75,7 @@ public class CStateInputContact : CGenericNodeContactValue<bool>
     public string GetFormattedProgress()
     {
         // Ensure we have one connection (we won't display the progress for nodes with multiple input connections)
-        Dralavia.CDralaviaDebug.Assert(Connections != null && Connections.Count > 0, "QuestState Input is missing a connection!");
+        CDralaviaDebug.Assert(Connections != null && Connections.Count > 0, "QuestState Input is missing a connection!");
 
         string locaText;
         if(IsCompleted())
@@ -100,7 +100,7 @@ public class CStateInputContact : CGenericNodeContactValue<bool>
     public float GetProgressPercentage()
     {
         // Ensure we have one connection (we won't display the progress for nodes with multiple input connections)
-        Dralavia.CDralaviaDebug.Assert(Connections != null && Connections.Count > 0, "QuestState Input is missing a connection!");
+        CDralaviaDebug.Assert(Connections != null && Connections.Count > 0, "QuestState Input is missing a connection!");
 
         // Return 1f if this state is already completed
         if(IsCompleted())

@@ -1,6 +1,4 @@
 using Dralavia;
-using Dralavia.Cloud;
-using Dralavia.Events;
 using Dralavia.Utils;
 using Dralavia.Xml;
 using System;

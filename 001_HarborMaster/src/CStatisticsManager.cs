@@ -1,4 +1,3 @@
-using Dralavia.Cloud;
 using Dralavia.Utils;
 using Dralavia.Xml;
 using System;

@@ -132,7 +132,7 @@ public class CStreetBuilder : CDialog
                                 // map and the grid stay in step.
                                 if (CTerrain.Current.Grid.TryPlaceStreet(pos))
                                 {
-                                    tk2dRuntime.TileMap.TilePlacer.SplatTileIngame(map, pos.x, pos.y, 1, nStreetTile);
+                                    tk2dRuntime.TileMap.TilePlacer.SplatTileIngame(map, pos.x, pos.y, 1, nStreetTile, 0, false);
                                 }
                             }
                         }
@@ -143,7 +143,7 @@ public class CStreetBuilder : CDialog
                             // not record it as a street.
                             if (map.GetSpriteIdByName("018_asphaltRoad_none", ref nStreetTile))
                             {
-                                tk2dRuntime.TileMap.TilePlacer.SplatTileIngame(map, pos.x, pos.y, 1, nStreetTile);
+                                tk2dRuntime.TileMap.TilePlacer.SplatTileIngame(map, pos.x, pos.y, 1, nStreetTile, 0, false);
                             }
                         }
                     }
@@ -152,7 +152,7 @@ public class CStreetBuilder : CDialog
                         if (CTerrain.Current.Grid.TryRemoveStreet(pos))
                         {
                             // The value -1 clears the tile on that layer.
-                            tk2dRuntime.TileMap.TilePlacer.SplatTileIngame(map, pos.x, pos.y, 1, -1);
+                            tk2dRuntime.TileMap.TilePlacer.SplatTileIngame(map, pos.x, pos.y, 1, -1, 0, false);
                         }
                     }
                 }

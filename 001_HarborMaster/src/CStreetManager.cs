@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using HarborMaster;
-using HarborMaster.Pathfinding;
 
 using UnityEngine;
 
@@ -557,7 +556,7 @@ public class CStreetManager : CSerializableManagerBase
 
             float fAmount = 0;
 
-            if (harborValues.GetHarborValue(harborValueType, out fAmount))
+            if (harborValues.GetHarborValue(harborValueType, ref fAmount))
             {
               // Needs the caller to have put every EHarborValue but NONE into the dictionary,
               // because += on a missing key throws.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using HarborMaster;
-using HarborMaster.Pathfinding;
 
 using Dralavia;
 
@@ -207,9 +206,8 @@ public class CTerrain
     // Try to expand the found location to a full building location with the accuracy of the required width/height
     int x = samplingPos.x;
     int y = samplingPos.y;
-    // The sampled position goes nowhere except into x and y, which the out arguments overwrite, so
-    // the result comes from FindBuildableArea alone.
-    Grid.FindBuildableArea(_requiredWidth, _requiredHeight, _requiredFlag, /*growToRight*/ false, out x, out y);
+    // x and y carry the sampled position in and the expanded location out.
+    Grid.FindBuildableArea(_requiredWidth, _requiredHeight, _requiredFlag, /*growToRight*/ false, ref x, ref y);
 
     return new SGridPos(x, y);
   }

@@ -12,7 +12,7 @@ public class CTexNameLocaInfo
   /// <summary>
   /// Stores the two values as given.
   /// </summary>
-  public CTexNameLocaInfo(string _iconName, int _locaId)
+  public CTexNameLocaInfo(string _iconName, int _locaId = -1)
   {
     iconName = _iconName;
     locaId = _locaId;

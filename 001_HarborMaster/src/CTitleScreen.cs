@@ -6,7 +6,6 @@ using Dralavia.Plugins.Alvario;
 
 using HarborMaster;
 
-using ZendaRio.UI;
 
 using Random = UnityEngine.Random;
 

@@ -128,7 +128,7 @@ public abstract class CTutorialArrowTargetBase : ILogicManagerListener, IUGuiBut
                 m_bPopupOverlaysArrow = true;
             }
         }
-        else if (_Action == CLogicManager.EAction.REMOVE)
+        else if (_Action == CLogicManager.EAction.END)
         {
             if (!IsAnyPopupLogicAbove())
             {

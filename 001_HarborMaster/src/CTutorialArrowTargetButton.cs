@@ -74,7 +74,7 @@ public class CTutorialArrowTargetButton : CTutorialArrowTargetBase
             return;
         }
         base.DeinitArrow(_Owner);
-        if (Button != null && Button is Button)
+        if (Button != null && Button is UnityEngine.UI.Button)
         {
             (Button as Button).onClick.RemoveListener(OnButtonClicked);
         }
@@ -100,7 +100,7 @@ public class CTutorialArrowTargetButton : CTutorialArrowTargetBase
             {
                 Button = go.GetComponentInChildren<Selectable>();
                 CDralaviaDebug.Assert(Button != null, "Button ArrowTarget must be a UI Selectable!");
-                if (Button is Button)
+                if (Button is UnityEngine.UI.Button)
                 {
 					if ((m_EventFlags & EUGuiEvents.IGNORE_ONCLICK) == 0)
 					{

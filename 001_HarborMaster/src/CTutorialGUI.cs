@@ -1,4 +1,3 @@
-using Dralavia.Interfaces;
 using UnityEngine;
 
 /// <summary>

@@ -25,7 +25,7 @@ public class CTweenedTextfield : ITweenedGuiValue
     /// </summary>
     private Func<double,string> m_OnTextChangedAbs;
 
-    public CTweenedTextfield( Text _text, Func<double,string> _OnTextChangedAbs)
+    public CTweenedTextfield( Text _text, Func<double,string> _OnTextChangedAbs = null)
     {
         this.m_Text = _text;
         if (_OnTextChangedAbs == null)

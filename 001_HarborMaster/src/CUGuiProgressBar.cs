@@ -17,7 +17,7 @@ public class CUGuiProgressBarBase
     protected float m_Progress;
     protected Func<float,string> m_OnTextChanged;
     protected Vector2 m_MaxRect = new Vector2();
-    internal CUGuiProgressBarBase(Image _Bar, Text _Text, RectTransform _Background, Func<float,string> _OnTextChanged)
+    internal CUGuiProgressBarBase(Image _Bar, Text _Text, RectTransform _Background, Func<float,string> _OnTextChanged = null)
     {
         m_Bar = _Bar;
         m_BG = _Background;
@@ -436,7 +436,7 @@ public class CUGuiProgressBarRangesTweened : CUGuiProgressBarBase, ITweenedGuiVa
     }
 
     //--- setter on bar version------------------------------
-    public void AdjustValue( double _value, bool _bIsRelativeValue, bool _bImmediate )
+    public void AdjustValue( double _value, bool _bIsRelativeValue, bool _bImmediate = false )
     {
         double _fTemp;
         if(_bIsRelativeValue)

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Facebook.MiniJSON;
-using Json = Facebook.MiniJSON.Json;
 using HarborMaster;
 using HarborMaster.KPI;
 

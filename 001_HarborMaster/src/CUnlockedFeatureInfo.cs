@@ -4,7 +4,7 @@
 /// </summary>
 public class CUnlockedFeatureInfo
 {
-    public CUnlockedFeatureInfo(EUnlockedFeatureType _type, IShopItemDescription _desc, object _userdata)
+    public CUnlockedFeatureInfo(EUnlockedFeatureType _type, IShopItemDescription _desc, object _userdata = null)
     {
         type = _type;
         description = _desc;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Facebook.MiniJSON;
 using HarborMaster;
 using UnityEngine;
 
@@ -61,7 +60,7 @@ public class CVisitManager : CDralaviaManagerBase
     /// This shows information dialog if not
     /// </summary>
     /// <returns>Whether there is an action left</returns>
-    public bool CheckHelpActionLeft(bool _forceWarningDialog)
+    public bool CheckHelpActionLeft(bool _forceWarningDialog = false)
     {
         if (IsHelpActionLeft())
         {
@@ -111,7 +110,7 @@ public class CVisitManager : CDralaviaManagerBase
         int numHelpActions = 0;
         for (int i = 0; i < _serializedData.helpActions.Count; ++i)
         {
-            CSerializedHelpAction helpAction = _serializedData.helpActions[i];
+            CSerializedHelpAction helpAction = (CSerializedHelpAction)_serializedData.helpActions[i];
             if (helpAction.localClaimed)
             {
                 ++numHelpActions;

@@ -1,7 +1,5 @@
-using Dralavia.Loader;
 using UnityEngine;
 using CCMonoBehaviour;
-using HarborMaster.HorseBody.Data;
 
 
 #region HORSE_CHARACTER

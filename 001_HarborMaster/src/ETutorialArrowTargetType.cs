@@ -4,5 +4,9 @@
 public enum ETutorialArrowTargetType
 {
 	UI_BUTTON,
-	ENTITY
+	ENTITY,
+	/// <summary>
+	/// A UI button inside a popup: its arrow stays visible while popups are open.
+	/// </summary>
+	UI_POPUP_BUTTON
 }

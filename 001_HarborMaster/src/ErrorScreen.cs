@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Dralavia.Log;
 using HarborMaster;
 
 

@@ -5,9 +5,7 @@ using Dralavia;
 using Dralavia.Xml;
 using Dralavia.VSL;
 using HarborMaster;
-using PRG.Core.Extensions;
 using UnityEngine.UI;
-using PRG.CommonGameConstants;
 
 /// <summary>
 /// Dialog that shows a copy of a character and lets the player drag it onto buildings whose wish

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Dralavia.Loader;
 using Dralavia.Utils;
 
 using UnityEngine;

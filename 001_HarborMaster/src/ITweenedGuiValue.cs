@@ -14,7 +14,7 @@ public interface ITweenedGuiValue {
 	/// With _bIsRelativeValue the value is added to the current one; with _bImmediate the tween is
 	/// skipped.
 	/// </summary>
-	void AdjustValue(double _value, bool _bIsRelativeValue, bool _bImmediate);
+	void AdjustValue(double _value, bool _bIsRelativeValue, bool _bImmediate = false);
 
 	bool IsTweening();
 	void StopTweening();

@@ -3,6 +3,7 @@ using System.Linq;
 using Dralavia.Plugins.Alvario;
 using UnityEngine;
 using UnityEngine.UI;
+using HarborMaster;
 
 /// <summary>
 /// Payment info dialog (individual payment packages etc. for real cash purchases)

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using RailWorld.Shared.Unity;
 using RailWorld.VSL;
-using RailWorld.XML;
 using UnityEngine;
 
 [Dralavia.VSL.VSLNode("For Each Horse", "Quest/")]

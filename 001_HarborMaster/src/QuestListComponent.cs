@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RailWorld.Shared.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

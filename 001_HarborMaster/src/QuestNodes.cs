@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using RailWorld.Shared.Unity;
-using RailWorld.XML;
 
 [Dralavia.VSL.NodeOutputContact("Count", typeof(Dralavia.VSL.CIntContact))]
 [Dralavia.VSL.VSLNode("Guest Count", "Value Provider/")]

@@ -33,6 +33,14 @@ public class CCamera2D : MonoBehaviour
 	
 	CBoolOrField m_bInputBlocked = new CBoolOrField(4);
 
+	/// <summary>
+	/// Slots of SetInputBlocked that block the camera for a reason of the game.
+	/// </summary>
+	public static class BlockedBy
+	{
+		public const int eBuildingQuest = 2;
+	}
+
 	protected bool m_bClampCamera = true;
 	private Vector2 m_vPositionMoveStartValue = Vector2.zero;
 	private Vector2 m_vPositionMoveEndValue = Vector2.zero;

@@ -74,9 +74,9 @@ public class CLogic
 	}
 
 	/// <summary>
-	/// A scene that cannot be found loads as a blank root object with no screen in it. The logic
-	/// waits for its screen, so the blank root is given one of this scene, which binds to the logic
-	/// as a loaded screen does; a logic of the old GUI counts its screen as set up.
+	/// A scene that cannot be found loads as a blank root object named as the scene, with no screen
+	/// in it. The logic waits for its screen, so the blank root is given one of this scene, which
+	/// binds to the logic as a loaded screen does; a logic of the old GUI counts its screen as set up.
 	/// </summary>
 	private void OnSceneLoaded(UnityEngine.SceneManagement.Scene _Scene, LoadSceneMode _Mode)
 	{
@@ -86,7 +86,7 @@ public class CLogic
 		}
 		foreach (GameObject root in _Scene.GetRootGameObjects())
 		{
-			if (root.GetComponentsInChildren<CUGuiScreen>(true).Length > 0 || root.GetComponentsInChildren<CGuiScreen>(true).Length > 0)
+			if (root.name != Scene || root.GetComponentsInChildren<CUGuiScreen>(true).Length > 0 || root.GetComponentsInChildren<CGuiScreen>(true).Length > 0)
 			{
 				continue;
 			}

@@ -17,6 +17,10 @@ public class CStateObjects
 		STATE_ALERT,
 		PARAM_0,
 		PARAM_1,
+		/// <summary>
+		/// The button is switched off altogether, beyond disabled.
+		/// </summary>
+		STATE_DEACTIVATED,
 		STATE_EOL
 	}
 

@@ -96,13 +96,6 @@ namespace UnityEngine
 		High = 4
 	}
 
-	public enum NetworkReachability
-	{
-		NotReachable = 0,
-		ReachableViaCarrierDataNetwork = 1,
-		ReachableViaLocalAreaNetwork = 2
-	}
-
 	public partial class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -118,30 +111,15 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static bool isConsolePlatform { get { return false; } }
-		public static bool isWebPlayer { get { return false; } }
 		public static string dataPath { get { return s_DataPath; } }
 		public static string persistentDataPath { get { return s_PersistentDataPath; } }
-		public static string temporaryCachePath { get { return System.IO.Path.GetTempPath(); } }
-		public static string streamingAssetsPath { get { return s_DataPath + "/StreamingAssets"; } }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static string bundleIdentifier { get; set; } = "com.dralavia.horsefarm";
-		public static string identifier { get { return bundleIdentifier; } }
-		public static string version { get; set; } = "1.0";
-		public static string unityVersion { get { return "5.6.0f3"; } }
-		public static string productName { get; set; } = "HorseFarm";
-		public static string companyName { get; set; } = "Dralavia";
 		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static bool isLoadingLevel { get { return SceneManagement.SceneManager.s_Loading > 0; } }
 		public static string loadedLevelName { get { return s_LoadedLevelName; } }
-		public static int loadedLevel { get { return s_LoadedLevel; } }
-		public static bool isShowingSplashScreen { get { return false; } }
-		public static bool genuine { get { return true; } }
-		public static bool genuineCheckAvailable { get { return false; } }
 
 		internal static void RaiseLog(string condition, string stackTrace, LogType type)
 		{
@@ -153,12 +131,6 @@ namespace UnityEngine
 
 		[Obsolete("Application.RegisterLogCallback is deprecated. Use Application.logMessageReceived instead.")]
 		public static void RegisterLogCallback(LogCallback handler)
-		{
-			s_RegisteredCallback = handler;
-		}
-
-		[Obsolete("Application.RegisterLogCallbackThreaded is deprecated. Use Application.logMessageReceivedThreaded instead.")]
-		public static void RegisterLogCallbackThreaded(LogCallback handler)
 		{
 			s_RegisteredCallback = handler;
 		}
@@ -181,51 +153,6 @@ namespace UnityEngine
 		public static void ExternalEval(string script)
 		{
 			Debug.Log("Application.ExternalEval: " + script);
-		}
-
-		public static void LoadLevel(string name)
-		{
-			SceneManagement.SceneManager.LoadScene(name, SceneManagement.LoadSceneMode.Single);
-		}
-
-		public static void LoadLevel(int index)
-		{
-			SceneManagement.SceneManager.LoadScene(index, SceneManagement.LoadSceneMode.Single);
-		}
-
-		public static void LoadLevelAdditive(string name)
-		{
-			SceneManagement.SceneManager.LoadScene(name, SceneManagement.LoadSceneMode.Additive);
-		}
-
-		public static void LoadLevelAdditive(int index)
-		{
-			SceneManagement.SceneManager.LoadScene(index, SceneManagement.LoadSceneMode.Additive);
-		}
-
-		public static AsyncOperation LoadLevelAsync(string levelName)
-		{
-			return SceneManagement.SceneManager.LoadSceneAsync(levelName, SceneManagement.LoadSceneMode.Single);
-		}
-
-		public static AsyncOperation LoadLevelAsync(int index)
-		{
-			return SceneManagement.SceneManager.LoadSceneAsync(index, SceneManagement.LoadSceneMode.Single);
-		}
-
-		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
-		{
-			return SceneManagement.SceneManager.LoadSceneAsync(levelName, SceneManagement.LoadSceneMode.Additive);
-		}
-
-		public static AsyncOperation LoadLevelAdditiveAsync(int index)
-		{
-			return SceneManagement.SceneManager.LoadSceneAsync(index, SceneManagement.LoadSceneMode.Additive);
-		}
-
-		public static bool CanStreamedLevelBeLoaded(string levelName)
-		{
-			return true;
 		}
 	}
 }

@@ -11,14 +11,6 @@ namespace UnityEngine
 		Trilinear = 2
 	}
 
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1,
-		Mirror = 2,
-		MirrorOnce = 3
-	}
-
 	public enum TextureFormat
 	{
 		Alpha8 = 1,
@@ -52,14 +44,6 @@ namespace UnityEngine
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; } = 1;
-		public float mipMapBias { get; set; }
-
-		public IntPtr GetNativeTexturePtr()
-		{
-			return IntPtr.Zero;
-		}
 	}
 
 	public partial class Texture2D : Texture
@@ -90,78 +74,10 @@ namespace UnityEngine
 		}
 
 		public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
-		public int mipmapCount { get { return 1; } }
-
-		public static Texture2D whiteTexture
-		{
-			get
-			{
-				Texture2D t = new Texture2D(4, 4);
-				for (int i = 0; i < t.m_Pixels.Length; i++)
-					t.m_Pixels[i] = new Color32(255, 255, 255, 255);
-				return t;
-			}
-		}
-
-		public static Texture2D blackTexture
-		{
-			get { return new Texture2D(4, 4); }
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			if (m_Width == 0 || m_Height == 0)
-				return Color.clear;
-			x = Mathf.Clamp(x, 0, m_Width - 1);
-			y = Mathf.Clamp(y, 0, m_Height - 1);
-			return m_Pixels[y * m_Width + x];
-		}
-
-		public Color GetPixelBilinear(float u, float v)
-		{
-			return GetPixel((int)(u * m_Width), (int)(v * m_Height));
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)
-				return;
-			m_Pixels[y * m_Width + x] = color;
-		}
-
-		public Color[] GetPixels()
-		{
-			Color[] result = new Color[m_Pixels.Length];
-			for (int i = 0; i < result.Length; i++)
-				result[i] = m_Pixels[i];
-			return result;
-		}
-
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] result = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					result[j * blockWidth + i] = GetPixel(x + i, y + j);
-			return result;
-		}
 
 		public Color32[] GetPixels32()
 		{
 			return (Color32[])m_Pixels.Clone();
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			for (int i = 0; i < colors.Length && i < m_Pixels.Length; i++)
-				m_Pixels[i] = colors[i];
-		}
-
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
 		}
 
 		public void SetPixels32(Color32[] colors)
@@ -174,26 +90,12 @@ namespace UnityEngine
 		{
 		}
 
-		public void Apply(bool updateMipmaps)
-		{
-		}
-
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
-		{
-		}
-
 		public bool Resize(int width, int height)
 		{
 			m_Width = width;
 			m_Height = height;
 			m_Pixels = new Color32[width * height];
 			return true;
-		}
-
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			this.format = format;
-			return Resize(width, height);
 		}
 
 		// Image bytes are kept, not decoded: the size is read from a PNG header when there is one.
@@ -210,37 +112,12 @@ namespace UnityEngine
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
 		}
-
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
-		{
-		}
-
-		public byte[] EncodeToPNG()
-		{
-			return new byte[0];
-		}
-
-		public byte[] EncodeToJPG()
-		{
-			return new byte[0];
-		}
-
-		public byte[] EncodeToJPG(int quality)
-		{
-			return new byte[0];
-		}
 	}
 
 	public enum SpriteMeshType
 	{
 		FullRect = 0,
 		Tight = 1
-	}
-
-	public enum SpritePackingMode
-	{
-		Tight = 0,
-		Rectangle = 1
 	}
 
 	public sealed partial class Sprite : Object
@@ -260,21 +137,6 @@ namespace UnityEngine
 			return Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero);
 		}
 
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-		{
-			return Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero);
-		}
-
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude)
-		{
-			return Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero);
-		}
-
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
-		{
-			return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero);
-		}
-
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
 		{
 			Sprite s = new Sprite();
@@ -289,22 +151,7 @@ namespace UnityEngine
 
 		public Texture2D texture { get { return m_Texture; } }
 		public Rect rect { get { return m_Rect; } }
-		public Rect textureRect { get { return m_Rect; } }
-		public Vector2 textureRectOffset { get { return Vector2.zero; } }
-		public Vector2 pivot { get { return m_Pivot; } }
 		public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
-		public Vector4 border { get { return m_Border; } }
-		public bool packed { get { return false; } }
-
-		public Bounds bounds
-		{
-			get
-			{
-				Vector3 size = new Vector3(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit, 0f);
-				Vector3 center = new Vector3((m_Rect.width / 2f - m_Pivot.x) / m_PixelsPerUnit, (m_Rect.height / 2f - m_Pivot.y) / m_PixelsPerUnit, 0f);
-				return new Bounds(center, size);
-			}
-		}
 	}
 
 	public partial class Shader : Object
@@ -320,23 +167,10 @@ namespace UnityEngine
 			return s;
 		}
 
-		public static int PropertyToID(string name)
-		{
-			return name == null ? 0 : name.GetHashCode();
-		}
-
-		public bool isSupported { get { return true; } }
-
 		static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
 
 		public static void SetGlobalVector(string propertyName, Vector4 vec) { s_Globals[propertyName] = vec; }
-		public static Vector4 GetGlobalVector(string propertyName) { object v; return s_Globals.TryGetValue(propertyName, out v) && v is Vector4 ? (Vector4)v : Vector4.zero; }
-		public static void SetGlobalFloat(string propertyName, float value) { s_Globals[propertyName] = value; }
-		public static float GetGlobalFloat(string propertyName) { object v; return s_Globals.TryGetValue(propertyName, out v) && v is float ? (float)v : 0f; }
-		public static void SetGlobalColor(string propertyName, Color value) { s_Globals[propertyName] = value; }
 		public static void SetGlobalTexture(string propertyName, Texture value) { s_Globals[propertyName] = value; }
-		public static Texture GetGlobalTexture(string propertyName) { object v; return s_Globals.TryGetValue(propertyName, out v) ? v as Texture : null; }
-		public int renderQueue { get { return 2000; } }
 	}
 
 	public partial class Material : Object
@@ -365,7 +199,6 @@ namespace UnityEngine
 
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; } = -1;
-		public string[] shaderKeywords { get; set; } = new string[0];
 
 		public Color color
 		{
@@ -385,12 +218,6 @@ namespace UnityEngine
 			set { SetTextureOffset("_MainTex", value); }
 		}
 
-		public Vector2 mainTextureScale
-		{
-			get { return GetTextureScale("_MainTex"); }
-			set { SetTextureScale("_MainTex", value); }
-		}
-
 		internal override Object CloneAsset()
 		{
 			Material m = (Material)base.CloneAsset();
@@ -403,38 +230,14 @@ namespace UnityEngine
 			object v;
 			return m_Values.TryGetValue(key, out v) && v is T ? (T)v : fallback;
 		}
-
-		public bool HasProperty(string propertyName) { return m_Values.ContainsKey(propertyName); }
 		public void SetColor(string propertyName, Color value) { m_Values[propertyName] = value; }
 		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
 		public void SetFloat(string propertyName, float value) { m_Values[propertyName] = value; }
-		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-		public void SetInt(string propertyName, int value) { m_Values[propertyName] = (float)value; }
-		public int GetInt(string propertyName) { return (int)Get(propertyName, 0f); }
 		public void SetVector(string propertyName, Vector4 value) { m_Values[propertyName] = value; }
-		public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
 		public void SetTexture(string propertyName, Texture value) { m_Values[propertyName] = value; }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
-		public void SetMatrix(string propertyName, Matrix4x4 value) { m_Values[propertyName] = value; }
-		public Matrix4x4 GetMatrix(string propertyName) { return Get(propertyName, Matrix4x4.identity); }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { m_Values[propertyName + "_ST_Offset"] = offset; }
 		public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST_Offset", Vector2.zero); }
-		public void SetTextureScale(string propertyName, Vector2 scale) { m_Values[propertyName + "_ST_Scale"] = scale; }
-		public Vector2 GetTextureScale(string propertyName) { return Get(propertyName + "_ST_Scale", Vector2.one); }
-		public void EnableKeyword(string keyword) { m_Values["#" + keyword] = true; }
-		public void DisableKeyword(string keyword) { m_Values.Remove("#" + keyword); }
-		public bool IsKeywordEnabled(string keyword) { return m_Values.ContainsKey("#" + keyword); }
-
-		public void CopyPropertiesFromMaterial(Material mat)
-		{
-			if (mat != null)
-				m_Values = new Dictionary<string, object>(mat.m_Values);
-		}
-
-		public bool SetPass(int pass)
-		{
-			return true;
-		}
 	}
 
 	public sealed partial class Font : Object
@@ -446,34 +249,6 @@ namespace UnityEngine
 		public Font(string name)
 		{
 			this.name = name;
-		}
-
-		public Material material { get; set; }
-		public string[] fontNames { get; set; } = new string[0];
-		public bool dynamic { get { return true; } }
-		public int fontSize { get { return 16; } }
-		public int lineHeight { get { return 16; } }
-
-		public bool HasCharacter(char c)
-		{
-			return true;
-		}
-
-		public void RequestCharactersInTexture(string characters)
-		{
-		}
-
-		public void RequestCharactersInTexture(string characters, int size)
-		{
-		}
-
-		public void RequestCharactersInTexture(string characters, int size, FontStyle style)
-		{
-		}
-
-		public static Font CreateDynamicFontFromOSFont(string fontname, int size)
-		{
-			return new Font(fontname);
 		}
 	}
 
@@ -496,49 +271,5 @@ namespace UnityEngine
 
 		public float length { get; internal set; }
 		public int samples { get; internal set; }
-		public int channels { get; internal set; } = 1;
-		public int frequency { get; internal set; } = 44100;
-
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-		{
-			AudioClip c = new AudioClip();
-			c.name = name;
-			c.samples = lengthSamples;
-			c.channels = channels;
-			c.frequency = frequency;
-			c.length = frequency > 0 ? (float)lengthSamples / frequency : 0f;
-			return c;
-		}
-	}
-
-	public partial class ScriptableObject : Object
-	{
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				foreach (Type t in a.GetTypes())
-					if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t))
-						return CreateInstance(t);
-			}
-			return null;
-		}
-
-		public static ScriptableObject CreateInstance(Type type)
-		{
-			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-			System.Reflection.MethodInfo awake = Messages.Find(type, "Awake");
-			if (awake != null)
-				Messages.Call(so, awake, null);
-			System.Reflection.MethodInfo enable = Messages.Find(type, "OnEnable");
-			if (enable != null)
-				Messages.Call(so, enable, null);
-			return so;
-		}
-
-		public static T CreateInstance<T>() where T : ScriptableObject
-		{
-			return (T)CreateInstance(typeof(T));
-		}
 	}
 }

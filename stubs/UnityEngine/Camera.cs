@@ -21,14 +21,6 @@ namespace UnityEngine
 		CustomAxis = 3
 	}
 
-	public enum DepthTextureMode
-	{
-		None = 0,
-		Depth = 1,
-		DepthNormals = 2,
-		MotionVectors = 4
-	}
-
 	public sealed partial class Camera : Behaviour
 	{
 		static readonly List<Camera> s_Cameras = new List<Camera>();
@@ -50,16 +42,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Camera[] allCameras
-		{
-			get { return s_Cameras.FindAll(c => c.isActiveAndEnabled).ToArray(); }
-		}
-
-		public static int allCamerasCount
-		{
-			get { return allCameras.Length; }
-		}
-
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
@@ -75,22 +57,10 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public int eventMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture { get; set; }
 		public TransparencySortMode transparencySortMode { get; set; }
-		public DepthTextureMode depthTextureMode { get; set; }
-		public bool useOcclusionCulling { get; set; } = true;
-		public bool allowHDR { get; set; }
-		public bool hdr { get; set; }
-		public int targetDisplay { get; set; }
-
-		public Rect rect
-		{
-			get { return m_Rect; }
-			set { m_Rect = value; }
-		}
 
 		public Rect pixelRect
 		{
@@ -107,9 +77,6 @@ namespace UnityEngine
 		{
 			get { return targetTexture != null ? targetTexture.height : Screen.height; }
 		}
-
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 
 		public float aspect
 		{
@@ -157,10 +124,6 @@ namespace UnityEngine
 			m_CustomWorldToCamera = null;
 		}
 
-		public void ResetAspect()
-		{
-		}
-
 		public Vector3 WorldToViewportPoint(Vector3 position)
 		{
 			Vector3 cam = worldToCameraMatrix.MultiplyPoint3x4(position);
@@ -205,12 +168,6 @@ namespace UnityEngine
 			return new Vector3((position.x - pr.x) / pr.width, (position.y - pr.y) / pr.height, position.z);
 		}
 
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			Rect pr = pixelRect;
-			return new Vector3(pr.x + position.x * pr.width, pr.y + position.y * pr.height, position.z);
-		}
-
 		public Ray ViewportPointToRay(Vector3 position)
 		{
 			Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
@@ -225,24 +182,6 @@ namespace UnityEngine
 
 		public void Render()
 		{
-		}
-
-		public void CopyFrom(Camera other)
-		{
-			if (other == null)
-				return;
-			orthographic = other.orthographic;
-			orthographicSize = other.orthographicSize;
-			fieldOfView = other.fieldOfView;
-			nearClipPlane = other.nearClipPlane;
-			farClipPlane = other.farClipPlane;
-			depth = other.depth;
-			cullingMask = other.cullingMask;
-			clearFlags = other.clearFlags;
-			backgroundColor = other.backgroundColor;
-			m_Rect = other.m_Rect;
-			transform.position = other.transform.position;
-			transform.rotation = other.transform.rotation;
 		}
 
 		void OnEnable()
@@ -285,7 +224,6 @@ namespace UnityEngine
 		public static RenderTexture active { get; set; }
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
-		public bool useMipMap { get; set; }
 		public int antiAliasing { get; set; } = 1;
 		public bool isCreated { get; private set; }
 
@@ -293,11 +231,6 @@ namespace UnityEngine
 		{
 			isCreated = true;
 			return true;
-		}
-
-		public void Release()
-		{
-			isCreated = false;
 		}
 
 		public bool IsCreated()
@@ -317,25 +250,6 @@ namespace UnityEngine
 		public void SetGlobalShaderProperty(string propertyName)
 		{
 			Shader.SetGlobalTexture(propertyName, this);
-		}
-
-		public static RenderTexture GetTemporary(int width, int height)
-		{
-			return new RenderTexture(width, height, 0);
-		}
-
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-		{
-			return new RenderTexture(width, height, depthBuffer);
-		}
-
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
-		{
-			return new RenderTexture(width, height, depthBuffer, format);
-		}
-
-		public static void ReleaseTemporary(RenderTexture temp)
-		{
 		}
 	}
 

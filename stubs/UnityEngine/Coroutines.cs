@@ -40,10 +40,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed partial class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract partial class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -133,14 +129,6 @@ namespace UnityEngine
 			get { return m_Progress; }
 		}
 
-		public int priority { get; set; }
-
-		public bool allowSceneActivation
-		{
-			get { return m_AllowSceneActivation; }
-			set { m_AllowSceneActivation = value; }
-		}
-
 		internal bool TryComplete()
 		{
 			if (!m_AllowSceneActivation)
@@ -164,11 +152,6 @@ namespace UnityEngine
 
 		internal ResourceRequest()
 		{
-		}
-
-		public Object asset
-		{
-			get { return m_Asset; }
 		}
 	}
 }

@@ -5,21 +5,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions
-	{
-		RequireReceiver = 0,
-		DontRequireReceiver = 1
-	}
-
-	public enum PrimitiveType
-	{
-		Sphere = 0,
-		Capsule = 1,
-		Cylinder = 2,
-		Cube = 3,
-		Plane = 4,
-		Quad = 5
-	}
 
 	public sealed partial class GameObject : Object
 	{
@@ -73,11 +58,6 @@ namespace UnityEngine
 		internal static List<GameObject> AllLive()
 		{
 			return new List<GameObject>(s_All);
-		}
-
-		internal static void Unregister(GameObject go)
-		{
-			s_All.Remove(go);
 		}
 
 		public GameObject gameObject
@@ -256,14 +236,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
-					return c;
-			return null;
-		}
-
 		// A placeholder (missing asset) answers a lookup with a blank component, made once and kept.
 		Component PlaceholderComponent(Type type)
 		{
@@ -286,21 +258,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponents<T>());
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && type.IsInstanceOfType(c))
-					list.Add(c);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return (T)(object)GetComponentInChildren(typeof(T), false);
@@ -309,11 +266,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
 		}
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -352,27 +304,10 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(List<T> results)
-		{
-			GetComponentsInChildren<T>(false, results);
-		}
-
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
 		{
 			results.Clear();
 			CollectInChildren(typeof(T), includeInactive, results);
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> list = new List<Component>();
-			CollectInChildren(type, includeInactive, list);
-			return list.ToArray();
 		}
 
 		void CollectInChildren<T>(Type type, bool includeInactive, List<T> list)
@@ -389,11 +324,6 @@ namespace UnityEngine
 		public T GetComponentInParent<T>()
 		{
 			return (T)(object)GetComponentInParent(typeof(T));
-		}
-
-		public T GetComponentInParent<T>(bool includeInactive)
-		{
-			return (T)(object)GetComponentInParent(typeof(T), includeInactive);
 		}
 
 		public Component GetComponentInParent(Type type)
@@ -415,125 +345,6 @@ namespace UnityEngine
 			if (m_Placeholder)
 				return PlaceholderComponent(type);
 			return null;
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<T> list = new List<T>();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				GameObject go = t.m_GameObject;
-				if (!includeInactive && !go.activeInHierarchy)
-					continue;
-				foreach (Component c in go.m_Components)
-					if (!c.m_Destroyed && c is T)
-						list.Add((T)(object)c);
-			}
-			return list.ToArray();
-		}
-
-		// ---- messages ----
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = Deliver(methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			SendMessageUpwards(methodName, null, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-				received |= t.m_GameObject.Deliver(methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool received = Broadcast(methodName, parameter);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		bool Broadcast(string methodName, object parameter)
-		{
-			if (!activeInHierarchy)
-				return false;
-			bool received = Deliver(methodName, parameter);
-			foreach (Transform child in m_Transform.m_Children.ToArray())
-				received |= child.m_GameObject.Broadcast(methodName, parameter);
-			return received;
-		}
-
-		// Calls the method of that name on every behaviour of this object (messages do not reach inactive objects).
-		internal bool Deliver(string methodName, object value)
-		{
-			if (!activeInHierarchy)
-				return false;
-			bool received = false;
-			foreach (Component c in m_Components.ToArray())
-			{
-				if (c.m_Destroyed || !(c is MonoBehaviour))
-					continue;
-				MethodInfo m = Messages.FindForMessage(c.GetType(), methodName, value);
-				if (m == null)
-					continue;
-				received = true;
-				Messages.Call(c, m, m.GetParameters().Length == 0 ? null : new object[] { value });
-			}
-			return received;
 		}
 
 		// ---- static lookups ----
@@ -558,36 +369,6 @@ namespace UnityEngine
 					return t.gameObject;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in s_All)
-				if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy)
-					return go;
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in s_All)
-				if (!go.m_Destroyed && go.m_Tag == tag && go.activeInHierarchy)
-					list.Add(go);
-			return list.ToArray();
-		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
-			return go;
 		}
 
 		// ---- destruction ----

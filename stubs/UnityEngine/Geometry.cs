@@ -32,86 +32,6 @@ namespace UnityEngine
 			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
 		}
 
-		public void Encapsulate(Bounds bounds)
-		{
-			Encapsulate(bounds.center - bounds.extents);
-			Encapsulate(bounds.center + bounds.extents);
-		}
-
-		public void Expand(float amount)
-		{
-			amount *= 0.5f;
-			m_Extents += new Vector3(amount, amount, amount);
-		}
-
-		public void Expand(Vector3 amount)
-		{
-			m_Extents += amount * 0.5f;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 mn = min, mx = max;
-			return point.x >= mn.x && point.y >= mn.y && point.z >= mn.z && point.x <= mx.x && point.y <= mx.y && point.z <= mx.z;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 amin = min, amax = max, bmin = bounds.min, bmax = bounds.max;
-			return amin.x <= bmax.x && amax.x >= bmin.x && amin.y <= bmax.y && amax.y >= bmin.y && amin.z <= bmax.z && amax.z >= bmin.z;
-		}
-
-		public bool IntersectRay(Ray ray)
-		{
-			float d;
-			return IntersectRay(ray, out d);
-		}
-
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			Vector3 mn = min, mx = max;
-			for (int i = 0; i < 3; i++)
-			{
-				float o = ray.origin[i], d = ray.direction[i];
-				if (Math.Abs(d) < 1E-12f)
-				{
-					if (o < mn[i] || o > mx[i])
-					{
-						distance = 0f;
-						return false;
-					}
-					continue;
-				}
-				float t1 = (mn[i] - o) / d, t2 = (mx[i] - o) / d;
-				if (t1 > t2)
-				{
-					float t = t1;
-					t1 = t2;
-					t2 = t;
-				}
-				tmin = Math.Max(tmin, t1);
-				tmax = Math.Min(tmax, t2);
-			}
-			if (tmax < Math.Max(tmin, 0f))
-			{
-				distance = 0f;
-				return false;
-			}
-			distance = Math.Max(tmin, 0f);
-			return true;
-		}
-
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			return Vector3.Max(min, Vector3.Min(max, point));
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
-		}
-
 		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
 		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 		public override bool Equals(object other) { return other is Bounds && this == (Bounds)other; }
@@ -171,28 +91,9 @@ namespace UnityEngine
 			m_Distance = -Vector3.Dot(m_Normal, a);
 		}
 
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
-
-		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-		{
-			m_Normal = inNormal.normalized;
-			m_Distance = -Vector3.Dot(m_Normal, inPoint);
-		}
-
 		public float GetDistanceToPoint(Vector3 point)
 		{
 			return Vector3.Dot(m_Normal, point) + m_Distance;
-		}
-
-		public bool GetSide(Vector3 point)
-		{
-			return GetDistanceToPoint(point) > 0f;
-		}
-
-		public Vector3 ClosestPointOnPlane(Vector3 point)
-		{
-			return point - m_Normal * GetDistanceToPoint(point);
 		}
 
 		public bool Raycast(Ray ray, out float enter)
@@ -211,21 +112,11 @@ namespace UnityEngine
 
 	public partial struct RaycastHit
 	{
-		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Vector2 textureCoord { get; set; }
-		public int triangleIndex { get; set; }
 
 		public Transform transform
 		{
 			get { return collider != null ? collider.transform : null; }
-		}
-
-		public Rigidbody rigidbody
-		{
-			get { return collider != null ? collider.GetComponent<Rigidbody>() : null; }
 		}
 	}
 
@@ -236,42 +127,10 @@ namespace UnityEngine
 		public const int AllLayers = -1;
 		public const int IgnoreRaycastLayer = 4;
 
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
-		public static bool Raycast(Ray ray) { return false; }
-		public static bool Raycast(Ray ray, float maxDistance) { return false; }
-		public static bool Raycast(Ray ray, float maxDistance, int layerMask) { return false; }
-
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			hitInfo = new RaycastHit();
 			return false;
 		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = new RaycastHit();
-			return false;
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-		{
-			hitInfo = new RaycastHit();
-			return false;
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return false; }
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = new RaycastHit();
-			return false;
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
 	}
 }

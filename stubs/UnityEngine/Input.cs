@@ -13,37 +13,13 @@ namespace UnityEngine
 		Canceled = 4
 	}
 
-	public enum TouchType
-	{
-		Direct = 0,
-		Indirect = 1,
-		Stylus = 2
-	}
-
 	public partial struct Touch
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
-		public float pressure { get; set; }
-		public float maximumPossiblePressure { get; set; }
-		public TouchType type { get; set; }
-		public float radius { get; set; }
-	}
-
-	public enum DeviceOrientation
-	{
-		Unknown = 0,
-		Portrait = 1,
-		PortraitUpsideDown = 2,
-		LandscapeLeft = 3,
-		LandscapeRight = 4,
-		FaceUp = 5,
-		FaceDown = 6
 	}
 
 	public partial class Input
@@ -56,18 +32,12 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> s_KeysPrev = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_KeysPending = new HashSet<KeyCode>();
 		static Touch[] s_Touches = new Touch[0];
-		internal static string s_InputString = "";
+		static string s_InputString = "";
+		static string s_PendingInputString = "";
 		internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
 		public static bool touchSupported { get { return false; } }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool mousePresent { get { return true; } }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Unknown; } }
-		public static bool imeIsSelected { get { return false; } }
-		public static string compositionString { get { return ""; } }
-		public static Vector2 mouseScrollDelta { get { return new Vector2(0f, GetAxis("Mouse ScrollWheel")); } }
 
 		public static Vector3 mousePosition
 		{
@@ -84,33 +54,9 @@ namespace UnityEngine
 			get { return s_Touches.Length; }
 		}
 
-		public static Touch[] touches
-		{
-			get { return (Touch[])s_Touches.Clone(); }
-		}
-
 		public static Touch GetTouch(int index)
 		{
 			return s_Touches[index];
-		}
-
-		public static bool anyKey
-		{
-			get { return s_Keys.Count > 0 || s_Mouse[0] || s_Mouse[1] || s_Mouse[2]; }
-		}
-
-		public static bool anyKeyDown
-		{
-			get
-			{
-				foreach (KeyCode k in s_Keys)
-					if (!s_KeysPrev.Contains(k))
-						return true;
-				for (int i = 0; i < 3; i++)
-					if (s_Mouse[i] && !s_MousePrev[i])
-						return true;
-				return false;
-			}
 		}
 
 		public static bool GetMouseButton(int button)
@@ -147,32 +93,6 @@ namespace UnityEngine
 			if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2)
 				return GetMouseButtonUp(key - KeyCode.Mouse0);
 			return !s_Keys.Contains(key) && s_KeysPrev.Contains(key);
-		}
-
-		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
-
-		static KeyCode KeyFromName(string name)
-		{
-			string n = name.Replace(" ", "").ToLowerInvariant();
-			switch (n)
-			{
-				case "enter": return KeyCode.KeypadEnter;
-				case "leftshift": return KeyCode.LeftShift;
-				case "rightshift": return KeyCode.RightShift;
-				case "leftctrl": return KeyCode.LeftControl;
-				case "rightctrl": return KeyCode.RightControl;
-				case "leftalt": return KeyCode.LeftAlt;
-				case "rightalt": return KeyCode.RightAlt;
-				case "esc": return KeyCode.Escape;
-			}
-			if (n.Length == 1 && n[0] >= '0' && n[0] <= '9')
-				return KeyCode.Alpha0 + (n[0] - '0');
-			KeyCode k;
-			if (Enum.TryParse(n, true, out k))
-				return k;
-			throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}
 
 		// The virtual buttons of Unity's default input settings.
@@ -229,16 +149,6 @@ namespace UnityEngine
 			return 0f;
 		}
 
-		public static float GetAxisRaw(string axisName)
-		{
-			return GetAxis(axisName);
-		}
-
-		public static void ResetInputAxes()
-		{
-			s_Axes.Clear();
-		}
-
 		// ---- state set by StandIn ----
 
 		internal static void SetMouse(Vector3 position, bool buttonDown)
@@ -266,9 +176,10 @@ namespace UnityEngine
 				s_KeysPending.Remove(key);
 		}
 
-		internal static void SetTouches(Touch[] touches)
+		// Typed characters reach Input.inputString in the next frame, for that frame only.
+		internal static void QueueInputString(string text)
 		{
-			s_Touches = touches ?? new Touch[0];
+			s_PendingInputString += text ?? "";
 		}
 
 		internal static void BeginFrame()
@@ -282,6 +193,8 @@ namespace UnityEngine
 			s_KeysPrev.UnionWith(s_Keys);
 			s_Keys.Clear();
 			s_Keys.UnionWith(s_KeysPending);
+			s_InputString = s_PendingInputString;
+			s_PendingInputString = "";
 		}
 
 		internal static void EndFrame()
@@ -299,6 +212,7 @@ namespace UnityEngine
 			s_KeysPending.Clear();
 			s_Touches = new Touch[0];
 			s_InputString = "";
+			s_PendingInputString = "";
 			s_Axes.Clear();
 		}
 	}

@@ -55,26 +55,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isIdentity { get { return this == identity; } }
-
 		public Vector4 GetColumn(int index) { return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]); }
-		public Vector4 GetRow(int index) { return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]); }
-
-		public void SetColumn(int index, Vector4 column)
-		{
-			this[0, index] = column.x;
-			this[1, index] = column.y;
-			this[2, index] = column.z;
-			this[3, index] = column.w;
-		}
-
-		public void SetRow(int index, Vector4 row)
-		{
-			this[index, 0] = row.x;
-			this[index, 1] = row.y;
-			this[index, 2] = row.z;
-			this[index, 3] = row.w;
-		}
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
 		{
@@ -139,15 +120,6 @@ namespace UnityEngine
 				m20 * v.x + m21 * v.y + m22 * v.z);
 		}
 
-		public static Matrix4x4 Translate(Vector3 v)
-		{
-			Matrix4x4 m = identity;
-			m.m03 = v.x;
-			m.m13 = v.y;
-			m.m23 = v.z;
-			return m;
-		}
-
 		public static Matrix4x4 Scale(Vector3 v)
 		{
 			Matrix4x4 m = new Matrix4x4();
@@ -156,11 +128,6 @@ namespace UnityEngine
 			m.m22 = v.z;
 			m.m33 = 1f;
 			return m;
-		}
-
-		public static Matrix4x4 Rotate(Quaternion q)
-		{
-			return TRS(Vector3.zero, q, Vector3.one);
 		}
 
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -175,11 +142,6 @@ namespace UnityEngine
 			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
 			m.m33 = 1f;
 			return m;
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			this = TRS(pos, q, s);
 		}
 
 		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
@@ -204,23 +166,6 @@ namespace UnityEngine
 			m.m23 = 2f * zFar * zNear / (zNear - zFar);
 			m.m32 = -1f;
 			return m;
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 r = new Matrix4x4();
-				for (int row = 0; row < 4; row++)
-					for (int col = 0; col < 4; col++)
-						r[row, col] = this[col, row];
-				return r;
-			}
-		}
-
-		public static Matrix4x4 Inverse(Matrix4x4 m)
-		{
-			return m.inverse;
 		}
 
 		public Matrix4x4 inverse

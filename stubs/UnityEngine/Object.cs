@@ -39,11 +39,6 @@ namespace UnityEngine
 			set { m_Name = value ?? ""; }
 		}
 
-		public int GetInstanceID()
-		{
-			return m_InstanceID;
-		}
-
 		public override int GetHashCode()
 		{
 			return m_InstanceID;
@@ -60,11 +55,6 @@ namespace UnityEngine
 		public override string ToString()
 		{
 			return name + " (" + GetType().FullName + ")";
-		}
-
-		internal bool IsAlive
-		{
-			get { return !m_Destroyed; }
 		}
 
 		static bool IsNull(Object o)
@@ -110,28 +100,6 @@ namespace UnityEngine
 			return clone;
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			Object clone = CloneObject(original, parent, true, null);
-			Transform t = TransformOf(clone);
-			if (t != null)
-			{
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return clone;
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return CloneObject(original, parent, false, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return CloneObject(original, parent, instantiateInWorldSpace, null);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)CloneObject(original, null, false, null);
@@ -140,21 +108,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Instantiate((Object)original, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation, parent);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)CloneObject(original, parent, false, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-		{
-			return (T)CloneObject(original, parent, worldPositionStays, null);
 		}
 
 		static Transform TransformOf(Object o)
@@ -226,16 +179,6 @@ namespace UnityEngine
 			if (IsNull(obj))
 				return;
 			obj.DestroyNow();
-		}
-
-		public static void DestroyObject(Object obj)
-		{
-			Destroy(obj);
-		}
-
-		public static void DestroyObject(Object obj, float t)
-		{
-			Destroy(obj, t);
 		}
 
 		internal virtual void DestroyNow()

@@ -147,13 +147,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine c in s_Coroutines)
-				if (c.m_Owner == (object)owner && c.m_Routine == routine)
-					c.m_Stopped = true;
-		}
-
 		internal static void StopCoroutines(MonoBehaviour owner, string methodName)
 		{
 			foreach (Coroutine c in s_Coroutines)
@@ -244,27 +237,12 @@ namespace UnityEngine
 			s_Coroutines.RemoveAll(c => c.m_Done || c.m_Stopped);
 		}
 
-		// ---- Invoke ----
-
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-		{
-			s_Invokes.Add(new InvokeEntry { Owner = owner, Method = method, Due = Time.time + time, Repeat = repeat });
-		}
-
 		internal static void CancelInvoke(MonoBehaviour owner, string method)
 		{
 			foreach (InvokeEntry e in s_Invokes)
 				if (e.Owner == (object)owner && (method == null || e.Method == method))
 					e.Cancelled = true;
 			s_Invokes.RemoveAll(e => e.Cancelled);
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			foreach (InvokeEntry e in s_Invokes)
-				if (!e.Cancelled && e.Owner == (object)owner && (method == null || e.Method == method))
-					return true;
-			return false;
 		}
 
 		static void RunInvokes()

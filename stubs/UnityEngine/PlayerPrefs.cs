@@ -7,12 +7,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public partial class PlayerPrefsException : Exception
-	{
-		public PlayerPrefsException(string error) : base(error)
-		{
-		}
-	}
 
 	public partial class PlayerPrefs
 	{
@@ -88,23 +82,15 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static string GetString(string key) { return GetString(key, ""); }
 
 		public static int GetInt(string key, int defaultValue)
 		{
 			object v;
 			return s_Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-		}
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			object v;
-			return s_Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
 		}
 
 		public static string GetString(string key, string defaultValue)
@@ -122,12 +108,6 @@ namespace UnityEngine
 		{
 			if (s_Values.Remove(key))
 				s_Dirty = true;
-		}
-
-		public static void DeleteAll()
-		{
-			s_Values.Clear();
-			s_Dirty = true;
 		}
 	}
 }

@@ -30,19 +30,9 @@ namespace UnityEngine
 		{
 		}
 
-		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
 		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
 		{
 			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-		}
-
-		public void Set(float x, float y, float width, float height)
-		{
-			m_XMin = x;
-			m_YMin = y;
-			m_Width = width;
-			m_Height = height;
 		}
 
 		public float x { get { return m_XMin; } set { m_XMin = value; } }
@@ -57,16 +47,6 @@ namespace UnityEngine
 			{
 				m_XMin = value.x;
 				m_YMin = value.y;
-			}
-		}
-
-		public Vector2 size
-		{
-			get { return new Vector2(m_Width, m_Height); }
-			set
-			{
-				m_Width = value.x;
-				m_Height = value.y;
 			}
 		}
 
@@ -134,28 +114,9 @@ namespace UnityEngine
 			set { m_Height = value - m_YMin; }
 		}
 
-		public float left { get { return m_XMin; } }
-		public float right { get { return m_XMin + m_Width; } }
-		public float top { get { return m_YMin; } }
-		public float bottom { get { return m_YMin + m_Height; } }
-
 		public bool Contains(Vector2 point)
 		{
 			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			return Contains(new Vector2(point.x, point.y));
-		}
-
-		public bool Contains(Vector3 point, bool allowInverse)
-		{
-			if (!allowInverse)
-				return Contains(point);
-			bool xAxis = (width < 0f && point.x <= xMin && point.x > xMax) || (width >= 0f && point.x >= xMin && point.x < xMax);
-			bool yAxis = (height < 0f && point.y <= yMin && point.y > yMax) || (height >= 0f && point.y >= yMin && point.y < yMax);
-			return xAxis && yAxis;
 		}
 
 		public bool Overlaps(Rect other)
@@ -189,16 +150,6 @@ namespace UnityEngine
 				r.yMax = t;
 			}
 			return r;
-		}
-
-		public static Vector2 NormalizedToPoint(Rect rectangle, Vector2 normalizedRectCoordinates)
-		{
-			return new Vector2(Mathf.Lerp(rectangle.x, rectangle.xMax, normalizedRectCoordinates.x), Mathf.Lerp(rectangle.y, rectangle.yMax, normalizedRectCoordinates.y));
-		}
-
-		public static Vector2 PointToNormalized(Rect rectangle, Vector2 point)
-		{
-			return new Vector2(Mathf.InverseLerp(rectangle.x, rectangle.xMax, point.x), Mathf.InverseLerp(rectangle.y, rectangle.yMax, point.y));
 		}
 
 		public static bool operator ==(Rect lhs, Rect rhs)

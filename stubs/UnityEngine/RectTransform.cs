@@ -93,16 +93,6 @@ namespace UnityEngine
 			set { m_AnchoredPosition = value; }
 		}
 
-		public Vector3 anchoredPosition3D
-		{
-			get { return new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z); }
-			set
-			{
-				m_AnchoredPosition = new Vector2(value.x, value.y);
-				m_LocalPosition.z = value.z;
-			}
-		}
-
 		public Vector2 sizeDelta
 		{
 			get { return m_SizeDelta; }
@@ -126,17 +116,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector2 offsetMax
-		{
-			get { return m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
-			set
-			{
-				Vector2 offset = value - (m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot));
-				m_SizeDelta += offset;
-				m_AnchoredPosition += Vector2.Scale(offset, m_Pivot);
-			}
-		}
-
 		public void SetSizeWithCurrentAnchors(Axis axis, float size)
 		{
 			int i = (int)axis;
@@ -145,25 +124,6 @@ namespace UnityEngine
 			Vector2 sd = m_SizeDelta;
 			sd[i] = size - parentSize * (m_AnchorMax[i] - m_AnchorMin[i]);
 			m_SizeDelta = sd;
-		}
-
-		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-		{
-			int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-			bool end = edge == Edge.Top || edge == Edge.Right;
-			float anchorValue = end ? 1f : 0f;
-			Vector2 amin = m_AnchorMin;
-			amin[axis] = anchorValue;
-			m_AnchorMin = amin;
-			Vector2 amax = m_AnchorMax;
-			amax[axis] = anchorValue;
-			m_AnchorMax = amax;
-			Vector2 sd = m_SizeDelta;
-			sd[axis] = size;
-			m_SizeDelta = sd;
-			Vector2 ap = m_AnchoredPosition;
-			ap[axis] = end ? -inset - size * (1f - m_Pivot[axis]) : inset + size * m_Pivot[axis];
-			m_AnchoredPosition = ap;
 		}
 
 		public void GetLocalCorners(Vector3[] fourCornersArray)
@@ -191,10 +151,6 @@ namespace UnityEngine
 			Matrix4x4 m = localToWorldMatrix;
 			for (int i = 0; i < 4; i++)
 				fourCornersArray[i] = m.MultiplyPoint3x4(fourCornersArray[i]);
-		}
-
-		public void ForceUpdateRectTransforms()
-		{
 		}
 	}
 }

@@ -14,18 +14,8 @@ namespace UnityEngine
 			get { return m_Enabled; }
 			set { m_Enabled = value; }
 		}
-
-		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
 		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public bool receiveShadows { get; set; }
-		public int lightmapIndex { get; set; } = -1;
-
-		public Bounds bounds
-		{
-			get { return new Bounds(transform.position, Vector3.zero); }
-		}
 
 		public Material material
 		{
@@ -55,12 +45,6 @@ namespace UnityEngine
 			set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
 		}
 
-		public Material[] sharedMaterials
-		{
-			get { return materials; }
-			set { materials = value; }
-		}
-
 		internal override void AfterClone(Component original)
 		{
 			m_Materials = (Material[])m_Materials.Clone();
@@ -73,17 +57,6 @@ namespace UnityEngine
 
 	public partial class SkinnedMeshRenderer : Renderer
 	{
-		public Mesh sharedMesh { get; set; }
-		public Transform[] bones { get; set; } = new Transform[0];
-		public Transform rootBone { get; set; }
-	}
-
-	public partial class SpriteRenderer : Renderer
-	{
-		public Sprite sprite { get; set; }
-		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 	}
 
 	public sealed partial class MeshFilter : Component
@@ -124,12 +97,6 @@ namespace UnityEngine
 		public Matrix4x4 transform { get; set; }
 	}
 
-	public partial struct BoneWeight
-	{
-		public int boneIndex0 { get; set; }
-		public float weight0 { get; set; }
-	}
-
 	public sealed partial class Mesh : Object
 	{
 		Vector3[] m_Vertices = new Vector3[0];
@@ -147,14 +114,9 @@ namespace UnityEngine
 		}
 
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
-		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
-		public Vector2[] uv2 { get { return (Vector2[])m_UV2.Clone(); } set { m_UV2 = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
 		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = value == null ? new Color[0] : (Color[])value.Clone(); } }
 		public Color32[] colors32 { get { return (Color32[])m_Colors32.Clone(); } set { m_Colors32 = value == null ? new Color32[0] : (Color32[])value.Clone(); } }
-		public Vector4[] tangents { get { return (Vector4[])m_Tangents.Clone(); } set { m_Tangents = value == null ? new Vector4[0] : (Vector4[])value.Clone(); } }
-		public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];
-		public Matrix4x4[] bindposes { get; set; } = new Matrix4x4[0];
 		public int vertexCount { get { return m_Vertices.Length; } }
 		public Bounds bounds { get; set; }
 
@@ -213,11 +175,6 @@ namespace UnityEngine
 			return (int[])m_SubMeshes[submesh].Clone();
 		}
 
-		public int[] GetIndices(int submesh)
-		{
-			return GetTriangles(submesh);
-		}
-
 		public void SetTriangles(int[] triangles, int submesh)
 		{
 			if (submesh >= m_SubMeshes.Count)
@@ -226,27 +183,11 @@ namespace UnityEngine
 			m_Topologies[submesh] = MeshTopology.Triangles;
 		}
 
-		public void SetTriangles(List<int> triangles, int submesh)
-		{
-			SetTriangles(triangles == null ? null : triangles.ToArray(), submesh);
-		}
-
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh)
 		{
 			SetTriangles(indices, submesh);
 			m_Topologies[submesh] = topology;
 		}
-
-		public MeshTopology GetTopology(int submesh)
-		{
-			return m_Topologies[submesh];
-		}
-
-		public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-		public void SetUVs(int channel, List<Vector2> uvs) { if (channel == 0) uv = uvs.ToArray(); else uv2 = uvs.ToArray(); }
-		public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
-		public void SetColors(List<Color32> inColors) { colors32 = inColors.ToArray(); }
-		public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
 
 		public void RecalculateBounds()
 		{
@@ -266,32 +207,6 @@ namespace UnityEngine
 			m_Normals = new Vector3[m_Vertices.Length];
 			for (int i = 0; i < m_Normals.Length; i++)
 				m_Normals[i] = Vector3.back;
-		}
-
-		public void RecalculateTangents()
-		{
-		}
-
-		public void Optimize()
-		{
-		}
-
-		public void MarkDynamic()
-		{
-		}
-
-		public void UploadMeshData(bool markNoLogerReadable)
-		{
-		}
-
-		public void CombineMeshes(CombineInstance[] combine)
-		{
-			CombineMeshes(combine, true, true);
-		}
-
-		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes)
-		{
-			CombineMeshes(combine, mergeSubMeshes, true);
 		}
 
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
@@ -338,19 +253,6 @@ namespace UnityEngine
 	{
 		bool m_Enabled = true;
 
-		public bool enabled
-		{
-			get { return m_Enabled; }
-			set { m_Enabled = value; }
-		}
-
-		public bool isTrigger { get; set; }
-
-		public Bounds bounds
-		{
-			get { return new Bounds(transform.position, Vector3.zero); }
-		}
-
 		// No physics: nothing is hit.
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
@@ -363,23 +265,5 @@ namespace UnityEngine
 	{
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
-	}
-
-	public partial class SphereCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-	}
-
-	public partial class MeshCollider : Collider
-	{
-		public Mesh sharedMesh { get; set; }
-	}
-
-	public partial class Rigidbody : Component
-	{
-		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
-		public Vector3 velocity { get; set; }
 	}
 }

@@ -173,11 +173,6 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
 			Object[] all = LoadAll(path, typeof(T));
@@ -240,25 +235,6 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object
-		{
-			Object[] all = FindObjectsOfTypeAll(typeof(T));
-			T[] result = new T[all.Length];
-			for (int i = 0; i < all.Length; i++)
-				result[i] = (T)all[i];
-			return result;
-		}
-
-		public static ResourceRequest LoadAsync(string path)
-		{
-			return LoadAsync(path, typeof(Object));
-		}
-
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object
-		{
-			return LoadAsync(path, typeof(T));
-		}
-
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
 			ResourceRequest request = new ResourceRequest();
@@ -269,20 +245,6 @@ namespace UnityEngine
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			return new AsyncOperation();
-		}
-
-		public static void UnloadAsset(Object assetToUnload)
-		{
-		}
-
-		public static T GetBuiltinResource<T>(string path) where T : Object
-		{
-			return (T)Placeholder(Path.GetFileNameWithoutExtension(path), typeof(T));
-		}
-
-		public static Object GetBuiltinResource(Type type, string path)
-		{
-			return Placeholder(Path.GetFileNameWithoutExtension(path), type);
 		}
 	}
 }

@@ -45,21 +45,10 @@ namespace UnityEngine
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
 		public static bool autorotateToLandscapeRight { get; set; } = true;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool showCursor { get; set; } = true;
 
 		public static Resolution currentResolution
 		{
 			get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; }
-		}
-
-		public static Resolution[] resolutions
-		{
-			get { return new Resolution[] { currentResolution }; }
-		}
-
-		public static Rect safeArea
-		{
-			get { return new Rect(0f, 0f, s_Width, s_Height); }
 		}
 
 		public static void SetResolution(int width, int height, bool fullscreen)
@@ -68,11 +57,6 @@ namespace UnityEngine
 			s_Height = height;
 			fullScreen = fullscreen;
 			Canvas.RefreshAll();
-		}
-
-		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
-		{
-			SetResolution(width, height, fullscreen);
 		}
 	}
 }

@@ -47,12 +47,6 @@ namespace UnityEngine
 			PlayerLoop.Frame(deltaTime);
 		}
 
-		public static void Frames(int count, float deltaTime = 1f / 30f)
-		{
-			for (int i = 0; i < count; i++)
-				PlayerLoop.Frame(deltaTime);
-		}
-
 		public static void SetMouse(Vector3 position, bool buttonDown)
 		{
 			Input.SetMouse(position, buttonDown);
@@ -61,21 +55,6 @@ namespace UnityEngine
 		public static void SetKey(KeyCode key, bool down)
 		{
 			Input.SetKey(key, down);
-		}
-
-		public static void SetTouches(params Touch[] touches)
-		{
-			Input.SetTouches(touches);
-		}
-
-		public static void SetInputString(string text)
-		{
-			Input.s_InputString = text ?? "";
-		}
-
-		public static void SetAxis(string axisName, float value)
-		{
-			Input.s_Axes[axisName] = value;
 		}
 
 		// Quitting as Unity does it: OnApplicationQuit on every behaviour, then every object is destroyed.

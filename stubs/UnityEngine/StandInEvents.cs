@@ -1,7 +1,6 @@
-// Engine control for the host and the tests (no Unity counterpart): a click or typed text delivered as Unity's event system and input module would deliver it.
+// Engine control for the host and the tests (no Unity counterpart): a click, a drag or typed text delivered as Unity's event system, input module and keyboard would deliver it.
 using System;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -99,56 +98,13 @@ namespace UnityEngine
 			}
 		}
 
-		// A drag from the object's centre by delta (screen pixels): begin drag, drag, end drag, then drop on the same object.
-		public static void Drag(GameObject target, Vector2 delta)
-		{
-			if (target == null || !target.activeInHierarchy)
-				return;
-			PointerEventData data = new PointerEventData(EventSystem.current);
-			data.button = PointerEventData.InputButton.Left;
-			data.position = ScreenPositionOf(target);
-			data.pressPosition = data.position;
-			GameObject handler = ExecuteEvents.GetEventHandler<IDragHandler>(target);
-			if (handler == null)
-				return;
-			s_PointerOver = target;
-			try
-			{
-				data.pointerDrag = handler;
-				ExecuteEvents.Execute(handler, data, ExecuteEvents.initializePotentialDrag);
-				ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
-				ExecuteEvents.Execute(handler, data, ExecuteEvents.beginDragHandler);
-				data.dragging = true;
-				data.delta = delta;
-				data.position += delta;
-				ExecuteEvents.Execute(handler, data, ExecuteEvents.dragHandler);
-				ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
-				ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
-				ExecuteEvents.Execute(handler, data, ExecuteEvents.endDragHandler);
-				data.dragging = false;
-			}
-			finally
-			{
-				s_PointerOver = null;
-			}
-		}
-
-		// Typing into the InputField on target (or below it): the field is focused, its text replaced character by character (validated, onValueChanged each time), then left (onEndEdit).
+		// Typing into a text field as a player does it on this desktop player (the game reads typed text from Input.inputString):
+		// a click on the field, then the characters arrive in Input.inputString in the next frame.
 		public static void Type(GameObject target, string text)
 		{
-			InputField field = target == null ? null : target.GetComponentInChildren<InputField>();
-			if (field == null)
-			{
-				Debug.LogWarning("StandIn.Type: no InputField on " + (target == null ? "null" : target.name));
-				return;
-			}
-			field.ActivateInputField();
-			if (!field.isFocused)
-				return;
-			field.text = "";
-			foreach (char c in text ?? "")
-				field.Append(c);
-			field.DeactivateInputField();
+			if (target != null)
+				Click(target);
+			Input.QueueInputString(text);
 		}
 	}
 }

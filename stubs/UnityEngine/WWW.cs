@@ -32,30 +32,6 @@ namespace UnityEngine
 			m_Types.Add("text/plain; charset=\"" + e.WebName + "\"");
 		}
 
-		public void AddField(string fieldName, int i)
-		{
-			AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents)
-		{
-			AddBinaryData(fieldName, contents, null, null);
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName)
-		{
-			AddBinaryData(fieldName, contents, fileName, null);
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-		{
-			m_ContainsFiles = true;
-			m_FieldNames.Add(fieldName);
-			m_FileNames.Add(fileName ?? fieldName + ".dat");
-			m_FormData.Add(contents ?? new byte[0]);
-			m_Types.Add(mimeType ?? "application/octet-stream");
-		}
-
 		public Dictionary<string, string> headers
 		{
 			get
@@ -220,17 +196,7 @@ namespace UnityEngine
 			get { return !isDone; }
 		}
 
-		public string url
-		{
-			get { return m_Url; }
-		}
-
 		public float progress
-		{
-			get { return isDone ? 1f : 0f; }
-		}
-
-		public float uploadProgress
 		{
 			get { return isDone ? 1f : 0f; }
 		}
@@ -267,11 +233,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Dictionary<string, string> responseHeaders
-		{
-			get { return isDone ? new Dictionary<string, string>(Done.Headers) : new Dictionary<string, string>(); }
-		}
-
 		public Texture2D texture
 		{
 			get
@@ -281,19 +242,6 @@ namespace UnityEngine
 				return t;
 			}
 		}
-
-		public Texture2D textureNonReadable
-		{
-			get { return texture; }
-		}
-
-		public void LoadImageIntoTexture(Texture2D tex)
-		{
-			if (tex != null)
-				tex.LoadImage(bytes);
-		}
-
-		public ThreadPriority threadPriority { get; set; }
 
 		public void Dispose()
 		{

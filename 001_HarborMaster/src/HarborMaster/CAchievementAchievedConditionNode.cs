@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Dralavia.VSL;
-using Dralavia.Database;
 using Dralavia.Xml;
 
 namespace HarborMaster

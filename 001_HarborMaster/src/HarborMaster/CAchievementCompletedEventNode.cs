@@ -1,5 +1,4 @@
 using UnityEngine;
-using Alvario.Net;
 using Dralavia.VSL;
 
 namespace HarborMaster

@@ -1,4 +1,3 @@
-using Alvario.Net;
 using UnityEngine;
 using Dralavia.VSL;
 using Dralavia.Xml;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Alvario.Net;
 using UnityEngine.SceneManagement;
 using UnityEngine;
 

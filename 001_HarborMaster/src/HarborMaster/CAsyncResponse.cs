@@ -1,5 +1,4 @@
 using UnityEngine;
-using Alvario.Net;
 
 namespace HarborMaster
 {

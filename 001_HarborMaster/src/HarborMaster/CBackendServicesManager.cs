@@ -1,7 +1,5 @@
 using UnityEngine;
-using Alvario.Net;
 using Dralavia.Http;
-using Dralavia.Crypto;
 using Dralavia.Logging;
 using SimpleJSON;
 using Holoville.HOTween.Core;

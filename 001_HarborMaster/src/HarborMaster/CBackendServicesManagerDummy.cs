@@ -1,6 +1,5 @@
 using SimpleJSON;
 using UnityEngine;
-using Alvario.Net;
 
 namespace HarborMaster
 {

@@ -1,6 +1,5 @@
 using System.Reflection;
 using Dralavia.VSL;
-using Dralavia.VSL.Variables;
 
 namespace HarborMaster
 {

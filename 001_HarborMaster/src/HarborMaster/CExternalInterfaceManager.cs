@@ -1,9 +1,6 @@
-using Ixtano.ExternalInterface;
-using Dralavia.Log;
 using SimpleJSON;
 using UnityEngine;
 using Holoville.HOTween;
-using Dralavia.Delegates;
 
 namespace HarborMaster
 {

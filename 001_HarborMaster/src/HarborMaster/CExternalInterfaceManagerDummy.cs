@@ -1,5 +1,3 @@
-using Ixtano.ExternalInterface;
-using Dralavia.Log;
 
 using UnityEngine;
 using Holoville.HOTween;

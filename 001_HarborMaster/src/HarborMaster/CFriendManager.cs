@@ -357,7 +357,7 @@ namespace HarborMaster
 			{
 				// Leaves out entries with no state, incoming requests and rejections this player
 				// sent. IsFriendListFull also counts with this list.
-				if (f.State != Friend.EState.NONE &&
+				if (f.State != Friend.EState.UNFRIENDED &&
 					 f.State != Friend.EState.RECEIVED_REQUEST &&
 					 f.State != Friend.EState.SENT_REJECTION
 					)

@@ -1,6 +1,5 @@
 using Dralavia;
 using Dralavia.Logging;
-using Dralavia.GameService;
 
 using SimpleJSON;
 

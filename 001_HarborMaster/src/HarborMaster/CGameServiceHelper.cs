@@ -22,7 +22,7 @@ namespace HarborMaster {
             for (int i = 0; i < json["k"].Count; ++i) {
                 JSONNode kpi = json["k"][i];
 
-                if (kpi["t"].AsInt == (int) KPI.EKPIType.NEW_ZONE_UNLOCKED) {
+                if (kpi["t"].AsInt == (int) KPI.EKPIType.ZONE_UNLOCKED) {
                     int iExpandAreaUid = kpi["d"]["u"].AsInt;
 
                     // Only the first entry of "h" is searched for unlocked zones.
@@ -515,8 +515,8 @@ namespace HarborMaster {
                 + " ErrorResponse: " + error.ToString()
                 + " AdditionalInfo: " + additionalInfoText);
 
-            // Levels below NONFATAL are only logged.
-            if (_level >= EGameServiceErrorLevel.NONFATAL) {
+            // Levels below NOTIFY_USER are only logged.
+            if (_level >= EGameServiceErrorLevel.NOTIFY_USER) {
                 CDialogParams dialogParams = new CDialogParams("ServiceErrorReportDialog");
                 // FATAL and RELOGIN dialogs can't be exited and stay open on OK, so the confirm
                 // handler decides what happens next. Other levels get a plain closable dialog.
@@ -598,7 +598,7 @@ namespace HarborMaster {
         /// Does nothing when no CHTTPLogManager exists. Without _doPushInstantly the entry waits in
         /// the manager's queue.
         /// </summary>
-        public static void HTTPLogError(string _errorText, bool _doPushInstantly) {
+        public static void HTTPLogError(string _errorText, bool _doPushInstantly = false) {
             if (CHTTPLogManager.Instance != null) {
                 CHTTPLogEntry logEntry = new CHTTPLogEntry();
                 logEntry.timestamp = SDateTime.Now().Seconds;

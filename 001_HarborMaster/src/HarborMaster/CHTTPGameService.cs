@@ -4,7 +4,6 @@ using Dralavia.Http;
 
 using UnityEngine;
 using SimpleJSON;
-using PRG.Util;
 
 using Dralavia;
 

@@ -5,7 +5,6 @@ using Dralavia.Http;
 
 using UnityEngine;
 using SimpleJSON;
-using PRG.Util;
 
 using Dralavia;
 

@@ -663,8 +663,8 @@ namespace HarborMaster
         {
             CDralaviaDebug.Log( "OnLogicAction: " + _Logic.GetType().Name + " : " + _Action );
 
-            // Only the STOP of the child logic recorded in RemoveAllLogics continues the chain.
-            if (_Logic == m_curLoadingScreenChildLogic && _Action == CLogicManager.EAction.STOP)
+            // Only the END of the child logic recorded in RemoveAllLogics continues the chain.
+            if (_Logic == m_curLoadingScreenChildLogic && _Action == CLogicManager.EAction.END)
             {
                 // Stopping current child of CRLoadingScreen has been completed.
                 m_curLoadingScreenChildLogic = null;

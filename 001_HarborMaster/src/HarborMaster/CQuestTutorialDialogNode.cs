@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Dralavia;
 using Dralavia.Xml;
-using Dralavia.GameData;
 using Dralavia.VSL;
 
 using HarborMaster;

@@ -1,7 +1,6 @@
 namespace HarborMaster
 {
 using SimpleJSON;
-using Dralavia.Async;
 
 public class CRequestServiceLocationResponse : CAsyncResponse
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using Dralavia;
-using Dralavia.GameData;
-using Dralavia.Async;
 
 using HarborMaster;
 using UnityEngine.UI;

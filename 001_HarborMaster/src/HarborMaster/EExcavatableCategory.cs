@@ -7,6 +7,6 @@ namespace HarborMaster
 	{
 		Obstacles,
 		Trash,
-		EOL
+		EOL, NumCategories = EOL, num_excavatable_categories = EOL
 	}
 }

@@ -1,6 +1,5 @@
 namespace HorseFarm
 {
-    using PRGAssets;
     using UnityEngine.UI;
     /// <summary>
     /// Modal waiting popup that blocks camera movement and entity input while it is shown.

@@ -1,6 +1,5 @@
 namespace HorseFarm
 {
-    using PRGAssets;
     using System;
     using UnityEngine;
     using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Dralavia.Xml;
 using Dralavia.VSL;
-using Dralavia.Extensions;
 
 namespace RailWorld
 {

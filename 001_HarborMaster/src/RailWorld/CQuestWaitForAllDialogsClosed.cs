@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Dralavia.Xml;
 using Dralavia.VSL;
-using Dralavia.Extensions;
 using UnityEngine;
 
 namespace RailWorld
@@ -135,7 +134,7 @@ namespace RailWorld
 
 		public void OnLogicAction(CLogic _Logic, CLogicManager.EAction _Action)
 		{
-			if (_Action == CLogicManager.EAction.eReleasing)
+			if (_Action == CLogicManager.EAction.END)
 			{
 				if (!IsAnyPopupLogicOpen())
 				{

@@ -169,7 +169,7 @@ namespace RailWorld
 			m_TutorialCircle.material.SetVector("_Center",new Vector4( (screenPos.x - 0.5f) * 2.0f, (screenPos.y - 0.5f) * 2.0f,0,0 ));
 		}
 
-		public void FadeOutCircle(float time)
+		public void FadeOutCircle(float time = 1.0f)
 		{
 			if (m_TutorialCircleTweener != null)
 			{

@@ -111,7 +111,7 @@ namespace RailWorld
 
 		public void OnLogicAction(CLogic _Logic, CLogicManager.EAction _Action)
 		{
-			if (_Action == CLogicManager.EAction.eReleasing)
+			if (_Action == CLogicManager.EAction.END)
 			{
 				// Uses the target found by the last update; this assumes it was not null when the
 				// listener was added.

@@ -18,23 +18,14 @@ namespace UnityEngine.EventSystems
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-	public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-	public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
-	public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
+	public interface IDropHandler : IEventSystemHandler { }
+	public interface IScrollHandler : IEventSystemHandler { }
+	public interface IUpdateSelectedHandler : IEventSystemHandler { }
 	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
-	public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
-	public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
-	public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
-
-	public enum MoveDirection
-	{
-		Left = 0,
-		Up = 1,
-		Right = 2,
-		Down = 3,
-		None = 4
-	}
+	public interface IMoveHandler : IEventSystemHandler { }
+	public interface ISubmitHandler : IEventSystemHandler { }
+	public interface ICancelHandler : IEventSystemHandler { }
 
 	public enum EventTriggerType
 	{
@@ -61,16 +52,6 @@ namespace UnityEngine.EventSystems
 	{
 		protected bool m_Used;
 
-		public virtual void Reset()
-		{
-			m_Used = false;
-		}
-
-		public virtual void Use()
-		{
-			m_Used = true;
-		}
-
 		public virtual bool used
 		{
 			get { return m_Used; }
@@ -85,31 +66,6 @@ namespace UnityEngine.EventSystems
 		{
 			m_EventSystem = eventSystem;
 		}
-
-		public BaseInputModule currentInputModule
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentInputModule : null; }
-		}
-
-		public GameObject selectedObject
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-			set
-			{
-				if (m_EventSystem != null)
-					m_EventSystem.SetSelectedGameObject(value, this);
-			}
-		}
-	}
-
-	public partial class AxisEventData : BaseEventData
-	{
-		public AxisEventData(EventSystem eventSystem) : base(eventSystem)
-		{
-		}
-
-		public Vector2 moveVector { get; set; }
-		public MoveDirection moveDir { get; set; }
 	}
 
 	public partial struct RaycastResult
@@ -124,25 +80,6 @@ namespace UnityEngine.EventSystems
 		public Vector3 worldPosition;
 		public Vector3 worldNormal;
 		public Vector2 screenPosition;
-
-		public bool isValid
-		{
-			get { return gameObject != null; }
-		}
-
-		public void Clear()
-		{
-			gameObject = null;
-			module = null;
-			distance = 0f;
-			index = 0f;
-			depth = 0;
-			sortingLayer = 0;
-			sortingOrder = 0;
-			worldNormal = Vector3.up;
-			worldPosition = Vector3.zero;
-			screenPosition = Vector2.zero;
-		}
 	}
 
 	public partial class PointerEventData : BaseEventData
@@ -184,12 +121,9 @@ namespace UnityEngine.EventSystems
 		public Vector2 pressPosition { get; set; }
 		public float clickTime { get; set; }
 		public int clickCount { get; set; }
-		public Vector2 scrollDelta { get; set; }
 		public bool useDragThreshold { get; set; }
 		public bool dragging { get; set; }
 		public InputButton button { get; set; }
-		public Camera enterEventCamera { get { return pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : null; } }
-		public Camera pressEventCamera { get { return pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : null; } }
 
 		GameObject m_PointerPress;
 
@@ -205,16 +139,6 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public bool IsPointerMoving()
-		{
-			return delta.sqrMagnitude > 0f;
-		}
-
-		public bool IsScrolling()
-		{
-			return scrollDelta.sqrMagnitude > 0f;
-		}
-
 		public override string ToString()
 		{
 			return "<b>Position</b>: " + position + "\n<b>button</b>: " + button + "\n<b>pointerPress</b>: " + pointerPress;
@@ -224,9 +148,6 @@ namespace UnityEngine.EventSystems
 	public abstract partial class BaseRaycaster : UIBehaviour
 	{
 		public abstract Camera eventCamera { get; }
-
-		public virtual int sortOrderPriority { get { return int.MinValue; } }
-		public virtual int renderOrderPriority { get { return int.MinValue; } }
 
 		public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
 	}
@@ -238,74 +159,9 @@ namespace UnityEngine.EventSystems
 			get { return GetComponent<Camera>(); }
 		}
 
-		public LayerMask eventMask { get; set; }
-
 		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
 		{
 		}
-	}
-
-	public abstract partial class BaseInputModule : UIBehaviour
-	{
-		protected EventSystem eventSystem
-		{
-			get { return GetComponent<EventSystem>(); }
-		}
-
-		public virtual void Process()
-		{
-		}
-
-		public virtual bool IsPointerOverGameObject(int pointerId)
-		{
-			return false;
-		}
-
-		public virtual bool IsModuleSupported()
-		{
-			return true;
-		}
-
-		public virtual bool ShouldActivateModule()
-		{
-			return enabled && gameObject.activeInHierarchy;
-		}
-
-		public virtual void ActivateModule()
-		{
-		}
-
-		public virtual void DeactivateModule()
-		{
-		}
-
-		public virtual void UpdateModule()
-		{
-		}
-	}
-
-	public abstract partial class PointerInputModule : BaseInputModule
-	{
-		public const int kMouseLeftId = -1;
-		public const int kMouseRightId = -2;
-		public const int kMouseMiddleId = -3;
-		public const int kFakeTouchesId = -4;
-	}
-
-	public partial class StandaloneInputModule : PointerInputModule
-	{
-		public string horizontalAxis { get; set; } = "Horizontal";
-		public string verticalAxis { get; set; } = "Vertical";
-		public string submitButton { get; set; } = "Submit";
-		public string cancelButton { get; set; } = "Cancel";
-		public float inputActionsPerSecond { get; set; } = 10f;
-		public float repeatDelay { get; set; } = 0.5f;
-		public bool forceModuleActive { get; set; }
-	}
-
-	public partial class TouchInputModule : PointerInputModule
-	{
-		public bool forceModuleActive { get; set; }
 	}
 
 	public partial class EventSystem : UIBehaviour
@@ -329,34 +185,14 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public bool sendNavigationEvents { get; set; } = true;
-		public int pixelDragThreshold { get; set; } = 5;
-		public GameObject firstSelectedGameObject { get; set; }
-
-		public BaseInputModule currentInputModule
-		{
-			get { return GetComponent<BaseInputModule>(); }
-		}
-
 		public GameObject currentSelectedGameObject
 		{
 			get { return m_Selected; }
 		}
 
-		[Obsolete("lastSelectedGameObject is no longer supported")]
-		public GameObject lastSelectedGameObject
-		{
-			get { return null; }
-		}
-
 		public bool alreadySelecting
 		{
 			get { return m_SelectionGuard; }
-		}
-
-		public bool isFocused
-		{
-			get { return true; }
 		}
 
 		protected override void OnEnable()
@@ -406,17 +242,6 @@ namespace UnityEngine.EventSystems
 			return StandIn.s_PointerOver != null;
 		}
 
-		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
-		{
-			raycastResults.Clear();
-			if (StandIn.s_PointerOver != null)
-				raycastResults.Add(new RaycastResult { gameObject = StandIn.s_PointerOver });
-		}
-
-		public void UpdateModules()
-		{
-		}
-
 		internal static void ResetAll()
 		{
 			s_Systems.Clear();
@@ -445,13 +270,6 @@ namespace UnityEngine.EventSystems
 		{
 		}
 
-		[Obsolete("Please use triggers instead (UnityUpgradable) -> triggers", true)]
-		public List<Entry> delegates
-		{
-			get { return triggers; }
-			set { triggers = value; }
-		}
-
 		public List<Entry> triggers
 		{
 			get
@@ -473,20 +291,14 @@ namespace UnityEngine.EventSystems
 		public virtual void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
 		public virtual void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
 		public virtual void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
-		public virtual void OnDrop(PointerEventData eventData) { Execute(EventTriggerType.Drop, eventData); }
 		public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
 		public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
 		public virtual void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
 		public virtual void OnSelect(BaseEventData eventData) { Execute(EventTriggerType.Select, eventData); }
 		public virtual void OnDeselect(BaseEventData eventData) { Execute(EventTriggerType.Deselect, eventData); }
-		public virtual void OnScroll(PointerEventData eventData) { Execute(EventTriggerType.Scroll, eventData); }
-		public virtual void OnMove(AxisEventData eventData) { Execute(EventTriggerType.Move, eventData); }
-		public virtual void OnUpdateSelected(BaseEventData eventData) { Execute(EventTriggerType.UpdateSelected, eventData); }
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData) { Execute(EventTriggerType.InitializePotentialDrag, eventData); }
 		public virtual void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
 		public virtual void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
-		public virtual void OnSubmit(BaseEventData eventData) { Execute(EventTriggerType.Submit, eventData); }
-		public virtual void OnCancel(BaseEventData eventData) { Execute(EventTriggerType.Cancel, eventData); }
 
 		internal override void AfterClone(Component original)
 		{
@@ -504,17 +316,8 @@ namespace UnityEngine.EventSystems
 		public static EventFunction<IPointerUpHandler> pointerUpHandler { get { return (h, d) => h.OnPointerUp((PointerEventData)d); } }
 		public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return (h, d) => h.OnPointerClick((PointerEventData)d); } }
 		public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get { return (h, d) => h.OnInitializePotentialDrag((PointerEventData)d); } }
-		public static EventFunction<IBeginDragHandler> beginDragHandler { get { return (h, d) => h.OnBeginDrag((PointerEventData)d); } }
-		public static EventFunction<IDragHandler> dragHandler { get { return (h, d) => h.OnDrag((PointerEventData)d); } }
-		public static EventFunction<IEndDragHandler> endDragHandler { get { return (h, d) => h.OnEndDrag((PointerEventData)d); } }
-		public static EventFunction<IDropHandler> dropHandler { get { return (h, d) => h.OnDrop((PointerEventData)d); } }
-		public static EventFunction<IScrollHandler> scrollHandler { get { return (h, d) => h.OnScroll((PointerEventData)d); } }
-		public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get { return (h, d) => h.OnUpdateSelected(d); } }
 		public static EventFunction<ISelectHandler> selectHandler { get { return (h, d) => h.OnSelect(d); } }
 		public static EventFunction<IDeselectHandler> deselectHandler { get { return (h, d) => h.OnDeselect(d); } }
-		public static EventFunction<IMoveHandler> moveHandler { get { return (h, d) => h.OnMove((AxisEventData)d); } }
-		public static EventFunction<ISubmitHandler> submitHandler { get { return (h, d) => h.OnSubmit(d); } }
-		public static EventFunction<ICancelHandler> cancelHandler { get { return (h, d) => h.OnCancel(d); } }
 
 		static bool ShouldSendToComponent<T>(Component component) where T : IEventSystemHandler
 		{

@@ -31,42 +31,5 @@ namespace UnityEngine.EventSystems
 		{
 			return isActiveAndEnabled;
 		}
-
-		public bool IsDestroyed()
-		{
-			return this == null;
-		}
-
-		protected virtual void OnRectTransformDimensionsChange()
-		{
-		}
-
-		protected virtual void OnBeforeTransformParentChanged()
-		{
-		}
-
-		protected virtual void OnTransformParentChanged()
-		{
-		}
-
-		protected virtual void OnDidApplyAnimationProperties()
-		{
-		}
-
-		protected virtual void OnCanvasGroupChanged()
-		{
-		}
-
-		protected virtual void OnCanvasHierarchyChanged()
-		{
-		}
-
-		protected virtual void OnValidate()
-		{
-		}
-
-		protected virtual void Reset()
-		{
-		}
 	}
 }

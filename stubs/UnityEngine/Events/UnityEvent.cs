@@ -7,26 +7,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
-
-	public enum PersistentListenerMode
-	{
-		EventDefined = 0,
-		Void = 1,
-		Object = 2,
-		Int = 3,
-		Float = 4,
-		String = 5,
-		Bool = 6
-	}
-
-	public enum UnityEventCallState
-	{
-		Off = 0,
-		EditorAndRuntime = 1,
-		RuntimeOnly = 2
-	}
 
 	[Serializable]
 	public abstract partial class UnityEventBase
@@ -55,25 +35,6 @@ namespace UnityEngine.Events
 		{
 			m_Listeners.Clear();
 		}
-
-		public int GetPersistentEventCount()
-		{
-			return 0;
-		}
-
-		public string GetPersistentMethodName(int index)
-		{
-			return "";
-		}
-
-		public Object GetPersistentTarget(int index)
-		{
-			return null;
-		}
-
-		public void SetPersistentListenerState(int index, UnityEventCallState state)
-		{
-		}
 	}
 
 	[Serializable]
@@ -99,45 +60,6 @@ namespace UnityEngine.Events
 		{
 			foreach (Delegate d in Snapshot())
 				((UnityAction<T0>)d)(arg0);
-		}
-	}
-
-	[Serializable]
-	public abstract partial class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { AddDelegate(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
-
-		public void Invoke(T0 arg0, T1 arg1)
-		{
-			foreach (Delegate d in Snapshot())
-				((UnityAction<T0, T1>)d)(arg0, arg1);
-		}
-	}
-
-	[Serializable]
-	public abstract partial class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2> call) { AddDelegate(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveDelegate(call); }
-
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-		{
-			foreach (Delegate d in Snapshot())
-				((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
-		}
-	}
-
-	[Serializable]
-	public abstract partial class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddDelegate(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveDelegate(call); }
-
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-		{
-			foreach (Delegate d in Snapshot())
-				((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3);
 		}
 	}
 }

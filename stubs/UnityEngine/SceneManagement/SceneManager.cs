@@ -17,11 +17,7 @@ namespace UnityEngine.SceneManagement
 		internal GameObject m_Root;
 
 		public string name { get { return m_Name; } }
-		public string path { get { return "Assets/" + m_Name + ".unity"; } }
-		public int buildIndex { get { return m_BuildIndex; } }
 		public bool isLoaded { get { return m_Name != null; } }
-		public bool IsValid() { return m_Name != null; }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
 
 		public GameObject[] GetRootGameObjects()
 		{
@@ -45,48 +41,10 @@ namespace UnityEngine.SceneManagement
 
 		public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
-		public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
-
-		public static int sceneCount { get { return 1; } }
-		public static int sceneCountInBuildSettings { get { return 1; } }
-
-		public static Scene GetActiveScene()
-		{
-			return s_Active;
-		}
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			Scene old = s_Active;
-			s_Active = scene;
-			if (activeSceneChanged != null)
-				activeSceneChanged(old, scene);
-			return true;
-		}
 
 		public static Scene GetSceneByName(string name)
 		{
 			return s_Active.m_Name == name ? s_Active : new Scene();
-		}
-
-		public static Scene GetSceneAt(int index)
-		{
-			return s_Active;
-		}
-
-		public static void LoadScene(string sceneName)
-		{
-			LoadScene(sceneName, LoadSceneMode.Single);
-		}
-
-		public static void LoadScene(int sceneBuildIndex)
-		{
-			LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-		}
-
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			Load("Scene" + sceneBuildIndex, sceneBuildIndex, mode);
 		}
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
@@ -94,31 +52,9 @@ namespace UnityEngine.SceneManagement
 			Load(sceneName, 0, mode);
 		}
 
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			return Load(sceneName, 0, LoadSceneMode.Single);
-		}
-
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			return Load(sceneName, 0, mode);
-		}
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-		{
-			return Load("Scene" + sceneBuildIndex, sceneBuildIndex, LoadSceneMode.Single);
-		}
-
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-		{
-			return Load("Scene" + sceneBuildIndex, sceneBuildIndex, mode);
-		}
-
-		public static AsyncOperation UnloadSceneAsync(string sceneName)
-		{
-			AsyncOperation op = new AsyncOperation();
-			op.m_OnComplete = () => Unload(sceneName);
-			return op;
 		}
 
 		[Obsolete("Use SceneManager.UnloadSceneAsync.")]

@@ -12,16 +12,6 @@ namespace UnityEngine
 		WorldSpace = 2
 	}
 
-	public enum AdditionalCanvasShaderChannels
-	{
-		None = 0,
-		TexCoord1 = 1,
-		TexCoord2 = 2,
-		TexCoord3 = 4,
-		Normal = 8,
-		Tangent = 16
-	}
-
 	[RequireComponent(typeof(RectTransform))]
 	public sealed partial class Canvas : Behaviour
 	{
@@ -49,16 +39,7 @@ namespace UnityEngine
 		}
 
 		public Camera worldCamera { get; set; }
-		public float planeDistance { get; set; } = 100f;
 		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool overrideSorting { get; set; }
-		public bool pixelPerfect { get; set; }
-		public float referencePixelsPerUnit { get; set; } = 100f;
-		public int renderOrder { get { return 0; } }
-		public int targetDisplay { get; set; }
-		public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
 
 		public bool isRootCanvas
 		{
@@ -128,12 +109,6 @@ namespace UnityEngine
 	{
 		float m_Alpha = 1f;
 
-		public float alpha
-		{
-			get { return m_Alpha; }
-			set { m_Alpha = Mathf.Clamp01(value); }
-		}
-
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
 		public bool ignoreParentGroups { get; set; }
@@ -155,56 +130,10 @@ namespace UnityEngine
 		float m_Alpha = 1f;
 
 		public bool cull { get; set; }
-		public bool hasMoved { get { return false; } }
-		public int materialCount { get; set; }
-		public int absoluteDepth { get { return -1; } }
-
-		public void SetColor(Color color)
-		{
-			m_Color = color;
-		}
-
-		public Color GetColor()
-		{
-			return m_Color;
-		}
 
 		public void SetAlpha(float alpha)
 		{
 			m_Alpha = alpha;
-		}
-
-		public float GetAlpha()
-		{
-			return m_Alpha;
-		}
-
-		public void Clear()
-		{
-		}
-
-		public void SetMaterial(Material material, Texture texture)
-		{
-		}
-
-		public void SetMaterial(Material material, int index)
-		{
-		}
-
-		public void SetTexture(Texture texture)
-		{
-		}
-
-		public void SetMesh(Mesh mesh)
-		{
-		}
-
-		public void EnableRectClipping(Rect rect)
-		{
-		}
-
-		public void DisableRectClipping()
-		{
 		}
 	}
 }
@@ -246,17 +175,6 @@ namespace UnityEngine.UI
 		protected CanvasScaler()
 		{
 		}
-
-		public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; Handle(); } }
-		public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); Handle(); } }
-		public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; Handle(); } }
-		public ScreenMatchMode screenMatchMode { get { return m_ScreenMatchMode; } set { m_ScreenMatchMode = value; Handle(); } }
-		public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; Handle(); } }
-		public float referencePixelsPerUnit { get; set; } = 100f;
-		public Unit physicalUnit { get; set; } = Unit.Points;
-		public float fallbackScreenDPI { get; set; } = 96f;
-		public float defaultSpriteDPI { get; set; } = 96f;
-		public float dynamicPixelsPerUnit { get; set; } = 1f;
 
 		protected override void OnEnable()
 		{
@@ -316,9 +234,6 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public bool ignoreReversedGraphics { get; set; } = true;
-		public BlockingObjects blockingObjects { get; set; }
-
 		public override Camera eventCamera
 		{
 			get
@@ -330,63 +245,6 @@ namespace UnityEngine.UI
 
 		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
 		{
-		}
-	}
-
-	public partial class Mask : UIBehaviour
-	{
-		[SerializeField] bool m_ShowMaskGraphic = true;
-
-		protected Mask()
-		{
-		}
-
-		public bool showMaskGraphic
-		{
-			get { return m_ShowMaskGraphic; }
-			set { m_ShowMaskGraphic = value; }
-		}
-
-		public RectTransform rectTransform
-		{
-			get { return (RectTransform)transform; }
-		}
-
-		public virtual bool MaskEnabled()
-		{
-			return IsActive() && GetComponent<Graphic>() != null;
-		}
-
-		public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
-		{
-			return true;
-		}
-
-		public virtual Material GetModifiedMaterial(Material baseMaterial)
-		{
-			return baseMaterial;
-		}
-	}
-
-	public partial class RectMask2D : UIBehaviour
-	{
-		protected RectMask2D()
-		{
-		}
-
-		public Rect canvasRect
-		{
-			get { return ((RectTransform)transform).rect; }
-		}
-
-		public RectTransform rectTransform
-		{
-			get { return (RectTransform)transform; }
-		}
-
-		public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
-		{
-			return true;
 		}
 	}
 }

@@ -38,20 +38,9 @@ namespace UnityEngine.UI
 			set { m_Material = value; }
 		}
 
-		public virtual Material materialForRendering
-		{
-			get { return material; }
-		}
-
 		public virtual Texture mainTexture
 		{
 			get { return null; }
-		}
-
-		public bool raycastTarget
-		{
-			get { return m_RaycastTarget; }
-			set { m_RaycastTarget = value; }
 		}
 
 		public RectTransform rectTransform
@@ -86,16 +75,6 @@ namespace UnityEngine.UI
 			canvasRenderer.SetAlpha(alpha);
 		}
 
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-		{
-			canvasRenderer.SetColor(targetColor);
-		}
-
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB)
-		{
-			canvasRenderer.SetColor(targetColor);
-		}
-
 		public virtual void SetAllDirty()
 		{
 		}
@@ -116,29 +95,13 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public virtual void Rebuild(CanvasUpdate update)
-		{
-		}
-
 		public virtual bool Raycast(Vector2 sp, Camera eventCamera)
 		{
 			return isActiveAndEnabled;
 		}
 
-		protected virtual void OnPopulateMesh(VertexHelper vh)
-		{
-		}
-
 		[Obsolete("Use OnPopulateMesh instead.", true)]
 		protected virtual void OnFillVBO(System.Collections.Generic.List<UIVertex> vbo)
-		{
-		}
-
-		protected virtual void UpdateGeometry()
-		{
-		}
-
-		protected virtual void UpdateMaterial()
 		{
 		}
 	}
@@ -146,54 +109,10 @@ namespace UnityEngine.UI
 	public abstract partial class MaskableGraphic : Graphic
 	{
 		[SerializeField] bool m_Maskable = true;
-
-		public bool maskable
-		{
-			get { return m_Maskable; }
-			set { m_Maskable = value; }
-		}
-
-		public virtual Material GetModifiedMaterial(Material baseMaterial)
-		{
-			return baseMaterial;
-		}
-	}
-
-	public enum CanvasUpdate
-	{
-		Prelayout = 0,
-		Layout = 1,
-		PostLayout = 2,
-		PreRender = 3,
-		LatePreRender = 4,
-		MaxUpdateValue = 5
 	}
 
 	public partial class VertexHelper : IDisposable
 	{
-		public int currentVertCount { get; private set; }
-		public int currentIndexCount { get; private set; }
-
-		public void Clear()
-		{
-			currentVertCount = 0;
-			currentIndexCount = 0;
-		}
-
-		public void AddVert(UIVertex v)
-		{
-			currentVertCount++;
-		}
-
-		public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
-		{
-			currentVertCount++;
-		}
-
-		public void AddTriangle(int idx0, int idx1, int idx2)
-		{
-			currentIndexCount += 3;
-		}
 
 		public void Dispose()
 		{

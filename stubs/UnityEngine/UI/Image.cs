@@ -66,42 +66,10 @@ namespace UnityEngine.UI
 			set { m_PreserveAspect = value; }
 		}
 
-		public bool fillCenter
-		{
-			get { return m_FillCenter; }
-			set { m_FillCenter = value; }
-		}
-
-		public FillMethod fillMethod
-		{
-			get { return m_FillMethod; }
-			set { m_FillMethod = value; }
-		}
-
 		public float fillAmount
 		{
 			get { return m_FillAmount; }
 			set { m_FillAmount = Mathf.Clamp01(value); }
-		}
-
-		public bool fillClockwise
-		{
-			get { return m_FillClockwise; }
-			set { m_FillClockwise = value; }
-		}
-
-		public int fillOrigin
-		{
-			get { return m_FillOrigin; }
-			set { m_FillOrigin = value; }
-		}
-
-		public float alphaHitTestMinimumThreshold { get; set; }
-		public float eventAlphaThreshold { get { return alphaHitTestMinimumThreshold; } set { alphaHitTestMinimumThreshold = value; } }
-
-		public bool hasBorder
-		{
-			get { return overrideSprite != null && overrideSprite.border.sqrMagnitude > 0f; }
 		}
 
 		public float pixelsPerUnit
@@ -140,18 +108,6 @@ namespace UnityEngine.UI
 
 		protected RawImage()
 		{
-		}
-
-		public Texture texture
-		{
-			get { return m_Texture; }
-			set { m_Texture = value; }
-		}
-
-		public Rect uvRect
-		{
-			get { return m_UVRect; }
-			set { m_UVRect = value; }
 		}
 
 		public override Texture mainTexture
@@ -197,91 +153,6 @@ namespace UnityEngine.UI
 			set { m_Text = value ?? ""; }
 		}
 
-		public Font font
-		{
-			get { return m_Font; }
-			set { m_Font = value; }
-		}
-
-		public int fontSize
-		{
-			get { return m_FontSize; }
-			set { m_FontSize = value; }
-		}
-
-		public FontStyle fontStyle
-		{
-			get { return m_FontStyle; }
-			set { m_FontStyle = value; }
-		}
-
-		public TextAnchor alignment
-		{
-			get { return m_Alignment; }
-			set { m_Alignment = value; }
-		}
-
-		public bool supportRichText
-		{
-			get { return m_RichText; }
-			set { m_RichText = value; }
-		}
-
-		public bool resizeTextForBestFit
-		{
-			get { return m_BestFit; }
-			set { m_BestFit = value; }
-		}
-
-		public int resizeTextMinSize
-		{
-			get { return m_MinSize; }
-			set { m_MinSize = value; }
-		}
-
-		public int resizeTextMaxSize
-		{
-			get { return m_MaxSize; }
-			set { m_MaxSize = value; }
-		}
-
-		public float lineSpacing
-		{
-			get { return m_LineSpacing; }
-			set { m_LineSpacing = value; }
-		}
-
-		public HorizontalWrapMode horizontalOverflow
-		{
-			get { return m_HorizontalOverflow; }
-			set { m_HorizontalOverflow = value; }
-		}
-
-		public VerticalWrapMode verticalOverflow
-		{
-			get { return m_VerticalOverflow; }
-			set { m_VerticalOverflow = value; }
-		}
-
-		public bool alignByGeometry { get; set; }
-
-		public float pixelsPerUnit
-		{
-			get { return 1f; }
-		}
-
-		// No font rendering: sizes are estimated from the font size (a glyph about 0.55 em wide, a line 1.15 em high).
-		public virtual float preferredWidth
-		{
-			get
-			{
-				float widest = 0f;
-				foreach (string line in StripTags(m_Text).Split('\n'))
-					widest = Mathf.Max(widest, line.Length * m_FontSize * 0.55f);
-				return widest;
-			}
-		}
-
 		public virtual float preferredHeight
 		{
 			get
@@ -299,11 +170,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public virtual float flexibleWidth { get { return -1f; } }
-		public virtual float flexibleHeight { get { return -1f; } }
-		public virtual float minWidth { get { return 0f; } }
-		public virtual float minHeight { get { return 0f; } }
-
 		static string StripTags(string s)
 		{
 			if (s == null)
@@ -311,23 +177,9 @@ namespace UnityEngine.UI
 			return System.Text.RegularExpressions.Regex.Replace(s, "<[^>]*>", "");
 		}
 
-		public TextGenerator cachedTextGenerator
-		{
-			get { return new TextGenerator(); }
-		}
-
-		public TextGenerator cachedTextGeneratorForLayout
-		{
-			get { return new TextGenerator(); }
-		}
-
 		public override Texture mainTexture
 		{
 			get { return null; }
-		}
-
-		public void FontTextureChanged()
-		{
 		}
 	}
 }
@@ -347,13 +199,6 @@ namespace UnityEngine
 		LowerRight = 8
 	}
 
-	public sealed partial class TextGenerator
-	{
-		public int lineCount { get { return 1; } }
-		public int characterCount { get { return 0; } }
-		public int vertexCount { get { return 0; } }
-	}
-
 	[Serializable]
 	public partial struct UIVertex
 	{
@@ -363,62 +208,5 @@ namespace UnityEngine
 		public Vector2 uv0;
 		public Vector2 uv1;
 		public Vector4 tangent;
-
-		public static UIVertex simpleVert
-		{
-			get { return new UIVertex { color = new Color32(255, 255, 255, 255), normal = Vector3.back, tangent = new Vector4(1f, 0f, 0f, -1f) }; }
-		}
-	}
-
-	[Serializable]
-	public partial struct LayerMask
-	{
-		int m_Mask;
-
-		public int value
-		{
-			get { return m_Mask; }
-			set { m_Mask = value; }
-		}
-
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-		public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
-
-		static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
-		public static string LayerToName(int layer)
-		{
-			if (layer == 2)
-				return "Ignore Raycast";
-			if (layer == 5)
-				return "UI";
-			if (layer == 0)
-				return "Default";
-			if (layer == 1)
-				return "TransparentFX";
-			if (layer == 4)
-				return "Water";
-			return "";
-		}
-
-		public static int NameToLayer(string layerName)
-		{
-			for (int i = 0; i < 32; i++)
-				if (LayerToName(i) == layerName && layerName.Length > 0)
-					return i;
-			return -1;
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int l = NameToLayer(n);
-				if (l >= 0)
-					mask |= 1 << l;
-			}
-			return mask;
-		}
 	}
 }

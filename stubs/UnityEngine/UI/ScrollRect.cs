@@ -46,24 +46,11 @@ namespace UnityEngine.UI
 		protected ScrollRect()
 		{
 		}
-
-		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
 		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-		public float elasticity { get { return m_Elasticity; } set { m_Elasticity = value; } }
-		public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-		public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
 		public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
-		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-		public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { m_HorizontalScrollbar = value; } }
-		public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public Vector2 velocity { get; set; }
-		public ScrollbarVisibility horizontalScrollbarVisibility { get; set; }
-		public ScrollbarVisibility verticalScrollbarVisibility { get; set; }
-		public float horizontalScrollbarSpacing { get; set; }
-		public float verticalScrollbarSpacing { get; set; }
 
 		protected RectTransform viewRect
 		{
@@ -135,30 +122,6 @@ namespace UnityEngine.UI
 		{
 			get { return GetNormalized(1); }
 			set { SetNormalized(value, 1); }
-		}
-
-		public virtual void StopMovement()
-		{
-			velocity = Vector2.zero;
-		}
-
-		public virtual void OnScroll(PointerEventData data)
-		{
-			if (!IsActive() || m_Content == null)
-				return;
-			Vector2 delta = data.scrollDelta;
-			delta.y *= -1f;
-			if (m_Vertical && !m_Horizontal && Mathf.Abs(delta.x) > Mathf.Abs(delta.y))
-				delta.y = delta.x;
-			if (m_Horizontal && !m_Vertical && Mathf.Abs(delta.y) > Mathf.Abs(delta.x))
-				delta.x = delta.y;
-			Vector2 position = m_Content.anchoredPosition;
-			position += delta * m_ScrollSensitivity;
-			if (!m_Horizontal)
-				position.x = m_Content.anchoredPosition.x;
-			if (!m_Vertical)
-				position.y = m_Content.anchoredPosition.y;
-			SetContentAnchoredPosition(position);
 		}
 
 		public virtual void OnInitializePotentialDrag(PointerEventData eventData)
@@ -240,31 +203,6 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
-		public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
-		public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-		public int numberOfSteps { get { return m_NumberOfSteps; } set { m_NumberOfSteps = value; } }
-		public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-		public float value
-		{
-			get
-			{
-				float v = m_Value;
-				if (m_NumberOfSteps > 1)
-					v = Mathf.Round(v * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1);
-				return v;
-			}
-			set
-			{
-				float v = Mathf.Clamp01(value);
-				if (m_Value == v)
-					return;
-				m_Value = v;
-				m_OnValueChanged.Invoke(this.value);
-			}
-		}
-
 		internal override void AfterClone(Component original)
 		{
 			base.AfterClone(original);
@@ -298,38 +236,6 @@ namespace UnityEngine.UI
 
 		protected Slider()
 		{
-		}
-
-		public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; } }
-		public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
-		public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
-		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-		public virtual float value
-		{
-			get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
-			set { Set(value, true); }
-		}
-
-		public float normalizedValue
-		{
-			get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-			set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-		}
-
-		protected virtual void Set(float input, bool sendCallback)
-		{
-			float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-			if (m_WholeNumbers)
-				v = Mathf.Round(v);
-			if (m_Value == v)
-				return;
-			m_Value = v;
-			if (sendCallback)
-				m_OnValueChanged.Invoke(v);
 		}
 
 		public virtual void OnDrag(PointerEventData eventData)

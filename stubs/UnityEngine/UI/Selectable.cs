@@ -20,10 +20,6 @@ namespace UnityEngine.UI
 		}
 
 		public Mode mode { get; set; }
-		public Selectable selectOnUp { get; set; }
-		public Selectable selectOnDown { get; set; }
-		public Selectable selectOnLeft { get; set; }
-		public Selectable selectOnRight { get; set; }
 
 		public static Navigation defaultNavigation
 		{
@@ -61,18 +57,11 @@ namespace UnityEngine.UI
 	[Serializable]
 	public partial struct SpriteState
 	{
-		public Sprite highlightedSprite { get; set; }
-		public Sprite pressedSprite { get; set; }
-		public Sprite disabledSprite { get; set; }
 	}
 
 	[Serializable]
 	public partial class AnimationTriggers
 	{
-		public string normalTrigger { get; set; } = "Normal";
-		public string highlightedTrigger { get; set; } = "Highlighted";
-		public string pressedTrigger { get; set; } = "Pressed";
-		public string disabledTrigger { get; set; } = "Disabled";
 	}
 
 	public partial class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
@@ -111,11 +100,6 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public static List<Selectable> allSelectables
-		{
-			get { return s_List; }
-		}
-
 		public bool interactable
 		{
 			get { return m_Interactable; }
@@ -128,45 +112,16 @@ namespace UnityEngine.UI
 			set { m_TargetGraphic = value; }
 		}
 
-		public Image image
-		{
-			get { return m_TargetGraphic as Image; }
-			set { m_TargetGraphic = value; }
-		}
-
-		public Transition transition
-		{
-			get { return m_Transition; }
-			set { m_Transition = value; }
-		}
-
 		public ColorBlock colors
 		{
 			get { return m_Colors; }
 			set { m_Colors = value; }
 		}
 
-		public SpriteState spriteState
-		{
-			get { return m_SpriteState; }
-			set { m_SpriteState = value; }
-		}
-
 		public Navigation navigation
 		{
 			get { return m_Navigation; }
 			set { m_Navigation = value; }
-		}
-
-		public AnimationTriggers animationTriggers
-		{
-			get { return m_AnimationTriggers; }
-			set { m_AnimationTriggers = value; }
-		}
-
-		public Animator animator
-		{
-			get { return GetComponent<Animator>(); }
 		}
 
 		protected SelectionState currentSelectionState
@@ -181,16 +136,6 @@ namespace UnityEngine.UI
 					return SelectionState.Highlighted;
 				return SelectionState.Normal;
 			}
-		}
-
-		protected bool IsHighlighted(BaseEventData eventData)
-		{
-			return IsActive() && IsInteractable() && (m_IsPointerInside || m_HasSelection) && !m_IsPointerDown;
-		}
-
-		protected bool IsPressed()
-		{
-			return IsActive() && m_IsPointerDown && m_IsPointerInside;
 		}
 
 		// Interactable when its own flag is set and no CanvasGroup above it blocks interaction.
@@ -234,13 +179,6 @@ namespace UnityEngine.UI
 			base.OnDisable();
 		}
 
-		protected virtual void InstantClearState()
-		{
-			m_IsPointerDown = false;
-			m_IsPointerInside = false;
-			m_HasSelection = false;
-		}
-
 		protected virtual void DoStateTransition(SelectionState state, bool instant)
 		{
 		}
@@ -250,20 +188,6 @@ namespace UnityEngine.UI
 			if (EventSystem.current == null || EventSystem.current.alreadySelecting)
 				return;
 			EventSystem.current.SetSelectedGameObject(gameObject);
-		}
-
-		public Selectable FindSelectable(Vector3 dir)
-		{
-			return null;
-		}
-
-		public virtual Selectable FindSelectableOnLeft() { return m_Navigation.selectOnLeft; }
-		public virtual Selectable FindSelectableOnRight() { return m_Navigation.selectOnRight; }
-		public virtual Selectable FindSelectableOnUp() { return m_Navigation.selectOnUp; }
-		public virtual Selectable FindSelectableOnDown() { return m_Navigation.selectOnDown; }
-
-		public virtual void OnMove(AxisEventData eventData)
-		{
 		}
 
 		public virtual void OnPointerDown(PointerEventData eventData)
@@ -349,11 +273,6 @@ namespace UnityEngine.UI
 				return;
 			Press();
 		}
-
-		public virtual void OnSubmit(BaseEventData eventData)
-		{
-			Press();
-		}
 	}
 
 	public partial class Toggle : Selectable, IPointerClickHandler, ISubmitHandler, ICanvasElement
@@ -377,16 +296,6 @@ namespace UnityEngine.UI
 
 		protected Toggle()
 		{
-		}
-
-		public ToggleGroup group
-		{
-			get { return m_Group; }
-			set
-			{
-				m_Group = value;
-				SetToggleGroup(m_Group, true);
-			}
 		}
 
 		void SetToggleGroup(ToggleGroup newGroup, bool setMemberValue)
@@ -459,23 +368,6 @@ namespace UnityEngine.UI
 			InternalToggle();
 		}
 
-		public virtual void OnSubmit(BaseEventData eventData)
-		{
-			InternalToggle();
-		}
-
-		public virtual void Rebuild(CanvasUpdate executing)
-		{
-		}
-
-		public virtual void LayoutComplete()
-		{
-		}
-
-		public virtual void GraphicUpdateComplete()
-		{
-		}
-
 		internal override void AfterClone(Component original)
 		{
 			base.AfterClone(original);
@@ -536,15 +428,6 @@ namespace UnityEngine.UI
 			return m_Toggles.FindAll(x => x.isOn);
 		}
 
-		public void SetAllTogglesOff()
-		{
-			bool old = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			foreach (Toggle t in m_Toggles.ToArray())
-				t.isOn = false;
-			m_AllowSwitchOff = old;
-		}
-
 		internal override void AfterClone(Component original)
 		{
 			m_Toggles = new List<Toggle>();
@@ -553,10 +436,5 @@ namespace UnityEngine.UI
 
 	public interface ICanvasElement
 	{
-		void Rebuild(CanvasUpdate executing);
-		Transform transform { get; }
-		void LayoutComplete();
-		void GraphicUpdateComplete();
-		bool IsDestroyed();
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using Dralavia.Network.Http;
 
 // =============================================================================
 namespace Dralavia.Http {

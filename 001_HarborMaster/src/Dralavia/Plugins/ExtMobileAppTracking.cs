@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using HarborMaster.Generals;
-using Dralavia.Loader;
 
 
 namespace Dralavia.Plugins

@@ -29,7 +29,7 @@ namespace HarborMaster.KPI
             reason = _reason;
         }
 
-        public CResourceKPI(EKPIReason _reason, int _uid, int _entityId) : base(EKPIType.RESOURCE)
+        public CResourceKPI(EKPIReason _reason, int _uid, int _entityId = -1) : base(EKPIType.RESOURCE)
         {
             reason = _reason;
             uid = _uid;

@@ -2,13 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using HorseFarm.Horses;
-using HorseFarm.Items;
 
 using Dralavia;
 using Dralavia.Utils;
 
-using CRTypes = HorseFarm.CRTypes;
 
 namespace HorseFarm.Exhibitions
 {
@@ -133,7 +130,7 @@ namespace HorseFarm.Exhibitions
 			int count = 0;
 			foreach( CExhibition exhib in m_uidAllocatorExhibitions.RegisteredObjects )
 			{
-				if( exhib.State == CExhibition.EState.ACTIVE && exhib.IsTimeLimited == _bTimeLimited )
+				if( exhib.State == CExhibition.EState.OPEN && exhib.IsTimeLimited == _bTimeLimited )
 				{
 					count++;
 				}

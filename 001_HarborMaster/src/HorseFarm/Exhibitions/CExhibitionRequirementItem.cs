@@ -1,5 +1,4 @@
 using SimpleJSON;
-using HorseFarm.Items;
 using Dralavia.Utils;
 
 namespace HorseFarm.Exhibitions

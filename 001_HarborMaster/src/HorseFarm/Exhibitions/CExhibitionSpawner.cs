@@ -1,7 +1,5 @@
 using Dralavia.Utils;
 using UnityEngine;
-using HorseFarm.Horses;
-using HorseFarm.Items;
 using System;
 
 using Random = UnityEngine.Random;

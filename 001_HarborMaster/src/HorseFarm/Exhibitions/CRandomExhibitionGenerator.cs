@@ -2,9 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Dralavia.Utils;
-using Dralavia.EnumExtensions;
+using EnumExtensions;
 using Dralavia.Xml;
-using HorseFarm.QuestSystem.Conditions;
 
 namespace HorseFarm.Exhibitions
 {

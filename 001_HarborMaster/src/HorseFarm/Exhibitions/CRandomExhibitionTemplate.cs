@@ -2,7 +2,7 @@ using System.Linq;
 using System.Collections.Generic;
 
 using HarborMaster;
-using Dralavia.EnumExtensions;
+using EnumExtensions;
 using Dralavia.Xml;
 using Dralavia.Utils;
 

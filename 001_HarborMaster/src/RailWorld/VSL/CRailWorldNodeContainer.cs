@@ -1,6 +1,5 @@
 using System;
 using Dralavia.VSL;
-using Dralavia.Extensions;
 using RailWorld.VSL.Serialization;
 
 namespace RailWorld.VSL

@@ -119,7 +119,7 @@ namespace Dralavia.Xml
         /// <summary>
         /// Adds the attribute; an attribute of the same name is replaced.
         /// </summary>
-        public void AddAttribute(XmlAttribute _Attribute)
+        public void AddAttribute(XmlNode _Attribute)
         {
             _Attribute.m_ParentNode = this;
             for (int i = 0; i < m_Attributes.Count; i++)

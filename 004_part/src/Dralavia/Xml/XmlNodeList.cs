@@ -22,6 +22,14 @@ namespace Dralavia.Xml
             get { return m_Nodes[_Index]; }
         }
 
+        /// <summary>
+        /// The live list behind it, for callers that cast a node list to List&lt;XmlNode&gt;.
+        /// </summary>
+        public static explicit operator List<XmlNode>(XmlNodeList _List)
+        {
+            return _List.m_Nodes;
+        }
+
         internal void Add(XmlNode _Node)
         {
             m_Nodes.Add(_Node);

@@ -3,7 +3,6 @@ namespace tk2dRuntime.TileMap
 {
 	public class LayerInfo
 	{
-		public string name = string.Empty;
 		public bool useColor = true;
 		/// <summary>
 		/// Outside edit mode the layer's chunks get no mesh.

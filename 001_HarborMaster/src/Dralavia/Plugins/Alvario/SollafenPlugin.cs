@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using Dralavia;
-using Dralavia.Loader;
-using Dralavia.Cluster.Generated;
 
 using HarborMaster.Generals;
 

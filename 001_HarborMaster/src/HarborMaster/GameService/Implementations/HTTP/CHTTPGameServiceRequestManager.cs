@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using HarborMaster.GameService;
 using SimpleJSON;
-using HarborMaster.PublicData;
 
 namespace HarborMaster.GameService.Implementations.HTTP
 {
