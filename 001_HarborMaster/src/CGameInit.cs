@@ -85,7 +85,7 @@ public class CGameInit : MonoBehaviour, ILogicManagerListener
 	{
 		// Loadup begins only once the loading screen logic has started, and listening ends at the
 		// same time.
-		if (_Logic is CLoadingScreen && _Action == CLogicManager.EAction.START) {
+		if (_Logic is CLoadingScreen && _Action == CLogicManager.EAction.STOP) {
 			// we can stop listening
 			CLogicManager.Instance.RemoveListener(this);
 			

@@ -92,7 +92,7 @@ public class CLogicsBulkLoader : ILogicManagerListener
 
     public void OnLogicAction( CLogic _Logic, CLogicManager.EAction _Action )
     {
-        if( _Action == CLogicManager.EAction.START )
+        if( _Action == CLogicManager.EAction.STARTED )
         {
             // Only the logic this loader is waiting on moves the chain forward; any other STARTED
             // event is ignored.

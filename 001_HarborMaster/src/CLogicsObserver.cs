@@ -30,7 +30,7 @@ public class CLogicsObserver : ILogicManagerListener
 
     public void OnLogicAction( CLogic _Logic, CLogicManager.EAction _Action )
     {
-        if( _Action == CLogicManager.EAction.START )
+        if( _Action == CLogicManager.EAction.STARTED )
         {
             CheckAllLogics();
         }

@@ -80,7 +80,7 @@ public abstract class CQuickLinkArrowTargetBase : ILogicManagerListener
   {
     // On open, hide when a popup is now above. On close, show again only when none remain, so
     // stacked popups keep the arrow hidden.
-    if (_Action == CLogicManager.EAction.ADD)
+    if (_Action == CLogicManager.EAction.OPEN)
     {
       if (!this.IsAnyPopupLogicAbove())
         return;
@@ -88,7 +88,7 @@ public abstract class CQuickLinkArrowTargetBase : ILogicManagerListener
     }
     else
     {
-      if (_Action != CLogicManager.EAction.END || this.IsAnyPopupLogicAbove())
+      if (_Action != CLogicManager.EAction.CLOSE || this.IsAnyPopupLogicAbove())
         return;
       this.m_bPopupOverlaysArrow = false;
     }

@@ -128,7 +128,7 @@ public abstract class CTutorialArrowTargetBase : ILogicManagerListener, IUGuiBut
                 m_bPopupOverlaysArrow = true;
             }
         }
-        else if (_Action == CLogicManager.EAction.END)
+        else if (_Action == CLogicManager.EAction.REMOVE)
         {
             if (!IsAnyPopupLogicAbove())
             {

@@ -268,7 +268,7 @@ namespace HarborMaster
 
         public void OnLogicAction(CLogic _Logic, CLogicManager.EAction _Action)
         {
-            if (_Logic is CWaitingInfoPopup && (_Action == CLogicManager.EAction.START))
+            if (_Logic is CWaitingInfoPopup && (_Action == CLogicManager.EAction.DEACTIVATED))
             {
                 CLogicManager.Instance.RemoveListener(this);
                 state = EGameServiceState.PREPARING_LOGGING_OUT;

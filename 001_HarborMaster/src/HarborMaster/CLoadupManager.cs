@@ -664,7 +664,7 @@ namespace HarborMaster
             CDralaviaDebug.Log( "OnLogicAction: " + _Logic.GetType().Name + " : " + _Action );
 
             // Only the END of the child logic recorded in RemoveAllLogics continues the chain.
-            if (_Logic == m_curLoadingScreenChildLogic && _Action == CLogicManager.EAction.END)
+            if (_Logic == m_curLoadingScreenChildLogic && _Action == CLogicManager.EAction.STOP)
             {
                 // Stopping current child of CRLoadingScreen has been completed.
                 m_curLoadingScreenChildLogic = null;

@@ -134,7 +134,7 @@ namespace RailWorld
 
 		public void OnLogicAction(CLogic _Logic, CLogicManager.EAction _Action)
 		{
-			if (_Action == CLogicManager.EAction.END)
+			if (_Action == CLogicManager.EAction.eReleasing)
 			{
 				if (!IsAnyPopupLogicOpen())
 				{

@@ -111,7 +111,7 @@ namespace RailWorld
 
 		public void OnLogicAction(CLogic _Logic, CLogicManager.EAction _Action)
 		{
-			if (_Action == CLogicManager.EAction.END)
+			if (_Action == CLogicManager.EAction.eReleasing)
 			{
 				// Uses the target found by the last update; this assumes it was not null when the
 				// listener was added.
