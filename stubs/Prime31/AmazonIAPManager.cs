@@ -25,12 +25,6 @@ public class AmazonIAPManager
 			purchaseFailedEvent(_error);
 	}
 
-	internal static void RaisePurchaseSuccessful(AmazonReceipt _receipt)
-	{
-		if (purchaseSuccessfulEvent != null)
-			purchaseSuccessfulEvent(_receipt);
-	}
-
 	internal static void RaisePurchaseUpdatesRequestSuccessful(List<string> _revokedSkus, List<AmazonReceipt> _receipts)
 	{
 		if (purchaseUpdatesRequestSuccessfulEvent != null)

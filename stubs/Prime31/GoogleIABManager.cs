@@ -19,12 +19,6 @@ public class GoogleIABManager
 			billingSupportedEvent();
 	}
 
-	internal static void RaiseBillingNotSupported(string _error)
-	{
-		if (billingNotSupportedEvent != null)
-			billingNotSupportedEvent(_error);
-	}
-
 	internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> _purchases, List<GoogleSkuInfo> _skus)
 	{
 		if (queryInventorySucceededEvent != null)

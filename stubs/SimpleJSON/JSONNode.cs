@@ -91,12 +91,6 @@ namespace SimpleJSON
 			set { SetData(new JSONData(value)); }
 		}
 
-		public long AsLong
-		{
-			get { return JSONData.ToLong(Value); }
-			set { SetData(new JSONData(value)); }
-		}
-
 		public float AsFloat
 		{
 			get { return (float)JSONData.ToDouble(Value); }

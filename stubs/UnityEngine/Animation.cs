@@ -29,7 +29,6 @@ namespace UnityEngine
 
 	public sealed partial class AnimationClip : Object
 	{
-		List<AnimationEvent> m_Events = new List<AnimationEvent>();
 
 		public AnimationClip()
 		{
@@ -264,8 +263,6 @@ namespace UnityEngine
 		internal int m_Path;
 		internal float m_NormalizedTime;
 		internal float m_Length;
-		internal int m_Tag;
-		internal bool m_Loop;
 
 		public bool IsName(string name)
 		{
@@ -313,10 +310,6 @@ namespace UnityEngine
 		}
 
 		public void StopPlayback()
-		{
-		}
-
-		public void Update(float deltaTime)
 		{
 		}
 

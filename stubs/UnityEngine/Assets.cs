@@ -240,26 +240,6 @@ namespace UnityEngine
 		public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST_Offset", Vector2.zero); }
 	}
 
-	public sealed partial class Font : Object
-	{
-		public Font()
-		{
-		}
-
-		public Font(string name)
-		{
-			this.name = name;
-		}
-	}
-
-	public enum FontStyle
-	{
-		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldAndItalic = 3
-	}
-
 	public sealed partial class AudioClip : Object
 	{
 		// A blank clip (art is not part of the stand-in) lasts one second.

@@ -68,6 +68,5 @@ namespace UnityEngine
 
 	public sealed partial class AudioListener : Behaviour
 	{
-		static float s_Volume = 1f;
 	}
 }

@@ -59,51 +59,6 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed partial class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float m_Until;
-
-		public WaitForSecondsRealtime(float time)
-		{
-			m_Until = Time.realtimeSinceStartup + time;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return Time.realtimeSinceStartup < m_Until; }
-		}
-	}
-
-	public sealed partial class WaitUntil : CustomYieldInstruction
-	{
-		Func<bool> m_Predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			m_Predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return !m_Predicate(); }
-		}
-	}
-
-	public sealed partial class WaitWhile : CustomYieldInstruction
-	{
-		Func<bool> m_Predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			m_Predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return m_Predicate(); }
-		}
-	}
-
 	// An operation that completes at the start of the next frame (loading in the stand-in is immediate underneath).
 	public partial class AsyncOperation : YieldInstruction
 	{

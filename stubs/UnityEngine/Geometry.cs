@@ -123,9 +123,6 @@ namespace UnityEngine
 	// No physics in the stand-in: nothing is ever hit.
 	public partial class Physics
 	{
-		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
-		public const int IgnoreRaycastLayer = 4;
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{

@@ -38,10 +38,6 @@ namespace UnityEngine
 
 	public sealed partial class GL
 	{
-		public const int TRIANGLES = 4;
-		public const int TRIANGLE_STRIP = 5;
-		public const int QUADS = 7;
-		public const int LINES = 1;
 
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
 	}

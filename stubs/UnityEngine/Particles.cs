@@ -41,7 +41,6 @@ namespace UnityEngine
 
 	public partial class ParticleEmitter : Component
 	{
-		bool m_Enabled = true;
 		public float minEmission { get; set; } = 50f;
 		public float maxEmission { get; set; } = 50f;
 	}

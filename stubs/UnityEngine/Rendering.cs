@@ -251,7 +251,6 @@ namespace UnityEngine
 
 	public partial class Collider : Component
 	{
-		bool m_Enabled = true;
 
 		// No physics: nothing is hit.
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
 	public partial class Time
 	{
-		static readonly Stopwatch s_Clock = Stopwatch.StartNew();
 		static float s_Time;
 		static float s_UnscaledTime;
 		static float s_DeltaTime;
@@ -19,7 +18,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return s_DeltaTime; } }
 		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
 		public static int frameCount { get { return s_FrameCount; } }
-		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
 
 		internal static void Advance(float dt)
 		{

@@ -71,14 +71,6 @@ namespace UnityEngine.EventSystems
 	public partial struct RaycastResult
 	{
 		public GameObject gameObject { get; set; }
-		public BaseRaycaster module;
-		public float distance;
-		public float index;
-		public int depth;
-		public int sortingLayer;
-		public int sortingOrder;
-		public Vector3 worldPosition;
-		public Vector3 worldNormal;
 		public Vector2 screenPosition;
 	}
 
@@ -142,25 +134,6 @@ namespace UnityEngine.EventSystems
 		public override string ToString()
 		{
 			return "<b>Position</b>: " + position + "\n<b>button</b>: " + button + "\n<b>pointerPress</b>: " + pointerPress;
-		}
-	}
-
-	public abstract partial class BaseRaycaster : UIBehaviour
-	{
-		public abstract Camera eventCamera { get; }
-
-		public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
-	}
-
-	public partial class PhysicsRaycaster : BaseRaycaster
-	{
-		public override Camera eventCamera
-		{
-			get { return GetComponent<Camera>(); }
-		}
-
-		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
-		{
 		}
 	}
 

@@ -107,7 +107,6 @@ namespace UnityEngine
 
 	public sealed partial class CanvasGroup : Behaviour, ICanvasRaycastFilter
 	{
-		float m_Alpha = 1f;
 
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
@@ -126,7 +125,6 @@ namespace UnityEngine
 
 	public sealed partial class CanvasRenderer : Component
 	{
-		Color m_Color = Color.white;
 		float m_Alpha = 1f;
 
 		public bool cull { get; set; }
@@ -140,111 +138,4 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-	[RequireComponent(typeof(Canvas))]
-	public partial class CanvasScaler : UIBehaviour
-	{
-		public enum ScaleMode
-		{
-			ConstantPixelSize = 0,
-			ScaleWithScreenSize = 1,
-			ConstantPhysicalSize = 2
-		}
-
-		public enum ScreenMatchMode
-		{
-			MatchWidthOrHeight = 0,
-			Expand = 1,
-			Shrink = 2
-		}
-
-		public enum Unit
-		{
-			Centimeters = 0,
-			Millimeters = 1,
-			Inches = 2,
-			Points = 3,
-			Picas = 4
-		}
-
-		[SerializeField] ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
-		[SerializeField] float m_ScaleFactor = 1f;
-		[SerializeField] Vector2 m_ReferenceResolution = new Vector2(800f, 600f);
-		[SerializeField] ScreenMatchMode m_ScreenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
-		[SerializeField] float m_MatchWidthOrHeight;
-
-		protected CanvasScaler()
-		{
-		}
-
-		protected override void OnEnable()
-		{
-			base.OnEnable();
-			Handle();
-		}
-
-		protected virtual void Update()
-		{
-			Handle();
-		}
-
-		// Sets the canvas scale factor as Unity's scaler computes it.
-		protected virtual void Handle()
-		{
-			Canvas canvas = GetComponent<Canvas>();
-			if (canvas == null || !canvas.isRootCanvas || canvas.renderMode == RenderMode.WorldSpace)
-				return;
-			float scale = m_ScaleFactor;
-			if (m_UiScaleMode == ScaleMode.ScaleWithScreenSize)
-			{
-				Vector2 screen = new Vector2(Screen.width, Screen.height);
-				switch (m_ScreenMatchMode)
-				{
-					case ScreenMatchMode.MatchWidthOrHeight:
-						float logW = Mathf.Log(screen.x / m_ReferenceResolution.x, 2f);
-						float logH = Mathf.Log(screen.y / m_ReferenceResolution.y, 2f);
-						scale = Mathf.Pow(2f, Mathf.Lerp(logW, logH, m_MatchWidthOrHeight));
-						break;
-					case ScreenMatchMode.Expand:
-						scale = Mathf.Min(screen.x / m_ReferenceResolution.x, screen.y / m_ReferenceResolution.y);
-						break;
-					case ScreenMatchMode.Shrink:
-						scale = Mathf.Max(screen.x / m_ReferenceResolution.x, screen.y / m_ReferenceResolution.y);
-						break;
-				}
-			}
-			else if (m_UiScaleMode == ScaleMode.ConstantPhysicalSize)
-				scale = Screen.dpi / 72f;
-			if (canvas.scaleFactor != scale)
-				canvas.scaleFactor = scale;
-		}
-	}
-
-	[RequireComponent(typeof(Canvas))]
-	public partial class GraphicRaycaster : BaseRaycaster
-	{
-		public enum BlockingObjects
-		{
-			None = 0,
-			TwoD = 1,
-			ThreeD = 2,
-			All = 3
-		}
-
-		protected GraphicRaycaster()
-		{
-		}
-
-		public override Camera eventCamera
-		{
-			get
-			{
-				Canvas c = GetComponent<Canvas>();
-				return c == null || c.renderMode == RenderMode.ScreenSpaceOverlay ? null : c.worldCamera;
-			}
-		}
-
-		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
-		{
-		}
-	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] protected Color m_Color = Color.white;
 		[SerializeField] protected Material m_Material;
-		[SerializeField] bool m_RaycastTarget = true;
 
 		public static Material defaultGraphicMaterial
 		{
@@ -36,11 +35,6 @@ namespace UnityEngine.UI
 		{
 			get { return m_Material != null ? m_Material : defaultGraphicMaterial; }
 			set { m_Material = value; }
-		}
-
-		public virtual Texture mainTexture
-		{
-			get { return null; }
 		}
 
 		public RectTransform rectTransform
@@ -108,14 +102,5 @@ namespace UnityEngine.UI
 
 	public abstract partial class MaskableGraphic : Graphic
 	{
-		[SerializeField] bool m_Maskable = true;
-	}
-
-	public partial class VertexHelper : IDisposable
-	{
-
-		public void Dispose()
-		{
-		}
 	}
 }

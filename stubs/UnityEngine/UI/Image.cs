@@ -32,11 +32,7 @@ namespace UnityEngine.UI
 		[SerializeField] Sprite m_OverrideSprite;
 		[SerializeField] Type m_Type = Type.Simple;
 		[SerializeField] bool m_PreserveAspect;
-		[SerializeField] bool m_FillCenter = true;
-		[SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
 		[SerializeField] float m_FillAmount = 1f;
-		[SerializeField] bool m_FillClockwise = true;
-		[SerializeField] int m_FillOrigin;
 
 		protected Image()
 		{
@@ -77,11 +73,6 @@ namespace UnityEngine.UI
 			get { return overrideSprite != null ? overrideSprite.pixelsPerUnit / 100f : 1f; }
 		}
 
-		public override Texture mainTexture
-		{
-			get { return overrideSprite != null ? overrideSprite.texture : null; }
-		}
-
 		public float preferredWidth
 		{
 			get { return overrideSprite != null ? overrideSprite.rect.width / pixelsPerUnit : 0f; }
@@ -101,47 +92,18 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public partial class RawImage : MaskableGraphic
-	{
-		[SerializeField] Texture m_Texture;
-		[SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
-
-		protected RawImage()
-		{
-		}
-
-		public override Texture mainTexture
-		{
-			get { return m_Texture; }
-		}
-	}
-
 	public enum HorizontalWrapMode
 	{
 		Wrap = 0,
 		Overflow = 1
 	}
 
-	public enum VerticalWrapMode
-	{
-		Truncate = 0,
-		Overflow = 1
-	}
-
 	public partial class Text : MaskableGraphic
 	{
 		[SerializeField] protected string m_Text = "";
-		[SerializeField] Font m_Font;
 		[SerializeField] int m_FontSize = 14;
-		[SerializeField] FontStyle m_FontStyle = FontStyle.Normal;
-		[SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
-		[SerializeField] bool m_RichText = true;
-		[SerializeField] bool m_BestFit;
-		[SerializeField] int m_MinSize = 10;
-		[SerializeField] int m_MaxSize = 40;
 		[SerializeField] float m_LineSpacing = 1f;
 		[SerializeField] HorizontalWrapMode m_HorizontalOverflow = HorizontalWrapMode.Wrap;
-		[SerializeField] VerticalWrapMode m_VerticalOverflow = VerticalWrapMode.Truncate;
 
 		protected Text()
 		{
@@ -176,11 +138,6 @@ namespace UnityEngine.UI
 				return "";
 			return System.Text.RegularExpressions.Regex.Replace(s, "<[^>]*>", "");
 		}
-
-		public override Texture mainTexture
-		{
-			get { return null; }
-		}
 	}
 }
 
@@ -202,11 +159,5 @@ namespace UnityEngine
 	[Serializable]
 	public partial struct UIVertex
 	{
-		public Vector3 position;
-		public Vector3 normal;
-		public Color32 color;
-		public Vector2 uv0;
-		public Vector2 uv1;
-		public Vector4 tangent;
 	}
 }

@@ -29,14 +29,8 @@ namespace UnityEngine.UI
 		[SerializeField] RectTransform m_Content;
 		[SerializeField] bool m_Horizontal = true;
 		[SerializeField] bool m_Vertical = true;
-		[SerializeField] MovementType m_MovementType = MovementType.Elastic;
-		[SerializeField] float m_Elasticity = 0.1f;
-		[SerializeField] bool m_Inertia = true;
-		[SerializeField] float m_DecelerationRate = 0.135f;
 		[SerializeField] float m_ScrollSensitivity = 1f;
 		[SerializeField] RectTransform m_Viewport;
-		[SerializeField] Scrollbar m_HorizontalScrollbar;
-		[SerializeField] Scrollbar m_VerticalScrollbar;
 		[SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
 		Vector2 m_PointerStartLocalCursor;
@@ -174,82 +168,6 @@ namespace UnityEngine.UI
 		internal override void AfterClone(Component original)
 		{
 			m_OnValueChanged = new ScrollRectEvent();
-		}
-	}
-
-	public partial class Scrollbar : Selectable
-	{
-		public enum Direction
-		{
-			LeftToRight = 0,
-			RightToLeft = 1,
-			BottomToTop = 2,
-			TopToBottom = 3
-		}
-
-		[Serializable]
-		public partial class ScrollEvent : UnityEvent<float>
-		{
-		}
-
-		[SerializeField] RectTransform m_HandleRect;
-		[SerializeField] Direction m_Direction = Direction.LeftToRight;
-		[SerializeField] float m_Value;
-		[SerializeField] float m_Size = 0.2f;
-		[SerializeField] int m_NumberOfSteps;
-		[SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-		protected Scrollbar()
-		{
-		}
-
-		internal override void AfterClone(Component original)
-		{
-			base.AfterClone(original);
-			m_OnValueChanged = new ScrollEvent();
-		}
-	}
-
-	public partial class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
-	{
-		public enum Direction
-		{
-			LeftToRight = 0,
-			RightToLeft = 1,
-			BottomToTop = 2,
-			TopToBottom = 3
-		}
-
-		[Serializable]
-		public partial class SliderEvent : UnityEvent<float>
-		{
-		}
-
-		[SerializeField] RectTransform m_FillRect;
-		[SerializeField] RectTransform m_HandleRect;
-		[SerializeField] Direction m_Direction = Direction.LeftToRight;
-		[SerializeField] float m_MinValue;
-		[SerializeField] float m_MaxValue = 1f;
-		[SerializeField] bool m_WholeNumbers;
-		[SerializeField] protected float m_Value;
-		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-
-		protected Slider()
-		{
-		}
-
-		public virtual void OnDrag(PointerEventData eventData)
-		{
-		}
-
-		public virtual void OnInitializePotentialDrag(PointerEventData eventData)
-		{
-		}
-
-		internal override void AfterClone(Component original)
-		{
-			base.AfterClone(original);
-			m_OnValueChanged = new SliderEvent();
 		}
 	}
 }

@@ -55,11 +55,6 @@ namespace UnityEngine.UI
 	}
 
 	[Serializable]
-	public partial struct SpriteState
-	{
-	}
-
-	[Serializable]
 	public partial class AnimationTriggers
 	{
 	}
@@ -86,9 +81,7 @@ namespace UnityEngine.UI
 
 		[SerializeField] bool m_Interactable = true;
 		[SerializeField] Graphic m_TargetGraphic;
-		[SerializeField] Transition m_Transition = Transition.ColorTint;
 		[SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
-		[SerializeField] SpriteState m_SpriteState;
 		[SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
 		[SerializeField] AnimationTriggers m_AnimationTriggers = new AnimationTriggers();
 
@@ -287,8 +280,6 @@ namespace UnityEngine.UI
 		public partial class ToggleEvent : UnityEvent<bool>
 		{
 		}
-
-		public ToggleTransition toggleTransition = ToggleTransition.Fade;
 		public Graphic graphic;
 		[SerializeField] ToggleGroup m_Group;
 		public ToggleEvent onValueChanged = new ToggleEvent();

@@ -3,7 +3,7 @@ namespace Dralavia.Plugins
 	/// <summary>
 	/// Wrapper with no behaviour. Every call is ignored.
 	/// </summary>
-	public class CDummyMobileAppTrackingPluginWrapper : IMobileAppTrackingPluginWrapper
+	public class CDummyMobileAppTrackingPluginWrapper : UnityEngine.MonoBehaviour, IMobileAppTrackingPluginWrapper
 	{
 		public void Init(string _advertiserId, string _conversionKey)
 		{

@@ -1,7 +1,7 @@
 // Dralavia.Xml storage format (what Load reads):
 //   Paths: "Assets/..." paths map into Application.dataPath (the game's Assets folder); as in
-//   Unity, a path through a "Resources" folder (e.g. "Assets/Resources/Data/Foo.xml" or
-//   "Assets/Data/Resources/Data/Foo.xml") maps into the one resources folder
+//   Unity, a path through a "Resources" folder (e.g. "Assets/Resources/Data/Foo.xml",
+//   "Assets/Data/Resources/Data/Foo.xml" or the asset path "/Data/Resources/Data/Foo.xml") maps into the one resources folder
 //   Application.dataPath + "/Resources/" (here: .../Resources/Data/Foo.xml). Other paths are used
 //   as they are.
 //   binary = false: the plain XML text file Foo.xml (UTF-8).
@@ -246,16 +246,11 @@ namespace Dralavia.Xml
         }
 
         /// <summary>
-        /// Maps an "Assets/..." path into Application.dataPath (see the top of this file).
+        /// Maps a path through a Resources folder, or an "Assets/..." path, into Application.dataPath (see the top of this file).
         /// </summary>
         private static string MapPath(string _Path)
         {
             string _UnixPath = _Path.Replace('\\', '/');
-            if (!_UnixPath.StartsWith("Assets/"))
-            {
-                return _Path;
-            }
-
             string[] _Parts = _UnixPath.Split('/');
             for (int i = _Parts.Length - 2; i > 0; i--)
             {
@@ -263,6 +258,10 @@ namespace Dralavia.Xml
                 {
                     return Path.Combine(Application.dataPath, "Resources", string.Join("/", _Parts, i + 1, _Parts.Length - i - 1));
                 }
+            }
+            if (!_UnixPath.StartsWith("Assets/"))
+            {
+                return _Path;
             }
             return Path.Combine(Application.dataPath, _UnixPath.Substring("Assets/".Length));
         }
