@@ -153,7 +153,7 @@ public class CAssignHorseObject
 		if (this.param.m_DestinationBuilding is CEntityLodge && this.param.m_SourceCharacter is CEntityHuman)
 		{
 			CEntityHuman horseRider = this.param.m_SourceCharacter as CEntityHuman;
-			CIngameError cHorseMatchResult = horseRider.CheckPreferedHorseMatch(this.horse, false);
+			CHorseMatchResult cHorseMatchResult = horseRider.CheckPreferedHorseMatch(this.horse, false);
 			if (!cHorseMatchResult.IsSuccessed)
 			{
 				this.defaultObj.SetActive(false);

@@ -31,7 +31,7 @@ public class CBuildingHUDMove : CBuildingHUDBase
         m_menuBar = FindTransform("MenuBar");
         m_posSyncer = m_menuBar.GetComponent<CIsoPositionSyncer>();
 
-        m_btnPlace = FindElement("ButtonOK") as Button;
+        m_btnPlace = FindElement<Button>("ButtonOK");
 
         SetPlaceButtonEnabled(false);
     }

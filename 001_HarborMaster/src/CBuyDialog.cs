@@ -9,6 +9,7 @@ class CBuyDialog : CDialog
 
     // other member
     private CCMonoBehaviour.CGuiResourceList  m_costResList;
+    private new CDialogResult Result { get { return (CDialogResult)base.Result; } set { base.Result = value; } }
 
     //------------------------------------------------------------------
     #region constructor
@@ -93,12 +94,12 @@ class CBuyDialog : CDialog
                     {
                         helperResult.callback = m_Params.DelegateDialogResult.SystemDelegate;
                     }
-                    storeParams.DelegateDialogResultInternal.Invoke((CDialogResult)Result, helperResult);
+                    storeParams.DelegateDialogResultInternal.Invoke(Result, helperResult);
                 }
                 else if (m_Params.DelegateDialogResult != null &&
                          m_Params.DelegateDialogResult.Valid)
                 {
-                    m_Params.DelegateDialogResult.Invoke((CDialogResult)Result);
+                    m_Params.DelegateDialogResult.Invoke(Result);
                 }
             }
         }
@@ -130,12 +131,12 @@ class CBuyDialog : CDialog
                 {
                     helperResult.callback = m_Params.DelegateDialogResult.SystemDelegate;
                 }
-                storeParams.DelegateDialogResultInternal.Invoke((CDialogResult)Result, helperResult);
+                storeParams.DelegateDialogResultInternal.Invoke(Result, helperResult);
             }
             else if(m_Params.DelegateDialogResult != null && 
                     m_Params.DelegateDialogResult.Valid)
             {
-                m_Params.DelegateDialogResult.Invoke((CDialogResult)Result);
+                m_Params.DelegateDialogResult.Invoke(Result);
             }
         }
     }
@@ -149,6 +150,7 @@ class CBuyDialogAlternative : CDialog
     // other member
     private CCMonoBehaviour.CGuiResourceList  m_costResListVC;
     private CCMonoBehaviour.CGuiResourceList  m_costResListARC;
+    private new CDialogResult Result { get { return (CDialogResult)base.Result; } set { base.Result = value; } }
     private UnityEngine.UI.Button m_BtnVC;
     private UnityEngine.UI.Button m_BtnARC;
     
@@ -315,12 +317,12 @@ class CBuyDialogAlternative : CDialog
                     {
                         helperResult.callback = m_Params.DelegateDialogResult.SystemDelegate;
                     }
-                    storeParams.DelegateDialogResultInternal.Invoke((CDialogResult)Result, helperResult);
+                    storeParams.DelegateDialogResultInternal.Invoke(Result, helperResult);
                 }
                 else if (m_Params.DelegateDialogResult != null &&
                          m_Params.DelegateDialogResult.Valid)
                 {
-                    m_Params.DelegateDialogResult.Invoke((CDialogResult)Result);
+                    m_Params.DelegateDialogResult.Invoke(Result);
                 }
             }
         }
@@ -348,12 +350,12 @@ class CBuyDialogAlternative : CDialog
                 {
                     helperResult.callback = m_Params.DelegateDialogResult.SystemDelegate;
                 }
-                storeParams.DelegateDialogResultInternal.Invoke((CDialogResult)Result, helperResult);
+                storeParams.DelegateDialogResultInternal.Invoke(Result, helperResult);
             }
             else if(m_Params.DelegateDialogResult != null && 
                     m_Params.DelegateDialogResult.Valid)
             {
-                m_Params.DelegateDialogResult.Invoke((CDialogResult)Result);
+                m_Params.DelegateDialogResult.Invoke(Result);
             }
         }
         else if(_EventIdentifier == "BtnRC")
@@ -386,12 +388,12 @@ class CBuyDialogAlternative : CDialog
                     {
                         helperResult.callback = m_Params.DelegateDialogResult.SystemDelegate;
                     }
-                    storeParams.DelegateDialogResultInternal.Invoke((CDialogResult)Result, helperResult);
+                    storeParams.DelegateDialogResultInternal.Invoke(Result, helperResult);
                 }
                 else if(m_Params.DelegateDialogResult != null && 
                         m_Params.DelegateDialogResult.Valid)
                 {
-                    m_Params.DelegateDialogResult.Invoke((CDialogResult)Result);
+                    m_Params.DelegateDialogResult.Invoke(Result);
                 }
             }
         }

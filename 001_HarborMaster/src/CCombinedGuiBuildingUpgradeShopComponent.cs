@@ -548,7 +548,7 @@ public class CCombinedGuiBuildingUpgradeShopComponent : CGuiLogicComponent
 				CCombinedBuildingListEntryParam buildingParams = new CCombinedBuildingListEntryParam();
 				buildingParams.InitPartEntry(bpDesc, ParentLogic.Params.Stationary.VisualStationary);
 
-				CGuiLogicComponent logicComponent = ParentLogic.ListComponent.AddListElement<CCombinedBuildingListEntry>(buildingParams);
+				CLogicComponent logicComponent = ParentLogic.ListComponent.AddListElement<CCombinedBuildingListEntry>(buildingParams);
 				CCombinedBuildingListEntry buildingEntry = logicComponent as CCombinedBuildingListEntry;
 
 				if (ArrayListContaines(ref this.m_CurPartList, entityDescription.m_Id))

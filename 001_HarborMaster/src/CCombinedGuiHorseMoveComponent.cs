@@ -82,12 +82,12 @@ public class CCombinedGuiHorseMoveComponent : CGuiLogicComponent
 	protected override void OnInitGuiElements()
 	{
 		base.OnInitGuiElements();
-		CGuiLogicBase.AddToQuicklinkCloseable(ParentLogic);
+		AddToQuicklinkCloseable(ParentLogic);
 	}
 
 	protected override void OnDeinitGuiElements()
 	{
-		CGuiLogicBase.RemoveFromQuicklinkCloseable(ParentLogic);
+		RemoveFromQuicklinkCloseable(ParentLogic);
 		base.OnDeinitGuiElements();
 	}
 
@@ -451,7 +451,7 @@ public class CCombinedGuiHorseMoveComponent : CGuiLogicComponent
 				CUGuiImageSwitcher skillSwitcher = goSkill.GetComponentInChildren<CUGuiImageSwitcher>();
 				goSkill.SetActive(false);            
 				// The masks split one bit field: MASK_PROPERTY keeps the property bits,
-				// MASK_ATTRIB the attribute bits. Bits already shown are removed so each one
+				// MASK_ATTRIBUTE the attribute bits. Bits already shown are removed so each one
 				// appears in only one condition row.
 				int iFilterProperty = filterParams.uiProperty & (int)(CRTypes.EHorseProperty.MASK_PROPERTY); //remove attributes from filter
 				int iProp = iFilterProperty & ~iPropsShown; // remove already shown
@@ -474,7 +474,7 @@ public class CCombinedGuiHorseMoveComponent : CGuiLogicComponent
 					}
 				}
 				//display all shown attributes
-				int iFilterAttribute = filterParams.uiProperty & (int)(CRTypes.EHorseProperty.MASK_ATTRIB); //remove properties from filter
+				int iFilterAttribute = filterParams.uiProperty & (int)(CRTypes.EHorseProperty.MASK_ATTRIBUTE); //remove properties from filter
 				int iAttr = iFilterAttribute & ~iAttribsShown; // remove already shown
 				
 				// Only the third row, "Bonus", lists the remaining attributes, with "-" in place
@@ -490,11 +490,11 @@ public class CCombinedGuiHorseMoveComponent : CGuiLogicComponent
 
 						foreach (Enum it in Enum.GetValues(typeof(CRTypes.EHorseProperty)))
 						{
-							if (Convert.ToInt32(it) == (int)(CRTypes.EHorseProperty.MASK_ATTRIB)) /// skip first
+							if (Convert.ToInt32(it) == (int)(CRTypes.EHorseProperty.MASK_ATTRIBUTE)) /// skip first
 							{
 								continue;
 							}
-							else if ((Convert.ToInt32(it) & (int)CRTypes.EHorseProperty.MASK_ATTRIB) > 0 && (iAttr & Convert.ToInt32(it)) != 0 
+							else if ((Convert.ToInt32(it) & (int)CRTypes.EHorseProperty.MASK_ATTRIBUTE) > 0 && (iAttr & Convert.ToInt32(it)) != 0 
 								&& CHorseParamManager.GetAttributeIdx((CRTypes.EHorseProperty)it) == j)
 							{
 								goAttribute.SetActive(true);								
@@ -669,7 +669,7 @@ public class CCombinedGuiHorseMoveComponent : CGuiLogicComponent
 					ParentLogic.AnimHelper.ChangeState(CCombinedAnimHelper.eANIM_STATE.STATE_HALF_OPEN);
 					CDialogHelper.HandleBuyChain(CDialogHelper.eBUYCHAIN_PREASK_METHOD.NO_ASK, 
 						803120, -1, m_TrainingCost, null, 
-						new System.Action<CDialogResult>(OnTrainingBuyResult));
+						new CDialogResultDelegate(OnTrainingBuyResult));
 				}
 				break;
 		}

@@ -87,13 +87,13 @@ public class CCombinedGuiHorseShopComponent : CGuiLogicComponent
         base.OnInitGuiElements();
 
         //add to quicklink closeable stack    
-        CGuiLogicBase.AddToQuicklinkCloseable(ParentLogic);
+        AddToQuicklinkCloseable(ParentLogic);
     }
 
     protected override void OnDeinitGuiElements()
     {
         //remove from quicklink closable stack
-        CGuiLogicBase.RemoveFromQuicklinkCloseable(ParentLogic);
+        RemoveFromQuicklinkCloseable(ParentLogic);
 
         base.OnDeinitGuiElements();
     }

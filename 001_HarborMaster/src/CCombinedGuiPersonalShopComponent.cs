@@ -36,12 +36,12 @@ public class CCombinedGuiPersonalShopComponent : CGuiLogicComponent
 
         m_txtInfo = FindTransform("Info", true).gameObject;
 
-        CGuiLogicBase.AddToQuicklinkCloseable(ParentLogic);
+        AddToQuicklinkCloseable(ParentLogic);
     }
 
     protected override void OnDeinitGuiElements()
     {
-        CGuiLogicBase.RemoveFromQuicklinkCloseable(ParentLogic);
+        RemoveFromQuicklinkCloseable(ParentLogic);
 
         base.OnDeinitGuiElements();
     }
@@ -76,7 +76,7 @@ public class CCombinedGuiPersonalShopComponent : CGuiLogicComponent
 
         ParentLogic.AnimHelper.ChangeState(CCombinedAnimHelper.eANIM_STATE.STATE_OPEN);
 
-		CMainGUI.Instance.PremiumPackagesBar.RemoveAllButtons(EPremiumPackagesBarButtonCategory.INFOPAGE_LINKS, "Werb_03");
+		CMainGUI.Instance.PremiumPackagesBar.RemoveAllButtons(EPremiumPackagesBarButtonCategory.ICONIZED_NEWS, "Werb_03");
     }
 
     protected override void OnDeactivate()

@@ -77,7 +77,7 @@ public class CExhibitionMenu : CGuiLogicBaseScreenSpaceCamera
 		{
 			// Only active exhibitions are listed at open; later additions from the manager are
 			// added without this check.
-			if (exhib.State == CExhibition.EState.OPEN)
+			if (exhib.State == CExhibition.EState.ACTIVE)
 			{
 				m_exhibitionListComponent.AddExhibitionButton(exhib);
 			}

@@ -56,7 +56,7 @@ using UnityEngine.UI;
 				throw new GameConfigException("Cant Create Product Cliam from wrong Entity type!");
 			}
 
-			CTexNameLocaInfo _PI = (_Owner as CEntityBuildingFactory).GetProductInfoByProductType(_ItemData.type);
+			SProductInfo _PI = (_Owner as CEntityBuildingFactory).GetProductInfoByProductType(_ItemData.type);
 			
 			string product_spriteName = _PI.iconName;
 		

@@ -224,7 +224,7 @@ public class CHMPaymentHandler : CPaymentHandler
             e.receipt = lPendingPurchase.shopReceipt;
             CMobileAppTrackingManager.Instance.TrackEvent(EMobileAppTrackingEvent.Payment, e);
 
-            CMainGUI.Instance.PremiumPackagesBar.RemoveAllButtons(EPremiumPackagesBarButtonCategory.INFOPAGE_LINKS, "first_purchase");
+            CMainGUI.Instance.PremiumPackagesBar.RemoveAllButtons(EPremiumPackagesBarButtonCategory.ICONIZED_NEWS, "first_purchase");
             // Consumed on the store side right away; delivery is then owed through the pending
             // purchase sent to the server.
             CPaymentManager.Instance.ConsumeProduct(trans.ProductIdentifier);

@@ -159,8 +159,8 @@ public class CMainGUI : CGuiLogicBase
         m_premiumPackagesBar.Init(this, FindTransform("Panel_Packbar", true), false, true);
         AddGuiComponent(m_premiumPackagesBar);
 
-        #if UNITY_ANDROID || UNITY_IOS
         m_toggleFullscreen = FindElement<Toggle>( "BtnScreen", true );
+        #if UNITY_ANDROID || UNITY_IOS
         m_toggleFullscreen.gameObject.SetActive(false);
         Button btnFeedback = FindElement<Button>("BtnFeedback", true);
         btnFeedback.gameObject.SetActive(false);

@@ -209,7 +209,7 @@ public class CNewsManager : CSerializableManagerBase
 				{
 					CPremiumPackagesBarButtonData data = new CPremiumPackagesBarButtonData();
 					data.Sprite = _newsData.Icon;
-					data.CategoryId = EPremiumPackagesBarButtonCategory.INFOPAGE_LINKS;
+					data.CategoryId = EPremiumPackagesBarButtonCategory.ICONIZED_NEWS;
 					data.UserData = _newsData;
 					data.Tag = _newsData.InternalTag;
 					data.Callback = OnIconizedNewsButtonPressed;

@@ -119,8 +119,8 @@ public class CQuestProductCountNode : CVSLNode
             this.EntityId = parsedId;
         }
 
-        // On a missing or unparsable attribute the current ProductType is kept, not NONE.
-        CRTypes.EResourceType parsedType = CRTypes.EResourceType.NONE;
+        // On a missing or unparsable attribute the current ProductType is kept, not UNKNOWN.
+        CRTypes.EResourceType parsedType = CRTypes.EResourceType.UNKNOWN;
         if(XmlHelper.ParseEnum<CRTypes.EResourceType>(myNode, "productType", out parsedType))
         {
             ProductType = parsedType;

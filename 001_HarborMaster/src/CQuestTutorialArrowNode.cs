@@ -246,7 +246,7 @@ public class CQuestTutorialArrowNode : CQuestTutorialNode, IUGuiButtonFilter, IE
         {
             float fRadius = -1;
 
-            if (ArrowTargetType == ETutorialArrowTargetType.UI_BUTTON)
+            if (ArrowTargetType == ETutorialArrowTargetType.BUTTON)
             {
                 CTutorialArrowTargetButton targetButton = m_ArrowTarget as CTutorialArrowTargetButton;
                 // The button may not exist yet, so the check is retried every second until it
@@ -375,7 +375,7 @@ public class CQuestTutorialArrowNode : CQuestTutorialNode, IUGuiButtonFilter, IE
             m_ArrowTarget.Serialize(entElem);
             myNode.AddChild(entElem);
         }
-        else if (m_ArrowTarget.TargetType == ETutorialArrowTargetType.UI_BUTTON)
+        else if (m_ArrowTarget.TargetType == ETutorialArrowTargetType.BUTTON)
         {
             XmlElement entElem = new XmlElement(myNode);
             entElem.Name = "allowedButton";

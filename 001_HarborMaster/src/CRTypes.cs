@@ -91,7 +91,7 @@ public class CRTypes
         /// </summary>
         EXHIBITION_ITEM = 20,
         BUILDING_PART,
-		EOL
+		EOL, TYP_EOL = EOL, UNKNOWN = NONE
     }
     
     [Flags]
@@ -126,6 +126,7 @@ public class CRTypes
         /// </summary>
         MASK_ATTRIB = 15,
         MASK_PROPERTY = 1008,
+        MASK_ATTRIBUTE = MASK_ATTRIB, Attribute_All = MASK_ATTRIB, Skill_All = MASK_PROPERTY,
         MAIN_ATTRIB_SPEED = 1,
         MAIN_ATTRIB_JUMP = 2,
         MAIN_ATTRIB_ENDURANCE = 4,

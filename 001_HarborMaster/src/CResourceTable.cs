@@ -628,9 +628,9 @@ public class CResourceTable {
 	{
 		//iterate over all possible types
 		CResourceTable retVal = new CResourceTable();
-		// Only types below EOL are combined, and only the first row of each type on each side;
+		// Only types below TYP_EOL are combined, and only the first row of each type on each side;
 		// sub types and any further rows of the same type are dropped.
-		for (int i = 0; i < (int)(CRTypes.EResourceType.EOL); ++i)
+		for (int i = 0; i < (int)(CRTypes.EResourceType.TYP_EOL); ++i)
 		{
 			CTableRow rowL = _L.GetRowByType((CRTypes.EResourceType)i);
 			CTableRow rowR = _R.GetRowByType((CRTypes.EResourceType)i);

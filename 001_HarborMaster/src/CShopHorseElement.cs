@@ -128,13 +128,13 @@ public class CShopHorseElement
     {
         int _spotIdx = 0;
 
-        // Walks the enum in declaration order and takes single skill flags only: the MASK_PROPERTY
+        // Walks the enum in declaration order and takes single skill flags only: the Skill_All
         // mask itself and values outside the mask are skipped.
         foreach (CRTypes.EHorseProperty _property in System.Enum.GetValues(typeof(CRTypes.EHorseProperty)))
         {
-            if (System.Convert.ToInt32(_property) == (int)CRTypes.EHorseProperty.MASK_PROPERTY)
+            if (System.Convert.ToInt32(_property) == (int)CRTypes.EHorseProperty.Skill_All)
                 continue;
-            if ((System.Convert.ToInt32(_property) & (int)CRTypes.EHorseProperty.MASK_PROPERTY) <= 0)
+            if ((System.Convert.ToInt32(_property) & (int)CRTypes.EHorseProperty.Skill_All) <= 0)
                 continue;
             if (!_properies.CheckFlag(_property))
                 continue;
@@ -160,9 +160,9 @@ public class CShopHorseElement
         // exist for each one.
         foreach (CRTypes.EHorseProperty _v in System.Enum.GetValues(typeof(CRTypes.EHorseProperty)))
         {
-            if (System.Convert.ToInt32(_v) == (int)CRTypes.EHorseProperty.MASK_ATTRIB)
+            if (System.Convert.ToInt32(_v) == (int)CRTypes.EHorseProperty.Attribute_All)
                 continue;
-            if ((System.Convert.ToInt32(_v) & (int)CRTypes.EHorseProperty.MASK_ATTRIB) <= 0)
+            if ((System.Convert.ToInt32(_v) & (int)CRTypes.EHorseProperty.Attribute_All) <= 0)
                 continue;
             _attributeSpot++;
 

@@ -9,6 +9,7 @@ public enum EPremiumPackagesBarButtonCategory
     /// Buttons are used for infopages.
     /// </summary>
     INFOPAGE_LINKS,
+    ICONIZED_NEWS = INFOPAGE_LINKS,
     /// <summary>
     /// Buttons will implicitly use the Premium Package/Starter Pack implementation
     /// to handle any button press event.

@@ -11,7 +11,6 @@ public class CTimerManager : CDralaviaManagerBase
 {
 	public class STimer
 	{
-		private string m_Name;
 		private Action<STimer> m_Callback;
 		private bool m_bCountUpdates;
 		private int m_iUpdatesLeft;
@@ -20,7 +19,6 @@ public class CTimerManager : CDralaviaManagerBase
 
 		public STimer(string _Name, Action<STimer> _Callback)
 		{
-			m_Name = _Name;
 			m_Callback = _Callback;
 		}
 

@@ -18,7 +18,6 @@ public class CVisualHorseOutfitAssigner : MonoBehaviour
     private CVisualHorseOutfit m_Outfit = new CVisualHorseOutfit();
 
     private bool m_bFixedScale = false;
-    private CEntityHorse m_ParentHorse = null;
 
     public bool FixedScale
     {
@@ -50,7 +49,6 @@ public class CVisualHorseOutfitAssigner : MonoBehaviour
     /// </summary>
     public void SetupParent(CEntityHorse _horse)
     {
-        m_ParentHorse = _horse;
         if (_horse != null && m_Outfit.m_HorseType == CRTypes.EHorseType.NONE)
         {
             CEntityDescriptionCharacter desc = _horse.DescriptionContainer.CharacterDescription;

@@ -4,6 +4,7 @@
 public enum ETutorialArrowTargetType
 {
 	UI_BUTTON,
+	BUTTON = UI_BUTTON,
 	ENTITY,
 	/// <summary>
 	/// A UI button inside a popup: its arrow stays visible while popups are open.

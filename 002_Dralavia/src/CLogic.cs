@@ -139,11 +139,6 @@ public class CLogic
 
 	#region Object helpers for logics, as a behaviour has them
 
-	protected static Object Instantiate(Object _Original)
-	{
-		return Object.Instantiate(_Original);
-	}
-
 	protected static Object Instantiate(Object _Original, Vector3 _Position, Quaternion _Rotation)
 	{
 		return Object.Instantiate(_Original, _Position, _Rotation);

@@ -143,13 +143,13 @@ public class CUGuiScreen : CGuiCallbackReceiver {
             // unless DisableClick is set.
             if((m_EventFlags & EUGuiEvents.DisableClick) == 0) {
                 button.onClick.AddListener( 
-                    ()=> { OnUGuiEvent(EventTriggerType.PointerClick, _Selectable);}
+                    ()=> { if(CUGuiEventHandlers.IsEventAllowed(EventTriggerType.PointerClick, _Selectable, null)) OnUGuiEvent(EventTriggerType.PointerClick, _Selectable);}
                 );
             }
         } else if(toggle != null) {
             if((m_EventFlags & EUGuiEvents.DisableClick) == 0) {
                 toggle.onValueChanged.AddListener(
-                    (bool b) => {OnUGuiEvent(EventTriggerType.PointerClick, _Selectable);}
+                    (bool b) => {if(CUGuiEventHandlers.IsEventAllowed(EventTriggerType.PointerClick, _Selectable, null)) OnUGuiEvent(EventTriggerType.PointerClick, _Selectable);}
                 );
             }
         }
@@ -175,7 +175,7 @@ public class CUGuiScreen : CGuiCallbackReceiver {
                     // The lambda captures the entry created in this iteration, so each callback
                     // reports its own event ID and not the last loop value.
                     entry.callback.AddListener( 
-                        (BaseEventData eventData) => {OnUGuiEvent(entry.eventID, _Selectable);}
+                        (BaseEventData eventData) => {if(CUGuiEventHandlers.IsEventAllowed(entry.eventID, eventTrigger, eventData)) OnUGuiEvent(entry.eventID, _Selectable);}
                     ); // workaround stupid closure restrictions
                     if(eventTrigger.triggers == null) {
                         eventTrigger.triggers = new List<EventTrigger.Entry>();

@@ -62,16 +62,6 @@ public static class CUnityUtils
 		return script;
 	}
 
-	public static T FindScript<T>(this Component _Root, string _Name) where T : Component
-	{
-		return FindScript<T>(_Root != null ? _Root.gameObject : null, _Name);
-	}
-
-	public static T FindScript<T>(this Component _Root, string _Name, bool _bCheck) where T : Component
-	{
-		return FindScript<T>(_Root != null ? _Root.gameObject : null, _Name, _bCheck);
-	}
-
 	/// <summary>
 	/// All components T in the hierarchy, or only those on objects named _Name when it is given.
 	/// </summary>

@@ -45,15 +45,7 @@ public class CUtils
 
     public static float Clamp(float _Value, float _Min, float _Max)
     {
-        if (_Value < _Min)
-        {
-            return _Min;
-        }
-        if (_Value > _Max)
-        {
-            return _Max;
-        }
-        return _Value;
+        return Mathf.Clamp(_Value, _Min, _Max);
     }
 
     public static float GetEaseFactor(EaseType _Type, float _Value, float _Target, float _Range)
@@ -67,7 +59,7 @@ public class CUtils
     /// </summary>
     public static float GetEaseFactor(EaseType _Type, float _Value, float _Target, float _Range, float _MinFactor)
     {
-        float _Progress = _Range > 0.0f ? Clamp(Math.Abs(_Target - _Value) / _Range, 0.0f, 1.0f) : 1.0f;
+        float _Progress = _Range > 0.0f ? Mathf.Clamp01(Math.Abs(_Target - _Value) / _Range) : 1.0f;
         float _Factor = _Progress;
         switch (_Type)
         {
@@ -79,11 +71,11 @@ public class CUtils
     }
 
     /// <summary>
-    /// Writes 4 bytes, little endian.
+    /// Writes 4 bytes, little endian, as BinaryWriter does.
     /// </summary>
     public static void WriteToStream(Stream _Stream, int _Value)
     {
-        WriteBytes(_Stream, BitConverter.GetBytes(_Value));
+        new BinaryWriter(_Stream).Write(_Value);
     }
 
     /// <summary>
@@ -91,7 +83,7 @@ public class CUtils
     /// </summary>
     public static void WriteToStream(Stream _Stream, float _Value)
     {
-        WriteBytes(_Stream, BitConverter.GetBytes(_Value));
+        new BinaryWriter(_Stream).Write(_Value);
     }
 
     /// <summary>
@@ -99,55 +91,26 @@ public class CUtils
     /// </summary>
     public static void WriteToStream(Stream _Stream, bool _Value)
     {
-        _Stream.WriteByte(_Value ? (byte)1 : (byte)0);
+        new BinaryWriter(_Stream).Write(_Value);
     }
 
+    /// <summary>
+    /// The Read methods read what WriteToStream wrote; they throw EndOfStreamException when the
+    /// stream ends before.
+    /// </summary>
     public static int ReadFromStreamInt(Stream _Stream)
     {
-        return BitConverter.ToInt32(ReadBytes(_Stream, 4), 0);
+        return new BinaryReader(_Stream).ReadInt32();
     }
 
     public static float ReadFromStreamFloat(Stream _Stream)
     {
-        return BitConverter.ToSingle(ReadBytes(_Stream, 4), 0);
+        return new BinaryReader(_Stream).ReadSingle();
     }
 
     public static bool ReadFromStreamBool(Stream _Stream)
     {
-        return ReadBytes(_Stream, 1)[0] != 0;
-    }
-
-    private static void WriteBytes(Stream _Stream, byte[] _Bytes)
-    {
-        if (!BitConverter.IsLittleEndian)
-        {
-            Array.Reverse(_Bytes);
-        }
-        _Stream.Write(_Bytes, 0, _Bytes.Length);
-    }
-
-    /// <summary>
-    /// Reads exactly _Count bytes (as little endian values); throws EndOfStreamException when the
-    /// stream ends before.
-    /// </summary>
-    private static byte[] ReadBytes(Stream _Stream, int _Count)
-    {
-        byte[] _Bytes = new byte[_Count];
-        int _Read = 0;
-        while (_Read < _Count)
-        {
-            int _Now = _Stream.Read(_Bytes, _Read, _Count - _Read);
-            if (_Now <= 0)
-            {
-                throw new EndOfStreamException("CUtils: stream ended after " + _Read + " of " + _Count + " bytes");
-            }
-            _Read += _Now;
-        }
-        if (!BitConverter.IsLittleEndian)
-        {
-            Array.Reverse(_Bytes);
-        }
-        return _Bytes;
+        return new BinaryReader(_Stream).ReadBoolean();
     }
 
     /// <summary>

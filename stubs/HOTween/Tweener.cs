@@ -200,9 +200,8 @@ namespace Holoville.HOTween
 
 		private static bool CanTween(Type _type)
 		{
-			return _type == typeof(float) || _type == typeof(double) || _type == typeof(int) || _type == typeof(long)
-				|| _type == typeof(Vector2) || _type == typeof(Vector3)
-				|| _type == typeof(Quaternion) || _type == typeof(Color);
+			return _type == typeof(float) || _type == typeof(int)
+				|| _type == typeof(Vector2) || _type == typeof(Vector3) || _type == typeof(Quaternion);
 		}
 
 		private static object ConvertTo(object _value, Type _type)
@@ -217,25 +216,19 @@ namespace Holoville.HOTween
 		private static object Add(object _a, object _b)
 		{
 			if (_a is float) return (float)_a + (float)_b;
-			if (_a is double) return (double)_a + (double)_b;
 			if (_a is int) return (int)_a + (int)_b;
-			if (_a is long) return (long)_a + (long)_b;
 			if (_a is Vector2) return (Vector2)_a + (Vector2)_b;
 			if (_a is Vector3) return (Vector3)_a + (Vector3)_b;
-			if (_a is Quaternion) return (Quaternion)_a * (Quaternion)_b;
-			return (Color)_a + (Color)_b;
+			return (Quaternion)_a * (Quaternion)_b;
 		}
 
 		private static object Lerp(object _a, object _b, float _t)
 		{
 			if (_a is float) return (float)_a + ((float)_b - (float)_a) * _t;
-			if (_a is double) return (double)_a + ((double)_b - (double)_a) * _t;
 			if (_a is int) return (int)Math.Round((int)_a + ((int)_b - (int)_a) * (double)_t);
-			if (_a is long) return (long)Math.Round((long)_a + ((long)_b - (long)_a) * (double)_t);
 			if (_a is Vector2) return Vector2.LerpUnclamped((Vector2)_a, (Vector2)_b, _t);
 			if (_a is Vector3) return Vector3.LerpUnclamped((Vector3)_a, (Vector3)_b, _t);
-			if (_a is Quaternion) return Quaternion.SlerpUnclamped((Quaternion)_a, (Quaternion)_b, _t);
-			return Color.LerpUnclamped((Color)_a, (Color)_b, _t);
+			return Quaternion.SlerpUnclamped((Quaternion)_a, (Quaternion)_b, _t);
 		}
 	}
 }

@@ -41,23 +41,6 @@ namespace SimpleJSON
 			m_Items.Add(_item ?? JSONData.CreateNull());
 		}
 
-		public override JSONNode Remove(int _index)
-		{
-			if (_index < 0 || _index >= m_Items.Count)
-			{
-				return null;
-			}
-			JSONNode node = m_Items[_index];
-			m_Items.RemoveAt(_index);
-			return node;
-		}
-
-		public override JSONNode Remove(JSONNode _node)
-		{
-			int index = m_Items.FindIndex(item => ReferenceEquals(item, _node));
-			return index < 0 ? null : Remove(index);
-		}
-
 		internal override void Write(StringBuilder _sb)
 		{
 			_sb.Append('[');

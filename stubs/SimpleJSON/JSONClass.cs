@@ -63,38 +63,6 @@ namespace SimpleJSON
 			this[_key] = _item;
 		}
 
-		public override JSONNode Remove(string _key)
-		{
-			JSONNode node;
-			if (!m_Members.TryGetValue(_key, out node))
-			{
-				return null;
-			}
-			m_Members.Remove(_key);
-			return node;
-		}
-
-		public override JSONNode Remove(int _index)
-		{
-			if (_index < 0 || _index >= m_Members.Count)
-			{
-				return null;
-			}
-			return Remove(m_Members.ElementAt(_index).Key);
-		}
-
-		public override JSONNode Remove(JSONNode _node)
-		{
-			foreach (KeyValuePair<string, JSONNode> kvp in m_Members)
-			{
-				if (ReferenceEquals(kvp.Value, _node))
-				{
-					return Remove(kvp.Key);
-				}
-			}
-			return null;
-		}
-
 		internal override void Write(StringBuilder _sb)
 		{
 			_sb.Append('{');

@@ -30,17 +30,7 @@ namespace SimpleJSON
 			m_Kind = EKind.Number;
 		}
 
-		public JSONData(long _value)
-		{
-			m_Text = _value.ToString(CultureInfo.InvariantCulture);
-			m_Kind = EKind.Number;
-		}
-
 		public JSONData(float _value) : this((double)_value, _value.ToString(CultureInfo.InvariantCulture))
-		{
-		}
-
-		public JSONData(double _value) : this(_value, _value.ToString(CultureInfo.InvariantCulture))
 		{
 		}
 

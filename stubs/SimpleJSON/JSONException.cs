@@ -5,15 +5,7 @@ namespace SimpleJSON
 {
 	public class JSONException : Exception
 	{
-		public JSONException()
-		{
-		}
-
 		public JSONException(string _message) : base(_message)
-		{
-		}
-
-		public JSONException(string _message, Exception _inner) : base(_message, _inner)
 		{
 		}
 	}

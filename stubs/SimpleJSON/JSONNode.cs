@@ -57,21 +57,6 @@ namespace SimpleJSON
 			Add(null, _item);
 		}
 
-		public virtual JSONNode Remove(string _key)
-		{
-			return null;
-		}
-
-		public virtual JSONNode Remove(int _index)
-		{
-			return null;
-		}
-
-		public virtual JSONNode Remove(JSONNode _node)
-		{
-			return null;
-		}
-
 		/// <summary>The text of a plain value; empty for objects, arrays and missing members.</summary>
 		public virtual string Value
 		{
@@ -97,12 +82,6 @@ namespace SimpleJSON
 			set { SetData(new JSONData(value)); }
 		}
 
-		public double AsDouble
-		{
-			get { return JSONData.ToDouble(Value); }
-			set { SetData(new JSONData(value)); }
-		}
-
 		public bool AsBool
 		{
 			get { return JSONData.ToBool(Value); }
@@ -112,11 +91,6 @@ namespace SimpleJSON
 		public JSONArray AsArray
 		{
 			get { return this as JSONArray; }
-		}
-
-		public JSONClass AsObject
-		{
-			get { return this as JSONClass; }
 		}
 
 		/// <summary>The member _key; throws JSONException when it is not there.</summary>
@@ -140,18 +114,6 @@ namespace SimpleJSON
 		{
 			JSONNode node = this[_key];
 			return node == null ? _default : node.AsFloat;
-		}
-
-		public double GetProp(string _key, double _default)
-		{
-			JSONNode node = this[_key];
-			return node == null ? _default : node.AsDouble;
-		}
-
-		public bool GetProp(string _key, bool _default)
-		{
-			JSONNode node = this[_key];
-			return node == null ? _default : node.AsBool;
 		}
 
 		public string GetProp(string _key, string _default)

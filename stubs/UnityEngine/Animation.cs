@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animation, Animator, AnimationClip and AnimationState: hold clips, states and parameters; playing marks a clip as playing for its length (time advances with the frames), no pose is computed.
+// Stand-in for UnityEngine.Animation, AnimationClip, AnimationState and Animator: playing marks a clip as playing for its length (time advances with the frames); an Animator has finished whatever it was asked; no pose is computed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,7 +29,6 @@ namespace UnityEngine
 
 	public sealed partial class AnimationClip : Object
 	{
-
 		public AnimationClip()
 		{
 		}
@@ -75,9 +74,10 @@ namespace UnityEngine
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 
+		// The animation of a placeholder (a prefab or scene object that is not written) holds every clip asked for, blank.
 		public AnimationState this[string name]
 		{
-			get { return GetState(name); }
+			get { return gameObject != null && gameObject.m_Placeholder ? StateFor(name) : GetState(name); }
 		}
 
 		internal AnimationState GetState(string name)
@@ -259,28 +259,20 @@ namespace UnityEngine
 
 	public partial struct AnimatorStateInfo
 	{
-		internal int m_Name;
-		internal int m_Path;
-		internal float m_NormalizedTime;
-		internal float m_Length;
+		internal bool m_AnyName;
 
 		public bool IsName(string name)
 		{
-			int hash = Animator.StringToHash(name);
-			return hash == m_Name || hash == m_Path;
+			return m_AnyName;
 		}
 	}
 
 	// No state machine is read (controllers are art): the Animator keeps its parameters, and Play/CrossFade set the current state by name; a state lasts one second.
+	// No state machine is read (controllers are art): triggers are kept, and the animator counts as having finished
+	// whatever it was asked to play, so its current state answers to any name (no transition is ever running).
 	public partial class Animator : Behaviour
 	{
-		Dictionary<int, float> m_Floats = new Dictionary<int, float>();
-		Dictionary<int, int> m_Ints = new Dictionary<int, int>();
-		Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
 		HashSet<int> m_Triggers = new HashSet<int>();
-		int m_State;
-		float m_StateStart;
-		public float speed { get; set; } = 1f;
 
 		public static int StringToHash(string name)
 		{
@@ -294,6 +286,7 @@ namespace UnityEngine
 				return h;
 			}
 		}
+
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { m_Triggers.Add(id); }
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
@@ -301,7 +294,7 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			return new AnimatorStateInfo { m_Name = m_State, m_Path = m_State, m_NormalizedTime = (Time.time - m_StateStart) * speed, m_Length = 1f };
+			return new AnimatorStateInfo { m_AnyName = true };
 		}
 
 		public bool IsInTransition(int layerIndex)
@@ -315,9 +308,6 @@ namespace UnityEngine
 
 		internal override void AfterClone(Component original)
 		{
-			m_Floats = new Dictionary<int, float>(m_Floats);
-			m_Ints = new Dictionary<int, int>(m_Ints);
-			m_Bools = new Dictionary<int, bool>(m_Bools);
 			m_Triggers = new HashSet<int>(m_Triggers);
 		}
 	}

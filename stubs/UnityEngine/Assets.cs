@@ -1,4 +1,4 @@
-// Stand-in for Unity's asset types (Texture, Texture2D, Sprite, Material, Shader, Font, AudioClip, ScriptableObject): plain holders of their values, nothing is drawn or played.
+// Stand-in for Unity's asset types (Texture, Texture2D, Sprite, Material, Shader, AudioClip): plain holders of their values, nothing is drawn or played.
 using System;
 using System.Collections.Generic;
 
@@ -230,6 +230,7 @@ namespace UnityEngine
 			object v;
 			return m_Values.TryGetValue(key, out v) && v is T ? (T)v : fallback;
 		}
+
 		public void SetColor(string propertyName, Color value) { m_Values[propertyName] = value; }
 		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
 		public void SetFloat(string propertyName, float value) { m_Values[propertyName] = value; }

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.AudioSource and AudioListener: hold their settings; a played clip counts as playing for its length (time advances with the frames), nothing is heard.
 namespace UnityEngine
 {
-
 	public sealed partial class AudioSource : Behaviour
 	{
 		float m_StartTime = -1f;

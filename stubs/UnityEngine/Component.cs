@@ -84,6 +84,7 @@ namespace UnityEngine
 				Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
 				return;
 			}
+
 			Behaviour b = this as Behaviour;
 			if (b != null)
 				b.RunOnDestroy();
@@ -151,6 +152,7 @@ namespace UnityEngine
 				m_OnEnableCalled = false;
 				Messages.Send(this, "OnDisable");
 			}
+
 			MonoBehaviour mb = this as MonoBehaviour;
 			if (mb != null)
 				PlayerLoop.StopCoroutines(mb, null);

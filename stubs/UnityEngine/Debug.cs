@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug: log calls written to standard output (and handed to Application's log callbacks); drawing calls do nothing.
+// Stand-in for UnityEngine.Debug: log calls written to standard output (and handed to Application's log callback).
 using System;
 
 namespace UnityEngine
@@ -14,7 +14,6 @@ namespace UnityEngine
 
 	public partial class Debug
 	{
-
 		static void Write(LogType type, object message, Object context, string stackTrace)
 		{
 			string text = message == null ? "Null" : message.ToString();

@@ -5,7 +5,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-
 	public sealed partial class GameObject : Object
 	{
 		static readonly List<GameObject> s_All = new List<GameObject>();
@@ -182,6 +181,7 @@ namespace UnityEngine
 					if (t != null && GetComponent(t) == null)
 						AddComponent(t);
 			}
+
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			Attach(c);
 			return c;
@@ -246,7 +246,7 @@ namespace UnityEngine
 				concrete = PlaceholderTypes.Concrete(type);
 			if (concrete == null || concrete.IsAbstract || concrete.ContainsGenericParameters)
 				return null;
-			return AddComponent(concrete);
+			return AddPlaceholderComponent(concrete);
 		}
 
 		public T[] GetComponents<T>()
@@ -368,7 +368,7 @@ namespace UnityEngine
 				if (t != null && t.gameObject.activeInHierarchy)
 					return t.gameObject;
 			}
-			return null;
+			return FindInPlaceholderScene(name);
 		}
 
 		// ---- destruction ----

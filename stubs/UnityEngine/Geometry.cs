@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Bounds, Ray, Plane and RaycastHit: geometry values (real math).
+// Stand-in for UnityEngine.Bounds, Ray, Plane, RaycastHit and Physics: geometry values (real math); no physics, so a raycast hits nothing.
 using System;
 
 namespace UnityEngine
@@ -16,7 +16,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
 		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
 		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
 		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
@@ -123,7 +122,6 @@ namespace UnityEngine
 	// No physics in the stand-in: nothing is ever hit.
 	public partial class Physics
 	{
-
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			hitInfo = new RaycastHit();

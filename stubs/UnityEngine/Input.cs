@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: mouse, keys, touches and axes as the host sets them through StandIn; Down/Up are true only in the frame of the change.
+// Stand-in for UnityEngine.Input: mouse, keys and typed text as the host sets them through StandIn (no touch screen); Down/Up are true only in the frame of the change.
 using System;
 using System.Collections.Generic;
 
@@ -31,10 +31,8 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_KeysPrev = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_KeysPending = new HashSet<KeyCode>();
-		static Touch[] s_Touches = new Touch[0];
 		static string s_InputString = "";
 		static string s_PendingInputString = "";
-		internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
 		public static bool touchSupported { get { return false; } }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
@@ -49,14 +47,15 @@ namespace UnityEngine
 			get { return s_InputString; }
 		}
 
+		// A desktop player without a touch screen: there are no touches.
 		public static int touchCount
 		{
-			get { return s_Touches.Length; }
+			get { return 0; }
 		}
 
 		public static Touch GetTouch(int index)
 		{
-			return s_Touches[index];
+			throw new IndexOutOfRangeException("Index out of bounds.");
 		}
 
 		public static bool GetMouseButton(int button)
@@ -136,9 +135,6 @@ namespace UnityEngine
 
 		public static float GetAxis(string axisName)
 		{
-			float v;
-			if (s_Axes.TryGetValue(axisName, out v))
-				return v;
 			switch (axisName)
 			{
 				case "Horizontal":
@@ -210,10 +206,8 @@ namespace UnityEngine
 			s_Keys.Clear();
 			s_KeysPrev.Clear();
 			s_KeysPending.Clear();
-			s_Touches = new Touch[0];
 			s_InputString = "";
 			s_PendingInputString = "";
-			s_Axes.Clear();
 		}
 	}
 }

@@ -208,6 +208,7 @@ namespace UnityEngine
 							a[r, c] -= f * a[col, c];
 					}
 				}
+
 				Matrix4x4 result = new Matrix4x4();
 				for (int r = 0; r < 4; r++)
 					for (int c = 0; c < 4; c++)

@@ -38,7 +38,6 @@ namespace UnityEngine
 
 	public sealed partial class GL
 	{
-
 		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
 	}
 

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public partial class MonoBehaviour : Behaviour
 	{
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null)

@@ -85,12 +85,12 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return CloneObject(original, null, false, null);
+			return CloneObject(original);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			Object clone = CloneObject(original, null, false, null);
+			Object clone = CloneObject(original);
 			Transform t = TransformOf(clone);
 			if (t != null)
 			{
@@ -102,7 +102,7 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)CloneObject(original, null, false, null);
+			return (T)CloneObject(original);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
@@ -119,7 +119,7 @@ namespace UnityEngine
 			return c != null ? c.transform : null;
 		}
 
-		static Object CloneObject(Object original, Transform parent, bool worldPositionStays, object unused)
+		static Object CloneObject(Object original)
 		{
 			if (IsNull(original))
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -129,11 +129,12 @@ namespace UnityEngine
 				go = comp.gameObject;
 			if (go != null)
 			{
-				GameObject clone = ObjectCloner.CloneHierarchy(go, parent, worldPositionStays);
+				GameObject clone = ObjectCloner.CloneHierarchy(go);
 				if (comp != null)
 					return ObjectCloner.LastMap[comp];
 				return clone;
 			}
+
 			// a plain asset (material, sprite, scriptable object ...): a copy of its fields
 			Object copy = original.CloneAsset();
 			copy.name = original.name + "(Clone)";

@@ -14,7 +14,8 @@ namespace UnityEngine
 
 		internal static Dictionary<Object, Object> LastMap = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 
-		internal static GameObject CloneHierarchy(GameObject source, Transform parent, bool worldPositionStays)
+		// The copy is a new root at the original's place in the world; it wakes (Awake, OnEnable) when it is active.
+		internal static GameObject CloneHierarchy(GameObject source)
 		{
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
@@ -25,27 +26,9 @@ namespace UnityEngine
 
 			Transform src = source.transform;
 			Transform dst = root.transform;
-			bool rootActive = root.m_ActiveSelf;
-			root.m_ActiveSelf = false;
-			if (parent == null)
-			{
-				dst.position = src.position;
-				dst.rotation = src.rotation;
-				dst.localScale = src.lossyScale;
-			}
-			else if (worldPositionStays)
-			{
-				dst.position = src.position;
-				dst.rotation = src.rotation;
-				dst.localScale = src.lossyScale;
-				dst.SetParent(parent, true);
-			}
-			else
-			{
-				dst.m_Parent = parent;
-				parent.m_Children.Add(dst);
-			}
-			root.m_ActiveSelf = rootActive;
+			dst.position = src.position;
+			dst.rotation = src.rotation;
+			dst.localScale = src.lossyScale;
 			LastMap = map;
 			if (root.activeInHierarchy)
 				root.PropagateActivation(true);
@@ -195,6 +178,7 @@ namespace UnityEngine
 					return mapped;
 				return v;
 			}
+
 			IList list = v as IList;
 			if (list != null && (v is Array || (v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))))
 			{
@@ -205,6 +189,7 @@ namespace UnityEngine
 						return ((Array)v).Clone();
 					return Activator.CreateInstance(v.GetType(), v);
 				}
+
 				IList copy = v is Array ? (IList)Array.CreateInstance(elem, list.Count) : (IList)Activator.CreateInstance(v.GetType());
 				for (int i = 0; i < list.Count; i++)
 				{

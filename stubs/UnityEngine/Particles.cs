@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.ParticleSystem and the legacy ParticleEmitter: hold their settings and play state (a system plays for its duration, or for ever when looping); no particles are simulated.
 namespace UnityEngine
 {
-
 	[RequireComponent(typeof(ParticleSystemRenderer))]
 	public sealed partial class ParticleSystem : Component
 	{

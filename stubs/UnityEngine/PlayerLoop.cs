@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop: keeps the live behaviours, coroutines, Invoke timers and deferred Destroy calls and runs them frame by frame (driven by StandIn.Frame).
+// Stand-in for Unity's player loop: keeps the live behaviours, coroutines and deferred Destroy calls and runs them frame by frame (driven by StandIn.Frame).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -85,15 +85,6 @@ namespace UnityEngine
 
 	internal static class PlayerLoop
 	{
-		class InvokeEntry
-		{
-			public MonoBehaviour Owner;
-			public string Method;
-			public float Due;
-			public float Repeat;
-			public bool Cancelled;
-		}
-
 		struct DestroyEntry
 		{
 			public Object Target;
@@ -102,7 +93,6 @@ namespace UnityEngine
 
 		static List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		static List<Coroutine> s_Coroutines = new List<Coroutine>();
-		static List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
 		static List<DestroyEntry> s_Destroys = new List<DestroyEntry>();
 		static List<AsyncOperation> s_PendingOps = new List<AsyncOperation>();
 		internal static List<Action> s_FrameHooks = new List<Action>();
@@ -120,7 +110,6 @@ namespace UnityEngine
 			if (mb == null)
 				return;
 			StopCoroutines(mb, null);
-			CancelInvoke(mb, null);
 		}
 
 		internal static void ScheduleDestroy(Object target, float t)
@@ -164,6 +153,7 @@ namespace UnityEngine
 					c.m_Done = true;
 					break;
 				}
+
 				IEnumerator top = c.m_Stack.Peek();
 				bool more;
 				try
@@ -237,42 +227,6 @@ namespace UnityEngine
 			s_Coroutines.RemoveAll(c => c.m_Done || c.m_Stopped);
 		}
 
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			foreach (InvokeEntry e in s_Invokes)
-				if (e.Owner == (object)owner && (method == null || e.Method == method))
-					e.Cancelled = true;
-			s_Invokes.RemoveAll(e => e.Cancelled);
-		}
-
-		static void RunInvokes()
-		{
-			foreach (InvokeEntry e in s_Invokes.ToArray())
-			{
-				if (e.Cancelled)
-					continue;
-				if (e.Owner.m_Destroyed)
-				{
-					e.Cancelled = true;
-					continue;
-				}
-				if (Time.time < e.Due)
-					continue;
-				if (e.Repeat > 0f)
-					e.Due += e.Repeat;
-				else
-					e.Cancelled = true;
-				if (!e.Owner.isActiveAndEnabled && e.Repeat > 0f)
-					continue;
-				MethodInfo m = Messages.Find(e.Owner.GetType(), e.Method);
-				if (m == null)
-					Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
-				else
-					Messages.Call(e.Owner, m, null);
-			}
-			s_Invokes.RemoveAll(e => e.Cancelled);
-		}
-
 		// ---- the frame ----
 
 		static void CallOnAll(string message, bool start)
@@ -306,7 +260,6 @@ namespace UnityEngine
 			CallOnAll("FixedUpdate", false);
 			CallOnAll("Update", false);
 			RunCoroutines(false);
-			RunInvokes();
 			CallOnAll("LateUpdate", false);
 			foreach (Action hook in s_FrameHooks.ToArray())
 				hook();
@@ -366,7 +319,6 @@ namespace UnityEngine
 			DestroyAll(false);
 			s_Behaviours.Clear();
 			s_Coroutines.Clear();
-			s_Invokes.Clear();
 			s_Destroys.Clear();
 			s_PendingOps.Clear();
 		}

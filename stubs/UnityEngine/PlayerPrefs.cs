@@ -7,7 +7,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-
 	public partial class PlayerPrefs
 	{
 		static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();

@@ -178,6 +178,7 @@ namespace UnityEngine
 					axis = Vector3.Cross(new Vector3(0f, 1f, 0f), a);
 				return AngleAxis(180f, axis);
 			}
+
 			Vector3 c = Vector3.Cross(a, b);
 			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + dot));
 		}

@@ -87,12 +87,6 @@ namespace UnityEngine
 			set { m_AnchorMax = value; }
 		}
 
-		public Vector2 anchoredPosition
-		{
-			get { return m_AnchoredPosition; }
-			set { m_AnchoredPosition = value; }
-		}
-
 		public Vector2 sizeDelta
 		{
 			get { return m_SizeDelta; }
@@ -133,6 +127,7 @@ namespace UnityEngine
 				Debug.LogError("Calling GetLocalCorners with an array that is null or has less than 4 elements.");
 				return;
 			}
+
 			Rect r = rect;
 			fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
 			fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);

@@ -14,6 +14,7 @@ namespace UnityEngine
 			get { return m_Enabled; }
 			set { m_Enabled = value; }
 		}
+
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
 
@@ -196,6 +197,7 @@ namespace UnityEngine
 				bounds = new Bounds();
 				return;
 			}
+
 			Bounds b = new Bounds(m_Vertices[0], Vector3.zero);
 			foreach (Vector3 v in m_Vertices)
 				b.Encapsulate(v);
@@ -251,7 +253,6 @@ namespace UnityEngine
 
 	public partial class Collider : Component
 	{
-
 		// No physics: nothing is hit.
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{

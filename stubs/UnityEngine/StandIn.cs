@@ -41,7 +41,7 @@ namespace UnityEngine
 			Setup(Application.s_DataPath, Application.s_PersistentDataPath, Screen.s_Width, Screen.s_Height);
 		}
 
-		// One player-loop tick: time advances, Start, Update, coroutines, Invoke timers, LateUpdate, end of frame, deferred Destroy.
+		// One player-loop tick: time advances, Start, Update, coroutines, LateUpdate, end of frame, deferred Destroy.
 		public static void Frame(float deltaTime = 1f / 30f)
 		{
 			PlayerLoop.Frame(deltaTime);

@@ -1,4 +1,4 @@
-// Engine control for the host and the tests (no Unity counterpart): a click, a drag or typed text delivered as Unity's event system, input module and keyboard would deliver it.
+// Engine control for the host and the tests (no Unity counterpart): a click or typed text delivered as Unity's event system, input module and keyboard would deliver it.
 using System;
 using UnityEngine.EventSystems;
 
@@ -36,6 +36,7 @@ namespace UnityEngine
 				Debug.LogWarning("StandIn.Click: " + (target == null ? "no object" : target.name + " is inactive"));
 				return;
 			}
+
 			EventSystem es = EventSystem.current;
 			PointerEventData data = new PointerEventData(es);
 			data.button = PointerEventData.InputButton.Left;

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Time: frame time advanced by StandIn.Frame; realtimeSinceStartup is the real clock.
-using System.Diagnostics;
+// Stand-in for UnityEngine.Time: frame time advanced by StandIn.Frame.
 
 namespace UnityEngine
 {
@@ -9,9 +8,7 @@ namespace UnityEngine
 		static float s_UnscaledTime;
 		static float s_DeltaTime;
 		static float s_UnscaledDeltaTime;
-		static float s_TimeScale = 1f;
 		static int s_FrameCount;
-		static float s_LevelLoadTime;
 
 		public static float time { get { return s_Time; } }
 		public static float unscaledTime { get { return s_UnscaledTime; } }
@@ -23,14 +20,9 @@ namespace UnityEngine
 		{
 			s_FrameCount++;
 			s_UnscaledDeltaTime = dt;
-			s_DeltaTime = dt * s_TimeScale;
+			s_DeltaTime = dt;
 			s_UnscaledTime += dt;
 			s_Time += s_DeltaTime;
-		}
-
-		internal static void LevelLoaded()
-		{
-			s_LevelLoadTime = s_Time;
 		}
 
 		internal static void Reset()
@@ -39,9 +31,7 @@ namespace UnityEngine
 			s_UnscaledTime = 0f;
 			s_DeltaTime = 0f;
 			s_UnscaledDeltaTime = 0f;
-			s_TimeScale = 1f;
 			s_FrameCount = 0;
-			s_LevelLoadTime = 0f;
 		}
 	}
 }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-
 	public partial class Transform : Component, IEnumerable
 	{
 		internal Transform m_Parent;
@@ -163,6 +162,7 @@ namespace UnityEngine
 					return;
 				}
 			}
+
 			GameObject go = m_GameObject;
 			bool wasActive = go.activeInHierarchy;
 			Vector3 worldPos = position;
@@ -229,6 +229,7 @@ namespace UnityEngine
 						return null;
 					continue;
 				}
+
 				Transform next = null;
 				foreach (Transform child in current.m_Children)
 				{

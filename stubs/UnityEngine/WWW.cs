@@ -10,26 +10,14 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
+	// A form of text fields, sent URL-encoded.
 	public sealed partial class WWWForm
 	{
-		readonly List<string> m_FieldNames = new List<string>();
-		readonly List<byte[]> m_FormData = new List<byte[]>();
-		readonly List<string> m_FileNames = new List<string>();
-		readonly List<string> m_Types = new List<string>();
-		readonly string m_Boundary = "----StandInBoundary" + Guid.NewGuid().ToString("N").Substring(0, 16);
-		bool m_ContainsFiles;
+		readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
 
 		public void AddField(string fieldName, string value)
 		{
-			AddField(fieldName, value, Encoding.UTF8);
-		}
-
-		public void AddField(string fieldName, string value, Encoding e)
-		{
-			m_FieldNames.Add(fieldName);
-			m_FileNames.Add(null);
-			m_FormData.Add(e.GetBytes(value ?? ""));
-			m_Types.Add("text/plain; charset=\"" + e.WebName + "\"");
+			m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
 		}
 
 		public Dictionary<string, string> headers
@@ -37,7 +25,7 @@ namespace UnityEngine
 			get
 			{
 				Dictionary<string, string> h = new Dictionary<string, string>();
-				h["Content-Type"] = m_ContainsFiles ? "multipart/form-data; boundary=\"" + m_Boundary + "\"" : "application/x-www-form-urlencoded";
+				h["Content-Type"] = "application/x-www-form-urlencoded";
 				return h;
 			}
 		}
@@ -46,37 +34,14 @@ namespace UnityEngine
 		{
 			get
 			{
-				MemoryStream ms = new MemoryStream();
-				if (m_ContainsFiles)
+				StringBuilder sb = new StringBuilder();
+				foreach (KeyValuePair<string, string> pair in m_Fields)
 				{
-					for (int i = 0; i < m_FieldNames.Count; i++)
-					{
-						StringBuilder sb = new StringBuilder();
-						sb.Append("--").Append(m_Boundary).Append("\r\n");
-						sb.Append("Content-Type: ").Append(m_Types[i]).Append("\r\n");
-						sb.Append("Content-disposition: form-data; name=\"").Append(m_FieldNames[i]).Append('"');
-						if (m_FileNames[i] != null)
-							sb.Append("; filename=\"").Append(m_FileNames[i]).Append('"');
-						sb.Append("\r\n\r\n");
-						byte[] head = Encoding.UTF8.GetBytes(sb.ToString());
-						ms.Write(head, 0, head.Length);
-						ms.Write(m_FormData[i], 0, m_FormData[i].Length);
-						byte[] crlf = Encoding.ASCII.GetBytes("\r\n");
-						ms.Write(crlf, 0, crlf.Length);
-					}
-					byte[] end = Encoding.ASCII.GetBytes("--" + m_Boundary + "--\r\n");
-					ms.Write(end, 0, end.Length);
+					if (sb.Length > 0)
+						sb.Append('&');
+					sb.Append(WWW.EscapeURL(pair.Key)).Append('=').Append(WWW.EscapeURL(pair.Value));
 				}
-				else
-				{
-					for (int i = 0; i < m_FieldNames.Count; i++)
-					{
-						string pair = (i > 0 ? "&" : "") + WWW.EscapeURL(m_FieldNames[i]) + "=" + WWW.EscapeURL(Encoding.UTF8.GetString(m_FormData[i]));
-						byte[] b = Encoding.UTF8.GetBytes(pair);
-						ms.Write(b, 0, b.Length);
-					}
-				}
-				return ms.ToArray();
+				return Encoding.UTF8.GetBytes(sb.ToString());
 			}
 		}
 	}

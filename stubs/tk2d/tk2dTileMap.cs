@@ -39,6 +39,36 @@ public class tk2dTileMap : MonoBehaviour
 	private int[] m_SpriteDefinitionRemapping;
 
 	/// <summary>
+	/// A map that no scene filled (the blank placeholder of a scene that is not written) is a blank
+	/// map: no tile infos, empty tiles on the layers the game draws on (0 ground, 1 streets,
+	/// 2 the owned-area overlay), a blank sprite collection and an empty render data object.
+	/// </summary>
+	void Awake()
+	{
+		if (data != null)
+		{
+			return;
+		}
+		data = new tk2dTileMapData();
+		data.Layers = new LayerInfo[] { new LayerInfo(), new LayerInfo(), new LayerInfo() };
+		Layers = new Layer[data.NumLayers];
+		for (int i = 0; i < Layers.Length; ++i)
+		{
+			Layers[i] = new Layer(width, height, partitionSizeX, partitionSizeY);
+		}
+		ColorChannel = new ColorChannel(width, height, partitionSizeX, partitionSizeY);
+		if (spriteCollection == null)
+		{
+			// The tile art is missing: a blank collection, with no sprites.
+			spriteCollection = new GameObject(name + " sprites").AddComponent<tk2dSpriteCollectionData>();
+			spriteCollection.transform.SetParent(transform, false);
+		}
+		// As a build makes it: the object that holds the map's chunk meshes, beside the map.
+		renderData = new GameObject(name + " render data");
+		renderData.transform.SetParent(transform.parent, false);
+	}
+
+	/// <summary>
 	/// Maps a tile id to the sprite definition drawn for it; tile ids are sprite ids unless set.
 	/// </summary>
 	public int[] SpriteDefinitionRemapping

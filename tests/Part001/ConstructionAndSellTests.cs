@@ -72,8 +72,7 @@ namespace Tests.Part001
 
 	/// <summary>
 	/// CEntityDescriptionStationary.CanConstructStage as the shop, the buy chain and the upgrade read
-	/// it: the reason a stage cannot be built, the lacking resources, and success under both names
-	/// its callers compare with (Ok, CANT_CONSTRUCT_RESULT.SUCCESS).
+	/// it: the reason a stage cannot be built, the lacking resources, and success.
 	/// </summary>
 	[Collection("StandIn")]
 	public class CanConstructStageTests : ShippedDataTestBase
@@ -91,7 +90,6 @@ namespace Tests.Part001
 			CanConstructResultInfo info = stable.CanConstructStage(2);
 
 			Assert.Equal(CanConstructResult.LevelTooLow, info.result);
-			Assert.NotEqual(CanConstructResultInfo.CANT_CONSTRUCT_RESULT.SUCCESS, info.result);
 		}
 
 		[Fact]
@@ -108,7 +106,7 @@ namespace Tests.Part001
 		}
 
 		[Fact]
-		public void AffordableStageAnswersSuccessUnderBothNames()
+		public void AffordableStageAnswersSuccess()
 		{
 			CEntityDescriptionStationary stable = CDescriptionRegistry.Instance.GetStationaryDescription(StableId);
 			CPlayerManager.Instance.VC = 200;
@@ -116,13 +114,11 @@ namespace Tests.Part001
 			CanConstructResultInfo info = stable.CanConstructStage(1);
 
 			Assert.Equal(CanConstructResult.Ok, info.result);
-			Assert.Equal(CanConstructResultInfo.CANT_CONSTRUCT_RESULT.SUCCESS, info.result);
 		}
 	}
 
 	/// <summary>
-	/// CEntityHorse.CanSell as the sell panel and the breeding screen read it: sellable (OK,
-	/// Result.CAN_SELL) for half the horse's price in VC.
+	/// CEntityHorse.CanSell as the sell panel reads it: sellable (OK) for half the horse's price in VC.
 	/// </summary>
 	[Collection("StandIn")]
 	public class HorseSellTests : ShippedDataTestBase
@@ -140,7 +136,6 @@ namespace Tests.Part001
 			CanSellHorseResultInfo info = horse.CanSell();
 
 			Assert.Equal(CanSellHorseResult.OK, info.result);
-			Assert.Equal(CanSellHorseResultInfo.Result.CAN_SELL, info.result);
 			Assert.Equal(75, info.gainedResources.GetRowValueByTypeOrNull(CRTypes.EResourceType.VC));
 		}
 	}

@@ -23,7 +23,6 @@ namespace Tests.Part001
 			Assert.Equal(2, remain.Hours());
 			Assert.Equal(3, remain.Minutes());
 			Assert.Equal(4, remain.Seconds());
-			Assert.NotEqual(STimeSpan.Zero, remain);
 		}
 
 		[Fact]

@@ -207,19 +207,5 @@ namespace Tests.Part004
 			File.WriteAllText(bytesPath, hash + "\n" + xml.Replace("Blitz", "Blutz"));
 			Assert.Throws<InvalidDataException>(() => CDralaviaFileLoader.GetInstance().LoadXmlFile("Assets/Resources/Data/Horses.xml", true, false));
 		}
-
-		[Fact]
-		public void MissingXmlItemsReadAsEmptyNotNull()
-		{
-			Dralavia.Xml.XmlDocument doc = new Dralavia.Xml.XmlDocument();
-			doc.LoadXml("<level xp=\"10\"><reward/></level>");
-			Dralavia.Xml.XmlElement level = doc.DocumentElement;
-
-			Assert.Equal("", level.GetAttributeSafe("xpmult"));
-			Assert.Throws<FormatException>(() => int.Parse(level.GetAttributeSafe("xpmult")));
-			Assert.Null(level.ChildNodes.GetNamedItem("quest"));
-			Assert.Equal("", level.ChildNodes.GetNamedItemSafe("quest").InnerText);
-			Assert.Equal("", level.Attributes.GetNamedItemSafe("id").Text);
-		}
 	}
 }

@@ -12,7 +12,6 @@ namespace CCMonoBehaviour
     /// </summary>
     public class CGuiFriendElement : MonoBehaviour
     {
-        private CGuiFriendList m_FriendList = null;
         private Friend m_Friend = null;
         private Button m_Button = null;
 
@@ -42,7 +41,6 @@ namespace CCMonoBehaviour
         /// </summary>
         public void Init(CGuiFriendList _friendList, Friend _friend)
         {
-            m_FriendList = _friendList;
             m_Friend = _friend;
             m_Button = GetComponentInChildren<Button>(true);
 

@@ -44,6 +44,7 @@ namespace HarborMaster
     {
         IGNORE,
         NOTIFY_USER,
+        NONFATAL = NOTIFY_USER,
         RELOGIN,
         FATAL
     }

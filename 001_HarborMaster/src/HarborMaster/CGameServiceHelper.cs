@@ -515,8 +515,8 @@ namespace HarborMaster {
                 + " ErrorResponse: " + error.ToString()
                 + " AdditionalInfo: " + additionalInfoText);
 
-            // Levels below NOTIFY_USER are only logged.
-            if (_level >= EGameServiceErrorLevel.NOTIFY_USER) {
+            // Levels below NONFATAL are only logged.
+            if (_level >= EGameServiceErrorLevel.NONFATAL) {
                 CDialogParams dialogParams = new CDialogParams("ServiceErrorReportDialog");
                 // FATAL and RELOGIN dialogs can't be exited and stay open on OK, so the confirm
                 // handler decides what happens next. Other levels get a plain closable dialog.

@@ -10,8 +10,6 @@ namespace HorseFarm
     {
         public Color[] m_Colors = new Color[0];
 
-        private int m_CurrentColorIdx = -1;
-
         /// <summary>
         /// An index without a colour keeps the current one.
         /// </summary>
@@ -23,7 +21,6 @@ namespace HorseFarm
                 return;
             }
 
-            m_CurrentColorIdx = _colorIdx;
             foreach (Renderer renderer in GetComponentsInChildren<Renderer>(true))
             {
                 if (renderer.material != null)

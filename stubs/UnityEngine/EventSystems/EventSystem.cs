@@ -18,14 +18,8 @@ namespace UnityEngine.EventSystems
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-	public interface IDropHandler : IEventSystemHandler { }
-	public interface IScrollHandler : IEventSystemHandler { }
-	public interface IUpdateSelectedHandler : IEventSystemHandler { }
 	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
-	public interface IMoveHandler : IEventSystemHandler { }
-	public interface ISubmitHandler : IEventSystemHandler { }
-	public interface ICancelHandler : IEventSystemHandler { }
 
 	public enum EventTriggerType
 	{
@@ -222,8 +216,7 @@ namespace UnityEngine.EventSystems
 	}
 
 	public partial class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler,
-		IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler, IScrollHandler, IUpdateSelectedHandler,
-		ISelectHandler, IDeselectHandler, IMoveHandler, ISubmitHandler, ICancelHandler
+		IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, ISelectHandler, IDeselectHandler
 	{
 		[Serializable]
 		public partial class TriggerEvent : UnityEvent<BaseEventData>

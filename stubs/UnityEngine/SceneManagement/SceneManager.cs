@@ -92,7 +92,6 @@ namespace UnityEngine.SceneManagement
 					s_Active = scene;
 					Application.s_LoadedLevelName = sceneName;
 					Application.s_LoadedLevel = buildIndex;
-					Time.LevelLoaded();
 					PlayerLoop.SendToAll("OnLevelWasLoaded", buildIndex);
 				}
 				if (sceneLoaded != null)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Canvas, CanvasGroup, CanvasRenderer and UnityEngine.UI.CanvasScaler/GraphicRaycaster/Mask/RectMask2D: UI roots and helpers that hold their settings; a screen-space root canvas takes the screen's size.
+// Stand-in for UnityEngine.Canvas, CanvasGroup and CanvasRenderer: UI roots and helpers that hold their settings; a screen-space root canvas takes the screen's size.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -107,7 +107,6 @@ namespace UnityEngine
 
 	public sealed partial class CanvasGroup : Behaviour, ICanvasRaycastFilter
 	{
-
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
 		public bool ignoreParentGroups { get; set; }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Image, RawImage and Text (with TextAnchor, TextGenerator, UIVertex, LayerMask): UI visuals that hold their values (sprite, fill, text, font size, ...), nothing is drawn.
+// Stand-in for UnityEngine.UI.Image and Text (with TextAnchor and UIVertex): UI visuals that hold their values (sprite, fill, text, font size, ...), nothing is drawn.
 using System;
 
 namespace UnityEngine.UI

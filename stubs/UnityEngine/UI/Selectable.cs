@@ -59,7 +59,7 @@ namespace UnityEngine.UI
 	{
 	}
 
-	public partial class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+	public partial class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
 	{
 		public enum Transition
 		{
@@ -234,7 +234,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public partial class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	public partial class Button : Selectable, IPointerClickHandler
 	{
 		[Serializable]
 		public partial class ButtonClickedEvent : UnityEvent
@@ -268,7 +268,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public partial class Toggle : Selectable, IPointerClickHandler, ISubmitHandler, ICanvasElement
+	public partial class Toggle : Selectable, IPointerClickHandler, ICanvasElement
 	{
 		public enum ToggleTransition
 		{
@@ -280,6 +280,7 @@ namespace UnityEngine.UI
 		public partial class ToggleEvent : UnityEvent<bool>
 		{
 		}
+
 		public Graphic graphic;
 		[SerializeField] ToggleGroup m_Group;
 		public ToggleEvent onValueChanged = new ToggleEvent();

@@ -18,6 +18,7 @@ namespace HorseFarm.Exhibitions
 		{
 			UNINITIALIZED = -1,
 			OPEN,
+			ACTIVE = OPEN,
 			HIDDEN,
 			ABORTED // Not available anymore
 		}

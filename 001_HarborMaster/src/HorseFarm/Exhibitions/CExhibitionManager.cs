@@ -130,7 +130,7 @@ namespace HorseFarm.Exhibitions
 			int count = 0;
 			foreach( CExhibition exhib in m_uidAllocatorExhibitions.RegisteredObjects )
 			{
-				if( exhib.State == CExhibition.EState.OPEN && exhib.IsTimeLimited == _bTimeLimited )
+				if( exhib.State == CExhibition.EState.ACTIVE && exhib.IsTimeLimited == _bTimeLimited )
 				{
 					count++;
 				}

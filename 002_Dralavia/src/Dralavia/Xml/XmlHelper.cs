@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using UnityEngine;
 
 namespace Dralavia.Xml
@@ -51,14 +50,14 @@ namespace Dralavia.Xml
 		{
 			string text;
 			_Value = 0;
-			return ParseString(_Node, _Name, out text) && int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out _Value);
+			return ParseString(_Node, _Name, out text) && CNumberParser.TryParseInt(text, out _Value);
 		}
 
 		public static bool ParseFloat(XmlNode _Node, string _Name, out float _Value)
 		{
 			string text;
 			_Value = 0.0f;
-			return ParseString(_Node, _Name, out text) && float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out _Value);
+			return ParseString(_Node, _Name, out text) && CNumberParser.TryParseFloat(text, out _Value);
 		}
 
 		/// <summary>
@@ -133,7 +132,7 @@ namespace Dralavia.Xml
 			_Values = new float[_Count];
 			for (int i = 0; i < _Count; ++i)
 			{
-				if (!float.TryParse(parts[i].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out _Values[i]))
+				if (!CNumberParser.TryParseFloat(parts[i], out _Values[i]))
 				{
 					return false;
 				}

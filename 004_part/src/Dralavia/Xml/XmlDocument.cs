@@ -129,7 +129,7 @@ namespace Dralavia.Xml
                 string _Hash = Encoding.ASCII.GetString(_Data, 0, _LineEnd).Trim();
                 byte[] _Rest = new byte[_Data.Length - _LineEnd - 1];
                 Array.Copy(_Data, _LineEnd + 1, _Rest, 0, _Rest.Length);
-                if (_Hash != ToHex(MD5.HashData(_Rest)))
+                if (_Hash != Convert.ToHexString(MD5.HashData(_Rest)).ToLowerInvariant())
                 {
                     throw new InvalidDataException("Dralavia.Xml: hash mismatch in " + _FilePath);
                 }
@@ -264,16 +264,6 @@ namespace Dralavia.Xml
                 return _Path;
             }
             return Path.Combine(Application.dataPath, _UnixPath.Substring("Assets/".Length));
-        }
-
-        private static string ToHex(byte[] _Bytes)
-        {
-            StringBuilder _Builder = new StringBuilder(_Bytes.Length * 2);
-            foreach (byte _Byte in _Bytes)
-            {
-                _Builder.Append(_Byte.ToString("x2"));
-            }
-            return _Builder.ToString();
         }
     }
 }

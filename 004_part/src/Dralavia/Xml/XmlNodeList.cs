@@ -45,11 +45,6 @@ namespace Dralavia.Xml
             m_Nodes.Clear();
         }
 
-        internal int IndexOf(XmlNode _Node)
-        {
-            return m_Nodes.IndexOf(_Node);
-        }
-
         internal void Replace(int _Index, XmlNode _Node)
         {
             m_Nodes[_Index] = _Node;

@@ -34,6 +34,7 @@ namespace UnityEngine
 			Canceled = 2,
 			LostFocus = 3
 		}
+
 		public static bool visible { get { return false; } }
 
 		public string text { get; set; }
