@@ -157,6 +157,10 @@ namespace Host
 		{
 			StandIn.Setup(DataPath, PersistentPath, ScreenWidth, ScreenHeight);
 			Quitted = false;
+			// A second start in the same process (tests) finds the game's static list pools and cached
+			// GUI screens of the earlier one, whose objects went with its scene: a new process has none.
+			CCombinedGuiListComponent.ClearStaticData();
+			CLogicUGui.DestroyCachedScenes();
 			GameObject first = new GameObject("GameInit");
 			first.AddComponent<CGameInit>();
 			// The master manager makes its updater object only when it is first made; a second start

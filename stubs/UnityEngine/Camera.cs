@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Camera: holds its settings; screen/world/viewport conversions use its orthographic (or perspective) projection over the screen; nothing is rendered.
+// Stand-in for UnityEngine.Camera and RenderTexture: hold their settings; screen/world/viewport conversions use its orthographic (or perspective) projection over the screen; nothing is rendered.
 using System;
 using System.Collections.Generic;
 

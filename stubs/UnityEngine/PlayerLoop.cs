@@ -314,9 +314,11 @@ namespace UnityEngine
 			}
 		}
 
+		// Everything goes, also what OnDisable/OnDestroy make while the scene ends.
 		internal static void Reset()
 		{
-			DestroyAll(false);
+			for (int pass = 0; pass < 8 && GameObject.AllLive().Count > 0; pass++)
+				DestroyAll(false);
 			s_Behaviours.Clear();
 			s_Coroutines.Clear();
 			s_Destroys.Clear();

@@ -20,6 +20,7 @@ namespace UnityEngine
 			PlayerLoop.Reset();
 			EventSystems.EventSystem.ResetAll();
 			Camera.ResetAll();
+			SceneManagement.SceneManager.ResetAll();
 			Application.s_DataPath = dataPath == null ? "" : dataPath.TrimEnd('/', '\\');
 			Application.s_PersistentDataPath = persistentDataPath == null ? "" : persistentDataPath.TrimEnd('/', '\\');
 			if (Application.s_PersistentDataPath.Length > 0)

@@ -50,6 +50,8 @@ public class tk2dTileMap : MonoBehaviour
 			return;
 		}
 		data = new tk2dTileMapData();
+		// The game lays its map in the world's x/z plane (tile y runs along z).
+		transform.localRotation = Quaternion.Euler(90.0f, 0.0f, 0.0f);
 		data.Layers = new LayerInfo[] { new LayerInfo(), new LayerInfo(), new LayerInfo() };
 		Layers = new Layer[data.NumLayers];
 		for (int i = 0; i < Layers.Length; ++i)

@@ -75,6 +75,10 @@ namespace Tests.Part004
 			string xmlPath = Path.Combine(m_Dir, "texts.xml");
 			File.WriteAllText(xmlPath, TEXTS);
 			CDralaviaLocaXmlIO.XmlPath = xmlPath;
+			// The XML IO is a singleton that loads once: a game started earlier in this process has it loaded.
+			Dralavia.Xml.XmlDocument texts = new Dralavia.Xml.XmlDocument();
+			texts.Load(xmlPath);
+			CDralaviaLocaXmlIO.GetInstance().ReloadLocaData(texts);
 
 			CDralaviaLocaManager loca = CDralaviaLocaManager.GetInstance();
 			loca.IO = CDralaviaLocaManager.IOType.XML;

@@ -1,6 +1,5 @@
 // Stand-in additions for the start (helper "start"; for unity to merge): the objects of a scene that is not written, and the blank components of placeholders.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine.SceneManagement;
@@ -33,8 +32,13 @@ namespace UnityEngine
 		// what a saved blank has: serialized strings empty, serialized arrays and lists empty, its art (textures,
 		// sprites, materials, audio clips, meshes) blank assets, and its links to objects of its prefab or scene
 		// blank placeholder children named as the field (a link to a type being blanked already stays empty).
+		// A blank of one of the game's own classes is made as the class that its only line of subclasses leads to
+		// (a prefab that holds the class is taken to hold the one class derived from it), so that a lookup of the
+		// base class and a cast to that subclass both hold.
 		Component AddPlaceholderComponent(Type type)
 		{
+			for (Type sub = SoleSubclass(type); sub != null; sub = SoleSubclass(sub))
+				type = sub;
 			if (m_Destroyed || !s_Blanking.Add(type))
 				return null;
 			try
@@ -45,6 +49,33 @@ namespace UnityEngine
 			{
 				s_Blanking.Remove(type);
 			}
+		}
+
+		static readonly Dictionary<Type, Type> s_SoleSubclass = new Dictionary<Type, Type>();
+
+		static Type SoleSubclass(Type type)
+		{
+			Type found;
+			if (type.Assembly == typeof(GameObject).Assembly)
+				return null;
+			if (s_SoleSubclass.TryGetValue(type, out found))
+				return found;
+			List<Type> direct = new List<Type>();
+			Type[] types;
+			try
+			{
+				types = type.Assembly.GetTypes();
+			}
+			catch (ReflectionTypeLoadException e)
+			{
+				types = e.Types;
+			}
+			foreach (Type t in types)
+				if (t != null && t.BaseType == type && !t.IsAbstract && !t.ContainsGenericParameters)
+					direct.Add(t);
+			found = direct.Count == 1 ? direct[0] : null;
+			s_SoleSubclass[type] = found;
+			return found;
 		}
 
 		Component AddBlankComponent(Type type)

@@ -42,6 +42,13 @@ namespace UnityEngine.SceneManagement
 		public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;
 
+		// A fresh start: no scene is loading or loaded.
+		internal static void ResetAll()
+		{
+			s_Loading = 0;
+			s_Active = new Scene { m_Name = "", m_BuildIndex = 0 };
+		}
+
 		public static Scene GetSceneByName(string name)
 		{
 			return s_Active.m_Name == name ? s_Active : new Scene();

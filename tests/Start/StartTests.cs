@@ -1,0 +1,203 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using Host;
+using Xunit;
+
+namespace Tests.Start
+{
+	// Every test here starts the whole game in this process (static managers), so none runs beside another.
+	[CollectionDefinition("Game start", DisableParallelization = true)]
+	public class GameStartCollection
+	{
+	}
+
+	/// <summary>
+	/// The start: from CGameInit through the host's loop to the running farm built from the default savegame,
+	/// with the LOCAL game service and over HTTP against stubs/GameServer.
+	/// </summary>
+	[Collection("Game start")]
+	public class StartTests
+	{
+		// uids and description ids of CEntityManager_default_0.bytes
+		private static readonly int[] DefaultBuildingIds = { 1, 2, 3, 10, 11, 12, 13, 20, 30 };
+		private const int LodgeUid = 7;
+
+		// The repository holding this source file (the build output may lie elsewhere, e.g. under ARTIFACTS).
+		private static string RepoRoot([CallerFilePath] string _sourceFile = "")
+		{
+			foreach (string start in new[] { Path.GetDirectoryName(_sourceFile), AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+			{
+				for (DirectoryInfo dir = string.IsNullOrEmpty(start) ? null : new DirectoryInfo(start); dir != null; dir = dir.Parent)
+				{
+					if (File.Exists(Path.Combine(dir.FullName, "HorseFarm.slnx")))
+					{
+						return dir.FullName;
+					}
+				}
+			}
+			throw new DirectoryNotFoundException("HorseFarm.slnx not found");
+		}
+
+		private static string NewFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "horsefarm-start-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			return folder;
+		}
+
+		private static GameHost NewHost(string _persistent, params string[] _settings)
+		{
+			var host = new GameHost();
+			host.Set("data", Path.Combine(RepoRoot(), "001_HarborMaster", "Assets"));
+			host.Set("persistent", _persistent);
+			for (int i = 0; i < _settings.Length; i += 2)
+			{
+				host.Set(_settings[i], _settings[i + 1]);
+			}
+			return host;
+		}
+
+		// The logics of an earlier start in this process, which a new start must not be taken for.
+		private static CGameLogic s_earlierGameLogic;
+		private static CLoadingScreen s_earlierLoadingScreen;
+
+		private static void Start(GameHost _host)
+		{
+			s_earlierGameLogic = CGameLogic.currentInstance;
+			s_earlierLoadingScreen = CLoadingScreen.currentInstance;
+			_host.Start();
+		}
+
+		private static bool FarmRunning()
+		{
+			CGameLogic game = CGameLogic.currentInstance;
+			CLoadingScreen loading = CLoadingScreen.currentInstance;
+			return game != null && game != s_earlierGameLogic && game.LoadupAfterSignInComplete
+				&& loading != null && loading != s_earlierLoadingScreen && !loading.Enabled;
+		}
+
+		private static void RunUntil(GameHost _host, Func<bool> _condition, int _maxFrames, string _what)
+		{
+			for (int i = 0; i < _maxFrames && !_condition(); i++)
+			{
+				_host.Frames(1);
+			}
+			Assert.True(_condition(), "not reached within " + _maxFrames + " frames: " + _what);
+		}
+
+		private static void AssertDefaultFarm(bool _lodgeExpected)
+		{
+			var entities = CEntityManager.Instance.GetEntityList();
+			var buildingIds = CEntityManager.Instance.GetAllEntitiesOfType<CEntityStationary>().Select(e => e.DescriptionContainer.Id).ToList();
+			foreach (int id in DefaultBuildingIds.Where(id => id != 13 || _lodgeExpected))
+			{
+				Assert.Contains(id, buildingIds);
+			}
+			Assert.Equal(2, buildingIds.Count(id => id == 10));
+			Assert.Equal(_lodgeExpected, entities.Any(e => e.uid == LodgeUid));
+
+			var horses = CEntityManager.Instance.GetAllEntitiesOfType<CEntityHorse>();
+			Assert.Equal(4, horses.Count);
+			Assert.Equal(2, horses.Count(h => h.CheckPropertyFlag(CRTypes.EHorseProperty.IS_FEMALE)));
+		}
+
+		[Fact]
+		public void LocalStartBuildsTheFarmFromTheDefaultSavegame()
+		{
+			GameHost host = NewHost(NewFolder(),
+				"GAME_SERVICE_TYPE", "LOCAL",
+				"BACKEND_SERVICES_ENABLED", "false",
+				"SOLLAFEN_CONNECTION_ENABLED", "false",
+				"EXTERNAL_INTERFACE_ENABLED", "false");
+			Start(host);
+			try
+			{
+				RunUntil(host, FarmRunning, 3000, "CGameLogic started the farm and the loading screen is hidden");
+				AssertDefaultFarm(true);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
+		public void HttpStartSyncsTheFarmToTheServerAndASecondStartFindsIt()
+		{
+			string serverData = NewFolder();
+			int port = FreePort();
+			var server = GameServer.Program.Start(port, serverData, Path.Combine(RepoRoot(), "001_HarborMaster", "Assets", "Resources", "Data"));
+			string persistent = NewFolder();
+			string[] settings =
+			{
+				"GAME_SERVICE_TYPE", "HTTP",
+				"WEB_BASE_URL", "http://127.0.0.1:" + port,
+				"BACKEND_SERVICES_ENABLED", "true",
+				"SOLLAFEN_CONNECTION_ENABLED", "false",
+				"EXTERNAL_INTERFACE_ENABLED", "true",
+				"realtime", "true",
+			};
+			try
+			{
+				GameHost first = NewHost(persistent, settings);
+				Start(first);
+				try
+				{
+					RunUntil(first, FarmRunning, 1800, "first start: the farm is running");
+					AssertDefaultFarm(true);
+
+					// The player removes the lodge; the game syncs it to the server.
+					Assert.True(CEntityManager.Instance.RemoveEntity(CEntityManager.Instance.GetEntityByUID(LodgeUid)));
+					RunUntil(first, () => !ServerHasEntity(serverData, "b", LodgeUid), 900, "the removed lodge is synced");
+				}
+				finally
+				{
+					first.Execute("quit");
+				}
+
+				GameHost second = NewHost(persistent, settings);
+				Start(second);
+				try
+				{
+					RunUntil(second, FarmRunning, 1800, "second start: the farm is running");
+					AssertDefaultFarm(false);
+				}
+				finally
+				{
+					second.Execute("quit");
+				}
+			}
+			finally
+			{
+				server.StopAsync().GetAwaiter().GetResult();
+			}
+		}
+
+		private static int FreePort()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		// Whether the one user the server keeps has an entry with this uid in the category.
+		private static bool ServerHasEntity(string _serverData, string _category, int _uid)
+		{
+			string file = Path.Combine(_serverData, "users.json");
+			if (!File.Exists(file))
+			{
+				return true;
+			}
+			JsonArray users = JsonNode.Parse(File.ReadAllText(file)).AsArray();
+			JsonArray list = users.Single()["game"][_category] as JsonArray;
+			return list != null && list.Any(e => e["u"]?.ToJsonString().Trim('"') == _uid.ToString());
+		}
+	}
+}
