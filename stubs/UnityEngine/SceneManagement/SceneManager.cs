@@ -76,6 +76,7 @@ namespace UnityEngine.SceneManagement
 			foreach (GameObject go in GameObject.AllLive())
 				if (!go.m_Destroyed && go.transform.parent == null && go.m_Placeholder && go.name == sceneName)
 					go.DestroyNow();
+			Debug.Log("Scene unloaded: " + sceneName);
 			if (sceneUnloaded != null)
 				sceneUnloaded(new Scene { m_Name = sceneName });
 		}
@@ -94,6 +95,8 @@ namespace UnityEngine.SceneManagement
 				root.m_Placeholder = true;
 				root.MakeRectTransform();
 				Scene scene = new Scene { m_Name = sceneName, m_BuildIndex = buildIndex, m_Root = root };
+				// The engine's log line of a load: scenes are not written, so this one is a blank placeholder.
+				Debug.Log("Scene loaded: " + sceneName + " (" + mode + ")");
 				if (mode == LoadSceneMode.Single)
 				{
 					s_Active = scene;

@@ -1,4 +1,4 @@
-// Stand-in additions for the start (helper "start"; for unity to merge): the objects of a scene that is not written, and the blank components of placeholders.
+// Stand-in for Unity's loaded scenes and saved prefabs where they are not written: the objects of a blank scene, and the blank components of placeholders.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
