@@ -94,6 +94,7 @@ public class CLogic
 			if (this is CLogicUGui)
 			{
 				root.AddComponent<CUGuiScreen>().SceneName = Scene;
+				root.AddComponent<CUGuiBlankScreen>();
 			}
 			else
 			{

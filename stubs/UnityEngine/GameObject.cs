@@ -50,7 +50,7 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(name);
 			go.m_IsAsset = true;
-			s_All.Remove(go);
+			Unlist(go);
 			return go;
 		}
 
@@ -397,7 +397,15 @@ namespace UnityEngine
 				c.m_Destroyed = true;
 			}
 			m_Destroyed = true;
-			s_All.Remove(this);
+			Unlist(this);
+		}
+
+		// By reference: the list's own Remove would ask the overridden equality of every live object.
+		static void Unlist(GameObject go)
+		{
+			int i = s_All.FindLastIndex(g => ReferenceEquals(g, go));
+			if (i >= 0)
+				s_All.RemoveAt(i);
 		}
 	}
 }
