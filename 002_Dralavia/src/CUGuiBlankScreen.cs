@@ -7,11 +7,17 @@ using UnityEngine.UI;
 /// Goes with the screen that CLogic gives the blank root of a scene that cannot be found. Such a scene
 /// holds no elements when the screen wires its Selectables at its start; its elements are blank objects
 /// made when they are first looked up. Selectables that come later are wired as the screen wires its own,
-/// and a click on a blank element with no handler of its own is a click on a button of the screen.
+/// and a click on an element with no handler of its own is a click on a button of the screen.
 /// </summary>
 public class CUGuiBlankScreen : MonoBehaviour, IPointerClickHandler
 {
+	private CUGuiScreen m_Screen;
 	private HashSet<Selectable> m_Wired = new HashSet<Selectable>();
+
+	void Awake()
+	{
+		m_Screen = GetComponent<CUGuiScreen>();
+	}
 
 	void Start()
 	{
@@ -20,7 +26,7 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerClickHandler
 
 	void LateUpdate()
 	{
-		if (GetComponent<CUGuiScreen>().GuiCallbackReceiver != null)
+		if (m_Screen.GuiCallbackReceiver != null)
 		{
 			CUnityUtils.ForEachComponent<Selectable>(gameObject, Wire);
 		}
@@ -30,7 +36,7 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerClickHandler
 	{
 		if (m_Wired.Add(_Selectable))
 		{
-			GetComponent<CUGuiScreen>().SetupCallbackReceiver(_Selectable);
+			m_Screen.SetupCallbackReceiver(_Selectable);
 		}
 	}
 
