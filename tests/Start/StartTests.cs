@@ -28,7 +28,7 @@ namespace Tests.Start
 		private const int LodgeUid = 7;
 
 		// The repository holding this source file (the build output may lie elsewhere, e.g. under ARTIFACTS).
-		private static string RepoRoot([CallerFilePath] string _sourceFile = "")
+		internal static string RepoRoot([CallerFilePath] string _sourceFile = "")
 		{
 			foreach (string start in new[] { Path.GetDirectoryName(_sourceFile), AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
 			{
@@ -43,14 +43,14 @@ namespace Tests.Start
 			throw new DirectoryNotFoundException("HorseFarm.slnx not found");
 		}
 
-		private static string NewFolder()
+		internal static string NewFolder()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "horsefarm-start-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			return folder;
 		}
 
-		private static GameHost NewHost(string _persistent, params string[] _settings)
+		internal static GameHost NewHost(string _persistent, params string[] _settings)
 		{
 			var host = new GameHost();
 			host.Set("data", Path.Combine(RepoRoot(), "001_HarborMaster", "Assets"));
@@ -66,14 +66,14 @@ namespace Tests.Start
 		private static CGameLogic s_earlierGameLogic;
 		private static CLoadingScreen s_earlierLoadingScreen;
 
-		private static void Start(GameHost _host)
+		internal static void Start(GameHost _host)
 		{
 			s_earlierGameLogic = CGameLogic.currentInstance;
 			s_earlierLoadingScreen = CLoadingScreen.currentInstance;
 			_host.Start();
 		}
 
-		private static bool FarmRunning()
+		internal static bool FarmRunning()
 		{
 			CGameLogic game = CGameLogic.currentInstance;
 			CLoadingScreen loading = CLoadingScreen.currentInstance;
@@ -81,7 +81,7 @@ namespace Tests.Start
 				&& loading != null && loading != s_earlierLoadingScreen && !loading.Enabled;
 		}
 
-		private static void RunUntil(GameHost _host, Func<bool> _condition, int _maxFrames, string _what)
+		internal static void RunUntil(GameHost _host, Func<bool> _condition, int _maxFrames, string _what)
 		{
 			for (int i = 0; i < _maxFrames && !_condition(); i++)
 			{
@@ -178,7 +178,7 @@ namespace Tests.Start
 			}
 		}
 
-		private static int FreePort()
+		internal static int FreePort()
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
@@ -188,7 +188,7 @@ namespace Tests.Start
 		}
 
 		// Whether the one user the server keeps has an entry with this uid in the category.
-		private static bool ServerHasEntity(string _serverData, string _category, int _uid)
+		internal static bool ServerHasEntity(string _serverData, string _category, int _uid)
 		{
 			string file = Path.Combine(_serverData, "users.json");
 			if (!File.Exists(file))
