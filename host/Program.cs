@@ -1,6 +1,7 @@
 // The start of the game outside Unity: sets the stand-in engine up, creates the first scene's object (CGameInit), pumps frames and follows the player's script from standard input.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -18,7 +19,8 @@ namespace Host
 	///   --NAME VALUE  a static setting of CRGlobals, e.g. --GAME_SERVICE_TYPE LOCAL, --WEB_BASE_URL http://127.0.0.1:8080
 	/// Each option can also come from the environment: HORSEFARM_DATA, HORSEFARM_PERSISTENT, HORSEFARM_SCREEN,
 	/// HORSEFARM_REALTIME=1 and HORSEFARM_&lt;NAME&gt; for the CRGlobals settings.
-	/// Script on standard input, one command a line: frames N | click PATH | type PATH TEXT | quit.
+	/// Script on standard input, one command a line: frames N | click PATH[#N] | type PATH[#N] [TEXT] |
+	/// tap X Y | drag X1 Y1 X2 Y2 | quit.
 	/// </summary>
 	public static class Program
 	{
@@ -215,10 +217,23 @@ namespace Host
 					Click(line.Substring("click".Length).Trim());
 					break;
 				case "type":
-					GameObject field = Find(parts.Length > 1 ? parts[1] : string.Empty);
-					if (field != null)
+					Type(parts.Length > 1 ? parts[1] : string.Empty, parts.Length > 2 ? parts[2] : string.Empty);
+					break;
+				case "tap":
+				case "drag":
+					string[] cells = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					int[] xy = new int[cells.Length - 1];
+					for (int i = 0; i < xy.Length; i++)
 					{
-						StandIn.Type(field, parts.Length > 2 ? parts[2] : string.Empty);
+						xy[i] = int.Parse(cells[i + 1], CultureInfo.InvariantCulture);
+					}
+					if (xy.Length == 2)
+					{
+						Drag(xy[0], xy[1], xy[0], xy[1], 0);
+					}
+					else
+					{
+						Drag(xy[0], xy[1], xy[2], xy[3], DragFrames);
 					}
 					break;
 				case "quit":
@@ -239,14 +254,95 @@ namespace Host
 			}
 		}
 
+		/// <summary>
+		/// The player clicks the field, which opens the game's keyboard on its text, clears it (a
+		/// backspace for each character the keyboard holds) and types the text.
+		/// </summary>
+		public void Type(string _path, string _text)
+		{
+			GameObject field = Find(_path);
+			if (field == null)
+			{
+				return;
+			}
+			StandIn.Click(field);
+			Frames(1);
+			StandIn.Type(null, new string('\b', CInputManager.Instance.KeyboardText.Length) + _text);
+		}
+
+		/// <summary>
+		/// The player presses on the screen point where cell (x1, y1) of the farm's tile map is shown
+		/// by the main camera, moves over the frames to cell (x2, y2) and releases there in the next
+		/// frame (a tap: the same cell and no frames between).
+		/// </summary>
+		public void Drag(int _x1, int _y1, int _x2, int _y2, int _frames)
+		{
+			Vector3 from = ScreenPointOfCell(_x1, _y1);
+			Vector3 to = ScreenPointOfCell(_x2, _y2);
+			StandIn.SetMouse(from, true);
+			Frames(1);
+			for (int i = 1; i <= _frames; i++)
+			{
+				StandIn.SetMouse(Vector3.Lerp(from, to, (float)i / _frames), true);
+				Frames(1);
+			}
+			StandIn.SetMouse(to, false);
+			Frames(1);
+		}
+
+		public const int DragFrames = 10;
+
+		private static Vector3 ScreenPointOfCell(int _x, int _y)
+		{
+			Vector3 screen = CCamera.MainCamera.WorldToScreenPoint(CTerrain.TileMap.GetTileCenterPosition(_x, _y));
+			return new Vector3(screen.x, screen.y, 0f);
+		}
+
+		/// <summary>
+		/// A GameObject.Find path; PATH#N is the Nth (from 1) live object of that path where
+		/// siblings share a name.
+		/// </summary>
 		private static GameObject Find(string _path)
 		{
-			GameObject target = GameObject.Find(_path);
+			GameObject target;
+			int hash = _path.LastIndexOf('#');
+			if (hash < 0)
+			{
+				target = GameObject.Find(_path);
+			}
+			else
+			{
+				target = FindNth(_path.Substring(0, hash), int.Parse(_path.Substring(hash + 1), CultureInfo.InvariantCulture));
+			}
 			if (target == null)
 			{
 				Console.WriteLine("host: no object " + _path);
 			}
 			return target;
+		}
+
+		private static GameObject FindNth(string _path, int _n)
+		{
+			int slash = _path.LastIndexOf('/');
+			string name = _path.Substring(slash + 1);
+			List<Transform> found = new List<Transform>();
+			if (slash < 0)
+			{
+				found.AddRange(UnityEngine.Object.FindObjectsOfType<Transform>());
+			}
+			else
+			{
+				GameObject parent = GameObject.Find(_path.Substring(0, slash));
+				if (parent != null)
+				{
+					foreach (Transform child in parent.transform)
+					{
+						found.Add(child);
+					}
+				}
+			}
+			found.RemoveAll(t => t.name != name || !t.gameObject.activeInHierarchy);
+			return _n >= 1 && _n <= found.Count ? found[_n - 1].gameObject : null;
 		}
 
 		/// <summary>

@@ -90,7 +90,7 @@ namespace UnityEngine
 				b.RunOnDestroy();
 			m_Destroyed = true;
 			if (m_GameObject != null)
-				m_GameObject.m_Components.Remove(this);
+				RemoveByReference(m_GameObject.m_Components, this);
 		}
 	}
 

@@ -349,6 +349,7 @@ namespace UnityEngine
 
 		// ---- static lookups ----
 
+		// The live object of that name or path first (clones made by Instantiate too), and only then a placeholder.
 		public static GameObject Find(string name)
 		{
 			if (string.IsNullOrEmpty(name))
@@ -362,10 +363,8 @@ namespace UnityEngine
 					continue;
 				if (rootOnly && go.m_Transform.m_Parent != null)
 					continue;
-				if (parts.Length == 1)
-					return go;
-				Transform t = go.m_Transform.FindExisting(trimmed.Substring(parts[0].Length + 1));
-				if (t != null && t.gameObject.activeInHierarchy)
+				Transform t = go.m_Transform.FindExisting(parts, 1, true);
+				if (t != null)
 					return t.gameObject;
 			}
 			return FindInPlaceholderScene(name);
@@ -382,7 +381,7 @@ namespace UnityEngine
 				PropagateActivation(false);
 			DestroyTree();
 			if (m_Transform != null && m_Transform.m_Parent != null)
-				m_Transform.m_Parent.m_Children.Remove(m_Transform);
+				RemoveByReference(m_Transform.m_Parent.m_Children, m_Transform);
 		}
 
 		void DestroyTree()

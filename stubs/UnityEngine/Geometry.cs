@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Bounds, Ray, Plane, RaycastHit and Physics: geometry values (real math); no physics, so a raycast hits nothing.
+// Stand-in for UnityEngine.Bounds, Ray, Plane, RaycastHit, Collider, BoxCollider and Physics: geometry values (real math); a raycast tests the ray against the live, enabled colliders (a box by its centre and size in its transform) and gives the nearest hit; no dynamics.
 using System;
 
 namespace UnityEngine
@@ -112,6 +112,8 @@ namespace UnityEngine
 	public partial struct RaycastHit
 	{
 		public Collider collider { get; set; }
+		public Vector3 point { get; set; }
+		public float distance { get; set; }
 
 		public Transform transform
 		{
@@ -119,13 +121,89 @@ namespace UnityEngine
 		}
 	}
 
-	// No physics in the stand-in: nothing is ever hit.
+	public partial class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			hitInfo = new RaycastHit();
+			float distance;
+			if (!Hit(ray, out distance) || distance > maxDistance)
+				return false;
+			hitInfo.collider = this;
+			hitInfo.point = ray.GetPoint(distance);
+			hitInfo.distance = distance;
+			return true;
+		}
+
+		internal virtual bool Hit(Ray ray, out float distance)
+		{
+			distance = 0f;
+			return false;
+		}
+	}
+
+	public partial class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+
+		// The ray in the box's own space, cut by the box's three slabs; the distance is measured back in the world.
+		internal override bool Hit(Ray ray, out float distance)
+		{
+			distance = 0f;
+			Matrix4x4 toLocal = transform.worldToLocalMatrix;
+			Vector3 o = toLocal.MultiplyPoint3x4(ray.origin);
+			Vector3 d = toLocal.MultiplyVector(ray.direction);
+			Vector3 min = center - size * 0.5f;
+			Vector3 max = center + size * 0.5f;
+			float enter = float.NegativeInfinity;
+			float exit = float.PositiveInfinity;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Mathf.Approximately(d[i], 0f))
+				{
+					if (o[i] < min[i] || o[i] > max[i])
+						return false;
+					continue;
+				}
+				float t1 = (min[i] - o[i]) / d[i];
+				float t2 = (max[i] - o[i]) / d[i];
+				enter = Math.Max(enter, Math.Min(t1, t2));
+				exit = Math.Min(exit, Math.Max(t1, t2));
+			}
+			if (enter > exit || exit < 0f)
+				return false;
+			Vector3 local = o + d * Math.Max(enter, 0f);
+			distance = (transform.localToWorldMatrix.MultiplyPoint3x4(local) - ray.origin).magnitude;
+			return true;
+		}
+	}
+
 	public partial class Physics
 	{
+		// The nearest of the live, enabled colliders that the ray meets.
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			hitInfo = new RaycastHit();
-			return false;
+			bool found = false;
+			foreach (GameObject go in GameObject.AllLive())
+			{
+				if (!go.activeInHierarchy)
+					continue;
+				foreach (Component c in go.m_Components)
+				{
+					Collider collider = c as Collider;
+					RaycastHit hit;
+					if (collider != null && collider.enabled && !collider.m_Destroyed && collider.Raycast(ray, out hit, float.PositiveInfinity) && (!found || hit.distance < hitInfo.distance))
+					{
+						hitInfo = hit;
+						found = true;
+					}
+				}
+			}
+			return found;
 		}
 	}
 }

@@ -156,6 +156,15 @@ namespace UnityEngine
 			return copy;
 		}
 
+		// Out of an engine list by reference: the list's own Remove asks the overridden equality, by which every
+		// destroyed object equals every other.
+		internal static void RemoveByReference<T>(List<T> list, T item) where T : Object
+		{
+			int i = list.FindIndex(o => ReferenceEquals(o, item));
+			if (i >= 0)
+				list.RemoveAt(i);
+		}
+
 		// ---- Destroy ----
 
 		public static void Destroy(Object obj)

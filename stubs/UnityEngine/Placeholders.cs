@@ -107,6 +107,17 @@ namespace UnityEngine
 				}
 			}
 			Attach(c);
+			// A blank camera of a scene object looks down onto the world's x/z plane, where the game lays its map,
+			// and scrolls as the game's cameras do, in its local x/y: it hangs in its place under a pivot turned
+			// 90 degrees about x.
+			if (c is Camera && m_Transform.m_Parent != null)
+			{
+				GameObject pivot = new GameObject(name + " pivot");
+				pivot.layer = layer;
+				pivot.m_Transform.SetParent(m_Transform.m_Parent, false);
+				pivot.m_Transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+				m_Transform.SetParent(pivot.m_Transform, false);
+			}
 			return c;
 		}
 	}

@@ -251,19 +251,4 @@ namespace UnityEngine
 		}
 	}
 
-	public partial class Collider : Component
-	{
-		// No physics: nothing is hit.
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = new RaycastHit();
-			return false;
-		}
-	}
-
-	public partial class BoxCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
-	}
 }

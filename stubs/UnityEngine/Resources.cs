@@ -151,7 +151,8 @@ namespace UnityEngine
 			return Placeholder(name, type);
 		}
 
-		// A blank asset named as asked (art, prefabs and scenes are not part of the stand-in).
+		// A blank asset named as asked (art, prefabs and scenes are not part of the stand-in). A blank prefab carries
+		// a BoxCollider of Unity's default size at its origin, as the game's entity visuals do for its picking.
 		internal static Object Placeholder(string name, Type type)
 		{
 			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
@@ -159,6 +160,7 @@ namespace UnityEngine
 				GameObject go = GameObject.MakeAsset(name);
 				go.m_Placeholder = true;
 				go.MakeRectTransform();
+				go.AddComponent<BoxCollider>();
 				if (typeof(Component).IsAssignableFrom(type))
 					return go.GetComponent(type);
 				return go;

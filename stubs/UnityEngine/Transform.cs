@@ -169,7 +169,7 @@ namespace UnityEngine
 			Quaternion worldRot = rotation;
 			Vector3 worldScale = lossyScale;
 			if (m_Parent != null)
-				m_Parent.m_Children.Remove(this);
+				RemoveByReference(m_Parent.m_Children, this);
 			m_Parent = p;
 			if (p != null)
 				p.m_Children.Add(this);
@@ -215,35 +215,30 @@ namespace UnityEngine
 
 		internal Transform FindExisting(string path)
 		{
-			if (path == null)
-				return null;
-			Transform current = this;
-			foreach (string part in path.Split('/'))
-			{
-				if (part.Length == 0)
-					continue;
-				if (part == "..")
-				{
-					current = current.m_Parent;
-					if (current == null)
-						return null;
-					continue;
-				}
+			return path == null ? null : FindExisting(path.Split('/'), 0, false);
+		}
 
-				Transform next = null;
-				foreach (Transform child in current.m_Children)
-				{
-					if (child.m_GameObject.name == part)
-					{
-						next = child;
-						break;
-					}
-				}
-				if (next == null)
-					return null;
-				current = next;
+		// The path's parts from the index on; where siblings share a name, each is tried in turn (with activeOnly
+		// only those active in the hierarchy), so that a live object further on is found.
+		internal Transform FindExisting(string[] parts, int index, bool activeOnly)
+		{
+			if (m_Destroyed || (activeOnly && !m_GameObject.activeInHierarchy))
+				return null;
+			while (index < parts.Length && parts[index].Length == 0)
+				index++;
+			if (index == parts.Length)
+				return this;
+			if (parts[index] == "..")
+				return m_Parent == null ? null : m_Parent.FindExisting(parts, index + 1, activeOnly);
+			foreach (Transform child in m_Children)
+			{
+				if (child.m_GameObject.name != parts[index])
+					continue;
+				Transform found = child.FindExisting(parts, index + 1, activeOnly);
+				if (found != null)
+					return found;
 			}
-			return current;
+			return null;
 		}
 
 		Transform MakePlaceholderPath(string path)

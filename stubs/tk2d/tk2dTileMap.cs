@@ -40,8 +40,9 @@ public class tk2dTileMap : MonoBehaviour
 
 	/// <summary>
 	/// A map that no scene filled (the blank placeholder of a scene that is not written) is a blank
-	/// map: no tile infos, empty tiles on the layers the game draws on (0 ground, 1 streets,
-	/// 2 the owned-area overlay), a blank sprite collection and an empty render data object.
+	/// map of plain land: one tile info, land (intVal bit 0x1), on every tile of the ground layer 0;
+	/// empty tiles on the other layers the game draws on (1 streets, 2 the owned-area overlay); a
+	/// blank sprite collection and an empty render data object.
 	/// </summary>
 	void Awake()
 	{
@@ -57,6 +58,25 @@ public class tk2dTileMap : MonoBehaviour
 		for (int i = 0; i < Layers.Length; ++i)
 		{
 			Layers[i] = new Layer(width, height, partitionSizeX, partitionSizeY);
+		}
+		// The tile info is tk2dRuntime.TileMap.TileInfo, a type of the part that uses the map.
+		System.Type infoType = null;
+		foreach (System.Reflection.Assembly assembly in System.AppDomain.CurrentDomain.GetAssemblies())
+		{
+			infoType = infoType ?? assembly.GetType("tk2dRuntime.TileMap.TileInfo");
+		}
+		if (infoType != null)
+		{
+			object land = System.Activator.CreateInstance(infoType);
+			infoType.GetField("intVal").SetValue(land, 0x1);
+			data.tileInfo = new object[] { land };
+			for (int y = 0; y < height; ++y)
+			{
+				for (int x = 0; x < width; ++x)
+				{
+					Layers[0].SetTile(x, y, 0, 0);
+				}
+			}
 		}
 		ColorChannel = new ColorChannel(width, height, partitionSizeX, partitionSizeY);
 		if (spriteCollection == null)

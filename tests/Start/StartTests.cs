@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
+using CommonUnity;
 using Host;
 using Xunit;
 
@@ -119,6 +120,32 @@ namespace Tests.Start
 			{
 				RunUntil(host, FarmRunning, 3000, "CGameLogic started the farm and the loading screen is hidden");
 				AssertDefaultFarm(true);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		// The player taps the cell of a stable (uid 4 at 44,52 in the default savegame) on the farm: the game picks
+		// it through the main camera and its collider and opens its radial menu.
+		[Fact]
+		public void TapOnAStableOpensItsRadialMenu()
+		{
+			GameHost host = NewHost(NewFolder(),
+				"GAME_SERVICE_TYPE", "LOCAL",
+				"BACKEND_SERVICES_ENABLED", "false",
+				"SOLLAFEN_CONNECTION_ENABLED", "false",
+				"EXTERNAL_INTERFACE_ENABLED", "false");
+			Start(host);
+			try
+			{
+				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				host.Execute("tap 52 70");
+				host.Frames(10);
+				Assert.Null(CLogicManager.Instance.GetLogic<CBuildingHUDMain>());
+				host.Execute("tap 44 52");
+				RunUntil(host, () => CLogicManager.Instance.GetLogic<CBuildingHUDMain>() != null, 30, "the stable's radial menu is open");
 			}
 			finally
 			{
