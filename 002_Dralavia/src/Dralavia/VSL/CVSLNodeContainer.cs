@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Dralavia.Xml;
 using UnityEngine;
 
@@ -9,12 +10,16 @@ namespace Dralavia.VSL
 	/// elements and then "link" elements (the forms CNodeContainer.SerializeNode and SerializeLink
 	/// write). A node that needs an update is queued by NotifyNodeNeedsUpdate; Update then runs
 	/// the queued nodes and every node that reads a value from them, each after the nodes it reads
-	/// from. Exec contacts are not followed here: they run their nodes when executed.
+	/// from. The first Update also runs every node without inputs (the graph's sources), and a
+	/// variable that changes queues the nodes that use it. Exec contacts are not followed here:
+	/// they run their nodes when executed. Fields of a node marked as contacts
+	/// (NodeInputContactField, NodeOutputContactField) get the node's contacts of that name.
 	/// Dirty tells that the graph's state changed since it was last saved.
 	/// </summary>
 	public class CVSLNodeContainer : CNodeContainer
 	{
 		private List<CVSLNode> m_NodesToUpdate = new List<CVSLNode>();
+		private bool m_Started;
 
 		public bool Dirty { get; protected set; }
 
@@ -82,6 +87,35 @@ namespace Dralavia.VSL
 			{
 				vslNode.ParentContainer = this;
 			}
+			for (System.Type type = _Node.GetType(); type != null; type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					foreach (NodeContactAttribute attribute in field.GetCustomAttributes(typeof(NodeContactAttribute), false))
+					{
+						CNodeContact contact = attribute.NodeType == CNodeContact.ContactTypeEnum.Input ? _Node.GetInput(attribute.ContactName) : _Node.GetOutput(attribute.ContactName);
+						if (field.FieldType.IsInstanceOfType(contact))
+						{
+							field.SetValue(_Node, contact);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Queues the nodes that get, set or count this variable, so their outputs follow it.
+		/// </summary>
+		public void NotifyVariableChanged(CVariableNode _Variable)
+		{
+			foreach (CNode node in m_Nodes)
+			{
+				CVariableModifierBaseNode user = node as CVariableModifierBaseNode;
+				if (user != null && user.Variable == _Variable)
+				{
+					NotifyNodeNeedsUpdate(user);
+				}
+			}
 		}
 
 		public void OnVSLStarted(bool _isNew)
@@ -101,6 +135,18 @@ namespace Dralavia.VSL
 		/// </summary>
 		public void Update()
 		{
+			if (!m_Started)
+			{
+				m_Started = true;
+				foreach (CNode node in m_Nodes)
+				{
+					CVSLNode vslNode = node as CVSLNode;
+					if (vslNode != null && node.InputContacts.Count == 0)
+					{
+						NotifyNodeNeedsUpdate(vslNode);
+					}
+				}
+			}
 			if (m_NodesToUpdate.Count == 0)
 			{
 				return;
