@@ -1,4 +1,5 @@
 using System.Linq;
+using HarborMaster;
 using Host;
 using Xunit;
 using static Tests.Start.StartTests;
@@ -42,6 +43,35 @@ namespace Tests.Start
 				Assert.Equal(xp + 20, CPlayerManager.Instance.XP);
 				RunUntil(host, () => CQuestManager.Instance.IsQuestCompleted(2), 60, "the quest is done");
 				RunUntil(host, () => CQuestManager.Instance.GetActiveQuestOrNull(3) != null, 60, "the coffee quest follows");
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
+		public void ABoughtHorseEarnsTheFirstHorseAchievementAndItsClaimPays()
+		{
+			GameHost host = LocalHost();
+			StartTests.Start(host);
+			try
+			{
+				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				host.Frames(30);
+				CAchievement achievement = CAchievementManager.Instance.GetAchievement("Achievement_FirstHorse");
+				Assert.NotNull(achievement);
+				Assert.False(achievement.IsDone);
+
+				CEntityFactory.Instance.CreateAndSpawnCharacter(CDescriptionRegistry.Instance.GetCharacterDescription(5001));
+				RunUntil(host, () => achievement.IsDone, 60, "the achievement is done");
+				int vc = CPlayerManager.Instance.VC;
+				host.Execute("click MainGUI/Achievement");
+				host.Frames(30);
+				host.Execute("click AchievementMenu/btn_Claim_" + achievement.uid);
+				host.Frames(5);
+				Assert.True(achievement.IsClaimed);
+				Assert.Equal(vc + 150, CPlayerManager.Instance.VC);
 			}
 			finally
 			{

@@ -10,7 +10,7 @@ namespace Dralavia.VSL
 	/// elements and then "link" elements (the forms CNodeContainer.SerializeNode and SerializeLink
 	/// write). A node that needs an update is queued by NotifyNodeNeedsUpdate; Update then runs
 	/// the queued nodes and every node that reads a value from them, each after the nodes it reads
-	/// from. The first Update also runs every node without inputs (the graph's sources), and a
+	/// from. The first Update also runs every node that no link feeds (the graph's sources), and a
 	/// variable that changes queues the nodes that use it. Exec contacts are not followed here:
 	/// they run their nodes when executed. Fields of a node marked as contacts
 	/// (NodeInputContactField, NodeOutputContactField) get the node's contacts of that name.
@@ -141,7 +141,7 @@ namespace Dralavia.VSL
 				foreach (CNode node in m_Nodes)
 				{
 					CVSLNode vslNode = node as CVSLNode;
-					if (vslNode != null && node.InputContacts.Count == 0)
+					if (vslNode != null && node.InputContacts.TrueForAll(_Input => _Input.Connections.Count == 0))
 					{
 						NotifyNodeNeedsUpdate(vslNode);
 					}
