@@ -1,4 +1,5 @@
 using System.Linq;
+using CommonUnity;
 using HarborMaster;
 using Host;
 using Xunit;
@@ -72,6 +73,57 @@ namespace Tests.Start
 				host.Frames(5);
 				Assert.True(achievement.IsClaimed);
 				Assert.Equal(vc + 150, CPlayerManager.Instance.VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		// The package button of the HUD's premium bar (a copy of the bar's template).
+		private static UnityEngine.UI.Button PackageButton()
+		{
+			return UnityEngine.Object.FindObjectsOfType(typeof(UnityEngine.UI.Button)).Cast<UnityEngine.UI.Button>()
+				.FirstOrDefault(b => b.transform.parent != null && b.transform.parent.name.StartsWith("TutorialQuest(Clone)"));
+		}
+
+		[Fact]
+		public void APremiumPackageIsRefusedWithTooFewRcAndBoughtWithEnoughItsItemsReachTheGarageAndTheFarm()
+		{
+			GameHost host = LocalHost();
+			StartTests.Start(host);
+			try
+			{
+				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				RunUntil(host, () => PackageButton() != null, 300, "the starter package is offered in the premium bar");
+				UnityEngine.StandIn.Click(PackageButton().gameObject);
+				host.Frames(10);
+				Assert.NotNull(CLogicManager.Instance.GetLogic<CPremiumPackageMenu>());
+				// 20 RC of the default farm are too few for the package's 99: the purchase is refused.
+				host.Execute("click StarterpackMenu/BtnBuy");
+				host.Frames(10);
+				host.Execute("click BuyDialog/BtnOk");
+				host.Frames(10);
+				Assert.Equal(20, CPlayerManager.Instance.RC);
+				Assert.Equal(0, CGarageManager.Instance.GetNumEntities());
+
+				CPlayerManager.Instance.RC = 150;
+				int vc = CPlayerManager.Instance.VC;
+				int cashHorses = CEntityManager.Instance.GetAllEntitiesOfType<CEntityCashHorse>().Count;
+				UnityEngine.StandIn.Click(PackageButton().gameObject);
+				host.Frames(10);
+				host.Execute("click StarterpackMenu/BtnBuy");
+				host.Frames(10);
+				host.Execute("click BuyDialog/BtnOk");
+				host.Frames(30);
+				Assert.Equal(51, CPlayerManager.Instance.RC);
+				// the stationary and the horse wait in the garage for their shops; the others are claimed
+				Assert.Equal(607, CGarageManager.Instance.GetEntitiesByType(EGarageEntryType.STATIONARY).Single().DescriptionId);
+				Assert.Equal(5004, CGarageManager.Instance.GetEntitiesByType(EGarageEntryType.HORSE).Single().DescriptionId);
+				Assert.Equal(vc + 500, CPlayerManager.Instance.VC);
+				Assert.Equal(1, HorseFarm.Exhibitions.CExhibitionInventoryManager.Instance.GetItemAmount(11000002));
+				Assert.Equal(cashHorses + 1, CEntityManager.Instance.GetAllEntitiesOfType<CEntityCashHorse>().Count);
+				Assert.False(CPremiumPackageManager.Instance.CanBuyPackage(12));
 			}
 			finally
 			{
