@@ -159,6 +159,13 @@ namespace UnityEngine
 			s_MousePosition = new Vector3(position.x, position.y, 0f);
 		}
 
+		// The button of a click sent by StandIn.Click: held while its events went out, up in the next frame (GetButtonUp), whose end takes the pointer off the element.
+		internal static void ReleaseMouseNextFrame()
+		{
+			s_Mouse[0] = true;
+			s_MousePending[0] = false;
+		}
+
 		internal static void SetKey(KeyCode key, bool down)
 		{
 			if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2)
@@ -196,6 +203,7 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			s_InputString = "";
+			StandIn.s_PointerOver = null;
 		}
 
 		internal static void Reset()

@@ -95,7 +95,8 @@ namespace UnityEngine
 			}
 			finally
 			{
-				s_PointerOver = null;
+				// As after a real click, the next frame sees the mouse button released over the element.
+				Input.ReleaseMouseNextFrame();
 			}
 		}
 
