@@ -16,7 +16,8 @@ namespace GameServer
 {
 	/// <summary>
 	/// Usage: GameServer --port N --data FOLDER [--default-game FOLDER]
-	/// FOLDER keeps users.json (each user's game data and friends) and errorlog.txt. A new user's farm
+	/// FOLDER keeps users.json (each user's game data and friends), errorlog.txt and the news served, news.json (a
+	/// JSON array of news entries as the client reads them; none when it is missing). A new user's farm
 	/// is built from the *_default_0.bytes files of --default-game (the game's Resources/Data folder).
 	/// </summary>
 	public static class Program
@@ -259,12 +260,14 @@ namespace GameServer
 
 		private readonly UserStore m_store;
 		private readonly string m_errorLogFile;
+		private readonly string m_newsFile;
 		private readonly object m_lock = new object();
 
 		public Server(UserStore _store, string _dataFolder)
 		{
 			m_store = _store;
 			m_errorLogFile = Path.Combine(_dataFolder, "errorlog.txt");
+			m_newsFile = Path.Combine(_dataFolder, "news.json");
 		}
 
 		private static int Now()
@@ -297,7 +300,7 @@ namespace GameServer
 					case "get_service.php": answer = new JsonObject { ["url"] = baseUrl, ["ovr"] = false }.ToJsonString(); break;
 					case "user_info.php": answer = UserInfo(request.Query["cmd"], request.Query["sid"], form, baseUrl); break;
 					case "friends.php": answer = Friends(request.Query["cmd"], request.Query["sid"], request.Query["id"]); break;
-					case "get_news.php": answer = "[]"; break;
+					case "get_news.php": answer = File.Exists(m_newsFile) ? JsonNode.Parse(File.ReadAllText(m_newsFile)).ToJsonString() : "[]"; break;
 					case "premium_packages.php": answer = PremiumPackages(); break;
 					case "errorLogService.php": answer = ErrorLog(form); break;
 					default:
@@ -532,8 +535,8 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// getlist answers the user's list [{id, st, name, img, xp, pic, v, x}]; add, accept, reject and
-		/// delete change both sides and answer the changed entry.
+		/// getlist answers the user's list [{id, st, name, img, xp, pic, v, x}]; add (by id or name), accept,
+		/// reject and delete change both sides and answer the changed entry.
 		/// </summary>
 		private string Friends(string _cmd, string _sid, string _id)
 		{
@@ -555,7 +558,8 @@ namespace GameServer
 				}
 				return list.ToJsonString();
 			}
-			User target = m_store.ById(_id);
+			// The player names the friend to add by the name the game shows, or by the id.
+			User target = m_store.ById(_id) ?? m_store.Users.FirstOrDefault(u => u.Name == _id);
 			if (target == null || target == user)
 			{
 				return ERR_REQUEST.ToString();
