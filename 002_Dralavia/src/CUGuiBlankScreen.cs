@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,12 +8,15 @@ using UnityEngine.UI;
 /// Goes with the screen that CLogic gives the blank root of a scene that cannot be found. Such a scene
 /// holds no elements when the screen wires its Selectables at its start; its elements are blank objects
 /// made when they are first looked up. Selectables that come later are wired as the screen wires its own,
-/// and a click on an element with no handler of its own is a click on a button of the screen.
+/// and an element with no handler of its own that is pressed is a button of the screen (a toggle where it lies
+/// under the object of a ToggleGroup), which takes the press and is clicked on the release. Each Selectable
+/// also reports its pointer-down to the logic, as the screens of the game's scenes do.
 /// </summary>
-public class CUGuiBlankScreen : MonoBehaviour, IPointerClickHandler
+public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
 	private CUGuiScreen m_Screen;
 	private HashSet<Selectable> m_Wired = new HashSet<Selectable>();
+	private Selectable m_Pressed;
 
 	void Awake()
 	{
@@ -21,7 +25,11 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerClickHandler
 
 	void Start()
 	{
-		m_Wired.UnionWith(GetComponentsInChildren<Selectable>(true));
+		foreach (Selectable selectable in GetComponentsInChildren<Selectable>(true))
+		{
+			m_Wired.Add(selectable);
+			m_Screen.AddTriggerEvents(selectable, EUGuiEvents.Down);
+		}
 	}
 
 	void LateUpdate()
@@ -37,16 +45,37 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerClickHandler
 		if (m_Wired.Add(_Selectable))
 		{
 			m_Screen.SetupCallbackReceiver(_Selectable);
+			m_Screen.AddTriggerEvents(_Selectable, EUGuiEvents.Down);
 		}
 	}
 
-	public void OnPointerClick(PointerEventData _EventData)
+	/// <summary>
+	/// A press on an element that handles none itself: the element becomes the screen's Selectable, which
+	/// takes the press, and the release clicks it.
+	/// </summary>
+	public void OnPointerDown(PointerEventData _EventData)
 	{
-		if (_EventData.rawPointerPress != gameObject)
+		GameObject element = _EventData.pointerPressRaycast.gameObject;
+		if (element == null || element == gameObject)
 		{
-			Button button = _EventData.rawPointerPress.AddComponent<Button>();
-			Wire(button);
-			button.OnPointerClick(_EventData);
+			return;
+		}
+		// An element under the object of a ToggleGroup is a toggle of that group; any other is a button.
+		Transform parent = element.transform.parent;
+		bool inGroup = Array.Exists(FindObjectsOfType<ToggleGroup>(), _Group => _Group.transform == parent);
+		m_Pressed = inGroup ? (Selectable)element.AddComponent<Toggle>() : element.AddComponent<Button>();
+		Wire(m_Pressed);
+		ExecuteEvents.Execute(element, _EventData, ExecuteEvents.pointerDownHandler);
+	}
+
+	public void OnPointerUp(PointerEventData _EventData)
+	{
+		Selectable pressed = m_Pressed;
+		m_Pressed = null;
+		if (pressed != null)
+		{
+			ExecuteEvents.Execute(pressed.gameObject, _EventData, ExecuteEvents.pointerUpHandler);
+			ExecuteEvents.Execute(pressed.gameObject, _EventData, ExecuteEvents.pointerClickHandler);
 		}
 	}
 }

@@ -236,25 +236,13 @@ namespace UnityEngine
 			return null;
 		}
 
-		// A placeholder (missing asset) answers a lookup with a blank component, made once and kept.
-		Component PlaceholderComponent(Type type)
-		{
-			if (!type.IsInterface && !typeof(Component).IsAssignableFrom(type))
-				return null;
-			Type concrete = type;
-			if (type.IsAbstract || type.IsInterface)
-				concrete = PlaceholderTypes.Concrete(type);
-			if (concrete == null || concrete.IsAbstract || concrete.ContainsGenericParameters)
-				return null;
-			return AddPlaceholderComponent(concrete);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
 			foreach (Component c in m_Components)
 				if (!c.m_Destroyed && c is T)
 					list.Add((T)(object)c);
+			AtLeastOnePlaceholder(list, true);
 			return list.ToArray();
 		}
 
@@ -268,23 +256,24 @@ namespace UnityEngine
 			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 		}
 
+		// The object itself is always searched, its children only while active unless includeInactive.
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			Component found = FindInChildren(type, includeInactive);
-			if (found == null && m_Placeholder && (includeInactive || activeInHierarchy))
+			if (found == null && m_Placeholder)
 				found = PlaceholderComponent(type);
 			return found;
 		}
 
 		Component FindInChildren(Type type, bool includeInactive)
 		{
-			if (!includeInactive && !activeInHierarchy)
-				return null;
 			foreach (Component c in m_Components)
 				if (!c.m_Destroyed && type.IsInstanceOfType(c))
 					return c;
 			foreach (Transform child in m_Transform.m_Children)
 			{
+				if (!includeInactive && !child.m_GameObject.activeInHierarchy)
+					continue;
 				Component c = child.m_GameObject.FindInChildren(type, includeInactive);
 				if (c != null)
 					return c;
@@ -301,6 +290,7 @@ namespace UnityEngine
 		{
 			List<T> list = new List<T>();
 			CollectInChildren(typeof(T), includeInactive, list);
+			AtLeastOnePlaceholder(list, includeInactive || activeInHierarchy);
 			return list.ToArray();
 		}
 
@@ -308,6 +298,7 @@ namespace UnityEngine
 		{
 			results.Clear();
 			CollectInChildren(typeof(T), includeInactive, results);
+			AtLeastOnePlaceholder(results, includeInactive || activeInHierarchy);
 		}
 
 		void CollectInChildren<T>(Type type, bool includeInactive, List<T> list)
@@ -342,9 +333,7 @@ namespace UnityEngine
 					if (!c.m_Destroyed && type.IsInstanceOfType(c))
 						return c;
 			}
-			if (m_Placeholder)
-				return PlaceholderComponent(type);
-			return null;
+			return PlaceholderInParent(type);
 		}
 
 		// ---- static lookups ----

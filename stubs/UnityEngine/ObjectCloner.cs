@@ -274,45 +274,6 @@ namespace UnityEngine
 		}
 	}
 
-	// Concrete component types for an abstract type or interface that a placeholder is asked for.
-	internal static class PlaceholderTypes
-	{
-		static readonly Dictionary<Type, Type> s_Found = new Dictionary<Type, Type>();
-
-		internal static Type Concrete(Type abstractType)
-		{
-			if (abstractType == typeof(UI.Graphic) || abstractType == typeof(UI.MaskableGraphic))
-				return typeof(UI.Image);
-			if (abstractType == typeof(Renderer))
-				return typeof(MeshRenderer);
-			if (abstractType == typeof(Collider))
-				return typeof(BoxCollider);
-			Type found;
-			if (s_Found.TryGetValue(abstractType, out found))
-				return found;
-			// the game's own type: the one concrete component that implements or derives from it, if there is exactly one
-			List<Type> candidates = new List<Type>();
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type[] types;
-				try
-				{
-					types = a.GetTypes();
-				}
-				catch (ReflectionTypeLoadException e)
-				{
-					types = e.Types;
-				}
-				foreach (Type t in types)
-					if (t != null && !t.IsAbstract && !t.ContainsGenericParameters && typeof(Component).IsAssignableFrom(t) && abstractType.IsAssignableFrom(t))
-						candidates.Add(t);
-			}
-			found = candidates.Count == 1 ? candidates[0] : null;
-			s_Found[abstractType] = found;
-			return found;
-		}
-	}
-
 	public partial class Component
 	{
 		// Engine parts that hold objects of their own (lists, events) make them fresh here after a clone.

@@ -1,4 +1,4 @@
-// Stand-in for Unity's loaded scenes and saved prefabs where they are not written: the objects of a blank scene, and the blank components of placeholders.
+// Stand-in for Unity's loaded scenes and saved prefabs where they are not written: the objects of a blank scene, and the blank components of placeholders, which answer each lookup as the loaded one would for the code that asks (a base type as the caller casts it, several widgets as at least one, a lookup in the parents on the scene's root, a scene camera looking down onto the map, a blank toggle in the group above it).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -24,6 +24,44 @@ namespace UnityEngine
 			}
 			GameObject root = SceneManager.LatestPlaceholderRoot();
 			return root == null ? null : root.m_Transform.Find(path).gameObject;
+		}
+
+		// A placeholder answers a lookup with a blank component, made once and kept. A lookup by a base type (an
+		// abstract one, or Selectable) gets a blank of the type that the caller casts it to, else of the type the
+		// engine's own blanks take for it (PlaceholderTypes).
+		Component PlaceholderComponent(Type type)
+		{
+			if (!type.IsInterface && !typeof(Component).IsAssignableFrom(type))
+				return null;
+			Type concrete = type;
+			if (type.IsAbstract || type.IsInterface || type == typeof(UI.Selectable))
+				concrete = PlaceholderTypes.CastByCaller(name, type) ?? PlaceholderTypes.Concrete(type);
+			if (concrete == null || concrete.IsAbstract || concrete.ContainsGenericParameters)
+				return null;
+			return AddPlaceholderComponent(concrete);
+		}
+
+		// A lookup of several UI widgets (UnityEngine.UI) on a placeholder inside a scene or prefab that finds none
+		// answers with one blank, made on it (a lookup on a root, such as a screen wiring all of its widgets, finds
+		// what there is).
+		void AtLeastOnePlaceholder<T>(List<T> found, bool searched)
+		{
+			if (found.Count == 0 && searched && m_Placeholder && m_Transform.m_Parent != null && typeof(T).Namespace == "UnityEngine.UI")
+			{
+				Component blank = PlaceholderComponent(typeof(T));
+				if (blank != null)
+					found.Add((T)(object)blank);
+			}
+		}
+
+		// A lookup in the parents of a placeholder in a blank scene that finds nothing answers with a blank on the
+		// scene's root (a blank screen's Canvas, say); a blank prefab's instance has none in its parents.
+		Component PlaceholderInParent(Type type)
+		{
+			Transform root = m_Transform.root;
+			if (!m_Placeholder || !SceneManager.IsPlaceholderRoot(root.m_GameObject))
+				return null;
+			return root.m_GameObject.PlaceholderComponent(type);
 		}
 
 		static readonly HashSet<Type> s_Blanking = new HashSet<Type>();
@@ -121,6 +159,104 @@ namespace UnityEngine
 			return c;
 		}
 	}
+
+	// Concrete component types for a base type that a placeholder is asked for.
+	internal static class PlaceholderTypes
+	{
+		// The type that the code asking for the named object casts the lookup to: the first method up the call stack
+		// outside the engine whose code loads the object's name and, a few instructions on, casts (isinst, castclass)
+		// to a component type derived from the one asked for, e.g. FindElement("TB_Info") as Text.
+		internal static Type CastByCaller(string name, Type asked)
+		{
+			foreach (System.Diagnostics.StackFrame frame in new System.Diagnostics.StackTrace().GetFrames())
+			{
+				MethodBase m = frame.GetMethod();
+				MethodBody body = m == null || m.Module.Assembly == typeof(Object).Assembly ? null : Resolve(() => m.GetMethodBody());
+				if (body == null)
+					continue;
+				byte[] il = body.GetILAsByteArray();
+				for (int i = 0; i + 5 <= il.Length; i++)
+				{
+					if (il[i] != 0x72 || Resolve(() => m.Module.ResolveString(BitConverter.ToInt32(il, i + 1))) != name)
+						continue;
+					for (int j = i + 5; j + 5 <= il.Length && j < i + 32; j++)
+					{
+						if (il[j] != 0x75 && il[j] != 0x74)
+							continue;
+						Type t = Resolve(() => m.Module.ResolveType(BitConverter.ToInt32(il, j + 1), m.DeclaringType == null ? null : m.DeclaringType.GetGenericArguments(), m.IsGenericMethod ? m.GetGenericArguments() : null));
+						if (t != null && t != asked && asked.IsAssignableFrom(t) && !t.IsAbstract)
+							return t;
+					}
+				}
+			}
+			return null;
+		}
+
+		static T Resolve<T>(Func<T> resolve) where T : class
+		{
+			try
+			{
+				return resolve();
+			}
+			catch (Exception e) when (e is ArgumentException || e is InvalidOperationException)
+			{
+				return null;
+			}
+		}
+
+		static readonly Dictionary<Type, Type> s_Found = new Dictionary<Type, Type>();
+
+		internal static Type Concrete(Type abstractType)
+		{
+			if (abstractType == typeof(UI.Graphic) || abstractType == typeof(UI.MaskableGraphic) || abstractType == typeof(EventSystems.UIBehaviour))
+				return typeof(UI.Image);
+			if (abstractType == typeof(UI.Selectable))
+				return typeof(UI.Button);
+			if (abstractType == typeof(Renderer))
+				return typeof(MeshRenderer);
+			if (abstractType == typeof(Collider))
+				return typeof(BoxCollider);
+			Type found;
+			if (s_Found.TryGetValue(abstractType, out found))
+				return found;
+			// the game's own type: the one concrete component that implements or derives from it, if there is exactly one
+			List<Type> candidates = new List<Type>();
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try
+				{
+					types = a.GetTypes();
+				}
+				catch (ReflectionTypeLoadException e)
+				{
+					types = e.Types;
+				}
+				foreach (Type t in types)
+					if (t != null && !t.IsAbstract && !t.ContainsGenericParameters && typeof(Component).IsAssignableFrom(t) && abstractType.IsAssignableFrom(t))
+						candidates.Add(t);
+			}
+			found = candidates.Count == 1 ? candidates[0] : null;
+			s_Found[abstractType] = found;
+			return found;
+		}
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public partial class Toggle
+	{
+		// A blank Toggle (of a placeholder) that is enabled under the object of a ToggleGroup is in that group.
+		void JoinGroupOfBlank()
+		{
+			if (m_Group != null || !gameObject.m_Placeholder || transform.parent == null)
+				return;
+			foreach (Component c in transform.parent.gameObject.m_Components)
+				if (c is ToggleGroup && !c.m_Destroyed)
+					m_Group = (ToggleGroup)c;
+		}
+	}
 }
 
 namespace UnityEngine.SceneManagement
@@ -132,6 +268,11 @@ namespace UnityEngine.SceneManagement
 		static SceneManager()
 		{
 			sceneLoaded += (scene, mode) => s_PlaceholderRoots.Add(scene.m_Root);
+		}
+
+		internal static bool IsPlaceholderRoot(GameObject go)
+		{
+			return s_PlaceholderRoots.Exists(root => ReferenceEquals(root, go));
 		}
 
 		internal static GameObject LatestPlaceholderRoot()

@@ -7,6 +7,8 @@ using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 using CommonUnity;
 using Host;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Start
@@ -127,10 +129,7 @@ namespace Tests.Start
 			}
 		}
 
-		// The player taps the cell of a stable (uid 4 at 44,52 in the default savegame) on the farm: the game picks
-		// it through the main camera and its collider and opens its radial menu.
-		[Fact]
-		public void TapOnAStableOpensItsRadialMenu()
+		private static GameHost StartLocalFarm()
 		{
 			GameHost host = NewHost(NewFolder(),
 				"GAME_SERVICE_TYPE", "LOCAL",
@@ -138,14 +137,101 @@ namespace Tests.Start
 				"SOLLAFEN_CONNECTION_ENABLED", "false",
 				"EXTERNAL_INTERFACE_ENABLED", "false");
 			Start(host);
+			RunUntil(host, FarmRunning, 3000, "the farm is running");
+			return host;
+		}
+
+		private static void Play(GameHost _host, string _script)
+		{
+			foreach (string line in _script.Split('\n'))
+			{
+				_host.Execute(line);
+			}
+		}
+
+		// The player taps the cell of a stable (uid 4 at 44,52 in the default savegame) on the farm: the game picks
+		// it through the main camera and its collider and opens its radial menu; a tap on free land opens none.
+		[Fact]
+		public void TapOnAStableOpensItsRadialMenu()
+		{
+			GameHost host = StartLocalFarm();
 			try
 			{
-				RunUntil(host, FarmRunning, 3000, "the farm is running");
 				host.Execute("tap 52 70");
 				host.Frames(10);
 				Assert.Null(CLogicManager.Instance.GetLogic<CBuildingHUDMain>());
 				host.Execute("tap 44 52");
 				RunUntil(host, () => CLogicManager.Instance.GetLogic<CBuildingHUDMain>() != null, 30, "the stable's radial menu is open");
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		// From the HUD's building shop the player places a guest lodge (dragged from the screen's centre to 52,70) and
+		// a flower bed (at the screen's centre); a third lodge is over the build limit of two and is refused.
+		[Fact]
+		public void BuildingShopPlacesTwoBuildingsAndRefusesOneOverTheLimit()
+		{
+			GameHost host = StartLocalFarm();
+			try
+			{
+				const string lodge = "click MainGUI/BuildingShop\nframes 60\nclick CombinedGuis/PanelBuildingShop/Categories/btnCAT_2\nframes 30\nclick building_13\nframes 30\n";
+				Play(host, lodge + "drag 56 61 52 70\nclick BuildingHUDConstruction/ButtonConstruct\nframes 60\n"
+					+ "click MainGUI/BuildingShop\nframes 60\nclick CombinedGuis/PanelBuildingShop/Categories/btnCAT_3\nframes 30\nclick building_50\nframes 30\n"
+					+ "click BuildingHUDConstruction/ButtonConstruct\nframes 60\n" + lodge);
+				var placed = CEntityManager.Instance.GetAllEntitiesOfType<CEntityStationary>().Where(e => e.uid > 18).ToList();
+				Assert.Equal(new[] { "13@52,70", "50@56,61" }, placed.Select(e => e.DescriptionContainer.Id + "@" + e.GridPosition.x + "," + e.GridPosition.y).OrderBy(t => t));
+				Assert.Null(CEntityManager.Instance.SpawnedEntity);
+				Assert.Equal(1000 - 150 - 50, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		// The player trades 5 RC for 500 coins in the HUD's trade dialog; asking for more RC than held trades all.
+		[Fact]
+		public void TradeDialogExchangesRcForCoinsCappedAtTheRcHeld()
+		{
+			GameHost host = StartLocalFarm();
+			try
+			{
+				const string trade = "click MainGUI/PlusVC\nframes 30\ntype TradeRCforVCDialog/InputButton {0}\nframes 30\nclick TradeRCforVCDialog/BtnAccept\nframes 30";
+				Play(host, string.Format(trade, 5));
+				Assert.Equal(1500, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
+				Assert.Equal(15, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.RC));
+				Play(host, string.Format(trade, 50));
+				Assert.Equal(3000, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
+				Assert.Equal(0, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.RC));
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		private class FaultyLogic : CLogic
+		{
+			public override void OnStart()
+			{
+				throw new InvalidOperationException("a fault in a logic");
+			}
+		}
+
+		// An exception in a logic opens the error screen, which shows its text.
+		[Fact]
+		public void ExceptionInALogicOpensTheErrorScreenWithItsText()
+		{
+			GameHost host = StartLocalFarm();
+			try
+			{
+				CLogicManager.Instance.AddLogic<FaultyLogic>();
+				RunUntil(host, () => CLogicManager.Instance.GetLogicBySceneName<CLogic>("ErrorScreen") != null, 30, "the error screen is open");
+				host.Frames(5);
+				Assert.Contains("a fault in a logic", GameObject.Find("ErrorScreen/TB_ErrorText").GetComponent<Text>().text);
 			}
 			finally
 			{

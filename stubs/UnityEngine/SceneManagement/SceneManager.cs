@@ -49,9 +49,15 @@ namespace UnityEngine.SceneManagement
 			s_Active = new Scene { m_Name = "", m_BuildIndex = 0 };
 		}
 
+		// The active scene or an additive one that is loaded (its root is alive).
 		public static Scene GetSceneByName(string name)
 		{
-			return s_Active.m_Name == name ? s_Active : new Scene();
+			if (s_Active.m_Name == name)
+				return s_Active;
+			foreach (GameObject root in s_PlaceholderRoots)
+				if (root != null && root.name == name)
+					return new Scene { m_Name = name, m_Root = root };
+			return new Scene();
 		}
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode)

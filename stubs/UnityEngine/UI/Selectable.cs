@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.UI.Selectable, Button, Toggle and ToggleGroup: widgets that hold their state and raise their events when clicked (StandIn.Click) or set.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -336,6 +337,7 @@ namespace UnityEngine.UI
 		protected override void OnEnable()
 		{
 			base.OnEnable();
+			JoinGroupOfBlank();
 			SetToggleGroup(m_Group, false);
 			PlayEffect();
 		}
@@ -417,7 +419,7 @@ namespace UnityEngine.UI
 
 		public IEnumerable<Toggle> ActiveToggles()
 		{
-			return m_Toggles.FindAll(x => x.isOn);
+			return m_Toggles.Where(x => x.isOn);
 		}
 
 		internal override void AfterClone(Component original)
