@@ -6,7 +6,7 @@ using UnityEngine;
 /// Owns the terrain (tile map, grid and grid renderer) of the running farm and the expansion
 /// zones placed on it. A zone's visual is the child "Vis_Expansion&lt;uid&gt;" of the "Zones" root
 /// of the terrain scene (with its ground object "GroundExpansion&lt;uid&gt;" beside it); its grid
-/// area is the visual's grid position and size.
+/// area is the visual's grid position and size, or the area its entry in ExpansionZones.xml gives.
 /// </summary>
 public class CTerrainManager
 {
@@ -90,12 +90,35 @@ public class CTerrainManager
 		info.Visual = visualTransform.GetComponent<CVisualStationary>();
 
 		SGridPos gridPos = info.Visual.GridPosition;
-		if (!gridPos.IsValid())
+		Dralavia.Xml.XmlElement zoneArea = FindZoneArea(_uid);
+		if (!gridPos.IsValid() && zoneArea != null)
+		{
+			// A zone the scene does not place takes its area from its entry in ExpansionZones.xml.
+			gridPos = new SGridPos(int.Parse(zoneArea.GetAttributeSafe("x")), int.Parse(zoneArea.GetAttributeSafe("y")));
+			info.Visual.Size = new Vector2(int.Parse(zoneArea.GetAttributeSafe("width")), int.Parse(zoneArea.GetAttributeSafe("height")));
+			info.Visual.GridPosition = gridPos;
+			visualTransform.position = CTerrain.TileMap.GetTileCenterPosition(gridPos.x, gridPos.y);
+		}
+		else if (!gridPos.IsValid())
 		{
 			CTerrain.TileMap.GetTileAtPosition(visualTransform.position, out gridPos.x, out gridPos.y);
 		}
 		info.GridPosition = gridPos;
 		info.GridArea = new Rect(gridPos.x, gridPos.y, info.Visual.Size.x, info.Visual.Size.y);
 		return info;
+	}
+
+	// The zone's entry in ExpansionZones.xml when it gives the zone's grid area (x, y, width, height).
+	private static Dralavia.Xml.XmlElement FindZoneArea(int _uid)
+	{
+		foreach (Dralavia.Xml.XmlNode node in HarborMaster.CMiscUtils.LoadXmlFromFile("Assets/Resources/Data/ExpansionZones.xml").GetChildElements("zone"))
+		{
+			Dralavia.Xml.XmlElement zone = node as Dralavia.Xml.XmlElement;
+			if (zone.GetAttributeSafe("uid") == _uid.ToString() && zone.HasAttribute("x"))
+			{
+				return zone;
+			}
+		}
+		return null;
 	}
 }

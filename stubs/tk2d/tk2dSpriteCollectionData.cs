@@ -1,4 +1,5 @@
-// Stand-in for tk2d's tk2dSpriteCollectionData: a collection's sprite definitions and materials (art data, held as given).
+// Stand-in for tk2d's tk2dSpriteCollectionData: a collection's sprite definitions and materials (art data, held as given;
+// a sprite asked for by name that the missing art lacks is a blank one).
 using UnityEngine;
 
 public class tk2dSpriteCollectionData : MonoBehaviour
@@ -7,7 +8,8 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 	public Material[] materials = new Material[0];
 
 	/// <summary>
-	/// The id of the sprite of that name, or -1.
+	/// The id of the sprite of that name. The art is missing (nothing fills a collection), so a name
+	/// the collection lacks gets a blank sprite of that name, made once and kept.
 	/// </summary>
 	public int GetSpriteIdByName(string _Name)
 	{
@@ -18,6 +20,8 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 				return i;
 			}
 		}
-		return -1;
+		System.Array.Resize(ref spriteDefinitions, spriteDefinitions.Length + 1);
+		spriteDefinitions[spriteDefinitions.Length - 1] = new tk2dSpriteDefinition { name = _Name };
+		return spriteDefinitions.Length - 1;
 	}
 }
