@@ -1,0 +1,134 @@
+using System.Linq;
+using CommonUnity;
+using HarborMaster;
+using Host;
+using Xunit;
+using static Tests.Start.StartTests;
+
+namespace Tests.Start
+{
+	/// <summary>
+	/// Issue 15: quests, achievements, levels and premium packages pay out, each from the host's start.
+	/// </summary>
+	[Collection("Game start")]
+	public class Issue15Tests
+	{
+		private static GameHost LocalHost()
+		{
+			return NewHost(NewFolder(),
+				"GAME_SERVICE_TYPE", "LOCAL",
+				"BACKEND_SERVICES_ENABLED", "false",
+				"SOLLAFEN_CONNECTION_ENABLED", "false",
+				"EXTERNAL_INTERFACE_ENABLED", "false");
+		}
+
+		[Fact]
+		public void BuildingAStableCompletesTheFirstQuestAndItsRewardIsPaid()
+		{
+			GameHost host = LocalHost();
+			StartTests.Start(host);
+			try
+			{
+				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				host.Frames(30);
+				CQuest quest = CQuestManager.Instance.GetActiveQuestOrNull(2);
+				Assert.NotNull(quest);
+				Assert.False(quest.IsRewardCollectable);
+
+				CEntityBuilding stable = CEntityManager.Instance.GetAllEntitiesOfType<CEntityBuilding>().First(b => b.DescriptionContainer.Id == 10);
+				CEntityManager.Instance.NotifyBuildingUpgraded(stable, 0, 1);
+				RunUntil(host, () => quest.IsRewardCollectable, 60, "the quest's reward is collectable");
+				int vc = CPlayerManager.Instance.VC, xp = CPlayerManager.Instance.XP;
+				quest.CollectReward();
+				Assert.Equal(vc + 100, CPlayerManager.Instance.VC);
+				Assert.Equal(xp + 20, CPlayerManager.Instance.XP);
+				RunUntil(host, () => CQuestManager.Instance.IsQuestCompleted(2), 60, "the quest is done");
+				RunUntil(host, () => CQuestManager.Instance.GetActiveQuestOrNull(3) != null, 60, "the coffee quest follows");
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
+		public void ABoughtHorseEarnsTheFirstHorseAchievementAndItsClaimPays()
+		{
+			GameHost host = LocalHost();
+			StartTests.Start(host);
+			try
+			{
+				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				host.Frames(30);
+				CAchievement achievement = CAchievementManager.Instance.GetAchievement("Achievement_FirstHorse");
+				Assert.NotNull(achievement);
+				Assert.False(achievement.IsDone);
+
+				CEntityFactory.Instance.CreateAndSpawnCharacter(CDescriptionRegistry.Instance.GetCharacterDescription(5001));
+				RunUntil(host, () => achievement.IsDone, 60, "the achievement is done");
+				int vc = CPlayerManager.Instance.VC;
+				host.Execute("click MainGUI/Achievement");
+				host.Frames(30);
+				host.Execute("click AchievementMenu/btn_Claim_" + achievement.uid);
+				host.Frames(5);
+				Assert.True(achievement.IsClaimed);
+				Assert.Equal(vc + 150, CPlayerManager.Instance.VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		// The package button of the HUD's premium bar (a copy of the bar's template).
+		private static UnityEngine.UI.Button PackageButton()
+		{
+			return UnityEngine.Object.FindObjectsOfType(typeof(UnityEngine.UI.Button)).Cast<UnityEngine.UI.Button>()
+				.FirstOrDefault(b => b.transform.parent != null && b.transform.parent.name.StartsWith("TutorialQuest(Clone)"));
+		}
+
+		[Fact]
+		public void APremiumPackageIsRefusedWithTooFewRcAndBoughtWithEnoughItsItemsReachTheGarageAndTheFarm()
+		{
+			GameHost host = LocalHost();
+			StartTests.Start(host);
+			try
+			{
+				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				RunUntil(host, () => PackageButton() != null, 300, "the starter package is offered in the premium bar");
+				UnityEngine.StandIn.Click(PackageButton().gameObject);
+				host.Frames(10);
+				Assert.NotNull(CLogicManager.Instance.GetLogic<CPremiumPackageMenu>());
+				// 20 RC of the default farm are too few for the package's 99: the purchase is refused.
+				host.Execute("click StarterpackMenu/BtnBuy");
+				host.Frames(10);
+				host.Execute("click BuyDialog/BtnOk");
+				host.Frames(10);
+				Assert.Equal(20, CPlayerManager.Instance.RC);
+				Assert.Equal(0, CGarageManager.Instance.GetNumEntities());
+
+				CPlayerManager.Instance.RC = 150;
+				int vc = CPlayerManager.Instance.VC;
+				int cashHorses = CEntityManager.Instance.GetAllEntitiesOfType<CEntityCashHorse>().Count;
+				UnityEngine.StandIn.Click(PackageButton().gameObject);
+				host.Frames(10);
+				host.Execute("click StarterpackMenu/BtnBuy");
+				host.Frames(10);
+				host.Execute("click BuyDialog/BtnOk");
+				host.Frames(30);
+				Assert.Equal(51, CPlayerManager.Instance.RC);
+				// the stationary and the horse wait in the garage for their shops; the others are claimed
+				Assert.Equal(607, CGarageManager.Instance.GetEntitiesByType(EGarageEntryType.STATIONARY).Single().DescriptionId);
+				Assert.Equal(5004, CGarageManager.Instance.GetEntitiesByType(EGarageEntryType.HORSE).Single().DescriptionId);
+				Assert.Equal(vc + 500, CPlayerManager.Instance.VC);
+				Assert.Equal(1, HorseFarm.Exhibitions.CExhibitionInventoryManager.Instance.GetItemAmount(11000002));
+				Assert.Equal(cashHorses + 1, CEntityManager.Instance.GetAllEntitiesOfType<CEntityCashHorse>().Count);
+				Assert.False(CPremiumPackageManager.Instance.CanBuyPackage(12));
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+	}
+}
