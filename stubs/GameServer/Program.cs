@@ -18,6 +18,8 @@ namespace GameServer
 	/// Usage: GameServer --port N --data FOLDER [--default-game FOLDER]
 	/// FOLDER keeps users.json (each user's game data and friends) and errorlog.txt. A new user's farm
 	/// is built from the *_default_0.bytes files of --default-game (the game's Resources/Data folder).
+	/// A user's "deliveries" in users.json (garage entries from outside the game, {_id, u, c: {et, i, e}})
+	/// go to the client with its next keep-alive and stay until the client reports them redeemed.
 	/// </summary>
 	public static class Program
 	{
@@ -101,6 +103,8 @@ namespace GameServer
 		public string SessionId;
 		public string Name;
 		public JsonObject Game = new JsonObject();
+		// deliveries not yet redeemed by the client
+		public JsonArray Deliveries = new JsonArray();
 		// friend id -> state as the client numbers it (Friend.EState: 1 FRIEND, 2 SENT_REQUEST, ...)
 		public Dictionary<string, int> Friends = new Dictionary<string, int>();
 		public int LastLogin = -1;
@@ -135,6 +139,7 @@ namespace GameServer
 					user.SessionId = (string)node["sid"];
 					user.Name = (string)node["name"];
 					user.Game = node["game"].AsObject().DeepClone().AsObject();
+					user.Deliveries = node["deliveries"]?.DeepClone().AsArray() ?? new JsonArray();
 					foreach (KeyValuePair<string, JsonNode> friend in node["friends"].AsObject())
 					{
 						user.Friends[friend.Key] = (int)friend.Value;
@@ -235,6 +240,7 @@ namespace GameServer
 					["sid"] = user.SessionId,
 					["name"] = user.Name,
 					["game"] = user.Game.DeepClone(),
+					["deliveries"] = user.Deliveries.DeepClone(),
 					["friends"] = friends,
 					["last_login"] = user.LastLogin,
 					["last_upd"] = user.LastUpdate,
@@ -342,7 +348,7 @@ namespace GameServer
 			{
 				case "si": result = SignIn(user); break;
 				case "upd": result = UpdateGame(user, data as JsonObject); break;
-				case "kpa": result = new JsonObject { ["now"] = Now() }; break;
+				case "kpa": result = new JsonObject { ["now"] = Now(), ["dlvr"] = user.Deliveries.DeepClone() }; break;
 				case "rfh": result = ForeignHarbor(user, data); break;
 				default: result = ERR_REQUEST; break;
 			}
@@ -384,7 +390,7 @@ namespace GameServer
 		/// <summary>
 		/// Each category's entries are merged by their uid "u": an entry with id "i" -1 (or a "d" flag in
 		/// the garage) is removed, a known one takes the keys sent, a new one is added. KPI data is not
-		/// kept. Answers 0 (OK).
+		/// kept; reported deliveries ("dlvr", by "_id") leave the pending ones. Answers 0 (OK).
 		/// </summary>
 		private JsonNode UpdateGame(User _user, JsonObject _data)
 		{
@@ -396,6 +402,15 @@ namespace GameServer
 			{
 				if (category.Key == "k" || !(category.Value is JsonArray))
 				{
+					continue;
+				}
+				if (category.Key == "dlvr")
+				{
+					// redeemed (or discarded) deliveries leave the user's pending ones
+					foreach (JsonNode done in category.Value.AsArray())
+					{
+						_user.Deliveries.OfType<JsonObject>().Where(d => Text(d["_id"]) == Text(done?["_id"])).ToList().ForEach(d => _user.Deliveries.Remove(d));
+					}
 					continue;
 				}
 				JsonArray list = _user.Game[category.Key] as JsonArray;
@@ -614,7 +629,7 @@ namespace GameServer
 				}),
 				Package(2, "Horse pack", "An Arabian horse and a saddle", 149, 0, new JsonObject
 				{
-					["1"] = new JsonObject { ["et"] = 5, ["i"] = 5001, ["e"] = new JsonObject { ["i"] = 5001, ["lvl"] = 0, ["lv"] = 0 } },
+					["1"] = new JsonObject { ["et"] = 2, ["i"] = 5001, ["e"] = new JsonObject { ["i"] = 5001, ["lvl"] = 0, ["lv"] = 0 } },
 					["2"] = new JsonObject { ["et"] = 3, ["i"] = 11000002, ["e"] = new JsonObject { ["i"] = 11000002, ["c"] = 1 } },
 				}),
 			};

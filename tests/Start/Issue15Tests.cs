@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using CommonUnity;
 using HarborMaster;
 using Host;
@@ -128,6 +130,77 @@ namespace Tests.Start
 			finally
 			{
 				host.Execute("quit");
+			}
+		}
+
+		[Fact]
+		public void OverHttpADeliveryFromTheServerArrivesWithTheKeepAliveAndIsClaimed()
+		{
+			string serverData = NewFolder();
+			string users = Path.Combine(serverData, "users.json");
+			string defaultGame = Path.Combine(RepoRoot(), "001_HarborMaster", "Assets", "Resources", "Data");
+			int port = FreePort();
+			string persistent = NewFolder();
+			string[] settings =
+			{
+				"GAME_SERVICE_TYPE", "HTTP",
+				"WEB_BASE_URL", "http://127.0.0.1:" + port,
+				"BACKEND_SERVICES_ENABLED", "true",
+				"SOLLAFEN_CONNECTION_ENABLED", "false",
+				"EXTERNAL_INTERFACE_ENABLED", "true",
+				"realtime", "true",
+			};
+			var server = GameServer.Program.Start(port, serverData, defaultGame);
+			try
+			{
+				GameHost first = NewHost(persistent, settings);
+				StartTests.Start(first);
+				try
+				{
+					RunUntil(first, FarmRunning, 1800, "first start: the farm is running");
+				}
+				finally
+				{
+					first.Execute("quit");
+				}
+			}
+			finally
+			{
+				server.StopAsync().GetAwaiter().GetResult();
+			}
+
+			// The server's side sends the player 250 coins.
+			JsonArray list = JsonNode.Parse(File.ReadAllText(users)).AsArray();
+			list[0]["deliveries"] = new JsonArray
+			{
+				new JsonObject
+				{
+					["_id"] = "d1", ["u"] = int.Parse((string)list[0]["id"]),
+					["c"] = new JsonObject { ["et"] = 4, ["i"] = -1, ["e"] = new JsonObject { ["a"] = 250, ["s"] = -1, ["t"] = 0 } },
+				},
+			};
+			File.WriteAllText(users, list.ToJsonString());
+
+			server = GameServer.Program.Start(port, serverData, defaultGame);
+			try
+			{
+				GameHost second = NewHost(persistent, settings);
+				StartTests.Start(second);
+				try
+				{
+					RunUntil(second, FarmRunning, 1800, "second start: the farm is running");
+					int vc = CPlayerManager.Instance.VC;
+					RunUntil(second, () => CPlayerManager.Instance.VC >= vc + 250, 600, "the delivered coins are claimed");
+					RunUntil(second, () => !File.ReadAllText(users).Contains("\"d1\""), 600, "the server has the delivery redeemed");
+				}
+				finally
+				{
+					second.Execute("quit");
+				}
+			}
+			finally
+			{
+				server.StopAsync().GetAwaiter().GetResult();
 			}
 		}
 	}
