@@ -25,6 +25,7 @@ namespace Tests.Start
 			return new[]
 			{
 				"GAME_SERVICE_TYPE", "HTTP", "WEB_BASE_URL", "http://127.0.0.1:" + _port,
+				"BACKEND_SERVICES_ENABLED", "true", "EXTERNAL_INTERFACE_ENABLED", "true",
 				"SOLLAFEN_CONNECTION_ENABLED", "false", "realtime", "true",
 			};
 		}
@@ -87,7 +88,8 @@ namespace Tests.Start
 				StartTests.Start(first);
 				try
 				{
-					StartTests.RunUntil(first, () => StartTests.FarmRunning() && shown > 0, 1800, "the farm runs and the news shows");
+					StartTests.RunUntil(first, StartTests.FarmRunning, 1800, "the farm runs");
+					StartTests.RunUntil(first, () => shown > 0, 300, "the news shows");
 					first.Frames(30);
 					Assert.Equal(1, shown);
 					first.Execute("click NewsDialog_TextOnly/BtnOk");
