@@ -170,7 +170,7 @@ namespace Tests.Start
 		}
 
 		// From the HUD's building shop the player places a guest lodge (dragged from the screen's centre to 52,70) and
-		// a flower bed (at the screen's centre); a third lodge is over the build limit of two and is refused.
+		// a small stable (at the screen's centre); a third lodge is over the build limit of two and is refused.
 		[Fact]
 		public void BuildingShopPlacesTwoBuildingsAndRefusesOneOverTheLimit()
 		{
@@ -179,12 +179,12 @@ namespace Tests.Start
 			{
 				const string lodge = "click MainGUI/BuildingShop\nframes 60\nclick CombinedGuis/PanelBuildingShop/Categories/btnCAT_2\nframes 30\nclick building_13\nframes 30\n";
 				Play(host, lodge + "drag 56 61 52 70\nclick BuildingHUDConstruction/ButtonConstruct\nframes 60\n"
-					+ "click MainGUI/BuildingShop\nframes 60\nclick CombinedGuis/PanelBuildingShop/Categories/btnCAT_3\nframes 30\nclick building_50\nframes 30\n"
+					+ "click MainGUI/BuildingShop\nframes 60\nclick building_10\nframes 30\n"
 					+ "click BuildingHUDConstruction/ButtonConstruct\nframes 60\n" + lodge);
 				var placed = CEntityManager.Instance.GetAllEntitiesOfType<CEntityStationary>().Where(e => e.uid > 18).ToList();
-				Assert.Equal(new[] { "13@52,70", "50@56,61" }, placed.Select(e => e.DescriptionContainer.Id + "@" + e.GridPosition.x + "," + e.GridPosition.y).OrderBy(t => t));
+				Assert.Equal(new[] { "10@56,61", "13@52,70" }, placed.Select(e => e.DescriptionContainer.Id + "@" + e.GridPosition.x + "," + e.GridPosition.y).OrderBy(t => t));
 				Assert.Null(CEntityManager.Instance.SpawnedEntity);
-				Assert.Equal(1000 - 150 - 50, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
+				Assert.Equal(1000 - 150 - 200, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
 			}
 			finally
 			{
