@@ -43,12 +43,14 @@ namespace UnityEngine
 
 		// A lookup of several UI widgets (UnityEngine.UI) on a placeholder inside a scene or prefab that finds none
 		// answers with one blank, made on it (a lookup on a root, such as a screen wiring all of its widgets, finds
-		// what there is).
-		void AtLeastOnePlaceholder<T>(List<T> found, bool searched)
+		// what there is). Selectables looked up in the children are made on a blank child, as a group's toggles are
+		// its children: on the object itself the blank would take every press meant for them.
+		void AtLeastOnePlaceholder<T>(List<T> found, bool searched, bool inChildren = false)
 		{
 			if (found.Count == 0 && searched && m_Placeholder && m_Transform.m_Parent != null && typeof(T).Namespace == "UnityEngine.UI")
 			{
-				Component blank = PlaceholderComponent(typeof(T));
+				GameObject owner = inChildren && typeof(UI.Selectable).IsAssignableFrom(typeof(T)) ? m_Transform.Find(typeof(T).Name).gameObject : this;
+				Component blank = owner.PlaceholderComponent(typeof(T));
 				if (blank != null)
 					found.Add((T)(object)blank);
 			}
