@@ -69,15 +69,17 @@ namespace UnityEngine
 
 	public sealed partial class SystemInfo
 	{
-		static string s_DeviceId;
+		static string s_DeviceId, s_DeviceIdFolder;
 
-		// A stable id for this machine and user (kept in persistentDataPath).
+		// A stable id for this machine and user (kept in persistentDataPath; another folder, another user).
 		public static string deviceUniqueIdentifier
 		{
 			get
 			{
-				if (s_DeviceId == null)
+				if (s_DeviceId == null || s_DeviceIdFolder != Application.persistentDataPath)
 				{
+					s_DeviceId = null;
+					s_DeviceIdFolder = Application.persistentDataPath;
 					string path = Application.persistentDataPath.Length > 0 ? System.IO.Path.Combine(Application.persistentDataPath, "device_id.txt") : null;
 					if (path != null && System.IO.File.Exists(path))
 						s_DeviceId = System.IO.File.ReadAllText(path).Trim();

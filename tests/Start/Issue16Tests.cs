@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -51,6 +54,9 @@ namespace Tests.Start
 				host.Execute("click MainGUI/Portrait");
 				host.Frames(5);
 				Assert.True(CMainGUI.Instance.ProfileMenu.Active);
+				host.Execute("click MainGUI/Panel_Profile/BtnSound");
+				host.Frames(5);
+				Assert.True(CPreferencesManager.Instance.SoundMuted);
 
 				host.Execute("click MainGUI/Help");
 				host.Frames(5);
@@ -112,6 +118,78 @@ namespace Tests.Start
 				finally
 				{
 					second.Execute("quit");
+				}
+			}
+			finally
+			{
+				SceneManager.sceneLoaded -= loaded;
+				server.StopAsync().GetAwaiter().GetResult();
+			}
+		}
+		// The users the server keeps: id, session and friends (id -> state).
+		private static JsonArray Users(string _serverData)
+		{
+			return JsonNode.Parse(File.ReadAllText(Path.Combine(_serverData, "users.json"))).AsArray();
+		}
+
+		private static void StartAndQuit(string _persistent, int _port)
+		{
+			GameHost host = StartTests.NewHost(_persistent, Http(_port));
+			StartTests.Start(host);
+			try
+			{
+				StartTests.RunUntil(host, StartTests.FarmRunning, 1800, "the farm is running");
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
+		public void FriendRequestAcceptedAndTheFriendsFarmVisited()
+		{
+			string serverData = StartTests.NewFolder();
+			int port = StartTests.FreePort();
+			var server = GameServer.Program.Start(port, serverData, Path.Combine(StartTests.RepoRoot(), "001_HarborMaster", "Assets", "Resources", "Data"));
+			string persistentA = StartTests.NewFolder();
+			bool requestAsked = false;
+			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (_scene, _mode) => { if (_scene.name == "MultiChoiceDialog") requestAsked = true; };
+			SceneManager.sceneLoaded += loaded;
+			try
+			{
+				StartAndQuit(persistentA, port);
+				StartAndQuit(StartTests.NewFolder(), port);
+				string a = (string)Users(serverData)[0]["id"], b = (string)Users(serverData)[1]["id"];
+
+				// The second user asks the first, named as the game names him, to be friends.
+				using (var http = new HttpClient())
+				{
+					string sid = (string)Users(serverData)[1]["sid"];
+					http.GetStringAsync("http://127.0.0.1:" + port + "/gameservice/friends.php?cmd=add&sid=" + sid + "&id=Player" + a).GetAwaiter().GetResult();
+				}
+
+				GameHost host = StartTests.NewHost(persistentA, Http(port));
+				StartTests.Start(host);
+				try
+				{
+					StartTests.RunUntil(host, () => StartTests.FarmRunning() && requestAsked, 1800, "the farm runs and the friend request asks");
+					host.Execute("click MultiChoiceDialog/BtnYes");
+					StartTests.RunUntil(host, () => (int)Users(serverData)[0]["friends"][b] == 1, 300, "the request is accepted");
+					Assert.Equal(1, (int)Users(serverData)[1]["friends"][a]);
+
+					host.Execute("click FriendList/btn_toggleFriendList");
+					host.Frames(30);
+					host.Execute("click FriendList/Content/FriendTemplate(Clone)#1");
+					StartTests.RunUntil(host, () => CEntityManager.Instance.isForeignGameLoaded && !CLoadingScreen.currentInstance.Enabled, 600, "the friend's farm is shown");
+					Assert.Equal(b, CVisitManager.Instance.visitedPlayer.Id);
+
+					host.Execute("click FriendVisitGUI/Home");
+					StartTests.RunUntil(host, () => !CEntityManager.Instance.isForeignGameLoaded && !CLoadingScreen.currentInstance.Enabled, 600, "back on the own farm");
+				}
+				finally
+				{
+					host.Execute("quit");
 				}
 			}
 			finally
