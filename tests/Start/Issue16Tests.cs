@@ -126,6 +126,51 @@ namespace Tests.Start
 				server.StopAsync().GetAwaiter().GetResult();
 			}
 		}
+		[Fact]
+		public void VisitAFriendHelpUntilNoHelpIsLeftAndReturnHome()
+		{
+			GameHost host = StartTests.NewHost(StartTests.NewFolder(), Local);
+			bool noHelpLeft = false;
+			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (_scene, _mode) => { if (_scene.name == "HelpFriendDialog") noHelpLeft = true; };
+			SceneManager.sceneLoaded += loaded;
+			StartTests.Start(host);
+			try
+			{
+				StartTests.RunUntil(host, StartTests.FarmRunning, 3000, "the farm is running");
+				int ownEntities = CEntityManager.Instance.GetEntityList().Count;
+				host.Execute("click FriendList/btn_toggleFriendList");
+				host.Frames(30);
+				host.Execute("click FriendList/Content/FriendTemplate(Clone)#1");
+				StartTests.RunUntil(host, () => CEntityManager.Instance.isForeignGameLoaded && !CLoadingScreen.currentInstance.Enabled, 600, "the friend's farm is shown");
+				host.Frames(30);
+
+				// Each help (the friend action's overhead button) gives friendship points and uses up one of five.
+				foreach (string help in new[] { "Clean", "LodgeClean", "Water", "Clean" })
+				{
+					host.Execute("click MainGUI/OverheadUI_Iso/Overhead_" + help + "(Clone)#1");
+					host.Frames(30);
+				}
+				Assert.Equal(20, CPlayerManager.Instance.FP);
+				Assert.Equal(1, CVisitManager.Instance.numHelpActionsLeft);
+				Assert.False(noHelpLeft);
+				host.Execute("click MainGUI/OverheadUI_Iso/Overhead_Clean(Clone)#1");
+				StartTests.RunUntil(host, () => noHelpLeft, 60, "no help is left");
+				host.Frames(10);
+				host.Execute("click HelpFriendDialog/BtnOk");
+				host.Frames(10);
+
+				host.Execute("click FriendVisitGUI/Home");
+				StartTests.RunUntil(host, () => !CEntityManager.Instance.isForeignGameLoaded && !CLoadingScreen.currentInstance.Enabled, 600, "back on the own farm");
+				Assert.Equal(ownEntities, CEntityManager.Instance.GetEntityList().Count);
+				Assert.Equal(25, CPlayerManager.Instance.FP);
+			}
+			finally
+			{
+				SceneManager.sceneLoaded -= loaded;
+				host.Execute("quit");
+			}
+		}
+
 		// The users the server keeps: id, session and friends (id -> state).
 		private static JsonArray Users(string _serverData)
 		{
