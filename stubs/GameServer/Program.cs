@@ -416,17 +416,19 @@ namespace GameServer
 					}
 					continue;
 				}
-				JsonArray list = _user.Game[category.Key] as JsonArray;
-				if (list == null)
-				{
-					list = new JsonArray();
-					_user.Game[category.Key] = list;
-				}
 				foreach (JsonNode entry in category.Value.AsArray())
 				{
 					if (!(entry is JsonObject changed))
 					{
 						continue;
+					}
+					// Help actions ("v") are kept on the farm helped, with its owner "o", where a visit and the friend list read them.
+					User keeper = category.Key == "v" ? m_store.ById(Text(changed["o"])) ?? _user : _user;
+					JsonArray list = keeper.Game[category.Key] as JsonArray;
+					if (list == null)
+					{
+						list = new JsonArray();
+						keeper.Game[category.Key] = list;
 					}
 					string uid = Text(changed["u"]) ?? "0";
 					JsonObject stored = list.OfType<JsonObject>().FirstOrDefault(e => (Text(e["u"]) ?? "0") == uid);
@@ -614,7 +616,7 @@ namespace GameServer
 				["img"] = string.Empty,
 				["xp"] = player?["xp"]?.DeepClone() ?? 0,
 				["pic"] = preferences?["pic"]?.DeepClone() ?? 0,
-				["v"] = (_friend.Game["v"] as JsonArray)?.Count ?? 0,
+				["v"] = (_friend.Game["v"] as JsonArray)?.Count(h => Text(h?["lc"]) == "true") ?? 0, // help actions done on that farm
 				["x"] = 1,
 			};
 		}

@@ -229,6 +229,12 @@ namespace Tests.Start
 					StartTests.RunUntil(host, () => CEntityManager.Instance.isForeignGameLoaded && !CLoadingScreen.currentInstance.Enabled, 600, "the friend's farm is shown");
 					Assert.Equal(b, CVisitManager.Instance.visitedPlayer.Id);
 
+					// A help there is kept with the farm helped, where the next visit reads it.
+					host.Frames(30);
+					host.Execute("click MainGUI/OverheadUI_Iso/Overhead_Clean(Clone)#1");
+					StartTests.RunUntil(host, () => Users(serverData)[1]["game"]["v"]?.AsArray().Any(h => (bool)h["lc"]) == true, 300, "the help is kept with the friend");
+					Assert.Equal(5, CPlayerManager.Instance.FP);
+
 					host.Execute("click FriendVisitGUI/Home");
 					StartTests.RunUntil(host, () => !CEntityManager.Instance.isForeignGameLoaded && !CLoadingScreen.currentInstance.Enabled, 600, "back on the own farm");
 				}
