@@ -94,7 +94,18 @@ public class CGuiHandler
 			return;
 		}
 		CDralaviaDebug.Log("CGuiHandler: mode " + m_Mode + " -> " + _Mode);
+		// A building is moved in edit mode, entered keeping the selected building and left with the
+		// move modes.
+		bool wasMoving = m_Mode == MODE.MOVE_BUILDING || m_Mode == MODE.SHOW_MOVEMENU;
 		m_Mode = _Mode;
+		if (_Mode == MODE.MOVE_BUILDING)
+		{
+			CEntityManager.Instance.EnableDragEditMode();
+		}
+		else if (wasMoving && _Mode != MODE.SHOW_MOVEMENU)
+		{
+			CEntityManager.Instance.DisableEditMode();
+		}
 		if (delegateModeChanged != null && delegateModeChanged.Valid)
 		{
 			delegateModeChanged.Invoke(_Mode);
