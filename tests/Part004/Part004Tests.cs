@@ -95,6 +95,9 @@ namespace Tests.Part004
 			Assert.Equal("3 horses", loca.Get(2, (object)3));
 
 			loca.IO = CDralaviaLocaManager.IOType.XML;
+			// A game started later in this process loads its own texts, as in a new process.
+			typeof(CSingleton<CDralaviaLocaXmlIO>).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			typeof(CDralaviaLocaManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		}
 
 		[Fact]
