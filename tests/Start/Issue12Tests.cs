@@ -43,6 +43,51 @@ namespace Tests.Start
 			return CEntityManager.Instance.GetEntityByUIDOrNull(_uid) as CEntityStationary;
 		}
 
+		private static CEntityBuilding[] Built(int _descriptionId)
+		{
+			return CEntityManager.Instance.GetAllEntitiesOfType<CEntityBuilding>().Where(b => b.DescriptionContainer.Id == _descriptionId).ToArray();
+		}
+
+		// The building shop: a category, an entry, the preview dragged to a free cell, placed.
+		private static void Build(GameHost _host, int _category, int _id, int _x, int _y)
+		{
+			Play(_host, "click MainGUI/BuildingShop", "click CombinedGuis/PanelBuildingShop/Categories/btnCAT_" + _category, "click building_" + _id,
+				"drag 56 61 " + _x + " " + _y, "click BuildingHUDConstruction/ButtonConstruct");
+			_host.Frames(20);
+		}
+
+		[Fact]
+		public void ABuildingIsPaidAndBuiltButNotOverItsLimitNorWithTooFewCoins()
+		{
+			GameHost host = StartLocal();
+			try
+			{
+				Build(host, 2, 13, 52, 70);
+				CEntityBuilding lodge = Built(13).Single(b => b.uid != 7);
+				Assert.Equal(new SGridPos(52, 70), lodge.GridPosition);
+				Assert.True(lodge.IsDuringConstruction());
+				Assert.Equal(850, CPlayerManager.Instance.VC);
+
+				// A decoration builds in no time: its construction site becomes the flower bed at once.
+				Build(host, 3, 50, 58, 70);
+				Assert.Equal(1, Built(50).Single(b => b.uid != 18).CurrentStage);
+				Assert.Equal(800, CPlayerManager.Instance.VC);
+
+				// The level's limit of two lodges is reached.
+				Build(host, 2, 13, 58, 74);
+				Assert.Equal(2, Built(13).Length);
+
+				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 30 - CPlayerManager.Instance.VC, false, null);
+				Build(host, 3, 50, 52, 74);
+				Assert.Equal(2, Built(50).Length);
+				Assert.Equal(30, CPlayerManager.Instance.VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
 		[Fact]
 		public void BuildingsAreMovedFlippedAndSoldButAStableWithHorsesIsNot()
 		{
