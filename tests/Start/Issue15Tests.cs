@@ -203,5 +203,56 @@ namespace Tests.Start
 				server.StopAsync().GetAwaiter().GetResult();
 			}
 		}
+
+		private static void Reward(CRTypes.EResourceType _type, int _amount)
+		{
+			var reward = new CResourceTable();
+			reward.AddRow(new CResourceTable.CTableRow(_type, _amount));
+			CPlayerManager.Instance.AdjustResourceAmount(reward, true, new HarborMaster.KPI.CResourceKPI(HarborMaster.KPI.EKPIReason.REASON_QUEST));
+		}
+
+		[Fact]
+		public void RewardedXpAndFpRaiseTheLevelsWithTheirDialogsAndLevelThreeAsksForARating()
+		{
+			GameHost host = LocalHost();
+			StartTests.Start(host);
+			try
+			{
+				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				host.Frames(30);
+				Assert.Equal(1, CPlayerManager.Instance.Level);
+				int rc = CPlayerManager.Instance.RC;
+
+				Reward(CRTypes.EResourceType.XP, 100);
+				Assert.Equal(2, CPlayerManager.Instance.Level);
+				RunUntil(host, () => CLogicManager.Instance.GetLogic<CLevelupDialog>() != null, 60, "the level-up dialog opens");
+				host.Frames(5);
+				host.Execute("click DialogLevelUp/BtnOk");
+				RunUntil(host, () => CLogicManager.Instance.GetLogic<CLevelupDialog>() == null, 120, "the level-up dialog closes");
+				Assert.Null(CLogicManager.Instance.GetLogic<CRatingMenu>());
+
+				Reward(CRTypes.EResourceType.XP, 200);
+				Assert.Equal(3, CPlayerManager.Instance.Level);
+				Assert.Equal(rc + 2, CPlayerManager.Instance.RC);
+				RunUntil(host, () => CLogicManager.Instance.GetLogic<CLevelupDialog>() != null, 60, "the second level-up dialog opens");
+				host.Frames(5);
+				host.Execute("click DialogLevelUp/BtnOk");
+				RunUntil(host, () => CLogicManager.Instance.GetLogic<CRatingMenu>() != null, 120, "level 3 asks for a rating");
+				host.Frames(5);
+				host.Execute("click RatingMenu/RatingStar_5");
+				host.Frames(5);
+				host.Execute("click RatingMenu/BtnRate");
+				host.Frames(5);
+				Assert.True(CPreferencesManager.Instance.DisableRating);
+
+				Reward(CRTypes.EResourceType.FP, 50);
+				Assert.Equal(2, CPlayerManager.Instance.FriendshipLevel);
+				RunUntil(host, () => CLogicManager.Instance.GetLogic<CFPLevelupDialog>() != null, 60, "the friendship level-up dialog opens");
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
 	}
 }
