@@ -254,5 +254,35 @@ namespace Tests.Start
 				host.Execute("quit");
 			}
 		}
+
+		[Fact]
+		public void BuyingRcFromTheStoreWithoutPaymentShowsTheFailedPurchaseDialogAndKeepsTheRc()
+		{
+			GameHost host = NewHost(NewFolder(),
+				"GAME_SERVICE_TYPE", "LOCAL",
+				"BACKEND_SERVICES_ENABLED", "false",
+				"SOLLAFEN_CONNECTION_ENABLED", "false",
+				"EXTERNAL_INTERFACE_ENABLED", "true");
+			StartTests.Start(host);
+			try
+			{
+				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				host.Frames(30);
+				int rc = CPlayerManager.Instance.RC;
+				host.Execute("click MainGUI/PlusRC");
+				RunUntil(host, () => CLogicManager.Instance.GetLogic<CPaymentDialog>() != null, 60, "the store opens");
+				host.Frames(5);
+				host.Execute("click PaymentMenu_02/Content/BtnPackage#1");
+				host.Frames(10);
+				// the failed purchase's dialog waits in the queue until the store is closed
+				host.Execute("click PaymentMenu_02/BtnClose");
+				RunUntil(host, () => CLogicManager.Instance.GetLogic<CDialogInfo>() != null, 60, "the failed-purchase dialog shows");
+				Assert.Equal(rc, CPlayerManager.Instance.RC);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
 	}
 }
