@@ -95,8 +95,8 @@ public class CGuiHandler
 		}
 		CDralaviaDebug.Log("CGuiHandler: mode " + m_Mode + " -> " + _Mode);
 		// A building is moved in edit mode, entered keeping the selected building and left with the
-		// move modes.
-		bool wasMoving = m_Mode == MODE.MOVE_BUILDING || m_Mode == MODE.SHOW_MOVEMENU;
+		// move modes (a building being placed from the shop keeps its own edit mode).
+		bool wasMoving = (m_Mode == MODE.MOVE_BUILDING || m_Mode == MODE.SHOW_MOVEMENU) && CEntityManager.Instance.SpawnedEntity == null;
 		m_Mode = _Mode;
 		if (_Mode == MODE.MOVE_BUILDING)
 		{

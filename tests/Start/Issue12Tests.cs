@@ -18,6 +18,9 @@ namespace Tests.Start
 
 		private static GameHost StartLocal()
 		{
+			// An earlier start's quit ends CMainGUI after the managers (its OnEnd throws before it empties the
+			// progress bar pools), so the pools still hold that start's destroyed bars.
+			CRProducerBase.ClearProgressBarPools();
 			GameHost host = NewHost(NewFolder(),
 				"GAME_SERVICE_TYPE", "LOCAL",
 				"BACKEND_SERVICES_ENABLED", "false",
@@ -48,11 +51,16 @@ namespace Tests.Start
 			return CEntityManager.Instance.GetAllEntitiesOfType<CEntityBuilding>().Where(b => b.DescriptionContainer.Id == _descriptionId).ToArray();
 		}
 
-		// The building shop: a category, an entry, the preview dragged to a free cell, placed.
+		// The building shop: a category, an entry, the preview (on the screen's centre) dragged to a free cell, placed.
 		private static void Build(GameHost _host, int _category, int _id, int _x, int _y)
 		{
-			Play(_host, "click MainGUI/BuildingShop", "click CombinedGuis/PanelBuildingShop/Categories/btnCAT_" + _category, "click building_" + _id,
-				"drag 56 61 " + _x + " " + _y, "click BuildingHUDConstruction/ButtonConstruct");
+			Play(_host, "click MainGUI/BuildingShop", "click CombinedGuis/PanelBuildingShop/Categories/btnCAT_" + _category, "click building_" + _id);
+			CEntityGridObject preview = CEntityManager.Instance.SpawnedEntity;
+			if (preview != null)
+			{
+				Play(_host, "drag " + preview.GridPosition.x + " " + preview.GridPosition.y + " " + _x + " " + _y);
+			}
+			Play(_host, "click BuildingHUDConstruction/ButtonConstruct");
 			_host.Frames(20);
 		}
 
@@ -63,14 +71,13 @@ namespace Tests.Start
 			try
 			{
 				Build(host, 2, 13, 52, 70);
-				CEntityBuilding lodge = Built(13).Single(b => b.uid != 7);
-				Assert.Equal(new SGridPos(52, 70), lodge.GridPosition);
+				CEntityBuilding lodge = Built(13).Single(b => b.GridPosition == new SGridPos(52, 70));
 				Assert.True(lodge.IsDuringConstruction());
 				Assert.Equal(850, CPlayerManager.Instance.VC);
 
 				// A decoration builds in no time: its construction site becomes the flower bed at once.
 				Build(host, 3, 50, 58, 70);
-				Assert.Equal(1, Built(50).Single(b => b.uid != 18).CurrentStage);
+				Assert.Equal(1, Built(50).Single(b => b.GridPosition == new SGridPos(58, 70)).CurrentStage);
 				Assert.Equal(800, CPlayerManager.Instance.VC);
 
 				// The level's limit of two lodges is reached.
@@ -81,6 +88,30 @@ namespace Tests.Start
 				Build(host, 3, 50, 52, 74);
 				Assert.Equal(2, Built(50).Length);
 				Assert.Equal(30, CPlayerManager.Instance.VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
+		public void PartsAreBoughtAndFittedToTheCafeButNotWithTooFewCoins()
+		{
+			GameHost host = StartLocal();
+			try
+			{
+				CEntityStationary cafe = Stationary(8);
+				Assert.Equal(20200000, cafe.BuildingPartsClone[1]);
+				Play(host, "tap 50 60", "click BuildingHUDMain/btn_SHOP", "click btnpart_20200101", "click btn_BuyParts",
+					"tap 50 60", "click BuildingHUDMain/btn_SHOP", "click CombinedGuis/PanelBuildingUpgrade/Categories/btnCAT_3", "click btnpart_30200101", "click btn_BuyParts");
+				Assert.Equal(new[] { 10200000, 20200101, 30200101, 40200000, 50200000 }, cafe.BuildingPartsClone);
+				Assert.Equal(900, CPlayerManager.Instance.VC);
+
+				Play(host, "tap 50 60", "click BuildingHUDMain/btn_SHOP", "click CombinedGuis/PanelBuildingUpgrade/Categories/btnCAT_5", "click btnpart_50200101", "click btn_BuyParts");
+				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CCostDialog");
+				Assert.Equal(50200000, cafe.BuildingPartsClone[4]);
+				Assert.Equal(900, CPlayerManager.Instance.VC);
 			}
 			finally
 			{
