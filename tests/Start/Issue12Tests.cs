@@ -120,6 +120,36 @@ namespace Tests.Start
 		}
 
 		[Fact]
+		public void TheExpansionZoneIsUnlockedForRcAfterTooFewCoinsAndTheOwnedAreaGrows()
+		{
+			GameHost host = StartLocal();
+			try
+			{
+				CGrid grid = CTerrainManager.Instance.Terrain.Grid;
+				Assert.Equal(new SGridPos(40, 72), CEntityManager.Instance.GetAllEntitiesOfType<CEntityExpansionZone>().Single().GridPosition);
+				Assert.False(grid.IsFlagSet(50, 80, CGrid.EMapFlags.GridLevel1));
+
+				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 100 - CPlayerManager.Instance.VC, false, null);
+				Play(host, "click MainGUI/OverheadUI_Iso/ExpandZone(Clone)", "click DialogBuyStorage/BtnVC");
+				// The coins button is off: the dialog stays, the zone locked.
+				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CBuyDialogAlternative");
+				Assert.False(CHomeTownManager.Instance.IsExpansionZoneUnlocked(40001));
+
+				int rc = CPlayerManager.Instance.RC;
+				Play(host, "click DialogBuyStorage/BtnRC");
+				Assert.True(CHomeTownManager.Instance.IsExpansionZoneUnlocked(40001));
+				Assert.Equal(rc - 2, CPlayerManager.Instance.RC);
+				Assert.Equal(100, CPlayerManager.Instance.VC);
+				Assert.Empty(CEntityManager.Instance.GetAllEntitiesOfType<CEntityExpansionZone>());
+				Assert.True(grid.IsFlagSet(50, 80, CGrid.EMapFlags.GridLevel1));
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
 		public void BuildingsAreMovedFlippedAndSoldButAStableWithHorsesIsNot()
 		{
 			GameHost host = StartLocal();
