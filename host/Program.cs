@@ -163,6 +163,9 @@ namespace Host
 			// GUI screens of the earlier one, whose objects went with its scene: a new process has none.
 			CCombinedGuiListComponent.ClearStaticData();
 			CLogicUGui.DestroyCachedScenes();
+			// Nor its GUI mode (a menu left open in it): disabling the handler sets it back to DEFAULT.
+			CGuiHandler.Instance.Enabled = false;
+			CGuiHandler.Instance.Enabled = true;
 			GameObject first = new GameObject("GameInit");
 			first.AddComponent<CGameInit>();
 			// The master manager makes its updater object only when it is first made; a second start
