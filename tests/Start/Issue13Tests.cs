@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
 using CommonUnity;
@@ -37,30 +38,41 @@ namespace Tests.Start
 			return host;
 		}
 
-		// The saved farm (PlayerPrefs key localDB), edited as the player's device would hold it after that time.
-		private static void EditSavedFarm(string _folder, Action<JsonObject> _edit)
+		private static readonly string LocalDbKey = Convert.ToBase64String(Encoding.UTF8.GetBytes("localDB"));
+
+		// The farm saved in the folder (PlayerPrefs key localDB), or null.
+		private static JsonObject SavedFarm(string _folder)
 		{
 			string file = Path.Combine(_folder, "PlayerPrefs.txt");
-			string key = Convert.ToBase64String(Encoding.UTF8.GetBytes("localDB"));
+			string line = File.Exists(file) ? Array.Find(File.ReadAllLines(file), l => l.Split('\t').Length == 3 && l.Split('\t')[1] == LocalDbKey) : null;
+			return line == null ? null : JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(line.Split('\t')[2]))).AsObject();
+		}
+
+		// The saved farm, edited as the player's device would hold it after that time.
+		private static void EditSavedFarm(string _folder, Action<JsonObject> _edit)
+		{
+			JsonObject farm = SavedFarm(_folder);
+			_edit(farm);
+			string file = Path.Combine(_folder, "PlayerPrefs.txt");
 			string[] lines = File.ReadAllLines(file);
-			for (int i = 0; i < lines.Length; i++)
-			{
-				string[] parts = lines[i].Split('\t');
-				if (parts.Length == 3 && parts[1] == key)
-				{
-					JsonObject farm = JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(parts[2]))).AsObject();
-					_edit(farm);
-					parts[2] = Convert.ToBase64String(Encoding.UTF8.GetBytes(farm.ToJsonString()));
-					lines[i] = string.Join("\t", parts);
-				}
-			}
+			int i = Array.FindIndex(lines, l => l.Split('\t').Length == 3 && l.Split('\t')[1] == LocalDbKey);
+			lines[i] = "s\t" + LocalDbKey + "\t" + Convert.ToBase64String(Encoding.UTF8.GetBytes(farm.ToJsonString()));
 			File.WriteAllLines(file, lines);
 		}
 
-		private static bool FarmSaved(string _folder)
+		// The saved farm holds a producer of the entity (e.g. a horse's aging).
+		private static bool ProducerSaved(string _folder, int _owner)
 		{
-			string file = Path.Combine(_folder, "PlayerPrefs.txt");
-			return File.Exists(file) && File.ReadAllText(file).Contains(Convert.ToBase64String(Encoding.UTF8.GetBytes("localDB")));
+			JsonObject farm = SavedFarm(_folder);
+			return farm != null && farm["p"] is JsonArray producers && producers.Any(p => (int)p["o"] == _owner);
+		}
+
+		// The player taps the character where it stands.
+		private static string Tap(CEntityCharacter _character)
+		{
+			int x, y;
+			Assert.True(CTerrain.TileMap.GetTileAtPosition(_character.VisualTransform.position, out x, out y));
+			return "tap " + x + " " + y;
 		}
 
 		[Fact]
@@ -70,7 +82,7 @@ namespace Tests.Start
 			GameHost host = StartFarm(folder);
 			try
 			{
-				RunUntil(host, () => FarmSaved(folder), 900, "the farm is saved");
+				RunUntil(host, () => ProducerSaved(folder, 11) && ProducerSaved(folder, 13), 1800, "the horses' aging is saved");
 			}
 			finally
 			{
@@ -94,7 +106,7 @@ namespace Tests.Start
 				CEntityHorse bella = Horse(11);
 				RunUntil(host, () => bella.IsVirtualBirthdayWish && bella.IsCurrentWishGrantable(), 900, "Bella's birthday wish");
 				int vc = CPlayerManager.Instance.VC;
-				host.Execute("tap 45 56");
+				host.Execute(Tap(bella));
 				RunUntil(host, () => CLogicManager.Instance.GetLogic<CDialogOldHorse>() != null, 60, "the old-horse dialog");
 				host.Frames(30);
 				host.Execute("click DialogOldHorse/BtnYes");
@@ -104,7 +116,7 @@ namespace Tests.Start
 
 				CEntityHorse stella = Horse(13);
 				RunUntil(host, () => stella.IsVirtualBirthdayWish && stella.IsCurrentWishGrantable(), 900, "Stella's birthday wish");
-				host.Execute("tap 63 56");
+				host.Execute(Tap(stella));
 				RunUntil(host, () => CLogicManager.Instance.GetLogic<CDialogOldHorse>() != null, 60, "the old-horse dialog");
 				host.Frames(30);
 				host.Execute("click DialogOldHorse/BtnNo");
