@@ -75,6 +75,49 @@ namespace Tests.Start
 			return "tap " + x + " " + y;
 		}
 
+		private static CEntityHorse HorseNamed(string _name)
+		{
+			return CEntityManager.Instance.GetAllEntitiesOfType<CEntityHorse>().FirstOrDefault(h => h.GetName() == _name);
+		}
+
+		private static void Run(GameHost _host, params string[] _script)
+		{
+			foreach (string line in _script)
+			{
+				_host.Execute(line);
+			}
+		}
+
+		[Fact]
+		public void HorsesAreBoughtIntoAStableWithANameAndAnEmptyNameIsRefused()
+		{
+			GameHost host = StartFarm(NewFolder());
+			try
+			{
+				int vc = CPlayerManager.Instance.VC;
+				Run(host, "tap 44 52", "frames 30", "click BuildingHUDMain/btn_HORSEBUY", "frames 60", "click img_FREE(Clone)#1", "frames 30");
+				Assert.NotNull(CLogicManager.Instance.GetLogic<CNameHorse>());
+				Run(host, "type NameHorse/btn_InputName", "frames 10", "click NameHorse/btnOK", "frames 30");
+				Assert.NotNull(CLogicManager.Instance.GetLogic<CNameHorse>());
+				Assert.Equal(vc, CPlayerManager.Instance.VC);
+				Run(host, "type NameHorse/btn_InputName Fury", "frames 10", "click NameHorse/btnOK");
+				RunUntil(host, () => HorseNamed("Fury") != null, 60, "Fury is bought");
+				Assert.Equal(4, HorseNamed("Fury").LinkedEntity.uid);
+				Assert.True(CPlayerManager.Instance.VC < vc);
+
+				vc = CPlayerManager.Instance.VC;
+				Run(host, "frames 30", "tap 62 52", "frames 30", "click BuildingHUDMain/btn_HORSEBUY", "frames 60", "click CombinedGuis/horse_1", "frames 10",
+					"click img_FREE(Clone)#1", "frames 30", "type NameHorse/btn_InputName Wind", "frames 10", "click NameHorse/btnOK");
+				RunUntil(host, () => HorseNamed("Wind") != null, 60, "Wind is bought");
+				Assert.Equal(10, HorseNamed("Wind").LinkedEntity.uid);
+				Assert.True(CPlayerManager.Instance.VC < vc);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
 		[Fact]
 		public void AnOldHorseIsReagedForCoinsOrRetired()
 		{
