@@ -116,6 +116,18 @@ namespace UnityEngine
 			return found;
 		}
 
+		// A link to a component that the blank scene's root carries (its screen) is that one, as the objects of a
+		// loaded scene link their own screen.
+		Component SceneRootComponent(Type type)
+		{
+			GameObject root = m_Transform.root.m_GameObject;
+			if (root != this && SceneManager.IsPlaceholderRoot(root))
+				foreach (Component c in root.m_Components)
+					if (type.IsInstanceOfType(c))
+						return c;
+			return null;
+		}
+
 		Component AddBlankComponent(Type type)
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -141,7 +153,7 @@ namespace UnityEngine
 					else if (ft == typeof(GameObject))
 						f.SetValue(c, m_Transform.Find(f.Name).gameObject);
 					else if (typeof(Component).IsAssignableFrom(ft) && !s_Blanking.Contains(ft))
-						f.SetValue(c, m_Transform.Find(f.Name).gameObject.GetComponent(ft));
+						f.SetValue(c, SceneRootComponent(ft) ?? m_Transform.Find(f.Name).gameObject.GetComponent(ft));
 				}
 			}
 			Attach(c);
