@@ -119,6 +119,28 @@ namespace Tests.Start
 		}
 
 		[Fact]
+		public void AHorseMovesToTheOtherStableAndBackButNotIntoItsOwn()
+		{
+			GameHost host = StartFarm(NewFolder());
+			try
+			{
+				// The move list selects its first horse, Bella; the free slot icons are the stables' in uid order.
+				Run(host, "tap 44 52", "frames 30", "click BuildingHUDMain/btn_HORSEMOVE", "frames 60", "click img_FREE(Clone)#2", "frames 30");
+				Assert.Equal(10, Horse(11).LinkedEntity.uid);
+				Assert.Equal(3, ((CEntityStable)Horse(13).LinkedEntity).NumUsedSlots(CRTypes.ESlotType.HORSE));
+				Run(host, "click img_FREE(Clone)#1", "frames 30");
+				Assert.Equal(4, Horse(11).LinkedEntity.uid);
+				Run(host, "click img_FREE(Clone)#1", "frames 30");
+				Assert.Equal(4, Horse(11).LinkedEntity.uid);
+				Assert.Equal(2, ((CEntityStable)Horse(11).LinkedEntity).NumUsedSlots(CRTypes.ESlotType.HORSE));
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
 		public void AnOldHorseIsReagedForCoinsOrRetired()
 		{
 			string folder = NewFolder();
