@@ -141,6 +141,31 @@ namespace Tests.Start
 		}
 
 		[Fact]
+		public void HorsesAreSoldFromTheStablesSlotsForHalfTheirPrice()
+		{
+			GameHost host = StartFarm(NewFolder());
+			try
+			{
+				int vc = CPlayerManager.Instance.VC;
+				// The first slot's sell button, cancelled, then confirmed; then the next horse's.
+				Run(host, "tap 44 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_MoveHorse#1", "frames 30", "click SellDialog/BtnClose", "frames 30");
+				Assert.NotNull(Horse(11));
+				Assert.Equal(vc, CPlayerManager.Instance.VC);
+				Run(host, "click btn_MoveHorse#1", "frames 30", "click SellDialog/BtnOk", "frames 30");
+				Assert.Null(Horse(11));
+				Assert.Equal(vc + 75, CPlayerManager.Instance.VC);
+				Run(host, "click btn_MoveHorse#1", "frames 30", "click SellDialog/BtnOk", "frames 30");
+				Assert.Null(Horse(12));
+				Assert.Equal(vc + 175, CPlayerManager.Instance.VC);
+				Assert.Equal(0, ((CEntityStable)CEntityManager.Instance.GetEntityByUID(4)).NumUsedSlots(CRTypes.ESlotType.HORSE));
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
 		public void AnOldHorseIsReagedForCoinsOrRetired()
 		{
 			string folder = NewFolder();
