@@ -33,6 +33,13 @@ namespace UnityEngine
 		{
 			if (!type.IsInterface && !typeof(Component).IsAssignableFrom(type))
 				return null;
+			// One of the game's own components that a parent holds belongs to that parent: a prefab's root carries
+			// the overhead element's position syncer, its buttons carry none.
+			if (type.Assembly != typeof(GameObject).Assembly)
+				for (Transform t = m_Transform.m_Parent; t != null; t = t.m_Parent)
+					foreach (Component c in t.m_GameObject.m_Components)
+						if (!c.m_Destroyed && type.IsInstanceOfType(c))
+							return null;
 			Type concrete = type;
 			if (type.IsAbstract || type.IsInterface || type == typeof(UI.Selectable))
 				concrete = PlaceholderTypes.CastByCaller(name, type) ?? PlaceholderTypes.Concrete(type);

@@ -15,6 +15,10 @@ namespace Tests.Start
 	public class Issue14Tests
 	{
 		private const int StaffUid = 15;
+		private const int LodgeUid = 7;
+		private const int CafeUid = 8;
+		private const string Coffee = "OverheadUI_Iso/Overhead_Wishes_ICON_COFFEE";
+		private const string StartCoffee = "BuildingInfoMenu/Panel_Production/ProductionSelectorContainer/ProductionSelector(Clone)/Content/ScrollEntry(Clone)/Ready/btn_production";
 
 		private static GameHost StartLocal()
 		{
@@ -46,6 +50,151 @@ namespace Tests.Start
 		private static int VC
 		{
 			get { return CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC); }
+		}
+
+		private static int RC
+		{
+			get { return CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.RC); }
+		}
+
+		private static CEntityBuildingFactory Cafe
+		{
+			get { return (CEntityBuildingFactory)CEntityManager.Instance.GetEntityByUID(CafeUid); }
+		}
+
+		private static CRProducerBase CafeProducer
+		{
+			get { return Cafe.GetProducers<CBuildingResourceProductProducer>()[0]; }
+		}
+
+		// The reception's guest arrival timer.
+		private static CRProducerBase Arrival
+		{
+			get { return CEntityManager.Instance.GetFirstEntityOfType<CEntityMainBuilding>().Producers.First(_p => _p.GetType().Name == "CBuildingGuestProducer"); }
+		}
+
+		private static void Script(GameHost _host, params string[] _lines)
+		{
+			foreach (string line in _lines)
+			{
+				_host.Execute(line);
+				_host.Frames(30);
+			}
+		}
+
+		[Fact]
+		public void GuestIsPlacedInTheLodgeServedACoffeeAndTipsWhenItLeaves()
+		{
+			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
+			GameHost host = StartLocal();
+			try
+			{
+				// The reception's timer brings a guest; the player places it in the lodge's free slot.
+				StartTests.RunUntil(host, () => Arrival.IsRunning, 300, "the reception waits for a guest");
+				Pass(host, 200);
+				StartTests.RunUntil(host, () => CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>().Count > 0, 300, "a guest arrives");
+				CEntityHuman guest = CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>()[0];
+				Script(host, "click OverheadUI_Iso/Overhead_Reception(Clone)", "click BuildingHUDSlot/4/img_FREE(Clone)", "tap 40 40");
+				Assert.Equal(LodgeUid, guest.LinkedEntity.uid);
+
+				// It wishes a coffee that the cafe does not have: the wish stays.
+				int coins = VC;
+				for (int i = 0; i < 40 && !guest.IsWishProduction; i++)
+				{
+					Pass(host, 30);
+				}
+				Script(host, "click " + Coffee);
+				Assert.True(guest.IsWishProduction);
+				Assert.Equal(coins, VC);
+
+				// With coffee in stock every wish is served and the guest leaves with a tip.
+				int departed = CStatisticsManager.Instance.GetStatisticValueInt(CStatisticsManager.KEY_TOTAL_GUESTS_DEPARTED);
+				Cafe.AddProduct(CRTypes.EResourceType.PRODUCT_1);
+				Cafe.AddProduct(CRTypes.EResourceType.PRODUCT_1);
+				host.Frames(30);
+				Script(host, "click " + Coffee);
+				Assert.Equal(coins + 15, VC);
+				for (int i = 0; i < 40 && guest.WishBudgetLeft > 0; i++)
+				{
+					Pass(host, 30);
+					Script(host, "click " + Coffee);
+				}
+				for (int i = 0; i < 10 && !guest.IsWishDepature; i++)
+				{
+					Pass(host, 30);
+				}
+				coins = VC;
+				Script(host, "click OverheadUI_Iso/Overhead_Wishes_ICON_ABREISE");
+				Assert.True(VC > coins);
+				Assert.Equal(departed + 1, CStatisticsManager.Instance.GetStatisticValueInt(CStatisticsManager.KEY_TOTAL_GUESTS_DEPARTED));
+			}
+			finally
+			{
+				host.Execute("quit");
+				SDateTime.m_DiffFromSystemTime = clock;
+			}
+		}
+
+		[Fact]
+		public void CafeMakesCoffeeIntoItsStockUntilTheStockIsFull()
+		{
+			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
+			GameHost host = StartLocal();
+			try
+			{
+				int coins = VC;
+				for (int coffee = 1; coffee <= 2; coffee++)
+				{
+					Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee);
+					Assert.True(CafeProducer.IsRunning);
+					Assert.Equal(coins - 10 * coffee, VC);
+					Pass(host, 61);
+					Script(host, "click OverheadUI_Iso/Overhead_Finished(Clone)");
+					Assert.Equal(coffee, Cafe.NumUsedSlots(CRTypes.ESlotType.PRODUCT));
+				}
+
+				// A third finds no free stock slot: nothing starts, nothing is paid.
+				Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee);
+				Assert.False(CafeProducer.IsRunning);
+				Assert.Equal(coins - 20, VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+				SDateTime.m_DiffFromSystemTime = clock;
+			}
+		}
+
+		[Fact]
+		public void RCSkipsTheGuestArrivalAndAProductionButNotWithoutTheRC()
+		{
+			GameHost host = StartLocal();
+			try
+			{
+				int rc = RC;
+				StartTests.RunUntil(host, () => Arrival.IsRunning, 300, "the reception waits for a guest");
+				Script(host, "click OverheadUI_Iso/OverheadTimeProgressBarReception(Clone)/BtnRCskip_Reception", "click DialogRCBuyRequest/BtnOk");
+				StartTests.RunUntil(host, () => CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>().Count > 0, 300, "the guest arrives at once");
+				Assert.Equal(rc - 1, RC);
+
+				Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee, "tap 40 40",
+					"click OverheadUI_Iso/OverheadTimeProgressBar(Clone)/BtnRCskip", "click DialogRCBuyRequest/BtnOk");
+				Assert.Equal(1, Cafe.NumUsedSlots(CRTypes.ESlotType.PRODUCT));
+				Assert.Equal(rc - 2, RC);
+
+				// All RC traded for coins: the skip asks for RC the player lacks and the coffee keeps running.
+				Script(host, "click MainGUI/PlusVC", "type TradeRCforVCDialog/InputButton " + (rc - 2), "click TradeRCforVCDialog/BtnAccept");
+				Assert.Equal(0, RC);
+				Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee, "tap 40 40",
+					"click OverheadUI_Iso/OverheadTimeProgressBar(Clone)/BtnRCskip", "click DialogRCBuyRequest/BtnOk");
+				Assert.True(CafeProducer.IsRunning);
+				Assert.Equal(1, Cafe.NumUsedSlots(CRTypes.ESlotType.PRODUCT));
+				Assert.Equal(0, RC);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
 		}
 
 		[Fact]
