@@ -22,6 +22,9 @@ namespace Tests.Start
 
 		private static GameHost StartLocal()
 		{
+			// The producers' bar pools outlive an earlier start in this process: the main GUI clears them when it
+			// ends, which the quit's teardown does not reach (a process of the game quits once).
+			CRProducerBase.ClearProgressBarPools();
 			GameHost host = StartTests.NewHost(StartTests.NewFolder(),
 				"GAME_SERVICE_TYPE", "LOCAL",
 				"BACKEND_SERVICES_ENABLED", "false",
@@ -174,6 +177,7 @@ namespace Tests.Start
 				int rc = RC;
 				StartTests.RunUntil(host, () => Arrival.IsRunning, 300, "the reception waits for a guest");
 				Script(host, "click OverheadUI_Iso/OverheadTimeProgressBarReception(Clone)/BtnRCskip_Reception", "click DialogRCBuyRequest/BtnOk");
+				Pass(host, 2);
 				StartTests.RunUntil(host, () => CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>().Count > 0, 300, "the guest arrives at once");
 				Assert.Equal(rc - 1, RC);
 
