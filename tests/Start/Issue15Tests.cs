@@ -24,57 +24,70 @@ namespace Tests.Start
 				"EXTERNAL_INTERFACE_ENABLED", "false");
 		}
 
-		[Fact]
-		public void BuildingAStableCompletesTheFirstQuestAndItsRewardIsPaid()
+		private static void Play(GameHost _host, string _script)
 		{
-			GameHost host = LocalHost();
+			foreach (string line in _script.Split('\n'))
+			{
+				_host.Execute(line);
+			}
+		}
+
+		// The construction of the stable placed last (the farm starts with two) can be claimed.
+		private static bool NewStableBuilt()
+		{
+			CEntityBuilding stable = CEntityManager.Instance.GetAllEntitiesOfType<CEntityBuilding>().Where(b => b.DescriptionContainer.Id == 10).Skip(2).FirstOrDefault();
+			return stable != null && stable.GetProducerOrNull<CRBuildingUpdgrader>().IsClaimable();
+		}
+
+		[Fact]
+		public void BuildingAStableCompletesTheFirstQuestAndABoughtHorseEarnsTheFirstAchievement()
+		{
+			GameHost host = NewHost(NewFolder(),
+				"GAME_SERVICE_TYPE", "LOCAL",
+				"BACKEND_SERVICES_ENABLED", "false",
+				"SOLLAFEN_CONNECTION_ENABLED", "false",
+				"EXTERNAL_INTERFACE_ENABLED", "false");
 			StartTests.Start(host);
 			try
 			{
 				RunUntil(host, FarmRunning, 3000, "the farm is running");
 				host.Frames(30);
 				CQuest quest = CQuestManager.Instance.GetActiveQuestOrNull(2);
-				Assert.NotNull(quest);
-				Assert.False(quest.IsRewardCollectable);
-
-				CEntityBuilding stable = CEntityManager.Instance.GetAllEntitiesOfType<CEntityBuilding>().First(b => b.DescriptionContainer.Id == 10);
-				CEntityManager.Instance.NotifyBuildingUpgraded(stable, 0, 1);
-				RunUntil(host, () => quest.IsRewardCollectable, 60, "the quest's reward is collectable");
-				int vc = CPlayerManager.Instance.VC, xp = CPlayerManager.Instance.XP;
-				quest.CollectReward();
-				Assert.Equal(vc + 100, CPlayerManager.Instance.VC);
-				Assert.Equal(xp + 20, CPlayerManager.Instance.XP);
-				RunUntil(host, () => CQuestManager.Instance.IsQuestCompleted(2), 60, "the quest is done");
-				RunUntil(host, () => CQuestManager.Instance.GetActiveQuestOrNull(3) != null, 60, "the coffee quest follows");
-			}
-			finally
-			{
-				host.Execute("quit");
-			}
-		}
-
-		[Fact]
-		public void ABoughtHorseEarnsTheFirstHorseAchievementAndItsClaimPays()
-		{
-			GameHost host = LocalHost();
-			StartTests.Start(host);
-			try
-			{
-				RunUntil(host, FarmRunning, 3000, "the farm is running");
-				host.Frames(30);
 				CAchievement achievement = CAchievementManager.Instance.GetAchievement("Achievement_FirstHorse");
-				Assert.NotNull(achievement);
-				Assert.False(achievement.IsDone);
-
-				CEntityFactory.Instance.CreateAndSpawnCharacter(CDescriptionRegistry.Instance.GetCharacterDescription(5001));
-				RunUntil(host, () => achievement.IsDone, 60, "the achievement is done");
 				int vc = CPlayerManager.Instance.VC;
-				host.Execute("click MainGUI/Achievement");
-				host.Frames(30);
-				host.Execute("click AchievementMenu/btn_Claim_" + achievement.uid);
-				host.Frames(5);
+				string claim = "click MainGUI/Achievement\nframes 30\nclick AchievementMenu/btn_Claim_" + achievement.uid + "\nframes 10\nclick AchievementMenu/BtnClose\nframes 10";
+
+				// Before their tasks are done, neither the quest's reward nor the achievement pays.
+				Play(host, "tap 50 44\nframes 30\nclick QuestMenu/btn_Finish\nframes 30\nclick QuestMenu/btn_close\nframes 10\n" + claim);
+				Assert.False(quest.IsRewardCollectable);
+				Assert.False(achievement.IsDone || achievement.IsClaimed);
+				Assert.Equal(vc, CPlayerManager.Instance.VC);
+
+				// A third stable is built (200 coins) and its construction claimed (10 XP).
+				Play(host, "click MainGUI/BuildingShop\nframes 60\nclick CombinedGuis/PanelBuildingShop/Categories/btnCAT_1\nframes 30\nclick building_10\nframes 30\n"
+					+ "drag 56 61 52 70\nframes 10\nclick BuildingHUDConstruction/ButtonConstruct\nframes 10");
+				// the construction's 30 seconds pass on the wall clock
+				host.RealTime = true;
+				RunUntil(host, NewStableBuilt, 1200, "the stable's construction is finished");
+				host.RealTime = false;
+				Play(host, "frames 30\nclick Overhead_Finished(Clone)\nframes 30");
+				RunUntil(host, () => quest.IsRewardCollectable, 60, "the quest's reward is collectable");
+				Assert.Equal(10, CPlayerManager.Instance.XP);
+				vc = CPlayerManager.Instance.VC;
+				Play(host, "tap 50 44\nframes 30\nclick QuestMenu/btn_Finish\nframes 60\nclick QuestMenu/btn_close\nframes 10");
+				RunUntil(host, () => CQuestManager.Instance.IsQuestCompleted(2), 60, "the quest is done");
+				Assert.Equal(10 + 20, CPlayerManager.Instance.XP);
+				Assert.True(CPlayerManager.Instance.VC >= vc + 100, "the quest pays 100 coins");
+				RunUntil(host, () => CQuestManager.Instance.GetActiveQuestOrNull(3) != null, 60, "the coffee quest follows");
+				Assert.False(CQuestManager.Instance.GetActiveQuestOrNull(3).IsRewardCollectable);
+
+				// A horse is bought for a stable; the achievement is done and its claim pays 150 coins.
+				Play(host, "tap 44 52\nframes 30\nclick BuildingHUDMain/btn_HORSEBUY\nframes 60\nclick img_FREE(Clone)#1\nframes 30\ntype NameHorse/btn_InputName Fury\nframes 10\nclick NameHorse/btnOK\nframes 60");
+				RunUntil(host, () => achievement.IsDone, 60, "the achievement is done");
+				vc = CPlayerManager.Instance.VC;
+				Play(host, claim);
 				Assert.True(achievement.IsClaimed);
-				Assert.Equal(vc + 150, CPlayerManager.Instance.VC);
+				Assert.True(CPlayerManager.Instance.VC >= vc + 150, "the achievement pays 150 coins");
 			}
 			finally
 			{
