@@ -47,6 +47,9 @@ namespace Tests.Start
 				"BACKEND_SERVICES_ENABLED", "false",
 				"SOLLAFEN_CONNECTION_ENABLED", "false",
 				"EXTERNAL_INTERFACE_ENABLED", "false");
+			// An earlier game of this test process leaves its pooled progress bars behind (its quit
+			// ends CMainGUI after the managers, so CMainGUI.OnEnd stops before it clears them).
+			CRProducerBase.ClearProgressBarPools();
 			StartTests.Start(host);
 			try
 			{
