@@ -7,7 +7,8 @@ using UnityEngine.UI;
 /// <summary>
 /// Goes with the screen that CLogic gives the blank root of a scene that cannot be found. Such a scene
 /// holds no elements when the screen wires its Selectables at its start; its elements are blank objects
-/// made when they are first looked up. Selectables that come later are wired as the screen wires its own,
+/// made when they are first looked up. Selectables that come later are wired as the screen wires its own, save
+/// those that carry an EventTrigger already: the game has wired them itself, as it does the list entries it makes,
 /// and an element with no handler of its own that is pressed is a button of the screen (a toggle where it lies
 /// under the object of a ToggleGroup), which takes the press and is clicked on the release. Each Selectable
 /// also reports its pointer-down to the logic, as the screens of the game's scenes do.
@@ -36,7 +37,7 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	{
 		if (m_Screen.GuiCallbackReceiver != null)
 		{
-			CUnityUtils.ForEachComponent<Selectable>(gameObject, Wire);
+			CUnityUtils.ForEachComponent<Selectable>(gameObject, _Selectable => { if (!Array.Exists(_Selectable.GetComponents<Component>(), _C => _C is EventTrigger)) Wire(_Selectable); });
 		}
 	}
 
