@@ -247,7 +247,9 @@ namespace UnityEngine.UI
 {
 	public partial class Toggle
 	{
-		// A blank Toggle (of a placeholder) that is enabled under the object of a ToggleGroup is in that group.
+		// A blank Toggle (of a placeholder) that is enabled under the object of a ToggleGroup is in that group;
+		// one made on the root of a blank screen is in the screen's one ToggleGroup, if it has one (where the
+		// screen's file would have put it: CStreetBuilder's "Street" in "TileSelector").
 		void JoinGroupOfBlank()
 		{
 			if (m_Group != null || !gameObject.m_Placeholder || transform.parent == null)
@@ -255,6 +257,12 @@ namespace UnityEngine.UI
 			foreach (Component c in transform.parent.gameObject.m_Components)
 				if (c is ToggleGroup && !c.m_Destroyed)
 					m_Group = (ToggleGroup)c;
+			if (m_Group == null && SceneManagement.SceneManager.IsPlaceholderRoot(transform.parent.gameObject))
+			{
+				ToggleGroup[] groups = transform.parent.GetComponentsInChildren<ToggleGroup>();
+				if (groups.Length == 1)
+					m_Group = groups[0];
+			}
 		}
 	}
 }

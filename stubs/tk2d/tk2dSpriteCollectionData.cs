@@ -1,5 +1,5 @@
 // Stand-in for tk2d's tk2dSpriteCollectionData: a collection's sprite definitions and materials (art data, held as given;
-// a sprite asked for by name that the missing art lacks is a blank one).
+// a sprite asked for by name that the missing art lacks is a blank one, of a blank material).
 using UnityEngine;
 
 public class tk2dSpriteCollectionData : MonoBehaviour
@@ -19,6 +19,10 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 			{
 				return i;
 			}
+		}
+		if (materials.Length == 0)
+		{
+			materials = new Material[] { new Material((Shader)null) };
 		}
 		System.Array.Resize(ref spriteDefinitions, spriteDefinitions.Length + 1);
 		spriteDefinitions[spriteDefinitions.Length - 1] = new tk2dSpriteDefinition { name = _Name };

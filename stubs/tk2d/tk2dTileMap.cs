@@ -218,6 +218,11 @@ public class tk2dTileMap : MonoBehaviour
 			return false;
 		}
 		_SpriteId = id;
+		// The map's data holds a prefab slot per sprite of its collection (a blank sprite made for the name too).
+		if (data.tilePrefabs.Length < spriteCollection.spriteDefinitions.Length)
+		{
+			System.Array.Resize(ref data.tilePrefabs, spriteCollection.spriteDefinitions.Length);
+		}
 		return true;
 	}
 
