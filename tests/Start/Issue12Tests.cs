@@ -150,6 +150,31 @@ namespace Tests.Start
 		}
 
 		[Fact]
+		public void SlotsAreBoughtInTheBuildingInfoButNotWithTooFewCoins()
+		{
+			GameHost host = StartLocal();
+			try
+			{
+				string buy = "/Content/ScrollEntry(Clone)/Buy/btn_Slot";
+				Play(host, "tap 44 60", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationVisitor" + buy, "click BuyDialog/BtnOk", "click BuildingInfoMenu/BtnClose",
+					"tap 44 52", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationHorse" + buy, "click BuyDialog/BtnOk", "click BuildingInfoMenu/BtnClose");
+				var lodge = (CEntityStationaryWithSlots)Stationary(7);
+				Assert.Equal(3, lodge.GetSlots(CRTypes.ESlotType.HUMAN).Count(slot => slot.Bought));
+				Assert.Equal(4, ((CEntityStationaryWithSlots)Stationary(StableWithHorses)).GetSlots(CRTypes.ESlotType.HORSE).Count(slot => slot.Bought));
+				Assert.Equal(300, CPlayerManager.Instance.VC);
+
+				Play(host, "tap 62 52", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationHorse" + buy, "click BuyDialog/BtnOk");
+				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CCostDialog");
+				Assert.Equal(3, ((CEntityStationaryWithSlots)Stationary(10)).GetSlots(CRTypes.ESlotType.HORSE).Count(slot => slot.Bought));
+				Assert.Equal(300, CPlayerManager.Instance.VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
 		public void BuildingsAreMovedFlippedAndSoldButAStableWithHorsesIsNot()
 		{
 			GameHost host = StartLocal();
