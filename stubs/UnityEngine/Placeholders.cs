@@ -33,6 +33,13 @@ namespace UnityEngine
 		{
 			if (!type.IsInterface && !typeof(Component).IsAssignableFrom(type))
 				return null;
+			// One of the game's own components that a parent holds belongs to that parent: a prefab's root carries
+			// the overhead element's position syncer, its buttons carry none.
+			if (type.Assembly != typeof(GameObject).Assembly)
+				for (Transform t = m_Transform.m_Parent; t != null; t = t.m_Parent)
+					foreach (Component c in t.m_GameObject.m_Components)
+						if (!c.m_Destroyed && type.IsInstanceOfType(c))
+							return null;
 			Type concrete = type;
 			if (type.IsAbstract || type.IsInterface || type == typeof(UI.Selectable))
 				concrete = PlaceholderTypes.CastByCaller(name, type) ?? PlaceholderTypes.Concrete(type);
@@ -116,6 +123,18 @@ namespace UnityEngine
 			return found;
 		}
 
+		// A link to a component that the blank scene's root carries (its screen) is that one, as the objects of a
+		// loaded scene link their own screen.
+		Component SceneRootComponent(Type type)
+		{
+			GameObject root = m_Transform.root.m_GameObject;
+			if (root != this && SceneManager.IsPlaceholderRoot(root))
+				foreach (Component c in root.m_Components)
+					if (type.IsInstanceOfType(c))
+						return c;
+			return null;
+		}
+
 		Component AddBlankComponent(Type type)
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -141,7 +160,7 @@ namespace UnityEngine
 					else if (ft == typeof(GameObject))
 						f.SetValue(c, m_Transform.Find(f.Name).gameObject);
 					else if (typeof(Component).IsAssignableFrom(ft) && !s_Blanking.Contains(ft))
-						f.SetValue(c, m_Transform.Find(f.Name).gameObject.GetComponent(ft));
+						f.SetValue(c, SceneRootComponent(ft) ?? m_Transform.Find(f.Name).gameObject.GetComponent(ft));
 				}
 			}
 			Attach(c);
