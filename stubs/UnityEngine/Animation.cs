@@ -70,7 +70,19 @@ namespace UnityEngine
 	{
 		List<AnimationState> m_States = new List<AnimationState>();
 
-		public AnimationClip clip { get; set; }
+		AnimationClip m_Clip;
+
+		// The animation of a placeholder has a blank default clip, held under its object's name.
+		public AnimationClip clip
+		{
+			get
+			{
+				if (m_Clip == null && gameObject != null && gameObject.m_Placeholder)
+					m_Clip = StateFor(gameObject.name).clip;
+				return m_Clip;
+			}
+			set { m_Clip = value; }
+		}
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 
