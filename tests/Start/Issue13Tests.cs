@@ -165,6 +165,48 @@ namespace Tests.Start
 			}
 		}
 
+		private static float AttributeSum(CEntityHorse _horse)
+		{
+			return _horse.GetProperty().m_fAttribValues.Sum();
+		}
+
+		[Fact]
+		public void TwoHorsesAreTrainedOnTheTrackAndABusyTrackTakesNoOther()
+		{
+			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
+			GameHost host = StartFarm(NewFolder());
+			try
+			{
+				CBuildingActionProducer lesson = ((CEntityStationaryWithSlots)CEntityManager.Instance.GetEntityByUID(6)).GetProducers<CBuildingActionProducer>()[0];
+				float bella = AttributeSum(Horse(11)), donner = AttributeSum(Horse(14));
+				int vc = CPlayerManager.Instance.VC;
+				// Bella, first in the list, goes to the track: 55 attribute points at 2 coins, the track's wish pays 20.
+				Run(host, "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 60");
+				Assert.True(lesson.IsRunning);
+				Assert.Equal(vc - 110 + 20, CPlayerManager.Instance.VC);
+				// While she trains the track has no free slot for the next horse: nothing happens, nothing is paid.
+				Run(host, "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 30", "click CombinedGuis/btn_close", "frames 30");
+				Assert.Equal(vc - 90, CPlayerManager.Instance.VC);
+				SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 61);
+				RunUntil(host, () => !lesson.IsRunning, 3000, "Bella's lesson is over");
+				host.Frames(30);
+				Assert.True(AttributeSum(Horse(11)) >= bella + 5);
+				// Bella rests now, so the list offers Donner first.
+				Run(host, "click TrainingDialog/BtnClose", "frames 30", "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 60");
+				Assert.True(lesson.IsRunning);
+				SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 61);
+				RunUntil(host, () => !lesson.IsRunning, 3000, "Donner's lesson is over");
+				host.Frames(30);
+				Assert.True(AttributeSum(Horse(14)) >= donner + 5);
+				Assert.Equal(vc - 180, CPlayerManager.Instance.VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+				SDateTime.m_DiffFromSystemTime = clock;
+			}
+		}
+
 		[Fact]
 		public void AnOldHorseIsReagedForCoinsOrRetired()
 		{
