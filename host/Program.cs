@@ -20,7 +20,7 @@ namespace Host
 	/// Each option can also come from the environment: HORSEFARM_DATA, HORSEFARM_PERSISTENT, HORSEFARM_SCREEN,
 	/// HORSEFARM_REALTIME=1 and HORSEFARM_&lt;NAME&gt; for the CRGlobals settings.
 	/// Script on standard input, one command a line: frames N | click PATH[#N] | type PATH[#N] [TEXT] |
-	/// tap X Y | drag X1 Y1 X2 Y2 | quit.
+	/// tap X Y | drag X1 Y1 X2 Y2 | drag PATH X Y | quit.
 	/// </summary>
 	public static class Program
 	{
@@ -222,6 +222,12 @@ namespace Host
 				case "tap":
 				case "drag":
 					string[] cells = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					int first;
+					if (cells.Length == 4 && !int.TryParse(cells[1], out first))
+					{
+						DragOut(cells[1], int.Parse(cells[2], CultureInfo.InvariantCulture), int.Parse(cells[3], CultureInfo.InvariantCulture));
+						break;
+					}
 					int[] xy = new int[cells.Length - 1];
 					for (int i = 0; i < xy.Length; i++)
 					{
@@ -291,6 +297,31 @@ namespace Host
 		}
 
 		public const int DragFrames = 10;
+
+		/// <summary>
+		/// The player presses on a screen's element (a PATH as for click), drags it over the frames to cell (x, y)
+		/// of the farm and releases it there.
+		/// </summary>
+		public void DragOut(string _path, int _x, int _y)
+		{
+			GameObject element = Find(_path);
+			if (element == null)
+			{
+				return;
+			}
+			StandIn.BeginDrag(element);
+			Vector3 from = Input.mousePosition;
+			Vector3 to = ScreenPointOfCell(_x, _y);
+			Frames(1);
+			for (int i = 1; i <= DragFrames; i++)
+			{
+				StandIn.SetMouse(Vector3.Lerp(from, to, (float)i / DragFrames), true);
+				Frames(1);
+			}
+			StandIn.SetMouse(to, false);
+			StandIn.EndDrag();
+			Frames(1);
+		}
 
 		private static Vector3 ScreenPointOfCell(int _x, int _y)
 		{

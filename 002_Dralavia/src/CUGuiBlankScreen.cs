@@ -10,7 +10,8 @@ using UnityEngine.UI;
 /// made when they are first looked up. Selectables that come later are wired as the screen wires its own,
 /// and an element with no handler of its own that is pressed is a button of the screen (a toggle where it lies
 /// under the object of a ToggleGroup), which takes the press and is clicked on the release. Each Selectable
-/// also reports its pointer-down to the logic, as the screens of the game's scenes do.
+/// also reports its pointer-down and the start of a drag (a list entry dragged out onto the farm) to the logic,
+/// as the screens of the game's scenes do.
 /// </summary>
 public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
@@ -28,7 +29,7 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 		foreach (Selectable selectable in GetComponentsInChildren<Selectable>(true))
 		{
 			m_Wired.Add(selectable);
-			m_Screen.AddTriggerEvents(selectable, EUGuiEvents.Down);
+			m_Screen.AddTriggerEvents(selectable, EUGuiEvents.Down | EUGuiEvents.BeginDrag);
 		}
 	}
 
@@ -45,7 +46,7 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 		if (m_Wired.Add(_Selectable))
 		{
 			m_Screen.SetupCallbackReceiver(_Selectable);
-			m_Screen.AddTriggerEvents(_Selectable, EUGuiEvents.Down);
+			m_Screen.AddTriggerEvents(_Selectable, EUGuiEvents.Down | EUGuiEvents.BeginDrag);
 		}
 	}
 

@@ -290,7 +290,7 @@ namespace UnityEngine
 		{
 			List<T> list = new List<T>();
 			CollectInChildren(typeof(T), includeInactive, list);
-			AtLeastOnePlaceholder(list, includeInactive || activeInHierarchy);
+			AtLeastOnePlaceholder(list, includeInactive || activeInHierarchy, true);
 			return list.ToArray();
 		}
 
@@ -298,7 +298,7 @@ namespace UnityEngine
 		{
 			results.Clear();
 			CollectInChildren(typeof(T), includeInactive, results);
-			AtLeastOnePlaceholder(results, includeInactive || activeInHierarchy);
+			AtLeastOnePlaceholder(results, includeInactive || activeInHierarchy, true);
 		}
 
 		void CollectInChildren<T>(Type type, bool includeInactive, List<T> list)

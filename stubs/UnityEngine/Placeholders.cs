@@ -51,11 +51,13 @@ namespace UnityEngine
 		// A lookup of several UI widgets (UnityEngine.UI) on a placeholder inside a scene or prefab that finds none
 		// answers with one blank, made on it (a lookup on a root, such as a screen wiring all of its widgets, finds
 		// what there is).
-		void AtLeastOnePlaceholder<T>(List<T> found, bool searched)
+		void AtLeastOnePlaceholder<T>(List<T> found, bool searched, bool inChildren = false)
 		{
 			if (found.Count == 0 && searched && m_Placeholder && m_Transform.m_Parent != null && typeof(T).Namespace == "UnityEngine.UI")
 			{
-				Component blank = PlaceholderComponent(typeof(T));
+				// Looked up in the children, it is a blank child (the toggles of a group lie under the group's object).
+				GameObject holder = inChildren ? m_Transform.Find(typeof(T).Name).gameObject : this;
+				Component blank = holder.PlaceholderComponent(typeof(T));
 				if (blank != null)
 					found.Add((T)(object)blank);
 			}

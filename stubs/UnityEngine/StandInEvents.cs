@@ -100,6 +100,54 @@ namespace UnityEngine
 			}
 		}
 
+		static PointerEventData s_Drag;
+
+		// The player presses on an element and drags it away (a list entry dragged out onto the farm): pointer-down
+		// and the start of the drag go to the element, and the button stays held; the mouse then moves with
+		// SetMouse, and EndDrag ends the drag where the button is released.
+		public static void BeginDrag(GameObject target)
+		{
+			if (target == null || !target.activeInHierarchy)
+			{
+				Debug.LogWarning("StandIn.BeginDrag: " + (target == null ? "no object" : target.name + " is inactive"));
+				return;
+			}
+			PointerEventData data = new PointerEventData(EventSystem.current);
+			data.button = PointerEventData.InputButton.Left;
+			data.pointerId = -1;
+			data.position = ScreenPositionOf(target);
+			data.pressPosition = data.position;
+			Input.SetMouse(data.position, true);
+			RaycastResult hit = new RaycastResult();
+			hit.gameObject = target;
+			hit.screenPosition = data.position;
+			data.pointerCurrentRaycast = hit;
+			data.pointerPressRaycast = hit;
+			data.rawPointerPress = target;
+			data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
+			data.pointerDrag = ExecuteEvents.GetEventHandler<IBeginDragHandler>(target);
+			if (data.pointerDrag != null)
+			{
+				ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+				data.dragging = true;
+				ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+			}
+			s_Drag = data;
+		}
+
+		public static void EndDrag()
+		{
+			PointerEventData data = s_Drag;
+			s_Drag = null;
+			if (data == null)
+				return;
+			data.position = Input.mousePosition;
+			ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+			if (data.pointerDrag != null)
+				ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+			data.dragging = false;
+		}
+
 		// Typing into a text field as a player does it on this desktop player (the game reads typed text from Input.inputString):
 		// a click on the field, then the characters arrive in Input.inputString in the next frame.
 		public static void Type(GameObject target, string text)
