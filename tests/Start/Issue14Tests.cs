@@ -202,12 +202,28 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void StaffContractRunsOutAndIsRenewedOnlyWithTheCoins()
+		public void StaffIsHiredUntilTheHouseIsFullAndAContractIsRenewedOnlyWithTheCoins()
 		{
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
 			GameHost host = StartLocal();
 			try
 			{
+				// A cleaner from the staff shop dragged onto the staff house and paid; one dropped on the cafe is not hired.
+				string cleaner = "drag CombinedGuis/PanelList/Content/Used_CharListEntry/personal_0 ";
+				string[] shop = { "tap 56 44", "click BuildingHUDMain/btn_PERSONAL",
+					"click CombinedGuis/PanelPersonalShop/Categories/btnCAT_5", "click CombinedGuis/PanelPersonalShop/Categories/btnCAT_5" };
+				Script(host, shop);
+				Script(host, cleaner + "56 44", "click BuyDialog/BtnOk");
+				Assert.Equal(2, CEntityManager.Instance.GetAllEntitiesOfType<CEntityPersonal>().Count);
+				Assert.Equal(900, VC);
+				Script(host, "tap 40 40");
+				Script(host, shop);
+				Script(host, cleaner + "50 60");
+				Assert.False(LogicOpen("CBuyDialog"));
+				Assert.Equal(2, CEntityManager.Instance.GetAllEntitiesOfType<CEntityPersonal>().Count);
+				Assert.Equal(900, VC);
+				Script(host, "tap 40 40");
+
 				var staff = (CEntityPersonal)CEntityManager.Instance.GetEntityByUID(StaffUid);
 				var contract = staff.GetProducer<CPersonalLifetimeProducer>();
 				Assert.True(contract.IsRunning);
