@@ -1,4 +1,4 @@
-// Stand-in for Unity's loaded scenes and saved prefabs where they are not written: the objects of a blank scene, and the blank components of placeholders, which answer each lookup as the loaded one would for the code that asks (a base type as the caller casts it, several widgets as at least one, a lookup in the parents on the scene's root, a scene camera looking down onto the map, a blank toggle in the group above it).
+// Stand-in for Unity's loaded scenes and saved prefabs where they are not written: the objects of a blank scene, and the blank components of placeholders, which answer each lookup as the loaded one would for the code that asks (a base type as the caller casts it, several widgets as at least one, a lookup in the parents on the scene's root, a scene camera looking down onto the map, a blank toggle in the group above it, none of the game's components that a parent holds).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -49,8 +49,8 @@ namespace UnityEngine
 		}
 
 		// A lookup of several UI widgets (UnityEngine.UI) on a placeholder inside a scene or prefab that finds none
-		// answers with one blank, made on it (a lookup on a root, such as a screen wiring all of its widgets, finds
-		// what there is).
+		// answers with one blank, made on it, or on a blank child for a lookup in the children (a lookup on a root,
+		// such as a screen wiring all of its widgets, finds what there is).
 		void AtLeastOnePlaceholder<T>(List<T> found, bool searched, bool inChildren = false)
 		{
 			if (found.Count == 0 && searched && m_Placeholder && m_Transform.m_Parent != null && typeof(T).Namespace == "UnityEngine.UI")
