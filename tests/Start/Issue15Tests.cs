@@ -300,5 +300,31 @@ namespace Tests.Start
 				host.Execute("quit");
 			}
 		}
+
+		[Fact]
+		public void TheTutorialQuestShowsItsDialogAndPaysOnceItIsRead()
+		{
+			GameHost host = LocalHost();
+			StartTests.Start(host);
+			try
+			{
+				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				// The default farm has the tutorial done; it is started again as a quest node starts one.
+				CQuest tutorial = CQuestManager.Instance.CreateAndAddQuest("Tut_Intro");
+				RunUntil(host, () => CLogicManager.Instance.GetLogic<HarborMaster.CTutorialDialogLogic>() != null, 120, "the tutorial's dialog shows");
+				Assert.False(tutorial.IsRewardCollectable);
+				host.Frames(5);
+				host.Execute("click TutorialDialog/BtnOk");
+				RunUntil(host, () => tutorial.IsRewardCollectable, 60, "the read dialog completes the tutorial's task");
+				int xp = CPlayerManager.Instance.XP;
+				tutorial.CollectReward();
+				Assert.Equal(xp + 20, CPlayerManager.Instance.XP);
+				RunUntil(host, () => tutorial.IsDone, 60, "the tutorial is done");
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
 	}
 }
