@@ -7,8 +7,8 @@ using UnityEngine.UI;
 /// <summary>
 /// Goes with the screen that CLogic gives the blank root of a scene that cannot be found. Such a scene
 /// holds no elements when the screen wires its Selectables at its start; its elements are blank objects
-/// made when they are first looked up. Selectables that come later are wired as the screen wires its own, save
-/// those that carry an EventTrigger already: the game has wired them itself, as it does the list entries it makes,
+/// made when they are first looked up. Selectables that come later are wired as the screen wires its own (the
+/// click not again where one carries an EventTrigger already: the game has wired it, as the list entries it makes),
 /// and an element with no handler of its own that is pressed is a button of the screen (a toggle where it lies
 /// under the object of a ToggleGroup), which takes the press and is clicked on the release. Each Selectable
 /// also reports its pointer-down and the start of a drag (a list entry dragged out onto the farm) to the logic,
@@ -38,15 +38,18 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	{
 		if (m_Screen.GuiCallbackReceiver != null)
 		{
-			CUnityUtils.ForEachComponent<Selectable>(gameObject, _Selectable => { if (!Array.Exists(_Selectable.GetComponents<Component>(), _C => _C is EventTrigger)) Wire(_Selectable); });
+			CUnityUtils.ForEachComponent<Selectable>(gameObject, _Selectable => Wire(_Selectable, Array.Exists(_Selectable.GetComponents<Component>(), _C => _C is EventTrigger)));
 		}
 	}
 
-	private void Wire(Selectable _Selectable)
+	private void Wire(Selectable _Selectable, bool _bWiredByGame)
 	{
 		if (m_Wired.Add(_Selectable))
 		{
-			m_Screen.SetupCallbackReceiver(_Selectable);
+			if (!_bWiredByGame)
+			{
+				m_Screen.SetupCallbackReceiver(_Selectable);
+			}
 			m_Screen.AddTriggerEvents(_Selectable, EUGuiEvents.Down | EUGuiEvents.BeginDrag);
 		}
 	}
@@ -66,7 +69,7 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 		Transform parent = element.transform.parent;
 		bool inGroup = Array.Exists(FindObjectsOfType<ToggleGroup>(), _Group => _Group.transform == parent);
 		m_Pressed = inGroup ? (Selectable)element.AddComponent<Toggle>() : element.AddComponent<Button>();
-		Wire(m_Pressed);
+		Wire(m_Pressed, false);
 		ExecuteEvents.Execute(element, _EventData, ExecuteEvents.pointerDownHandler);
 	}
 
