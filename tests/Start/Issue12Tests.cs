@@ -174,6 +174,57 @@ namespace Tests.Start
 			}
 		}
 
+		// Lets the time of a producer pass.
+		private static void Done(GameHost _host, int _uid)
+		{
+			CEntityManager.Instance.GetEntityByUID(_uid).ForEachProducer(p => { if (p.IsRunning) p.SetDone(); });
+			_host.Frames(30);
+			// A finished producer's claim button answers after its icon time (1 s of the wall clock).
+			System.Threading.Thread.Sleep(1100);
+			_host.Frames(2);
+		}
+
+		[Fact]
+		public void TrashIsCollectedTheRockClearedTheLodgeCleanedAndTheFlowersWatered()
+		{
+			GameHost host = StartLocal();
+			try
+			{
+				int vc = CPlayerManager.Instance.VC, xp = CPlayerManager.Instance.XP;
+				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_Clean(Clone)");
+				Assert.Null(Stationary(17));
+				Assert.Equal(vc + 5, CPlayerManager.Instance.VC);
+
+				// Clearing the rock costs 20 coins: with 10 it does not start.
+				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 10 - CPlayerManager.Instance.VC, false, null);
+				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_Obstacle(Clone)");
+				Assert.False(Stationary(16).GetProducer<CResourceProducer>().IsRunning);
+				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 990, false, null);
+				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_Obstacle(Clone)");
+				Assert.Equal(980, CPlayerManager.Instance.VC);
+				Done(host, 16);
+				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_Finished(Clone)");
+				RunUntil(host, () => Stationary(16) == null, 300, "the rock is cleared");
+				Assert.Equal(xp + 5, CPlayerManager.Instance.XP);
+
+				CEntityLodge lodge = (CEntityLodge)Stationary(7);
+				lodge.NotifyCharLeaved();
+				Done(host, 7);
+				Assert.True(lodge.HasToClean());
+				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_LodgeClean(Clone)");
+				Assert.False(lodge.HasToClean());
+
+				Done(host, FlowerBed);
+				xp = CPlayerManager.Instance.XP;
+				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_Water(Clone)");
+				Assert.Equal(xp + 2, CPlayerManager.Instance.XP);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
 		[Fact]
 		public void BuildingsAreMovedFlippedAndSoldButAStableWithHorsesIsNot()
 		{
