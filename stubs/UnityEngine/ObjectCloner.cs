@@ -91,6 +91,9 @@ namespace UnityEngine
 			}
 			foreach (Transform child in source.transform.m_Children)
 			{
+				// A destroyed object is gone and is not copied.
+				if (child.m_GameObject.m_Destroyed)
+					continue;
 				GameObject cc = CloneObjects(child.m_GameObject, map, pairs);
 				cc.m_Transform.m_Parent = go.m_Transform;
 				go.m_Transform.m_Children.Add(cc.m_Transform);
