@@ -208,6 +208,37 @@ namespace Tests.Start
 		}
 
 		[Fact]
+		public void TwoPairsAreBredAndTheirNamedFoalsWaitInTheBreedingHouse()
+		{
+			GameHost host = StartFarm(NewFolder());
+			try
+			{
+				int vc = CPlayerManager.Instance.VC;
+				// The breeding house's free slot opens the breeding screen; the mare alone cannot be bred.
+				Run(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60",
+					"click Breeding/horse_11", "frames 10", "click Breeding/btn_BuyParts", "frames 60");
+				Assert.Null(CLogicManager.Instance.GetLogic<CBreedingChance>());
+				Assert.Equal(vc, CPlayerManager.Instance.VC);
+				Run(host, "click Breeding/horse_12", "frames 10", "click Breeding/btn_BuyParts", "frames 60", "click BreedingChance/btn_Random", "frames 200",
+					"type BreedingFoal/btn_InputName Sunny", "frames 10", "click BreedingFoal/btnOK", "frames 60");
+				CEntityHorse sunny = HorseNamed("Sunny");
+				Assert.Equal(5, sunny.LinkedEntity.uid);
+				Assert.True(sunny.CheckPropertyFlag(CRTypes.EHorseProperty.IS_FOAL));
+				Assert.True(CPlayerManager.Instance.VC < vc);
+
+				Run(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60",
+					"click Breeding/horse_13", "frames 10", "click Breeding/horse_14", "frames 10", "click Breeding/btn_BuyParts", "frames 60",
+					"click BreedingChance/btn_Random", "frames 200", "type BreedingFoal/btn_InputName Luna", "frames 10", "click BreedingFoal/btnOK", "frames 60");
+				Assert.Equal(5, HorseNamed("Luna").LinkedEntity.uid);
+				Assert.Equal(2, ((CEntityStationaryWithSlots)sunny.LinkedEntity).NumUsedSlots(CRTypes.ESlotType.HORSE));
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
 		public void AnOldHorseIsReagedForCoinsOrRetired()
 		{
 			string folder = NewFolder();
