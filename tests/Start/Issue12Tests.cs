@@ -1,0 +1,204 @@
+using System.Linq;
+using CommonUnity;
+using Host;
+using Xunit;
+using static Tests.Start.StartTests;
+
+namespace Tests.Start
+{
+	/// <summary>
+	/// Issue 12: buildings on the farm (build, move, flip, sell, parts, streets, expansion zone, slots, tidying),
+	/// each played from the host's start with the player's script.
+	/// </summary>
+	[Collection("Game start")]
+	public class Issue12Tests
+	{
+		// uids of CEntityManager_default_0.bytes
+		private const int StableWithHorses = 4, ShowGround = 9, FlowerBed = 18;
+
+		private static GameHost StartLocal()
+		{
+			// An earlier start's quit ends CMainGUI after the managers (its OnEnd throws before it empties the
+			// progress bar pools), so the pools still hold that start's destroyed bars.
+			CRProducerBase.ClearProgressBarPools();
+			GameHost host = NewHost(NewFolder(),
+				"GAME_SERVICE_TYPE", "LOCAL",
+				"BACKEND_SERVICES_ENABLED", "false",
+				"SOLLAFEN_CONNECTION_ENABLED", "false",
+				"EXTERNAL_INTERFACE_ENABLED", "false");
+			StartTests.Start(host);
+			RunUntil(host, FarmRunning, 3000, "the farm is running");
+			return host;
+		}
+
+		// The player's script, a command a line, each followed by 10 frames.
+		private static void Play(GameHost _host, params string[] _lines)
+		{
+			foreach (string line in _lines)
+			{
+				_host.Execute(line);
+				_host.Frames(10);
+			}
+		}
+
+		private static CEntityStationary Stationary(int _uid)
+		{
+			return CEntityManager.Instance.GetEntityByUIDOrNull(_uid) as CEntityStationary;
+		}
+
+		private static CEntityBuilding[] Built(int _descriptionId)
+		{
+			return CEntityManager.Instance.GetAllEntitiesOfType<CEntityBuilding>().Where(b => b.DescriptionContainer.Id == _descriptionId).ToArray();
+		}
+
+		// The building shop: a category, an entry, the preview (on the screen's centre) dragged to a free cell, placed.
+		private static void Build(GameHost _host, int _category, int _id, int _x, int _y)
+		{
+			Play(_host, "click MainGUI/BuildingShop", "click CombinedGuis/PanelBuildingShop/Categories/btnCAT_" + _category, "click building_" + _id);
+			CEntityGridObject preview = CEntityManager.Instance.SpawnedEntity;
+			if (preview != null)
+			{
+				Play(_host, "drag " + preview.GridPosition.x + " " + preview.GridPosition.y + " " + _x + " " + _y);
+			}
+			Play(_host, "click BuildingHUDConstruction/ButtonConstruct");
+			_host.Frames(20);
+		}
+
+		[Fact]
+		public void ABuildingIsPaidAndBuiltButNotOverItsLimitNorWithTooFewCoins()
+		{
+			GameHost host = StartLocal();
+			try
+			{
+				Build(host, 2, 13, 52, 70);
+				CEntityBuilding lodge = Built(13).Single(b => b.GridPosition == new SGridPos(52, 70));
+				Assert.True(lodge.IsDuringConstruction());
+				Assert.Equal(850, CPlayerManager.Instance.VC);
+
+				// A decoration builds in no time: its construction site becomes the flower bed at once.
+				Build(host, 3, 50, 58, 70);
+				Assert.Equal(1, Built(50).Single(b => b.GridPosition == new SGridPos(58, 70)).CurrentStage);
+				Assert.Equal(800, CPlayerManager.Instance.VC);
+
+				// The level's limit of two lodges is reached.
+				Build(host, 2, 13, 58, 74);
+				Assert.Equal(2, Built(13).Length);
+
+				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 30 - CPlayerManager.Instance.VC, false, null);
+				Build(host, 3, 50, 52, 74);
+				Assert.Equal(2, Built(50).Length);
+				Assert.Equal(30, CPlayerManager.Instance.VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
+		public void PartsAreBoughtAndFittedToTheCafeButNotWithTooFewCoins()
+		{
+			GameHost host = StartLocal();
+			try
+			{
+				CEntityStationary cafe = Stationary(8);
+				Assert.Equal(20200000, cafe.BuildingPartsClone[1]);
+				Play(host, "tap 50 60", "click BuildingHUDMain/btn_SHOP", "click btnpart_20200101", "click btn_BuyParts",
+					"tap 50 60", "click BuildingHUDMain/btn_SHOP", "click CombinedGuis/PanelBuildingUpgrade/Categories/btnCAT_3", "click btnpart_30200101", "click btn_BuyParts");
+				Assert.Equal(new[] { 10200000, 20200101, 30200101, 40200000, 50200000 }, cafe.BuildingPartsClone);
+				Assert.Equal(900, CPlayerManager.Instance.VC);
+
+				Play(host, "tap 50 60", "click BuildingHUDMain/btn_SHOP", "click CombinedGuis/PanelBuildingUpgrade/Categories/btnCAT_5", "click btnpart_50200101", "click btn_BuyParts");
+				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CCostDialog");
+				Assert.Equal(50200000, cafe.BuildingPartsClone[4]);
+				Assert.Equal(900, CPlayerManager.Instance.VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
+		public void TheExpansionZoneIsUnlockedForRcAfterTooFewCoinsAndTheOwnedAreaGrows()
+		{
+			GameHost host = StartLocal();
+			try
+			{
+				CGrid grid = CTerrainManager.Instance.Terrain.Grid;
+				Assert.Equal(new SGridPos(40, 72), CEntityManager.Instance.GetAllEntitiesOfType<CEntityExpansionZone>().Single().GridPosition);
+				Assert.False(grid.IsFlagSet(50, 80, CGrid.EMapFlags.GridLevel1));
+
+				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 100 - CPlayerManager.Instance.VC, false, null);
+				Play(host, "click MainGUI/OverheadUI_Iso/ExpandZone(Clone)", "click DialogBuyStorage/BtnVC");
+				// The coins button is off: the dialog stays, the zone locked.
+				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CBuyDialogAlternative");
+				Assert.False(CHomeTownManager.Instance.IsExpansionZoneUnlocked(40001));
+
+				int rc = CPlayerManager.Instance.RC;
+				Play(host, "click DialogBuyStorage/BtnRC");
+				Assert.True(CHomeTownManager.Instance.IsExpansionZoneUnlocked(40001));
+				Assert.Equal(rc - 2, CPlayerManager.Instance.RC);
+				Assert.Equal(100, CPlayerManager.Instance.VC);
+				Assert.Empty(CEntityManager.Instance.GetAllEntitiesOfType<CEntityExpansionZone>());
+				Assert.True(grid.IsFlagSet(50, 80, CGrid.EMapFlags.GridLevel1));
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
+		public void SlotsAreBoughtInTheBuildingInfoButNotWithTooFewCoins()
+		{
+			GameHost host = StartLocal();
+			try
+			{
+				string buy = "/Content/ScrollEntry(Clone)/Buy/btn_Slot";
+				Play(host, "tap 44 60", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationVisitor" + buy, "click BuyDialog/BtnOk", "click BuildingInfoMenu/BtnClose",
+					"tap 44 52", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationHorse" + buy, "click BuyDialog/BtnOk", "click BuildingInfoMenu/BtnClose");
+				var lodge = (CEntityStationaryWithSlots)Stationary(7);
+				Assert.Equal(3, lodge.GetSlots(CRTypes.ESlotType.HUMAN).Count(slot => slot.Bought));
+				Assert.Equal(4, ((CEntityStationaryWithSlots)Stationary(StableWithHorses)).GetSlots(CRTypes.ESlotType.HORSE).Count(slot => slot.Bought));
+				Assert.Equal(300, CPlayerManager.Instance.VC);
+
+				Play(host, "tap 62 52", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationHorse" + buy, "click BuyDialog/BtnOk");
+				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CCostDialog");
+				Assert.Equal(3, ((CEntityStationaryWithSlots)Stationary(10)).GetSlots(CRTypes.ESlotType.HORSE).Count(slot => slot.Bought));
+				Assert.Equal(300, CPlayerManager.Instance.VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		[Fact]
+		public void BuildingsAreMovedFlippedAndSoldButAStableWithHorsesIsNot()
+		{
+			GameHost host = StartLocal();
+			try
+			{
+				Play(host, "tap 46 66", "click BuildingHUDMain/btn_MOVE", "drag 46 66 52 68", "click BuildingHUDMove/ButtonFlip", "click BuildingHUDMove/ButtonOK",
+					"tap 56 60", "click BuildingHUDMain/btn_MOVE", "drag 56 60 66 56", "click BuildingHUDMove/ButtonOK");
+				Assert.Equal(new SGridPos(52, 68), Stationary(FlowerBed).GridPosition);
+				Assert.True(Stationary(FlowerBed).EntityFlipped);
+				Assert.Equal(new SGridPos(66, 56), Stationary(ShowGround).GridPosition);
+
+				int vc = CPlayerManager.Instance.VC;
+				Play(host, "tap 52 68", "click BuildingHUDMain/btn_MOVE", "click BuildingHUDMove/ButtonRemove", "click SellDialog/BtnOk");
+				Assert.Null(Stationary(FlowerBed));
+				Assert.Equal(vc + 10, CPlayerManager.Instance.VC);
+
+				Play(host, "tap 44 52", "click BuildingHUDMain/btn_MOVE", "click BuildingHUDMove/ButtonRemove");
+				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.Identifier == "cannotSellNotEmpty");
+				Assert.NotNull(Stationary(StableWithHorses));
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+	}
+}
