@@ -34,9 +34,10 @@ namespace UnityEngine
 			if (!type.IsInterface && !typeof(Component).IsAssignableFrom(type))
 				return null;
 			// One of the game's own components that a parent holds belongs to that parent: a prefab's root carries
-			// the overhead element's position syncer, its buttons carry none.
+			// the overhead element's position syncer, its buttons carry none. A blank scene's root is no such parent
+			// (the objects of a loaded screen carry their own clipping masks).
 			if (type.Assembly != typeof(GameObject).Assembly)
-				for (Transform t = m_Transform.m_Parent; t != null; t = t.m_Parent)
+				for (Transform t = m_Transform.m_Parent; t != null && !SceneManagement.SceneManager.IsPlaceholderRoot(t.m_GameObject); t = t.m_Parent)
 					foreach (Component c in t.m_GameObject.m_Components)
 						if (!c.m_Destroyed && type.IsInstanceOfType(c))
 							return null;
