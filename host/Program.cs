@@ -19,8 +19,8 @@ namespace Host
 	///   --NAME VALUE  a static setting of CRGlobals, e.g. --GAME_SERVICE_TYPE LOCAL, --WEB_BASE_URL http://127.0.0.1:8080
 	/// Each option can also come from the environment: HORSEFARM_DATA, HORSEFARM_PERSISTENT, HORSEFARM_SCREEN,
 	/// HORSEFARM_REALTIME=1 and HORSEFARM_&lt;NAME&gt; for the CRGlobals settings.
-	/// Script on standard input, one command a line: frames N | click PATH[#N] | type PATH[#N] [TEXT] |
-	/// tap X Y | drag X1 Y1 X2 Y2 | quit.
+	/// Script on standard input, one command a line: frames N | click PATH[#N] | press PATH[#N] FRAMES |
+	/// type PATH[#N] [TEXT] | tap X Y | drag X1 Y1 X2 Y2 | quit.
 	/// </summary>
 	public static class Program
 	{
@@ -216,6 +216,10 @@ namespace Host
 				case "click":
 					Click(line.Substring("click".Length).Trim());
 					break;
+				case "press":
+					int last = line.LastIndexOf(' ');
+					Press(line.Substring("press".Length, last - "press".Length).Trim(), int.Parse(line.Substring(last + 1), CultureInfo.InvariantCulture));
+					break;
 				case "type":
 					Type(parts.Length > 1 ? parts[1] : string.Empty, parts.Length > 2 ? parts[2] : string.Empty);
 					break;
@@ -251,6 +255,20 @@ namespace Host
 			if (target != null)
 			{
 				StandIn.Click(target);
+			}
+		}
+
+		/// <summary>
+		/// The player presses on the element and holds it for the frames (a long press), then releases it.
+		/// </summary>
+		public void Press(string _path, int _frames)
+		{
+			GameObject target = Find(_path);
+			UnityEngine.EventSystems.PointerEventData data = target != null ? StandIn.Press(target) : null;
+			if (data != null)
+			{
+				Frames(_frames);
+				StandIn.Release(data);
 			}
 		}
 

@@ -7,10 +7,11 @@ using UnityEngine.UI;
 /// <summary>
 /// Goes with the screen that CLogic gives the blank root of a scene that cannot be found. Such a scene
 /// holds no elements when the screen wires its Selectables at its start; its elements are blank objects
-/// made when they are first looked up. Selectables that come later are wired as the screen wires its own,
-/// and an element with no handler of its own that is pressed is a button of the screen (a toggle where it lies
-/// under the object of a ToggleGroup), which takes the press and is clicked on the release. Each Selectable
-/// also reports its pointer-down to the logic, as the screens of the game's scenes do.
+/// made when they are first looked up. Selectables that come later (not copies the game makes) are wired
+/// as the screen wires its own, and an element with no handler of its own that is pressed is a button of
+/// the screen (a toggle where it lies under the object of a ToggleGroup), which takes the press and is
+/// clicked on the release. The screen reports each Selectable's pointer-down to the logic, as the screens
+/// of the game's scenes do.
 /// </summary>
 public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
@@ -21,6 +22,7 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	void Awake()
 	{
 		m_Screen = GetComponent<CUGuiScreen>();
+		m_Screen.EventFlags |= EUGuiEvents.Down;
 	}
 
 	void Start()
@@ -28,7 +30,6 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 		foreach (Selectable selectable in GetComponentsInChildren<Selectable>(true))
 		{
 			m_Wired.Add(selectable);
-			m_Screen.AddTriggerEvents(selectable, EUGuiEvents.Down);
 		}
 	}
 
@@ -36,8 +37,24 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	{
 		if (m_Screen.GuiCallbackReceiver != null)
 		{
-			CUnityUtils.ForEachComponent<Selectable>(gameObject, Wire);
+			CUnityUtils.ForEachComponent<Selectable>(gameObject, _Selectable => { if (!IsCopy(_Selectable.transform)) Wire(_Selectable); });
 		}
+	}
+
+	/// <summary>
+	/// A copy that the game makes (Instantiate) is wired by the game itself, as in a loaded scene, whose screen
+	/// wires only the elements the scene holds at its start.
+	/// </summary>
+	private bool IsCopy(Transform _Element)
+	{
+		for (Transform t = _Element; t != null && t != transform; t = t.parent)
+		{
+			if (t.name.EndsWith("(Clone)"))
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	private void Wire(Selectable _Selectable)
@@ -45,7 +62,6 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 		if (m_Wired.Add(_Selectable))
 		{
 			m_Screen.SetupCallbackReceiver(_Selectable);
-			m_Screen.AddTriggerEvents(_Selectable, EUGuiEvents.Down);
 		}
 	}
 

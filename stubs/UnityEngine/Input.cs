@@ -159,6 +159,13 @@ namespace UnityEngine
 			s_MousePosition = new Vector3(position.x, position.y, 0f);
 		}
 
+		// The button of a press sent by StandIn.Press: held from the events on (as for a click, its down went with them) until StandIn.Release.
+		internal static void HoldMouse()
+		{
+			s_Mouse[0] = true;
+			s_MousePending[0] = true;
+		}
+
 		// The button of a click sent by StandIn.Click: held while its events went out, up in the next frame (GetButtonUp), whose end takes the pointer off the element.
 		internal static void ReleaseMouseNextFrame()
 		{
@@ -203,7 +210,7 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			s_InputString = "";
-			StandIn.s_PointerOver = null;
+			StandIn.s_PointerOver = StandIn.s_Pressed;
 		}
 
 		internal static void Reset()
@@ -216,6 +223,7 @@ namespace UnityEngine
 			s_KeysPending.Clear();
 			s_InputString = "";
 			s_PendingInputString = "";
+			StandIn.s_Pressed = null;
 		}
 	}
 }

@@ -7,6 +7,8 @@ namespace UnityEngine
 	public static partial class StandIn
 	{
 		internal static GameObject s_PointerOver;
+		// The element under a held press (Press until Release): the pointer stays over it from frame to frame.
+		internal static GameObject s_Pressed;
 
 		// The screen position of an object's centre (UI in a screen-space canvas: its world position; else through the main camera).
 		static Vector2 ScreenPositionOf(GameObject target)
@@ -31,10 +33,18 @@ namespace UnityEngine
 		// A pointer click on target: enter, down, (select), up, click, exit, sent to the target or the first parent that handles each event.
 		public static void Click(GameObject target)
 		{
+			PointerEventData data = Press(target);
+			if (data != null)
+				Release(data);
+		}
+
+		// The pointer pressed on target (enter, down, select) and held there, the mouse button down, until Release.
+		public static PointerEventData Press(GameObject target)
+		{
 			if (target == null || !target.activeInHierarchy)
 			{
 				Debug.LogWarning("StandIn.Click: " + (target == null ? "no object" : target.name + " is inactive"));
-				return;
+				return null;
 			}
 
 			EventSystem es = EventSystem.current;
@@ -49,7 +59,8 @@ namespace UnityEngine
 			hit.screenPosition = data.position;
 			data.pointerCurrentRaycast = hit;
 			data.pointerPressRaycast = hit;
-			s_PointerOver = target;
+			s_PointerOver = s_Pressed = target;
+			Input.HoldMouse();
 			try
 			{
 				data.pointerEnter = target;
@@ -78,7 +89,23 @@ namespace UnityEngine
 				data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(target);
 				if (data.pointerDrag != null)
 					ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+			}
+			catch
+			{
+				s_Pressed = null;
+				Input.ReleaseMouseNextFrame();
+				throw;
+			}
+			return data;
+		}
 
+		// The held pointer released where it was pressed: up, click, exit; the next frame sees the mouse button released.
+		public static void Release(PointerEventData data)
+		{
+			GameObject target = data.rawPointerPress;
+			s_Pressed = null;
+			try
+			{
 				ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
 				GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
 				if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)

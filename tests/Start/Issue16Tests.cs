@@ -192,7 +192,7 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void FriendRequestAcceptedAndTheFriendsFarmVisited()
+		public void FriendRequestAcceptedTheFriendsFarmVisitedAndTheFriendRemoved()
 		{
 			string serverData = StartTests.NewFolder();
 			int port = StartTests.FreePort();
@@ -237,6 +237,16 @@ namespace Tests.Start
 
 					host.Execute("click FriendVisitGUI/Home");
 					StartTests.RunUntil(host, () => !CEntityManager.Instance.isForeignGameLoaded && !CLoadingScreen.currentInstance.Enabled, 600, "back on the own farm");
+
+					// A long press on the friend opens its action bar, whose delete removes him on both sides.
+					host.Frames(30);
+					host.Execute("click FriendList/btn_toggleFriendList");
+					host.Frames(30);
+					host.Execute("press FriendList/Content/FriendTemplate(Clone)#1 20");
+					host.Frames(5);
+					host.Execute("click FriendList/FriendListRoot/FriendActionBar(Clone)/btn_friendaction_delete");
+					StartTests.RunUntil(host, () => Users(serverData)[0]["friends"].AsObject().Count == 0, 300, "the friend is removed");
+					Assert.Empty(Users(serverData)[1]["friends"].AsObject());
 				}
 				finally
 				{
