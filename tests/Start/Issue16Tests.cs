@@ -171,6 +171,43 @@ namespace Tests.Start
 			}
 		}
 
+		[Fact]
+		public void TheAddFriendDialogSendsOnlyANamedRequest()
+		{
+			// The code's dummy backend signs the user in (a portal id), so the invite tile opens the add-friend dialog;
+			// its session is one no server knows, so the named request ends in the dialog's error path.
+			int port = StartTests.FreePort();
+			var server = GameServer.Program.Start(port, StartTests.NewFolder(), Path.Combine(StartTests.RepoRoot(), "001_HarborMaster", "Assets", "Resources", "Data"));
+			var scenes = new List<string>();
+			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (_scene, _mode) => scenes.Add(_scene.name);
+			SceneManager.sceneLoaded += loaded;
+			GameHost host = StartTests.NewHost(StartTests.NewFolder(), Local.Concat(new[] { "WEB_BASE_URL", "http://127.0.0.1:" + port, "realtime", "true" }).ToArray());
+			StartTests.Start(host);
+			try
+			{
+				StartTests.RunUntil(host, StartTests.FarmRunning, 3000, "the farm is running");
+				host.Execute("click FriendList/btn_toggleFriendList");
+				host.Frames(30);
+				host.Execute("click FriendList/Content/AddFriendTemplate(Clone)#1");
+				host.Frames(30);
+				Assert.Contains("AddFriendsDialog", scenes);
+
+				host.Execute("click AddFriendsDialog/BtnInvite");
+				host.Frames(60);
+				Assert.DoesNotContain("SmallDialog", scenes);
+				host.Execute("type AddFriendsDialog/BG_InputField Player1001");
+				host.Frames(10);
+				host.Execute("click AddFriendsDialog/BtnInvite");
+				StartTests.RunUntil(host, () => scenes.Contains("SmallDialog"), 300, "the answer shows");
+			}
+			finally
+			{
+				SceneManager.sceneLoaded -= loaded;
+				host.Execute("quit");
+				server.StopAsync().GetAwaiter().GetResult();
+			}
+		}
+
 		// The users the server keeps: id, session and friends (id -> state).
 		private static JsonArray Users(string _serverData)
 		{
