@@ -10,8 +10,8 @@ using UnityEngine.UI;
 /// made when they are first looked up. Selectables that come later (not copies the game makes) are wired
 /// as the screen wires its own, and an element with no handler of its own that is pressed is a button of
 /// the screen (a toggle where it lies under the object of a ToggleGroup), which takes the press and is
-/// clicked on the release. The screen reports each Selectable's pointer-down to the logic, as the screens
-/// of the game's scenes do.
+/// clicked on the release. The screen reports each Selectable's pointer-down and the start of a drag (a list
+/// entry dragged out onto the farm) to the logic, as the screens of the game's scenes do.
 /// </summary>
 public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
@@ -22,7 +22,7 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	void Awake()
 	{
 		m_Screen = GetComponent<CUGuiScreen>();
-		m_Screen.EventFlags |= EUGuiEvents.Down;
+		m_Screen.EventFlags |= EUGuiEvents.Down | EUGuiEvents.BeginDrag;
 	}
 
 	void Start()
