@@ -171,6 +171,43 @@ namespace Tests.Start
 			}
 		}
 
+		[Fact]
+		public void TheAddFriendDialogSendsOnlyANamedRequest()
+		{
+			// The code's dummy backend signs the user in (a portal id), so the invite tile opens the add-friend dialog;
+			// its session is one no server knows, so the named request ends in the dialog's error path.
+			int port = StartTests.FreePort();
+			var server = GameServer.Program.Start(port, StartTests.NewFolder(), Path.Combine(StartTests.RepoRoot(), "001_HarborMaster", "Assets", "Resources", "Data"));
+			var scenes = new List<string>();
+			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (_scene, _mode) => scenes.Add(_scene.name);
+			SceneManager.sceneLoaded += loaded;
+			GameHost host = StartTests.NewHost(StartTests.NewFolder(), Local.Concat(new[] { "WEB_BASE_URL", "http://127.0.0.1:" + port, "realtime", "true" }).ToArray());
+			StartTests.Start(host);
+			try
+			{
+				StartTests.RunUntil(host, StartTests.FarmRunning, 3000, "the farm is running");
+				host.Execute("click FriendList/btn_toggleFriendList");
+				host.Frames(30);
+				host.Execute("click FriendList/Content/AddFriendTemplate(Clone)#1");
+				host.Frames(30);
+				Assert.Contains("AddFriendsDialog", scenes);
+
+				host.Execute("click AddFriendsDialog/BtnInvite");
+				host.Frames(60);
+				Assert.DoesNotContain("SmallDialog", scenes);
+				host.Execute("type AddFriendsDialog/BG_InputField Player1001");
+				host.Frames(10);
+				host.Execute("click AddFriendsDialog/BtnInvite");
+				StartTests.RunUntil(host, () => scenes.Contains("SmallDialog"), 300, "the answer shows");
+			}
+			finally
+			{
+				SceneManager.sceneLoaded -= loaded;
+				host.Execute("quit");
+				server.StopAsync().GetAwaiter().GetResult();
+			}
+		}
+
 		// The users the server keeps: id, session and friends (id -> state).
 		private static JsonArray Users(string _serverData)
 		{
@@ -192,7 +229,7 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void FriendRequestAcceptedAndTheFriendsFarmVisited()
+		public void FriendRequestAcceptedTheFriendsFarmVisitedAndTheFriendRemoved()
 		{
 			string serverData = StartTests.NewFolder();
 			int port = StartTests.FreePort();
@@ -237,6 +274,16 @@ namespace Tests.Start
 
 					host.Execute("click FriendVisitGUI/Home");
 					StartTests.RunUntil(host, () => !CEntityManager.Instance.isForeignGameLoaded && !CLoadingScreen.currentInstance.Enabled, 600, "back on the own farm");
+
+					// A long press on the friend opens its action bar, whose delete removes him on both sides.
+					host.Frames(30);
+					host.Execute("click FriendList/btn_toggleFriendList");
+					host.Frames(30);
+					host.Execute("press FriendList/Content/FriendTemplate(Clone)#1 20");
+					host.Frames(5);
+					host.Execute("click FriendList/FriendListRoot/FriendActionBar(Clone)/btn_friendaction_delete");
+					StartTests.RunUntil(host, () => Users(serverData)[0]["friends"].AsObject().Count == 0, 300, "the friend is removed");
+					Assert.Empty(Users(serverData)[1]["friends"].AsObject());
 				}
 				finally
 				{
