@@ -7,13 +7,12 @@ using UnityEngine.UI;
 /// <summary>
 /// Goes with the screen that CLogic gives the blank root of a scene that cannot be found. Such a scene
 /// holds no elements when the screen wires its Selectables at its start; its elements are blank objects
-/// made when they are first looked up. Selectables that come later are wired as the screen wires its own, but
-/// for those the game has wired itself (copies it makes, or ones that carry its EventTrigger already, as the list
-/// entries it makes), which get only the screen's pointer-down and begin-drag triggers that they lack. An element
-/// with no handler of its own that is pressed is a button of the screen (a toggle where it lies under the object
-/// of a ToggleGroup), which takes the press and is clicked on the release. The screen reports each Selectable's
-/// pointer-down and the start of a drag (a list entry dragged out onto the farm) to the logic, as the screens of
-/// the game's scenes do.
+/// made when they are first looked up. Selectables that come later are wired as the screen wires its own (the
+/// click not again where one carries an EventTrigger already: the game has wired it, as the list entries it makes),
+/// and an element with no handler of its own that is pressed is a button of the screen (a toggle where it lies
+/// under the object of a ToggleGroup), which takes the press and is clicked on the release. Each Selectable
+/// also reports its pointer-down and the start of a drag (a list entry dragged out onto the farm) to the logic,
+/// as the screens of the game's scenes do.
 /// </summary>
 public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
@@ -24,7 +23,6 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	void Awake()
 	{
 		m_Screen = GetComponent<CUGuiScreen>();
-		m_Screen.EventFlags |= EUGuiEvents.Down | EUGuiEvents.BeginDrag;
 	}
 
 	void Start()
@@ -32,6 +30,7 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 		foreach (Selectable selectable in GetComponentsInChildren<Selectable>(true))
 		{
 			m_Wired.Add(selectable);
+			m_Screen.AddTriggerEvents(selectable, EUGuiEvents.Down | EUGuiEvents.BeginDrag);
 		}
 	}
 
@@ -39,24 +38,8 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	{
 		if (m_Screen.GuiCallbackReceiver != null)
 		{
-			CUnityUtils.ForEachComponent<Selectable>(gameObject, _Selectable => Wire(_Selectable, IsCopy(_Selectable.transform) || Array.Exists(_Selectable.GetComponents<Component>(), _C => _C is EventTrigger)));
+			CUnityUtils.ForEachComponent<Selectable>(gameObject, _Selectable => Wire(_Selectable, Array.Exists(_Selectable.GetComponents<Component>(), _C => _C is EventTrigger)));
 		}
-	}
-
-	/// <summary>
-	/// A copy that the game makes (Instantiate) is wired by the game itself, as in a loaded scene, whose screen
-	/// wires only the elements the scene holds at its start.
-	/// </summary>
-	private bool IsCopy(Transform _Element)
-	{
-		for (Transform t = _Element; t != null && t != transform; t = t.parent)
-		{
-			if (t.name.EndsWith("(Clone)"))
-			{
-				return true;
-			}
-		}
-		return false;
 	}
 
 	private void Wire(Selectable _Selectable, bool _bWiredByGame)
@@ -66,22 +49,8 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 			if (!_bWiredByGame)
 			{
 				m_Screen.SetupCallbackReceiver(_Selectable);
-				return;
 			}
-			// The events of the game's own EventTrigger are reported once, by the game.
-			EUGuiEvents missing = EUGuiEvents.Down | EUGuiEvents.BeginDrag;
-			foreach (Component component in _Selectable.GetComponents<Component>())
-			{
-				EventTrigger trigger = component as EventTrigger;
-				if (trigger != null && trigger.triggers != null)
-				{
-					foreach (EventTrigger.Entry entry in trigger.triggers)
-					{
-						missing &= ~(EUGuiEvents)(1 << (int)entry.eventID);
-					}
-				}
-			}
-			m_Screen.AddTriggerEvents(_Selectable, missing);
+			m_Screen.AddTriggerEvents(_Selectable, EUGuiEvents.Down | EUGuiEvents.BeginDrag);
 		}
 	}
 
