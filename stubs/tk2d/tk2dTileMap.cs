@@ -1,4 +1,7 @@
 // Stand-in for tk2d's tk2dTileMap: the tile grid with its layers, tile ids and position arithmetic.
+// A blank map (its scene is not written) answers as the written map would: land on its ground
+// layer, and a road sprite the game asks for by name ("034_barkRoad_none") is a street tile (tile
+// info type 2, street group 1) that the street manager reads back as a street.
 using System.Collections.Generic;
 using UnityEngine;
 using tk2dRuntime.TileMap;
@@ -42,7 +45,7 @@ public class tk2dTileMap : MonoBehaviour
 	/// A map that no scene filled (the blank placeholder of a scene that is not written) is a blank
 	/// map of plain land: one tile info, land (intVal bit 0x1), on every tile of the ground layer 0;
 	/// empty tiles on the other layers the game draws on (1 streets, 2 the owned-area overlay); a
-	/// blank sprite collection and an empty render data object.
+	/// blank sprite collection (its sprite 0 the land tile) and an empty render data object.
 	/// </summary>
 	void Awake()
 	{
@@ -65,6 +68,15 @@ public class tk2dTileMap : MonoBehaviour
 		{
 			infoType = infoType ?? assembly.GetType("tk2dRuntime.TileMap.TileInfo");
 		}
+		if (spriteCollection == null)
+		{
+			// The tile art is missing: a blank collection.
+			spriteCollection = new GameObject(name + " sprites").AddComponent<tk2dSpriteCollectionData>();
+			spriteCollection.transform.SetParent(transform, false);
+		}
+		// Tile ids are sprite ids: the land tile 0 is a blank sprite of its own.
+		int landSprite = 0;
+		GetSpriteIdByName("land", ref landSprite);
 		if (infoType != null)
 		{
 			object land = System.Activator.CreateInstance(infoType);
@@ -79,12 +91,6 @@ public class tk2dTileMap : MonoBehaviour
 			}
 		}
 		ColorChannel = new ColorChannel(width, height, partitionSizeX, partitionSizeY);
-		if (spriteCollection == null)
-		{
-			// The tile art is missing: a blank collection, with no sprites.
-			spriteCollection = new GameObject(name + " sprites").AddComponent<tk2dSpriteCollectionData>();
-			spriteCollection.transform.SetParent(transform, false);
-		}
 		// As a build makes it: the object that holds the map's chunk meshes, beside the map.
 		renderData = new GameObject(name + " render data");
 		renderData.transform.SetParent(transform.parent, false);
@@ -222,6 +228,24 @@ public class tk2dTileMap : MonoBehaviour
 		if (data.tilePrefabs.Length < spriteCollection.spriteDefinitions.Length)
 		{
 			System.Array.Resize(ref data.tilePrefabs, spriteCollection.spriteDefinitions.Length);
+		}
+		// A blank sprite made for a name gets its tile info: a road ("<kind>Road_<piece>") is a
+		// street piece, type 2 (flagVal bits 16-23) with piece mask 0 (the "none" piece, the only one
+		// the blank art has), each road kind its own street group from 1 in the order asked (the one
+		// Street toggle of the street builder reaches only the bark road: group 1, the "Path" of
+		// Data/Streets.bytes, tilemapGrpId 1); any other name a plain tile (type 0).
+		if (data.tileInfo.Length == id && id > 0)
+		{
+			int group = 1;
+			foreach (object other in data.tileInfo)
+			{
+				int flags = (int)other.GetType().GetField("flagVal").GetValue(other);
+				group += (flags & 0x00ff0000) == 0x00020000 ? 1 : 0;
+			}
+			object info = System.Activator.CreateInstance(data.tileInfo[0].GetType());
+			info.GetType().GetField("flagVal").SetValue(info, _Name.Contains("Road_") ? 0x00020000 | (group << 8) : 0);
+			System.Array.Resize(ref data.tileInfo, id + 1);
+			data.tileInfo[id] = info;
 		}
 		return true;
 	}
