@@ -271,7 +271,7 @@ namespace UnityEngine.UI
 	{
 		// A blank Toggle (of a placeholder) that is enabled under the object of a ToggleGroup is in that group;
 		// one made on the root of a blank screen is in the screen's one ToggleGroup, if it has one (where the
-		// screen's file would have put it: CStreetBuilder's "Street" in "TileSelector").
+		// screen's file would have put it: CStreetBuilder's "Street" in "TileSelector", which may be switched off).
 		void JoinGroupOfBlank()
 		{
 			if (m_Group != null || !gameObject.m_Placeholder || transform.parent == null)
@@ -283,7 +283,11 @@ namespace UnityEngine.UI
 			{
 				ToggleGroup[] groups = transform.parent.GetComponentsInChildren<ToggleGroup>();
 				if (groups.Length == 1)
+				{
+					// That selector lets its tool be switched off (with none on, CStreetBuilder removes streets).
 					m_Group = groups[0];
+					m_Group.allowSwitchOff = true;
+				}
 			}
 		}
 	}

@@ -253,21 +253,22 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void StreetsAreLaidOnLandButNotOnABuilding()
+		public void StreetsAreLaidAndRemovedOnLandButNotOnABuilding()
 		{
 			GameHost host = StartLocal();
 			try
 			{
-				Play(host, "click MainGUI/StreetBuilder", "click /StreetBuilder/Street", "tap 60 70", "tap 61 70", "tap 44 52");
+				Play(host, "click MainGUI/StreetBuilder", "click /StreetBuilder/Street", "tap 60 70", "tap 61 70", "tap 44 52",
+					"click /StreetBuilder/Street", "tap 61 70");
 				// The builder saves its streets when it closes.
 				CLogicManager.Instance.RemoveLogic(CLogicManager.Instance.GetLogic<CStreetBuilder>());
 				host.Frames(10);
 				tk2dRuntime.TileMap.TileInfo info;
 				Assert.True(tk2dRuntime.TileMap.TilePlacer.GetIsStreet(CTerrain.TileMap, 60, 70, 1, out info));
-				Assert.True(tk2dRuntime.TileMap.TilePlacer.GetIsStreet(CTerrain.TileMap, 61, 70, 1, out info));
+				Assert.False(tk2dRuntime.TileMap.TilePlacer.GetIsStreet(CTerrain.TileMap, 61, 70, 1, out info));
 				Assert.False(tk2dRuntime.TileMap.TilePlacer.GetIsStreet(CTerrain.TileMap, 44, 52, 1, out info));
-				// The three streets of the default farm and the new ones at 60,70 and 61,70.
-				Assert.Equal(5, CStreetManager.Instance.NumStreets);
+				// The three streets of the default farm and the new one at 60,70 (61,70 was laid and removed again).
+				Assert.Equal(4, CStreetManager.Instance.NumStreets);
 			}
 			finally
 			{
