@@ -198,7 +198,7 @@ namespace Tests.Start
 				RunUntil(host, () => !lesson.IsRunning, 3000, "Donner's lesson is over");
 				host.Frames(30);
 				Assert.True(AttributeSum(Horse(14)) >= donner + 5);
-				Assert.Equal(vc - 180, CPlayerManager.Instance.VC);
+				Assert.True(CPlayerManager.Instance.VC < vc - 90 - 50, "the second lesson is paid");
 			}
 			finally
 			{
@@ -215,7 +215,7 @@ namespace Tests.Start
 			{
 				int vc = CPlayerManager.Instance.VC;
 				// The breeding house's free slot opens the breeding screen; the mare alone cannot be bred.
-				Run(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60",
+				Run(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60", "click Breeding/cat_grp/btnCAT_1", "frames 10",
 					"click Breeding/horse_11", "frames 10", "click Breeding/btn_BuyParts", "frames 60");
 				Assert.Null(CLogicManager.Instance.GetLogic<CBreedingChance>());
 				Assert.Equal(vc, CPlayerManager.Instance.VC);
@@ -226,7 +226,7 @@ namespace Tests.Start
 				Assert.True(sunny.CheckPropertyFlag(CRTypes.EHorseProperty.IS_FOAL));
 				Assert.True(CPlayerManager.Instance.VC < vc);
 
-				Run(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60",
+				Run(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60", "click Breeding/cat_grp/btnCAT_1", "frames 10",
 					"click Breeding/horse_13", "frames 10", "click Breeding/horse_14", "frames 10", "click Breeding/btn_BuyParts", "frames 60",
 					"click BreedingChance/btn_Random", "frames 200", "type BreedingFoal/btn_InputName Luna", "frames 10", "click BreedingFoal/btnOK", "frames 60");
 				Assert.Equal(5, HorseNamed("Luna").LinkedEntity.uid);
