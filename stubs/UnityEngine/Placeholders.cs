@@ -49,14 +49,17 @@ namespace UnityEngine
 		}
 
 		// A lookup of several UI widgets (UnityEngine.UI) on a placeholder inside a scene or prefab that finds none
-		// answers with one blank, made on it, or on a blank child for a lookup in the children (a lookup on a root,
+		// answers with one blank, made on it, or on a blank child not shown for a lookup in the children (a lookup on a root,
 		// such as a screen wiring all of its widgets, finds what there is).
 		void AtLeastOnePlaceholder<T>(List<T> found, bool searched, bool inChildren = false)
 		{
 			if (found.Count == 0 && searched && m_Placeholder && m_Transform.m_Parent != null && typeof(T).Namespace == "UnityEngine.UI")
 			{
-				// Looked up in the children, it is a blank child (the toggles of a group lie under the group's object).
+				// Looked up in the children, it is a blank child, not shown (the toggles of a group lie under the group's
+				// object; the blank takes no part in the group, whose shown toggles are the ones the player clicks).
 				GameObject holder = inChildren ? m_Transform.Find(typeof(T).Name).gameObject : this;
+				if (inChildren)
+					holder.SetActive(false);
 				Component blank = holder.PlaceholderComponent(typeof(T));
 				if (blank != null)
 					found.Add((T)(object)blank);

@@ -210,8 +210,7 @@ namespace Tests.Start
 			{
 				// A cleaner from the staff shop dragged onto the staff house and paid; one dropped on the cafe is not hired.
 				string cleaner = "drag CombinedGuis/PanelList/Content/Used_CharListEntry/personal_0 ";
-				string[] shop = { "tap 56 44", "click BuildingHUDMain/btn_PERSONAL",
-					"click CombinedGuis/PanelPersonalShop/Categories/btnCAT_5", "click CombinedGuis/PanelPersonalShop/Categories/btnCAT_5" };
+				string[] shop = { "tap 56 44", "click BuildingHUDMain/btn_PERSONAL", "click CombinedGuis/PanelPersonalShop/Categories/btnCAT_5" };
 				Script(host, shop);
 				Script(host, cleaner + "56 44", "click BuyDialog/BtnOk");
 				Assert.Equal(2, CEntityManager.Instance.GetAllEntitiesOfType<CEntityPersonal>().Count);
