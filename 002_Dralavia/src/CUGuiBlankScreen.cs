@@ -7,11 +7,13 @@ using UnityEngine.UI;
 /// <summary>
 /// Goes with the screen that CLogic gives the blank root of a scene that cannot be found. Such a scene
 /// holds no elements when the screen wires its Selectables at its start; its elements are blank objects
-/// made when they are first looked up. Selectables that come later are wired as the screen wires its own,
-/// and an element with no handler of its own that is pressed is a button of the screen (a toggle where it lies
-/// under the object of a ToggleGroup), which takes the press and is clicked on the release. Each Selectable
-/// also reports its pointer-down and the start of a drag (a list entry dragged out onto the farm) to the logic,
-/// as the screens of the game's scenes do.
+/// made when they are first looked up. Selectables that come later are wired as the screen wires its own, but
+/// for those the game has wired itself (copies it makes, or ones that carry its EventTrigger already, as the list
+/// entries it makes), which get only the screen's pointer-down and begin-drag triggers that they lack. An element
+/// with no handler of its own that is pressed is a button of the screen (a toggle where it lies under the object
+/// of a ToggleGroup), which takes the press and is clicked on the release. The screen reports each Selectable's
+/// pointer-down and the start of a drag (a list entry dragged out onto the farm) to the logic, as the screens of
+/// the game's scenes do.
 /// </summary>
 public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
@@ -22,6 +24,7 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	void Awake()
 	{
 		m_Screen = GetComponent<CUGuiScreen>();
+		m_Screen.EventFlags |= EUGuiEvents.Down | EUGuiEvents.BeginDrag;
 	}
 
 	void Start()
@@ -29,7 +32,6 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 		foreach (Selectable selectable in GetComponentsInChildren<Selectable>(true))
 		{
 			m_Wired.Add(selectable);
-			m_Screen.AddTriggerEvents(selectable, EUGuiEvents.Down | EUGuiEvents.BeginDrag);
 		}
 	}
 
@@ -37,16 +39,49 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 	{
 		if (m_Screen.GuiCallbackReceiver != null)
 		{
-			CUnityUtils.ForEachComponent<Selectable>(gameObject, Wire);
+			CUnityUtils.ForEachComponent<Selectable>(gameObject, _Selectable => Wire(_Selectable, IsCopy(_Selectable.transform) || Array.Exists(_Selectable.GetComponents<Component>(), _C => _C is EventTrigger)));
 		}
 	}
 
-	private void Wire(Selectable _Selectable)
+	/// <summary>
+	/// A copy that the game makes (Instantiate) is wired by the game itself, as in a loaded scene, whose screen
+	/// wires only the elements the scene holds at its start.
+	/// </summary>
+	private bool IsCopy(Transform _Element)
+	{
+		for (Transform t = _Element; t != null && t != transform; t = t.parent)
+		{
+			if (t.name.EndsWith("(Clone)"))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	private void Wire(Selectable _Selectable, bool _bWiredByGame)
 	{
 		if (m_Wired.Add(_Selectable))
 		{
-			m_Screen.SetupCallbackReceiver(_Selectable);
-			m_Screen.AddTriggerEvents(_Selectable, EUGuiEvents.Down | EUGuiEvents.BeginDrag);
+			if (!_bWiredByGame)
+			{
+				m_Screen.SetupCallbackReceiver(_Selectable);
+				return;
+			}
+			// The events of the game's own EventTrigger are reported once, by the game.
+			EUGuiEvents missing = EUGuiEvents.Down | EUGuiEvents.BeginDrag;
+			foreach (Component component in _Selectable.GetComponents<Component>())
+			{
+				EventTrigger trigger = component as EventTrigger;
+				if (trigger != null && trigger.triggers != null)
+				{
+					foreach (EventTrigger.Entry entry in trigger.triggers)
+					{
+						missing &= ~(EUGuiEvents)(1 << (int)entry.eventID);
+					}
+				}
+			}
+			m_Screen.AddTriggerEvents(_Selectable, missing);
 		}
 	}
 
@@ -65,7 +100,7 @@ public class CUGuiBlankScreen : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 		Transform parent = element.transform.parent;
 		bool inGroup = Array.Exists(FindObjectsOfType<ToggleGroup>(), _Group => _Group.transform == parent);
 		m_Pressed = inGroup ? (Selectable)element.AddComponent<Toggle>() : element.AddComponent<Button>();
-		Wire(m_Pressed);
+		Wire(m_Pressed, false);
 		ExecuteEvents.Execute(element, _EventData, ExecuteEvents.pointerDownHandler);
 	}
 

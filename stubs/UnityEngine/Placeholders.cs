@@ -34,9 +34,10 @@ namespace UnityEngine
 			if (!type.IsInterface && !typeof(Component).IsAssignableFrom(type))
 				return null;
 			// One of the game's own components that a parent holds belongs to that parent: a prefab's root carries
-			// the overhead element's position syncer, its buttons carry none.
+			// the overhead element's position syncer, its buttons carry none. A blank scene's root is no such parent
+			// (the objects of a loaded screen carry their own clipping masks).
 			if (type.Assembly != typeof(GameObject).Assembly)
-				for (Transform t = m_Transform.m_Parent; t != null; t = t.m_Parent)
+				for (Transform t = m_Transform.m_Parent; t != null && !SceneManagement.SceneManager.IsPlaceholderRoot(t.m_GameObject); t = t.m_Parent)
 					foreach (Component c in t.m_GameObject.m_Components)
 						if (!c.m_Destroyed && type.IsInstanceOfType(c))
 							return null;
@@ -271,7 +272,9 @@ namespace UnityEngine.UI
 {
 	public partial class Toggle
 	{
-		// A blank Toggle (of a placeholder) that is enabled under the object of a ToggleGroup is in that group.
+		// A blank Toggle (of a placeholder) that is enabled under the object of a ToggleGroup is in that group;
+		// one made on the root of a blank screen is in the screen's one ToggleGroup, if it has one (where the
+		// screen's file would have put it: CStreetBuilder's "Street" in "TileSelector").
 		void JoinGroupOfBlank()
 		{
 			if (m_Group != null || !gameObject.m_Placeholder || transform.parent == null)
@@ -279,6 +282,12 @@ namespace UnityEngine.UI
 			foreach (Component c in transform.parent.gameObject.m_Components)
 				if (c is ToggleGroup && !c.m_Destroyed)
 					m_Group = (ToggleGroup)c;
+			if (m_Group == null && SceneManagement.SceneManager.IsPlaceholderRoot(transform.parent.gameObject))
+			{
+				ToggleGroup[] groups = transform.parent.GetComponentsInChildren<ToggleGroup>();
+				if (groups.Length == 1)
+					m_Group = groups[0];
+			}
 		}
 	}
 }

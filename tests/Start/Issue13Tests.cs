@@ -165,6 +165,79 @@ namespace Tests.Start
 			}
 		}
 
+		private static float AttributeSum(CEntityHorse _horse)
+		{
+			return _horse.GetProperty().m_fAttribValues.Sum();
+		}
+
+		[Fact]
+		public void TwoHorsesAreTrainedOnTheTrackAndABusyTrackTakesNoOther()
+		{
+			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
+			GameHost host = StartFarm(NewFolder());
+			try
+			{
+				CBuildingActionProducer lesson = ((CEntityStationaryWithSlots)CEntityManager.Instance.GetEntityByUID(6)).GetProducers<CBuildingActionProducer>()[0];
+				float bella = AttributeSum(Horse(11)), donner = AttributeSum(Horse(14));
+				int vc = CPlayerManager.Instance.VC;
+				// Bella, first in the list, goes to the track: 55 attribute points at 2 coins, the track's wish pays 20.
+				Run(host, "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 60");
+				Assert.True(lesson.IsRunning);
+				Assert.Equal(vc - 110 + 20, CPlayerManager.Instance.VC);
+				// While she trains the track has no free slot for the next horse: nothing happens, nothing is paid.
+				Run(host, "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 30", "click CombinedGuis/btn_close", "frames 30");
+				Assert.Equal(vc - 90, CPlayerManager.Instance.VC);
+				SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 61);
+				RunUntil(host, () => !lesson.IsRunning, 3000, "Bella's lesson is over");
+				host.Frames(30);
+				Assert.True(AttributeSum(Horse(11)) >= bella + 5);
+				// Bella rests now, so the list offers Donner first.
+				Run(host, "click TrainingDialog/BtnClose", "frames 30", "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 60");
+				Assert.True(lesson.IsRunning);
+				SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 61);
+				RunUntil(host, () => !lesson.IsRunning, 3000, "Donner's lesson is over");
+				host.Frames(30);
+				Assert.True(AttributeSum(Horse(14)) >= donner + 5);
+				Assert.Equal(vc - 180, CPlayerManager.Instance.VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+				SDateTime.m_DiffFromSystemTime = clock;
+			}
+		}
+
+		[Fact]
+		public void TwoPairsAreBredAndTheirNamedFoalsWaitInTheBreedingHouse()
+		{
+			GameHost host = StartFarm(NewFolder());
+			try
+			{
+				int vc = CPlayerManager.Instance.VC;
+				// The breeding house's free slot opens the breeding screen; the mare alone cannot be bred.
+				Run(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60",
+					"click Breeding/horse_11", "frames 10", "click Breeding/btn_BuyParts", "frames 60");
+				Assert.Null(CLogicManager.Instance.GetLogic<CBreedingChance>());
+				Assert.Equal(vc, CPlayerManager.Instance.VC);
+				Run(host, "click Breeding/horse_12", "frames 10", "click Breeding/btn_BuyParts", "frames 60", "click BreedingChance/btn_Random", "frames 200",
+					"type BreedingFoal/btn_InputName Sunny", "frames 10", "click BreedingFoal/btnOK", "frames 60");
+				CEntityHorse sunny = HorseNamed("Sunny");
+				Assert.Equal(5, sunny.LinkedEntity.uid);
+				Assert.True(sunny.CheckPropertyFlag(CRTypes.EHorseProperty.IS_FOAL));
+				Assert.True(CPlayerManager.Instance.VC < vc);
+
+				Run(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60",
+					"click Breeding/horse_13", "frames 10", "click Breeding/horse_14", "frames 10", "click Breeding/btn_BuyParts", "frames 60",
+					"click BreedingChance/btn_Random", "frames 200", "type BreedingFoal/btn_InputName Luna", "frames 10", "click BreedingFoal/btnOK", "frames 60");
+				Assert.Equal(5, HorseNamed("Luna").LinkedEntity.uid);
+				Assert.Equal(2, ((CEntityStationaryWithSlots)sunny.LinkedEntity).NumUsedSlots(CRTypes.ESlotType.HORSE));
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
 		[Fact]
 		public void AnOldHorseIsReagedForCoinsOrRetired()
 		{
