@@ -100,23 +100,26 @@ namespace Tests.Start
 				Script(host, "click OverheadUI_Iso/Overhead_Reception(Clone)", "click BuildingHUDSlot/4/img_FREE(Clone)", "tap 40 40");
 				Assert.Equal(LodgeUid, guest.LinkedEntity.uid);
 
-				// It wishes a coffee that the cafe does not have: the wish stays.
-				int coins = VC;
+				// It wishes a coffee that the cafe does not have: the wish stays. (The cleaner's trash may add coins.)
+				string fulfilled = CStatisticsManager.KEY_TOTAL_GUEST_WISHES_FULFILLED;
+				int wishes = CStatisticsManager.Instance.GetStatisticValueInt(fulfilled);
 				for (int i = 0; i < 40 && !guest.IsWishProduction; i++)
 				{
 					Pass(host, 30);
 				}
 				Script(host, "click " + Coffee);
 				Assert.True(guest.IsWishProduction);
-				Assert.Equal(coins, VC);
+				Assert.Equal(wishes, CStatisticsManager.Instance.GetStatisticValueInt(fulfilled));
 
 				// With coffee in stock every wish is served and the guest leaves with a tip.
 				int departed = CStatisticsManager.Instance.GetStatisticValueInt(CStatisticsManager.KEY_TOTAL_GUESTS_DEPARTED);
 				Cafe.AddProduct(CRTypes.EResourceType.PRODUCT_1);
 				Cafe.AddProduct(CRTypes.EResourceType.PRODUCT_1);
 				host.Frames(30);
+				int coins = VC;
 				Script(host, "click " + Coffee);
-				Assert.Equal(coins + 15, VC);
+				Assert.Equal(wishes + 1, CStatisticsManager.Instance.GetStatisticValueInt(fulfilled));
+				Assert.True(VC >= coins + 15);
 				for (int i = 0; i < 40 && guest.WishBudgetLeft > 0; i++)
 				{
 					Pass(host, 30);
@@ -145,21 +148,22 @@ namespace Tests.Start
 			GameHost host = StartLocal();
 			try
 			{
-				int coins = VC;
 				for (int coffee = 1; coffee <= 2; coffee++)
 				{
+					int coins = VC;
 					Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee);
 					Assert.True(CafeProducer.IsRunning);
-					Assert.Equal(coins - 10 * coffee, VC);
+					Assert.Equal(coins - 10, VC);
 					Pass(host, 61);
 					Script(host, "click OverheadUI_Iso/Overhead_Finished(Clone)");
 					Assert.Equal(coffee, Cafe.NumUsedSlots(CRTypes.ESlotType.PRODUCT));
 				}
 
 				// A third finds no free stock slot: nothing starts, nothing is paid.
+				int before = VC;
 				Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee);
 				Assert.False(CafeProducer.IsRunning);
-				Assert.Equal(coins - 20, VC);
+				Assert.Equal(before, VC);
 			}
 			finally
 			{
