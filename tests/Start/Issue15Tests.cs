@@ -142,6 +142,13 @@ namespace Tests.Start
 				Assert.Equal(1, HorseFarm.Exhibitions.CExhibitionInventoryManager.Instance.GetItemAmount(11000002));
 				Assert.Equal(cashHorses + 1, CEntityManager.Instance.GetAllEntitiesOfType<CEntityCashHorse>().Count);
 				Assert.False(CPremiumPackageManager.Instance.CanBuyPackage(12));
+
+				// the stationary is placed from the building shop's garage tab and leaves the garage
+				int uid = CGarageManager.Instance.GetEntitiesByType(EGarageEntryType.STATIONARY).Single().uid;
+				Play(host, "click BoughtItemsDialog/BtnOk\nframes 30\nclick MainGUI/BuildingShop\nframes 60\nclick CombinedGuis/PanelBuildingShop/Categories/btnCAT_0\n"
+					+ "frames 30\nclick building_" + uid + "\nframes 30\ndrag 56 61 52 70\nframes 10\nclick BuildingHUDConstruction/ButtonConstruct\nframes 10");
+				Assert.Empty(CGarageManager.Instance.GetEntitiesByType(EGarageEntryType.STATIONARY));
+				Assert.Equal(1, CEntityManager.Instance.GetNumStationariesOfType(607, true));
 			}
 			finally
 			{
