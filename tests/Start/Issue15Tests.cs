@@ -40,7 +40,7 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void BuildingAStableCompletesTheFirstQuestAndABoughtHorseEarnsTheFirstAchievement()
+		public void BuildingAStableAndMakingACoffeeCompleteTheQuestsAndABoughtHorseEarnsTheFirstAchievement()
 		{
 			GameHost host = NewHost(NewFolder(),
 				"GAME_SERVICE_TYPE", "LOCAL",
@@ -51,6 +51,7 @@ namespace Tests.Start
 			// ends CMainGUI after the managers, so CMainGUI.OnEnd stops before it clears them).
 			CRProducerBase.ClearProgressBarPools();
 			StartTests.Start(host);
+			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
 			try
 			{
 				RunUntil(host, FarmRunning, 3000, "the farm is running");
@@ -82,7 +83,21 @@ namespace Tests.Start
 				Assert.Equal(10 + 20, CPlayerManager.Instance.XP);
 				Assert.True(CPlayerManager.Instance.VC >= vc + 100, "the quest pays 100 coins");
 				RunUntil(host, () => CQuestManager.Instance.GetActiveQuestOrNull(3) != null, 60, "the coffee quest follows");
-				Assert.False(CQuestManager.Instance.GetActiveQuestOrNull(3).IsRewardCollectable);
+				CQuest coffee = CQuestManager.Instance.GetActiveQuestOrNull(3);
+				Assert.False(coffee.IsRewardCollectable);
+
+				// A coffee made in the cafe (its minute passes on the game's clock) and collected completes N_ProduceCoffee.
+				Play(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)\nframes 30\nclick BuildingInfoMenu/Panel_Production/ProductionSelectorContainer/"
+					+ "ProductionSelector(Clone)/Content/ScrollEntry(Clone)/Ready/btn_production\nframes 30\nclick BuildingInfoMenu/btn_close\nframes 30");
+				SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 61);
+				host.Frames(2);
+				SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 1);
+				Play(host, "frames 30\nclick OverheadUI_Iso/Overhead_Finished(Clone)\nframes 30");
+				RunUntil(host, () => coffee.IsRewardCollectable, 60, "the coffee quest's reward is collectable");
+				vc = CPlayerManager.Instance.VC;
+				Play(host, "tap 50 44\nframes 30\nclick QuestMenu/btn_Finish\nframes 60\nclick QuestMenu/btn_close\nframes 10");
+				RunUntil(host, () => CQuestManager.Instance.IsQuestCompleted(3), 60, "the coffee quest is done");
+				Assert.True(CPlayerManager.Instance.VC >= vc + 80, "the coffee quest pays 80 coins");
 
 				// A horse is bought for a stable; the achievement is done and its claim pays 150 coins.
 				Play(host, "tap 44 52\nframes 30\nclick BuildingHUDMain/btn_HORSEBUY\nframes 60\nclick img_FREE(Clone)#1\nframes 30\ntype NameHorse/btn_InputName Fury\nframes 10\nclick NameHorse/btnOK\nframes 60");
@@ -95,6 +110,7 @@ namespace Tests.Start
 			finally
 			{
 				host.Execute("quit");
+				SDateTime.m_DiffFromSystemTime = clock;
 			}
 		}
 
