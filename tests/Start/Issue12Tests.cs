@@ -16,21 +16,6 @@ namespace Tests.Start
 		// uids of CEntityManager_default_0.bytes
 		private const int StableWithHorses = 4, ShowGround = 9, FlowerBed = 18;
 
-		private static GameHost StartLocal()
-		{
-			// An earlier start's quit ends CMainGUI after the managers (its OnEnd throws before it empties the
-			// progress bar pools), so the pools still hold that start's destroyed bars.
-			CRProducerBase.ClearProgressBarPools();
-			GameHost host = NewHost(NewFolder(),
-				"GAME_SERVICE_TYPE", "LOCAL",
-				"BACKEND_SERVICES_ENABLED", "false",
-				"SOLLAFEN_CONNECTION_ENABLED", "false",
-				"EXTERNAL_INTERFACE_ENABLED", "false");
-			StartTests.Start(host);
-			RunUntil(host, FarmRunning, 3000, "the farm is running");
-			return host;
-		}
-
 		// The player's script, a command a line, each followed by 10 frames.
 		private static void Play(GameHost _host, params string[] _lines)
 		{
@@ -67,7 +52,7 @@ namespace Tests.Start
 		[Fact]
 		public void ABuildingIsPaidAndBuiltButNotOverItsLimitNorWithTooFewCoins()
 		{
-			GameHost host = StartLocal();
+			GameHost host = StartLocalFarm();
 			try
 			{
 				Build(host, 2, 13, 52, 70);
@@ -98,7 +83,7 @@ namespace Tests.Start
 		[Fact]
 		public void PartsAreBoughtAndFittedToTheCafeButNotWithTooFewCoins()
 		{
-			GameHost host = StartLocal();
+			GameHost host = StartLocalFarm();
 			try
 			{
 				CEntityStationary cafe = Stationary(8);
@@ -122,7 +107,7 @@ namespace Tests.Start
 		[Fact]
 		public void TheExpansionZoneIsUnlockedForRcAfterTooFewCoinsAndTheOwnedAreaGrows()
 		{
-			GameHost host = StartLocal();
+			GameHost host = StartLocalFarm();
 			try
 			{
 				CGrid grid = CTerrainManager.Instance.Terrain.Grid;
@@ -152,7 +137,7 @@ namespace Tests.Start
 		[Fact]
 		public void SlotsAreBoughtInTheBuildingInfoButNotWithTooFewCoins()
 		{
-			GameHost host = StartLocal();
+			GameHost host = StartLocalFarm();
 			try
 			{
 				string buy = "/Content/ScrollEntry(Clone)/Buy/btn_Slot";
@@ -187,7 +172,7 @@ namespace Tests.Start
 		[Fact]
 		public void TrashIsCollectedTheRockClearedTheLodgeCleanedAndTheFlowersWatered()
 		{
-			GameHost host = StartLocal();
+			GameHost host = StartLocalFarm();
 			try
 			{
 				int vc = CPlayerManager.Instance.VC, xp = CPlayerManager.Instance.XP;
@@ -228,7 +213,7 @@ namespace Tests.Start
 		[Fact]
 		public void BuildingsAreMovedFlippedAndSoldButAStableWithHorsesIsNot()
 		{
-			GameHost host = StartLocal();
+			GameHost host = StartLocalFarm();
 			try
 			{
 				Play(host, "tap 46 66", "click BuildingHUDMain/btn_MOVE", "drag 46 66 52 68", "click BuildingHUDMove/ButtonFlip", "click BuildingHUDMove/ButtonOK",
@@ -255,7 +240,7 @@ namespace Tests.Start
 		[Fact]
 		public void StreetsAreLaidAndRemovedOnLandButNotOnABuilding()
 		{
-			GameHost host = StartLocal();
+			GameHost host = StartLocalFarm();
 			try
 			{
 				Play(host, "click MainGUI/StreetBuilder", "click /StreetBuilder/Street", "tap 60 70", "tap 61 70", "tap 44 52",

@@ -20,21 +20,6 @@ namespace Tests.Start
 		private const string Coffee = "OverheadUI_Iso/Overhead_Wishes_ICON_COFFEE";
 		private const string StartCoffee = "BuildingInfoMenu/Panel_Production/ProductionSelectorContainer/ProductionSelector(Clone)/Content/ScrollEntry(Clone)/Ready/btn_production";
 
-		private static GameHost StartLocal()
-		{
-			// The producers' bar pools outlive an earlier start in this process: the main GUI clears them when it
-			// ends, which the quit's teardown does not reach (a process of the game quits once).
-			CRProducerBase.ClearProgressBarPools();
-			GameHost host = StartTests.NewHost(StartTests.NewFolder(),
-				"GAME_SERVICE_TYPE", "LOCAL",
-				"BACKEND_SERVICES_ENABLED", "false",
-				"SOLLAFEN_CONNECTION_ENABLED", "false",
-				"EXTERNAL_INTERFACE_ENABLED", "false");
-			StartTests.Start(host);
-			StartTests.RunUntil(host, StartTests.FarmRunning, 3000, "the farm is running");
-			return host;
-		}
-
 		// Time passes: the clock moves on by the seconds, and the producers see the new second.
 		private static void Pass(GameHost _host, int _seconds)
 		{
@@ -89,7 +74,7 @@ namespace Tests.Start
 		public void GuestIsPlacedInTheLodgeServedACoffeeAndTipsWhenItLeaves()
 		{
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
-			GameHost host = StartLocal();
+			GameHost host = StartTests.StartLocalFarm();
 			try
 			{
 				// The reception's timer brings a guest; the player places it in the lodge's free slot.
@@ -145,7 +130,7 @@ namespace Tests.Start
 		public void CafeMakesCoffeeIntoItsStockUntilTheStockIsFull()
 		{
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
-			GameHost host = StartLocal();
+			GameHost host = StartTests.StartLocalFarm();
 			try
 			{
 				for (int coffee = 1; coffee <= 2; coffee++)
@@ -175,7 +160,7 @@ namespace Tests.Start
 		[Fact]
 		public void RCSkipsTheGuestArrivalAndAProductionButNotWithoutTheRC()
 		{
-			GameHost host = StartLocal();
+			GameHost host = StartTests.StartLocalFarm();
 			try
 			{
 				int rc = RC;
@@ -209,7 +194,7 @@ namespace Tests.Start
 		public void StaffIsHiredUntilTheHouseIsFullAndAContractIsRenewedOnlyWithTheCoins()
 		{
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
-			GameHost host = StartLocal();
+			GameHost host = StartTests.StartLocalFarm();
 			try
 			{
 				// A cleaner from the staff shop dragged onto the staff house and paid; one dropped on the cafe is not hired.

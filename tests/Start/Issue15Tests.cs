@@ -24,14 +24,6 @@ namespace Tests.Start
 				"EXTERNAL_INTERFACE_ENABLED", "false");
 		}
 
-		private static void Play(GameHost _host, string _script)
-		{
-			foreach (string line in _script.Split('\n'))
-			{
-				_host.Execute(line);
-			}
-		}
-
 		// The construction of the stable placed last (the farm starts with two) can be claimed.
 		private static bool NewStableBuilt()
 		{
@@ -47,9 +39,6 @@ namespace Tests.Start
 				"BACKEND_SERVICES_ENABLED", "false",
 				"SOLLAFEN_CONNECTION_ENABLED", "false",
 				"EXTERNAL_INTERFACE_ENABLED", "false");
-			// An earlier game of this test process leaves its pooled progress bars behind (its quit
-			// ends CMainGUI after the managers, so CMainGUI.OnEnd stops before it clears them).
-			CRProducerBase.ClearProgressBarPools();
 			StartTests.Start(host);
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
 			try

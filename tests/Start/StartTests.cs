@@ -71,6 +71,9 @@ namespace Tests.Start
 
 		internal static void Start(GameHost _host)
 		{
+			// An earlier start's quit ends CMainGUI after the managers (its OnEnd throws before it empties the
+			// progress bar pools), so the pools still hold that start's destroyed bars.
+			CRProducerBase.ClearProgressBarPools();
 			s_earlierGameLogic = CGameLogic.currentInstance;
 			s_earlierLoadingScreen = CLoadingScreen.currentInstance;
 			_host.Start();
@@ -129,7 +132,7 @@ namespace Tests.Start
 			}
 		}
 
-		private static GameHost StartLocalFarm()
+		internal static GameHost StartLocalFarm()
 		{
 			GameHost host = NewHost(NewFolder(),
 				"GAME_SERVICE_TYPE", "LOCAL",
@@ -141,7 +144,7 @@ namespace Tests.Start
 			return host;
 		}
 
-		private static void Play(GameHost _host, string _script)
+		internal static void Play(GameHost _host, string _script)
 		{
 			foreach (string line in _script.Split('\n'))
 			{
