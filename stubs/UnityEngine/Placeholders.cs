@@ -19,7 +19,8 @@ namespace UnityEngine
 			if (slash > 0)
 			{
 				foreach (GameObject go in s_All)
-					if (!go.m_Destroyed && go.m_Placeholder && go.activeInHierarchy && go.name == path.Substring(0, slash))
+					if (!go.m_Destroyed && go.m_Placeholder && go.activeInHierarchy && go.name == path.Substring(0, slash)
+						&& (!name.StartsWith("/") || go.m_Transform.m_Parent == null))
 						return go.m_Transform.Find(path.Substring(slash + 1)).gameObject;
 			}
 			GameObject root = SceneManager.LatestPlaceholderRoot();

@@ -82,6 +82,10 @@ public class tk2dTileMap : MonoBehaviour
 			object land = System.Activator.CreateInstance(infoType);
 			infoType.GetField("intVal").SetValue(land, 0x1);
 			data.tileInfo = new object[] { land };
+			// Tile 1 is the road that the street builder lays, as the default farm's streets have it
+			// (Data/CStreetManager_default_*: tile 1), so that they are streets when the farm loads.
+			int roadSprite = 0;
+			GetSpriteIdByName("034_barkRoad_none", ref roadSprite);
 			for (int y = 0; y < height; ++y)
 			{
 				for (int x = 0; x < width; ++x)
