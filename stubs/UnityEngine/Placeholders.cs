@@ -1,4 +1,4 @@
-// Stand-in for Unity's loaded scenes and saved prefabs where they are not written: the objects of a blank scene, and the blank components of placeholders, which answer each lookup as the loaded one would for the code that asks (a base type as the caller casts it, several widgets as at least one, a lookup in the parents on the scene's root, a scene camera looking down onto the map, a blank toggle in the group above it, none of the game's components that a parent holds).
+// Stand-in for Unity's loaded scenes and saved prefabs where they are not written: the objects of a blank scene, and the blank components of placeholders, which answer each lookup as the loaded one would for the code that asks (a base type as the caller casts it, several widgets as at least one, a lookup in the parents on the scene's root, a scene camera looking down onto the map, a blank toggle in the group above it and wired as the toggles the game found there, none of the game's components that a parent holds).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -58,8 +58,9 @@ namespace UnityEngine
 			if (found.Count == 0 && searched && m_Placeholder && m_Transform.m_Parent != null && typeof(T).Namespace == "UnityEngine.UI")
 			{
 				// Looked up in the children, it is a blank child, not shown (the toggles of a group lie under the group's
-				// object; the blank takes no part in the group, whose shown toggles are the ones the player clicks).
-				GameObject holder = inChildren ? m_Transform.Find(typeof(T).Name).gameObject : this;
+				// object; the blank takes no part in the group, whose shown toggles are the ones the player clicks). A
+				// toggle is numbered as the game names a group's toggles and reads their number back ("btnCAT_0").
+				GameObject holder = inChildren ? m_Transform.Find(typeof(T) == typeof(UI.Toggle) ? "Toggle_0" : typeof(T).Name).gameObject : this;
 				if (inChildren)
 					holder.SetActive(false);
 				Component blank = holder.PlaceholderComponent(typeof(T));
@@ -293,6 +294,25 @@ namespace UnityEngine.UI
 					m_Group.allowSwitchOff = true;
 				}
 			}
+			// The game wires the toggles it finds in a group alike: a blank one that joins later has the same handlers
+			// (not those bound to one toggle, such as a screen's report of which toggle it was).
+			if (m_Group != null)
+				foreach (Transform t in m_Group.transform.m_Children)
+					foreach (Component c in t.m_GameObject.m_Components)
+						if (c is Toggle && c != this && !c.m_Destroyed)
+							foreach (Delegate d in ((Toggle)c).onValueChanged.m_Listeners)
+								if (!onValueChanged.m_Listeners.Contains(d) && !BoundTo(d, c))
+									onValueChanged.m_Listeners.Add(d);
+		}
+
+		static bool BoundTo(Delegate d, Component c)
+		{
+			if (d.Target == null || ReferenceEquals(d.Target, c))
+				return d.Target != null;
+			foreach (FieldInfo f in d.Target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if (ReferenceEquals(f.GetValue(d.Target), c))
+					return true;
+			return false;
 		}
 	}
 }
