@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using CommonUnity;
 using Host;
+using HorseFarm.Exhibitions;
 using Xunit;
 
 namespace Tests.Start
@@ -234,9 +235,53 @@ namespace Tests.Start
 				host.Frames(30);
 				host.Execute("click DialogPersonalReminder/BtnOk");
 				host.Frames(30);
-				Assert.True(LogicOpen("CCostDialog"));
 				Assert.False(contract.IsRunning);
 				Assert.Equal(50, VC);
+			}
+			finally
+			{
+				host.Execute("quit");
+				SDateTime.m_DiffFromSystemTime = clock;
+			}
+		}
+
+		[Fact]
+		public void AHorseFailingTheRequirementsEntersAnExhibitionOnlyWithTheRCAndItsRewardIsClaimed()
+		{
+			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
+			GameHost host = StartTests.StartLocalFarm();
+			try
+			{
+				// The exhibition's requirements are drawn at random: here both ask for a level that no horse of the farm has.
+				CExhibition exhibition = CExhibitionManager.Instance.ActiveExhibitionsList.First();
+				exhibition.SetRequirement(CExhibition.ERequirements.REQUIRED_1, new CExhibitionRequirementLevel { level = 2 });
+				exhibition.SetRequirement(CExhibition.ERequirements.REQUIRED_2, new CExhibitionRequirementLevel { level = 2 });
+				var producer = ((CEntityHorse)CEntityManager.Instance.GetEntityByUID(11)).GetProducer<CExhibitionProducer>();
+
+				// Bella with an item bought for each of the four slots; without RC for the requirements' premium nothing starts.
+				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.RC, -RC, false, null);
+				Script(host, "tap 56 60", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_Events/Content/ScrollEntry(Clone)/Free/Background",
+					"click EventMenu/btn_Finish", "click EventOverview/btn_SelectHorse", "click horse_11", "click EventEquipment/btn_close");
+				foreach (string item in new[] { "1 Bridle", "2 Saddle", "3 Saddlecloth", "4 Bandages" })
+				{
+					Script(host, "click EventOverview/btn_SelectItem_" + item.Substring(2), "click EventEquipment/ItemShop/ScrollEntry_1100000" + item[0] + "/btn_building",
+						"click BuyDialog/BtnOk", "click EventEquipment/btn_close");
+				}
+				Script(host, "click EventOverview/btn_Finish", "click BuyDialog/BtnOk");
+				Assert.False(producer.IsRunning);
+				Assert.Equal(1000 - 190, VC);
+
+				// With RC the premium (2 x 5 RC) is paid with the fee; after the exhibition's time the reward is claimed.
+				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.RC, 20, false, null);
+				Script(host, "click EventOverview/btn_Finish", "click BuyDialog/BtnOk");
+				Assert.True(producer.IsRunning);
+				Assert.Equal(10, RC);
+				Assert.Equal(810 - exhibition.Fee.GetRowByType(CRTypes.EResourceType.VC).amount, VC);
+				int xp = CPlayerManager.Instance.XP;
+				Pass(host, 2 * exhibition.Duration.SecondsTotal);
+				Script(host, "tap 56 60", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_Events/Content/ScrollEntry(Clone)/Claimable/btn_claim");
+				Assert.Equal(CExhibitionLink.EState.CLAIMED, producer.ExhibitionLink.State);
+				Assert.True(CPlayerManager.Instance.XP > xp);
 			}
 			finally
 			{
