@@ -244,12 +244,12 @@ namespace Tests.Start
 			try
 			{
 				Play(host, "click MainGUI/StreetBuilder", "click /StreetBuilder/Street", "tap 60 70", "tap 61 70", "tap 44 52",
-					"click /StreetBuilder/Street", "tap 61 70");
+					"click /StreetBuilder/Street", "tap 61 70", "click /StreetBuilder/btn_close");
 				// The builder saves its streets when it closes.
-				CLogicManager.Instance.RemoveLogic(CLogicManager.Instance.GetLogic<CStreetBuilder>());
-				host.Frames(10);
+				Assert.Null(CLogicManager.Instance.GetLogic<CStreetBuilder>());
 				tk2dRuntime.TileMap.TileInfo info;
 				Assert.True(tk2dRuntime.TileMap.TilePlacer.GetIsStreet(CTerrain.TileMap, 60, 70, 1, out info));
+				Assert.True(tk2dRuntime.TileMap.TilePlacer.GetIsStreet(CTerrain.TileMap, 46, 48, 1, out info));
 				Assert.False(tk2dRuntime.TileMap.TilePlacer.GetIsStreet(CTerrain.TileMap, 61, 70, 1, out info));
 				Assert.False(tk2dRuntime.TileMap.TilePlacer.GetIsStreet(CTerrain.TileMap, 44, 52, 1, out info));
 				// The three streets of the default farm and the new one at 60,70 (61,70 was laid and removed again).
