@@ -166,7 +166,7 @@ public class CGuiTextInput
     /// Returns an empty string when the text box was never registered through the constructor or
     /// AddTextBox.
     /// </summary>
-    public string GetInputText(Text _textObj, bool _plainText)
+    public string GetInputText(Text _textObj, bool _plainText = true)
     {
         foreach (var item in m_InputTextBoxList)
         {
