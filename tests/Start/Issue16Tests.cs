@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json.Nodes;
 using Host;
 using UnityEngine;
@@ -175,43 +174,6 @@ namespace Tests.Start
 			}
 		}
 
-		[Fact]
-		public void TheAddFriendDialogSendsOnlyANamedRequest()
-		{
-			// The code's dummy backend signs the user in (a portal id), so the invite tile opens the add-friend dialog;
-			// its session is one no server knows, so the named request ends in the dialog's error path.
-			int port = StartTests.FreePort();
-			var server = GameServer.Program.Start(port, StartTests.NewFolder(), Path.Combine(StartTests.RepoRoot(), "001_HarborMaster", "Assets", "Resources", "Data"));
-			var scenes = new List<string>();
-			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (_scene, _mode) => scenes.Add(_scene.name);
-			SceneManager.sceneLoaded += loaded;
-			GameHost host = StartTests.NewHost(StartTests.NewFolder(), Local.Concat(new[] { "WEB_BASE_URL", "http://127.0.0.1:" + port, "realtime", "true" }).ToArray());
-			StartTests.Start(host);
-			try
-			{
-				StartTests.RunUntil(host, StartTests.FarmRunning, 3000, "the farm is running");
-				host.Execute("click FriendList/btn_toggleFriendList");
-				host.Frames(30);
-				host.Execute("click FriendList/Content/AddFriendTemplate(Clone)#1");
-				host.Frames(30);
-				Assert.Contains("AddFriendsDialog", scenes);
-
-				host.Execute("click AddFriendsDialog/BtnInvite");
-				host.Frames(60);
-				Assert.DoesNotContain("SmallDialog", scenes);
-				host.Execute("type AddFriendsDialog/BG_InputField Player1001");
-				host.Frames(10);
-				host.Execute("click AddFriendsDialog/BtnInvite");
-				StartTests.RunUntil(host, () => scenes.Contains("SmallDialog"), 300, "the answer shows");
-			}
-			finally
-			{
-				SceneManager.sceneLoaded -= loaded;
-				host.Execute("quit");
-				server.StopAsync().GetAwaiter().GetResult();
-			}
-		}
-
 		// The users the server keeps: id, session and friends (id -> state).
 		private static JsonArray Users(string _serverData)
 		{
@@ -233,33 +195,52 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void FriendRequestAcceptedTheFriendsFarmVisitedAndTheFriendRemoved()
+		public void AFriendAddedByNameIsAcceptedVisitedAndRemoved()
 		{
 			string serverData = StartTests.NewFolder();
 			int port = StartTests.FreePort();
 			var server = GameServer.Program.Start(port, serverData, Path.Combine(StartTests.RepoRoot(), "001_HarborMaster", "Assets", "Resources", "Data"));
 			string persistentA = StartTests.NewFolder();
-			bool requestAsked = false;
-			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (_scene, _mode) => { if (_scene.name == "MultiChoiceDialog") requestAsked = true; };
+			var scenes = new List<string>();
+			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (_scene, _mode) => scenes.Add(_scene.name);
 			SceneManager.sceneLoaded += loaded;
 			try
 			{
 				StartAndQuit(persistentA, port);
-				StartAndQuit(StartTests.NewFolder(), port);
-				string a = (string)Users(serverData)[0]["id"], b = (string)Users(serverData)[1]["id"];
+				string a = (string)Users(serverData)[0]["id"];
 
-				// The second user asks the first, named as the game names him, to be friends.
-				using (var http = new HttpClient())
+				// The second user, anonymous, is sent from the invite tile to link a portal account (the portal
+				// stand-in's login fails for a new name, so it registers); signed in after the reload, the tile opens
+				// the add-friend dialog, which sends nothing for an empty name and asks the first user by his name.
+				GameHost second = StartTests.NewHost(StartTests.NewFolder(), Http(port).Concat(new[] { "SOLLAFEN_CONNECTION_ENABLED", "true" }).ToArray());
+				StartTests.Start(second);
+				try
 				{
-					string sid = (string)Users(serverData)[1]["sid"];
-					http.GetStringAsync("http://127.0.0.1:" + port + "/gameservice/friends.php?cmd=add&sid=" + sid + "&id=Player" + a).GetAwaiter().GetResult();
+					StartTests.RunUntil(second, StartTests.FarmRunning, 1800, "the farm is running");
+					StartTests.Play(second, "click FriendList/btn_toggleFriendList\nframes 30\nclick FriendList/Content/AddFriendTemplate(Clone)#1\nframes 30\n"
+						+ "type LoginCreateAccountDialog/BtnImg_Username_InputField anna\nframes 5\ntype LoginCreateAccountDialog/BtnImg_Password_InputField secret1\nframes 5\n"
+						+ "type LoginCreateAccountDialog/BtnImg_Email_InputField anna@example.org\nframes 5\nclick LoginCreateAccountDialog/BtnImgCheckbox_Accept\nframes 5\nclick LoginCreateAccountDialog/BtnLogin");
+					StartTests.RunUntil(second, () => scenes.Contains("SmallDialog"), 300, "the account is linked");
+					StartTests.Play(second, "frames 10\nclick SmallDialog/BtnOk");
+					StartTests.RunUntil(second, () => StartTests.FarmRunning() && !CUserInfoManager.Instance.IsAnonymous, 1800, "signed in");
+					Assert.Equal("anna", CLoginDataManager.Instance.portalUsername);
+					StartTests.Play(second, "frames 30\nclick FriendList/btn_toggleFriendList\nframes 30\nclick FriendList/Content/AddFriendTemplate(Clone)#1\nframes 30\nclick AddFriendsDialog/BtnInvite\nframes 60");
+					Assert.Contains("AddFriendsDialog", scenes);
+					Assert.Single(scenes, "SmallDialog");
+					StartTests.Play(second, "type AddFriendsDialog/BG_InputField Player" + a + "\nframes 10\nclick AddFriendsDialog/BtnInvite");
+					StartTests.RunUntil(second, () => Users(serverData)[1]["friends"][a] != null, 300, "the request is sent");
 				}
+				finally
+				{
+					second.Execute("quit");
+				}
+				string b = (string)Users(serverData)[1]["id"];
 
 				GameHost host = StartTests.NewHost(persistentA, Http(port));
 				StartTests.Start(host);
 				try
 				{
-					StartTests.RunUntil(host, () => StartTests.FarmRunning() && requestAsked, 1800, "the farm runs and the friend request asks");
+					StartTests.RunUntil(host, () => StartTests.FarmRunning() && scenes.Contains("MultiChoiceDialog"), 1800, "the farm runs and the friend request asks");
 					host.Execute("click MultiChoiceDialog/BtnYes");
 					StartTests.RunUntil(host, () => (int)Users(serverData)[0]["friends"][b] == 1, 300, "the request is accepted");
 					Assert.Equal(1, (int)Users(serverData)[1]["friends"][a]);
