@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Runs callbacks after a number of manager updates (AddWaitForUpdates) or after a time in
-/// seconds (AddTimer). A timer added during an update starts counting with the next update, so a
-/// wait for n updates fires in the n-th update after it was added, never earlier. A callback may
-/// re-arm its timer with RepeatAfterUpdates.
+/// seconds (AddTimer). A wait for n updates fires in the n-th update counted from the one running
+/// when it is added (a callback's own update), else from the next one; a timer that a callback adds
+/// fires in the next update at the earliest. A callback may re-arm its timer with RepeatAfterUpdates.
 /// </summary>
 public class CTimerManager : CDralaviaManagerBase
 {
@@ -170,6 +170,13 @@ public class CTimerManager : CDralaviaManagerBase
 			{
 				m_Added.Add(timer);
 			}
+		}
+
+		// Timers added by this update's callbacks count it too (CGameLogic's loadup relies on this:
+		// the farm's entities are queued before its loading countdown turns the managers on).
+		for (int i = 0; i < m_Added.Count; ++i)
+		{
+			m_Added[i].Tick(0f);
 		}
 	}
 }

@@ -184,7 +184,8 @@ namespace Tests.Start
 				Play(host, lodge + "drag 56 61 52 70\nclick BuildingHUDConstruction/ButtonConstruct\nframes 60\n"
 					+ "click MainGUI/BuildingShop\nframes 60\nclick building_10\nframes 30\n"
 					+ "click BuildingHUDConstruction/ButtonConstruct\nframes 60\n" + lodge);
-				var placed = CEntityManager.Instance.GetAllEntitiesOfType<CEntityStationary>().Where(e => e.uid > 18).ToList();
+				// (The farm's spawner also fills up its obstacles at the start.)
+				var placed = CEntityManager.Instance.GetAllEntitiesOfType<CEntityStationary>().Where(e => e.uid > 18 && !(e is HarborMaster.CEntityExacavatable)).ToList();
 				Assert.Equal(new[] { "10@56,61", "13@52,70" }, placed.Select(e => e.DescriptionContainer.Id + "@" + e.GridPosition.x + "," + e.GridPosition.y).OrderBy(t => t));
 				Assert.Null(CEntityManager.Instance.SpawnedEntity);
 				Assert.Equal(1000 - 150 - 200, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
