@@ -128,6 +128,51 @@ namespace Tests.Start
 		}
 
 		[Fact]
+		public void AGuestDueWhileTheGameWasOffArrivesAtTheNextStartBesideTheWaitingOne()
+		{
+			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
+			string folder = StartTests.NewFolder();
+			string[] local = { "GAME_SERVICE_TYPE", "LOCAL", "BACKEND_SERVICES_ENABLED", "false", "SOLLAFEN_CONNECTION_ENABLED", "false", "EXTERNAL_INTERFACE_ENABLED", "false" };
+			Func<int> guests = () => CEntityManager.Instance.GetFirstEntityOfType<CEntityMainBuilding>().NumUsedSlots(CRTypes.ESlotType.HUMAN);
+			Func<CLogic> errorScreen = () => CLogicManager.Instance.GetLogicBySceneName<CLogic>("ErrorScreen");
+			GameHost first = StartTests.NewHost(folder, local);
+			StartTests.Start(first);
+			try
+			{
+				// This play lies ten minutes back (the next start's sign-in sets the clock to now): a guest waits, the next is on its way.
+				StartTests.RunUntil(first, StartTests.FarmRunning, 3000, "the farm is running");
+				SDateTime.m_DiffFromSystemTime = new STimeSpan(-600);
+				StartTests.RunUntil(first, () => Arrival.IsRunning, 300, "the reception waits for a guest");
+				Pass(first, 200);
+				StartTests.RunUntil(first, () => guests() == 1 && Arrival.IsRunning, 300, "a guest waits and the next is on its way");
+				first.Frames(300);
+			}
+			finally
+			{
+				first.Execute("quit");
+			}
+
+			// The next guest came due meanwhile; the clock goes on during the load (a slow device).
+			GameHost second = StartTests.NewHost(folder, local);
+			StartTests.Start(second);
+			try
+			{
+				for (int i = 0; i < 3000 && !StartTests.FarmRunning() && errorScreen() == null; i++)
+				{
+					Pass(second, 0);
+				}
+				StartTests.RunUntil(second, () => guests() == 2 || errorScreen() != null, 300, "the next guest arrives");
+				Assert.Null(errorScreen());
+				Assert.Equal(2, guests());
+			}
+			finally
+			{
+				second.Execute("quit");
+				SDateTime.m_DiffFromSystemTime = clock;
+			}
+		}
+
+		[Fact]
 		public void CafeMakesCoffeeIntoItsStockUntilTheStockIsFull()
 		{
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
