@@ -74,6 +74,9 @@ namespace Tests.Start
 			// An earlier start's quit ends CMainGUI after the managers (its OnEnd throws before it empties the
 			// progress bar pools), so the pools still hold that start's destroyed bars.
 			CRProducerBase.ClearProgressBarPools();
+			// The farm's random draws (the obstacles that the spawner adds at a start, guests and their wishes) are the
+			// same in every run of a test.
+			UnityEngine.Random.InitState(1);
 			s_earlierGameLogic = CGameLogic.currentInstance;
 			s_earlierLoadingScreen = CLoadingScreen.currentInstance;
 			_host.Start();
