@@ -7,11 +7,11 @@ using static Tests.Start.StartTests;
 namespace Tests.Start
 {
 	/// <summary>
-	/// Issue 12: buildings on the farm (build, move, flip, sell, parts, streets, expansion zone, slots, tidying),
+	/// Buildings on the farm (build, move, flip, sell, parts, streets, expansion zone, slots, tidying),
 	/// each played from the host's start with the player's script.
 	/// </summary>
 	[Collection("Game start")]
-	public class Issue12Tests
+	public class BuildingTests
 	{
 		// uids of CEntityManager_default_0.bytes
 		private const int StableWithHorses = 4, ShowGround = 9, FlowerBed = 18;

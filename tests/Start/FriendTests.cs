@@ -10,11 +10,11 @@ using Xunit;
 namespace Tests.Start
 {
 	/// <summary>
-	/// Issue 16 through the host's start: the profile settings (job 4), friends (30), a visit to a friend's farm (31)
-	/// and the news (32).
+	/// Through the host's start: the profile settings, friends, a visit to a friend's farm
+	/// and the news.
 	/// </summary>
 	[Collection("Game start")]
-	public class Issue16Tests
+	public class FriendTests
 	{
 		private static readonly string[] Local =
 		{

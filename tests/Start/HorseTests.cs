@@ -11,10 +11,10 @@ using static Tests.Start.StartTests;
 namespace Tests.Start
 {
 	/// <summary>
-	/// Issue 13: horses bought, moved, bred, trained, sold and cared for in old age, each from the host's start.
+	/// Horses bought, moved, bred, trained, sold and cared for in old age, each from the host's start.
 	/// </summary>
 	[Collection("Game start")]
-	public class Issue13Tests
+	public class HorseTests
 	{
 		private static readonly string[] Local =
 		{

@@ -13,7 +13,7 @@ namespace Tests.Start
 	/// clock offset on, as the server time does.
 	/// </summary>
 	[Collection("Game start")]
-	public class Issue14Tests
+	public class EconomyTests
 	{
 		private const int StaffUid = 15;
 		private const int LodgeUid = 7;

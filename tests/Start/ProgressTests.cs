@@ -10,10 +10,10 @@ using static Tests.Start.StartTests;
 namespace Tests.Start
 {
 	/// <summary>
-	/// Issue 15: quests, achievements, levels and premium packages pay out, each from the host's start.
+	/// Quests, achievements, levels and premium packages pay out, each from the host's start.
 	/// </summary>
 	[Collection("Game start")]
-	public class Issue15Tests
+	public class ProgressTests
 	{
 		private static GameHost LocalHost()
 		{
