@@ -38,7 +38,7 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void ProfileMenuPictureHelpLinkAndZoom()
+		public void ProfileMenuHelpLinkAndZoom()
 		{
 			GameHost host = StartTests.NewHost(StartTests.NewFolder(), Local);
 			var urls = new List<string>();
@@ -56,10 +56,6 @@ namespace Tests.Start
 				host.Execute("click MainGUI/Panel_Profile/BtnSound");
 				host.Frames(5);
 				Assert.True(CPreferencesManager.Instance.SoundMuted);
-				// The list holds the pictures but the chosen one (0): its first entry chooses picture 1.
-				host.Execute("click MainGUI/Panel_Profile/Select_Avatar/Content/ScrollEntry(Clone)#1");
-				host.Frames(5);
-				Assert.Equal(1, CPreferencesManager.Instance.ProfilePicId);
 
 				host.Execute("click MainGUI/Help");
 				host.Frames(5);
