@@ -20,12 +20,10 @@ namespace Dralavia.VSL
 			}
 			set
 			{
-				// The container is marked dirty, and the variable's users queued, only when the value
-				// actually changes.
+				// The container is marked dirty only when the value actually changes.
 				if(!m_Value.Equals(value))
 				{
 					ParentContainer.SetDirty();
-					ParentContainer.NotifyVariableChanged(this);
 				}
 				m_Value = value;
 			}

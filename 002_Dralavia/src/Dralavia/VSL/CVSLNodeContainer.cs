@@ -11,8 +11,8 @@ namespace Dralavia.VSL
 	/// write). A node that needs an update is queued by NotifyNodeNeedsUpdate; Update then runs
 	/// the queued nodes and every node that reads a value from them, each after the nodes it reads
 	/// from. The first Update also runs every node that no link feeds (the graph's sources), and a
-	/// variable that changes queues the nodes that use it. Exec contacts are not followed here:
-	/// they run their nodes when executed. Fields of a node marked as contacts
+	/// variable that changes (SetDirty) queues the nodes that use variables. Exec contacts are not
+	/// followed here: they run their nodes when executed. Fields of a node marked as contacts
 	/// (NodeInputContactField, NodeOutputContactField) get the node's contacts of that name.
 	/// Dirty tells that the graph's state changed since it was last saved.
 	/// </summary>
@@ -27,9 +27,20 @@ namespace Dralavia.VSL
 
 		public XmlDocument XmlDocument { get; private set; }
 
+		/// <summary>
+		/// A variable of the graph changed: queues the nodes that get, set or count the variables, so
+		/// their outputs follow them.
+		/// </summary>
 		public void SetDirty()
 		{
 			Dirty = true;
+			foreach (CNode node in m_Nodes)
+			{
+				if (node is CVariableModifierBaseNode)
+				{
+					NotifyNodeNeedsUpdate((CVSLNode)node);
+				}
+			}
 		}
 
 		public void NotifyNodeNeedsUpdate(CVSLNode _Node)
@@ -99,21 +110,6 @@ namespace Dralavia.VSL
 							field.SetValue(_Node, contact);
 						}
 					}
-				}
-			}
-		}
-
-		/// <summary>
-		/// Queues the nodes that get, set or count this variable, so their outputs follow it.
-		/// </summary>
-		public void NotifyVariableChanged(CVariableNode _Variable)
-		{
-			foreach (CNode node in m_Nodes)
-			{
-				CVariableModifierBaseNode user = node as CVariableModifierBaseNode;
-				if (user != null && user.Variable == _Variable)
-				{
-					NotifyNodeNeedsUpdate(user);
 				}
 			}
 		}
