@@ -158,6 +158,8 @@ namespace Host
 		public void Start()
 		{
 			StandIn.Setup(DataPath, PersistentPath, ScreenWidth, ScreenHeight);
+			// The player loads its plugins, as Unity does: the sign-in plugin's prefab component is found by its interface.
+			Assembly.Load("SollafenPlugin");
 			Quitted = false;
 			// A second start in the same process (tests) finds the game's static list pools and cached
 			// GUI screens of the earlier one, whose objects went with its scene: a new process has none.

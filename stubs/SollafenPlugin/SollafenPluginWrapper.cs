@@ -8,7 +8,7 @@ using System.Text;
 using Dralavia.Plugins.Alvario;
 using UnityEngine;
 
-namespace Host
+namespace SollafenPlugin
 {
 	public class SollafenPluginWrapper : MonoBehaviour, ISollafenPluginWrapper
 	{
