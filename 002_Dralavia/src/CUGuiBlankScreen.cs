@@ -5,7 +5,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// Goes with the screen that CLogic gives the blank root of a scene that cannot be found. Such a scene
+/// Stand-in for the screens of the game's scenes, which are not written (the scene files would wire their
+/// elements). Goes with the screen that CLogic gives the blank root of a scene that cannot be found. Such a scene
 /// holds no elements when the screen wires its Selectables at its start; its elements are blank objects
 /// made when they are first looked up. Selectables that come later are wired as the screen wires its own (the
 /// click not again where one carries an EventTrigger already: the game has wired it, as the list entries it makes),
