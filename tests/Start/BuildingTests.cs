@@ -16,16 +16,6 @@ namespace Tests.Start
 		// uids of CEntityManager_default_0.bytes
 		private const int StableWithHorses = 4, ShowGround = 9, FlowerBed = 18;
 
-		// The player's script, a command a line, each followed by 10 frames.
-		private static void Play(GameHost _host, params string[] _lines)
-		{
-			foreach (string line in _lines)
-			{
-				_host.Execute(line);
-				_host.Frames(10);
-			}
-		}
-
 		private static CEntityStationary Stationary(int _uid)
 		{
 			return CEntityManager.Instance.GetEntityByUIDOrNull(_uid) as CEntityStationary;
@@ -39,13 +29,13 @@ namespace Tests.Start
 		// The building shop: a category, an entry, the preview (on the screen's centre) dragged to a free cell, placed.
 		private static void Build(GameHost _host, int _category, int _id, int _x, int _y)
 		{
-			Play(_host, "click MainGUI/BuildingShop", "click CombinedGuis/PanelBuildingShop/Categories/btnCAT_" + _category, "click building_" + _id);
+			Play(_host, 10, "click MainGUI/BuildingShop", "click CombinedGuis/PanelBuildingShop/Categories/btnCAT_" + _category, "click building_" + _id);
 			CEntityGridObject preview = CEntityManager.Instance.SpawnedEntity;
 			if (preview != null)
 			{
-				Play(_host, "drag " + preview.GridPosition.x + " " + preview.GridPosition.y + " " + _x + " " + _y);
+				Play(_host, 10, "drag " + preview.GridPosition.x + " " + preview.GridPosition.y + " " + _x + " " + _y);
 			}
-			Play(_host, "click BuildingHUDConstruction/ButtonConstruct");
+			Play(_host, 10, "click BuildingHUDConstruction/ButtonConstruct");
 			_host.Frames(20);
 		}
 
@@ -88,12 +78,12 @@ namespace Tests.Start
 			{
 				CEntityStationary cafe = Stationary(8);
 				Assert.Equal(20200000, cafe.BuildingPartsClone[1]);
-				Play(host, "tap 50 60", "click BuildingHUDMain/btn_SHOP", "click btnpart_20200101", "click btn_BuyParts",
+				Play(host, 10, "tap 50 60", "click BuildingHUDMain/btn_SHOP", "click btnpart_20200101", "click btn_BuyParts",
 					"tap 50 60", "click BuildingHUDMain/btn_SHOP", "click CombinedGuis/PanelBuildingUpgrade/Categories/btnCAT_3", "click btnpart_30200101", "click btn_BuyParts");
 				Assert.Equal(new[] { 10200000, 20200101, 30200101, 40200000, 50200000 }, cafe.BuildingPartsClone);
 				Assert.Equal(900, CPlayerManager.Instance.VC);
 
-				Play(host, "tap 50 60", "click BuildingHUDMain/btn_SHOP", "click CombinedGuis/PanelBuildingUpgrade/Categories/btnCAT_5", "click btnpart_50200101", "click btn_BuyParts");
+				Play(host, 10, "tap 50 60", "click BuildingHUDMain/btn_SHOP", "click CombinedGuis/PanelBuildingUpgrade/Categories/btnCAT_5", "click btnpart_50200101", "click btn_BuyParts");
 				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CCostDialog");
 				Assert.Equal(50200000, cafe.BuildingPartsClone[4]);
 				Assert.Equal(900, CPlayerManager.Instance.VC);
@@ -115,13 +105,13 @@ namespace Tests.Start
 				Assert.False(grid.IsFlagSet(50, 80, CGrid.EMapFlags.GridLevel1));
 
 				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 100 - CPlayerManager.Instance.VC, false, null);
-				Play(host, "click MainGUI/OverheadUI_Iso/ExpandZone(Clone)", "click DialogBuyStorage/BtnVC");
+				Play(host, 10, "click MainGUI/OverheadUI_Iso/ExpandZone(Clone)", "click DialogBuyStorage/BtnVC");
 				// The coins button is off: the dialog stays, the zone locked.
 				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CBuyDialogAlternative");
 				Assert.False(CHomeTownManager.Instance.IsExpansionZoneUnlocked(40001));
 
 				int rc = CPlayerManager.Instance.RC;
-				Play(host, "click DialogBuyStorage/BtnRC");
+				Play(host, 10, "click DialogBuyStorage/BtnRC");
 				Assert.True(CHomeTownManager.Instance.IsExpansionZoneUnlocked(40001));
 				Assert.Equal(rc - 2, CPlayerManager.Instance.RC);
 				Assert.Equal(100, CPlayerManager.Instance.VC);
@@ -141,14 +131,14 @@ namespace Tests.Start
 			try
 			{
 				string buy = "/Content/ScrollEntry(Clone)/Buy/btn_Slot";
-				Play(host, "tap 44 60", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationVisitor" + buy, "click BuyDialog/BtnOk", "click BuildingInfoMenu/BtnClose",
+				Play(host, 10, "tap 44 60", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationVisitor" + buy, "click BuyDialog/BtnOk", "click BuildingInfoMenu/BtnClose",
 					"tap 44 52", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationHorse" + buy, "click BuyDialog/BtnOk", "click BuildingInfoMenu/BtnClose");
 				var lodge = (CEntityStationaryWithSlots)Stationary(7);
 				Assert.Equal(3, lodge.GetSlots(CRTypes.ESlotType.HUMAN).Count(slot => slot.Bought));
 				Assert.Equal(4, ((CEntityStationaryWithSlots)Stationary(StableWithHorses)).GetSlots(CRTypes.ESlotType.HORSE).Count(slot => slot.Bought));
 				Assert.Equal(300, CPlayerManager.Instance.VC);
 
-				Play(host, "tap 62 52", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationHorse" + buy, "click BuyDialog/BtnOk");
+				Play(host, 10, "tap 62 52", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationHorse" + buy, "click BuyDialog/BtnOk");
 				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CCostDialog");
 				Assert.Equal(3, ((CEntityStationaryWithSlots)Stationary(10)).GetSlots(CRTypes.ESlotType.HORSE).Count(slot => slot.Bought));
 				Assert.Equal(300, CPlayerManager.Instance.VC);
@@ -164,31 +154,32 @@ namespace Tests.Start
 		{
 			CEntityManager.Instance.GetEntityByUID(_uid).ForEachProducer(p => { if (p.IsRunning) p.SetDone(); });
 			_host.Frames(30);
-			// A finished producer's claim button answers after its icon time (1 s of the wall clock).
-			System.Threading.Thread.Sleep(1100);
+			// The producers see a new second of the game's clock.
+			SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 1);
 			_host.Frames(2);
 		}
 
 		[Fact]
 		public void TrashIsCollectedTheRockClearedTheLodgeCleanedAndTheFlowersWatered()
 		{
+			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
 			GameHost host = StartLocalFarm();
 			try
 			{
 				int vc = CPlayerManager.Instance.VC, xp = CPlayerManager.Instance.XP;
-				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_Clean(Clone)");
+				Play(host, 10, "click MainGUI/OverheadUI_Iso/Overhead_Clean(Clone)");
 				Assert.Null(Stationary(17));
 				Assert.Equal(vc + 5, CPlayerManager.Instance.VC);
 
 				// Clearing the rock costs 20 coins: with 10 it does not start.
 				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 10 - CPlayerManager.Instance.VC, false, null);
-				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_Obstacle(Clone)");
+				Play(host, 10, "click MainGUI/OverheadUI_Iso/Overhead_Obstacle(Clone)");
 				Assert.False(Stationary(16).GetProducer<CResourceProducer>().IsRunning);
 				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 990, false, null);
-				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_Obstacle(Clone)");
+				Play(host, 10, "click MainGUI/OverheadUI_Iso/Overhead_Obstacle(Clone)");
 				Assert.Equal(980, CPlayerManager.Instance.VC);
 				Done(host, 16);
-				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_Finished(Clone)");
+				Play(host, 10, "click MainGUI/OverheadUI_Iso/Overhead_Finished(Clone)");
 				RunUntil(host, () => Stationary(16) == null, 300, "the rock is cleared");
 				Assert.Equal(xp + 5, CPlayerManager.Instance.XP);
 
@@ -196,17 +187,18 @@ namespace Tests.Start
 				lodge.NotifyCharLeaved();
 				Done(host, 7);
 				Assert.True(lodge.HasToClean());
-				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_LodgeClean(Clone)");
+				Play(host, 10, "click MainGUI/OverheadUI_Iso/Overhead_LodgeClean(Clone)");
 				Assert.False(lodge.HasToClean());
 
 				Done(host, FlowerBed);
 				xp = CPlayerManager.Instance.XP;
-				Play(host, "click MainGUI/OverheadUI_Iso/Overhead_Water(Clone)");
+				Play(host, 10, "click MainGUI/OverheadUI_Iso/Overhead_Water(Clone)");
 				Assert.Equal(xp + 2, CPlayerManager.Instance.XP);
 			}
 			finally
 			{
 				host.Execute("quit");
+				SDateTime.m_DiffFromSystemTime = clock;
 			}
 		}
 
@@ -216,18 +208,18 @@ namespace Tests.Start
 			GameHost host = StartLocalFarm();
 			try
 			{
-				Play(host, "tap 46 66", "click BuildingHUDMain/btn_MOVE", "drag 46 66 52 68", "click BuildingHUDMove/ButtonFlip", "click BuildingHUDMove/ButtonOK",
+				Play(host, 10, "tap 46 66", "click BuildingHUDMain/btn_MOVE", "drag 46 66 52 68", "click BuildingHUDMove/ButtonFlip", "click BuildingHUDMove/ButtonOK",
 					"tap 56 60", "click BuildingHUDMain/btn_MOVE", "drag 56 60 66 56", "click BuildingHUDMove/ButtonOK");
 				Assert.Equal(new SGridPos(52, 68), Stationary(FlowerBed).GridPosition);
 				Assert.True(Stationary(FlowerBed).EntityFlipped);
 				Assert.Equal(new SGridPos(66, 56), Stationary(ShowGround).GridPosition);
 
 				int vc = CPlayerManager.Instance.VC;
-				Play(host, "tap 52 68", "click BuildingHUDMain/btn_MOVE", "click BuildingHUDMove/ButtonRemove", "click SellDialog/BtnOk");
+				Play(host, 10, "tap 52 68", "click BuildingHUDMain/btn_MOVE", "click BuildingHUDMove/ButtonRemove", "click SellDialog/BtnOk");
 				Assert.Null(Stationary(FlowerBed));
 				Assert.Equal(vc + 10, CPlayerManager.Instance.VC);
 
-				Play(host, "tap 44 52", "click BuildingHUDMain/btn_MOVE", "click BuildingHUDMove/ButtonRemove");
+				Play(host, 10, "tap 44 52", "click BuildingHUDMain/btn_MOVE", "click BuildingHUDMove/ButtonRemove");
 				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.Identifier == "cannotSellNotEmpty");
 				Assert.NotNull(Stationary(StableWithHorses));
 			}
@@ -243,7 +235,7 @@ namespace Tests.Start
 			GameHost host = StartLocalFarm();
 			try
 			{
-				Play(host, "click MainGUI/StreetBuilder", "click /StreetBuilder/Street", "tap 60 70", "tap 61 70", "tap 44 52",
+				Play(host, 10, "click MainGUI/StreetBuilder", "click /StreetBuilder/Street", "tap 60 70", "tap 61 70", "tap 44 52",
 					"click /StreetBuilder/Street", "tap 61 70", "click /StreetBuilder/btn_close");
 				// The builder saves its streets when it closes.
 				Assert.Null(CLogicManager.Instance.GetLogic<CStreetBuilder>());

@@ -62,15 +62,6 @@ namespace Tests.Start
 			get { return CEntityManager.Instance.GetFirstEntityOfType<CEntityMainBuilding>().Producers.First(_p => _p.GetType().Name == "CBuildingGuestProducer"); }
 		}
 
-		private static void Script(GameHost _host, params string[] _lines)
-		{
-			foreach (string line in _lines)
-			{
-				_host.Execute(line);
-				_host.Frames(30);
-			}
-		}
-
 		[Fact]
 		public void GuestIsPlacedInTheLodgeServedACoffeeAndTipsWhenItLeaves()
 		{
@@ -83,7 +74,7 @@ namespace Tests.Start
 				Pass(host, 200);
 				StartTests.RunUntil(host, () => CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>().Count > 0, 300, "a guest arrives");
 				CEntityHuman guest = CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>()[0];
-				Script(host, "click OverheadUI_Iso/Overhead_Reception(Clone)", "click BuildingHUDSlot/4/img_FREE(Clone)", "tap 40 40");
+				StartTests.Play(host, 30, "click OverheadUI_Iso/Overhead_Reception(Clone)", "click BuildingHUDSlot/4/img_FREE(Clone)", "tap 40 40");
 				Assert.Equal(LodgeUid, guest.LinkedEntity.uid);
 
 				// It wishes a coffee that the cafe does not have: the wish stays. (The cleaner's trash may add coins.)
@@ -93,7 +84,7 @@ namespace Tests.Start
 				{
 					Pass(host, 30);
 				}
-				Script(host, "click " + Coffee);
+				StartTests.Play(host, 30, "click " + Coffee);
 				Assert.True(guest.IsWishProduction);
 				Assert.Equal(wishes, CStatisticsManager.Instance.GetStatisticValueInt(fulfilled));
 
@@ -103,20 +94,20 @@ namespace Tests.Start
 				Cafe.AddProduct(CRTypes.EResourceType.PRODUCT_1);
 				host.Frames(30);
 				int coins = VC;
-				Script(host, "click " + Coffee);
+				StartTests.Play(host, 30, "click " + Coffee);
 				Assert.Equal(wishes + 1, CStatisticsManager.Instance.GetStatisticValueInt(fulfilled));
 				Assert.True(VC >= coins + 15);
 				for (int i = 0; i < 40 && guest.WishBudgetLeft > 0; i++)
 				{
 					Pass(host, 30);
-					Script(host, "click " + Coffee);
+					StartTests.Play(host, 30, "click " + Coffee);
 				}
 				for (int i = 0; i < 10 && !guest.IsWishDepature; i++)
 				{
 					Pass(host, 30);
 				}
 				coins = VC;
-				Script(host, "click OverheadUI_Iso/Overhead_Wishes_ICON_ABREISE");
+				StartTests.Play(host, 30, "click OverheadUI_Iso/Overhead_Wishes_ICON_ABREISE");
 				Assert.True(VC > coins);
 				Assert.Equal(departed + 1, CStatisticsManager.Instance.GetStatisticValueInt(CStatisticsManager.KEY_TOTAL_GUESTS_DEPARTED));
 			}
@@ -132,15 +123,12 @@ namespace Tests.Start
 		{
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
 			string folder = StartTests.NewFolder();
-			string[] local = { "GAME_SERVICE_TYPE", "LOCAL", "BACKEND_SERVICES_ENABLED", "false", "SOLLAFEN_CONNECTION_ENABLED", "false", "EXTERNAL_INTERFACE_ENABLED", "false" };
 			Func<int> guests = () => CEntityManager.Instance.GetFirstEntityOfType<CEntityMainBuilding>().NumUsedSlots(CRTypes.ESlotType.HUMAN);
 			Func<CLogic> errorScreen = () => CLogicManager.Instance.GetLogicBySceneName<CLogic>("ErrorScreen");
-			GameHost first = StartTests.NewHost(folder, local);
-			StartTests.Start(first);
+			GameHost first = StartTests.StartLocalFarm(folder);
 			try
 			{
 				// This play lies ten minutes back (the next start's sign-in sets the clock to now): a guest waits, the next is on its way.
-				StartTests.RunUntil(first, StartTests.FarmRunning, 3000, "the farm is running");
 				SDateTime.m_DiffFromSystemTime = new STimeSpan(-600);
 				StartTests.RunUntil(first, () => Arrival.IsRunning, 300, "the reception waits for a guest");
 				Pass(first, 200);
@@ -153,7 +141,7 @@ namespace Tests.Start
 			}
 
 			// The next guest came due meanwhile; the clock goes on during the load (a slow device).
-			GameHost second = StartTests.NewHost(folder, local);
+			GameHost second = StartTests.NewHost(folder, StartTests.Local);
 			StartTests.Start(second);
 			try
 			{
@@ -182,17 +170,17 @@ namespace Tests.Start
 				for (int coffee = 1; coffee <= 2; coffee++)
 				{
 					int coins = VC;
-					Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee);
+					StartTests.Play(host, 30, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee);
 					Assert.True(CafeProducer.IsRunning);
 					Assert.Equal(coins - 10, VC);
 					Pass(host, 61);
-					Script(host, "click OverheadUI_Iso/Overhead_Finished(Clone)");
+					StartTests.Play(host, 30, "click OverheadUI_Iso/Overhead_Finished(Clone)");
 					Assert.Equal(coffee, Cafe.NumUsedSlots(CRTypes.ESlotType.PRODUCT));
 				}
 
 				// A third finds no free stock slot: nothing starts, nothing is paid.
 				int before = VC;
-				Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee);
+				StartTests.Play(host, 30, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee);
 				Assert.False(CafeProducer.IsRunning);
 				Assert.Equal(before, VC);
 			}
@@ -211,20 +199,20 @@ namespace Tests.Start
 			{
 				int rc = RC;
 				StartTests.RunUntil(host, () => Arrival.IsRunning, 300, "the reception waits for a guest");
-				Script(host, "click OverheadUI_Iso/OverheadTimeProgressBarReception(Clone)/BtnRCskip_Reception", "click DialogRCBuyRequest/BtnOk");
+				StartTests.Play(host, 30, "click OverheadUI_Iso/OverheadTimeProgressBarReception(Clone)/BtnRCskip_Reception", "click DialogRCBuyRequest/BtnOk");
 				Pass(host, 2);
 				StartTests.RunUntil(host, () => CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>().Count > 0, 300, "the guest arrives at once");
 				Assert.Equal(rc - 1, RC);
 
-				Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee, "tap 40 40",
+				StartTests.Play(host, 30, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee, "tap 40 40",
 					"click OverheadUI_Iso/OverheadTimeProgressBar(Clone)/BtnRCskip", "click DialogRCBuyRequest/BtnOk");
 				Assert.Equal(1, Cafe.NumUsedSlots(CRTypes.ESlotType.PRODUCT));
 				Assert.Equal(rc - 2, RC);
 
 				// All RC traded for coins: the skip asks for RC the player lacks and the coffee keeps running.
-				Script(host, "click MainGUI/PlusVC", "type TradeRCforVCDialog/InputButton " + (rc - 2), "click TradeRCforVCDialog/BtnAccept");
+				StartTests.Play(host, 30, "click MainGUI/PlusVC", "type TradeRCforVCDialog/InputButton " + (rc - 2), "click TradeRCforVCDialog/BtnAccept");
 				Assert.Equal(0, RC);
-				Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee, "tap 40 40",
+				StartTests.Play(host, 30, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee, "tap 40 40",
 					"click OverheadUI_Iso/OverheadTimeProgressBar(Clone)/BtnRCskip", "click DialogRCBuyRequest/BtnOk");
 				Assert.True(CafeProducer.IsRunning);
 				Assert.Equal(1, Cafe.NumUsedSlots(CRTypes.ESlotType.PRODUCT));
@@ -246,17 +234,17 @@ namespace Tests.Start
 				// A cleaner from the staff shop dragged onto the staff house and paid; one dropped on the cafe is not hired.
 				string cleaner = "drag CombinedGuis/PanelList/Content/Used_CharListEntry/personal_0 ";
 				string[] shop = { "tap 56 44", "click BuildingHUDMain/btn_PERSONAL", "click CombinedGuis/PanelPersonalShop/Categories/btnCAT_5" };
-				Script(host, shop);
-				Script(host, cleaner + "56 44", "click BuyDialog/BtnOk");
+				StartTests.Play(host, 30, shop);
+				StartTests.Play(host, 30, cleaner + "56 44", "click BuyDialog/BtnOk");
 				Assert.Equal(2, CEntityManager.Instance.GetAllEntitiesOfType<CEntityPersonal>().Count);
 				Assert.Equal(900, VC);
-				Script(host, "tap 40 40");
-				Script(host, shop);
-				Script(host, cleaner + "50 60");
+				StartTests.Play(host, 30, "tap 40 40");
+				StartTests.Play(host, 30, shop);
+				StartTests.Play(host, 30, cleaner + "50 60");
 				Assert.False(LogicOpen("CBuyDialog"));
 				Assert.Equal(2, CEntityManager.Instance.GetAllEntitiesOfType<CEntityPersonal>().Count);
 				Assert.Equal(900, VC);
-				Script(host, "tap 40 40");
+				StartTests.Play(host, 30, "tap 40 40");
 
 				var staff = (CEntityPersonal)CEntityManager.Instance.GetEntityByUID(StaffUid);
 				var contract = staff.GetProducer<CPersonalLifetimeProducer>();
@@ -305,26 +293,26 @@ namespace Tests.Start
 
 				// Bella with an item bought for each of the four slots; without RC for the requirements' premium nothing starts.
 				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.RC, -RC, false, null);
-				Script(host, "tap 56 60", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_Events/Content/ScrollEntry(Clone)/Free/Background",
+				StartTests.Play(host, 30, "tap 56 60", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_Events/Content/ScrollEntry(Clone)/Free/Background",
 					"click EventMenu/btn_Finish", "click EventOverview/btn_SelectHorse", "click horse_11", "click EventEquipment/btn_close");
 				foreach (string item in new[] { "1 Bridle", "2 Saddle", "3 Saddlecloth", "4 Bandages" })
 				{
-					Script(host, "click EventOverview/btn_SelectItem_" + item.Substring(2), "click EventEquipment/ItemShop/ScrollEntry_1100000" + item[0] + "/btn_building",
+					StartTests.Play(host, 30, "click EventOverview/btn_SelectItem_" + item.Substring(2), "click EventEquipment/ItemShop/ScrollEntry_1100000" + item[0] + "/btn_building",
 						"click BuyDialog/BtnOk", "click EventEquipment/btn_close");
 				}
-				Script(host, "click EventOverview/btn_Finish", "click BuyDialog/BtnOk");
+				StartTests.Play(host, 30, "click EventOverview/btn_Finish", "click BuyDialog/BtnOk");
 				Assert.False(producer.IsRunning);
 				Assert.Equal(1000 - 190, VC);
 
 				// With RC the premium (2 x 5 RC) is paid with the fee; after the exhibition's time the reward is claimed.
 				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.RC, 20, false, null);
-				Script(host, "click EventOverview/btn_Finish", "click BuyDialog/BtnOk");
+				StartTests.Play(host, 30, "click EventOverview/btn_Finish", "click BuyDialog/BtnOk");
 				Assert.True(producer.IsRunning);
 				Assert.Equal(10, RC);
 				Assert.Equal(810 - exhibition.Fee.GetRowByType(CRTypes.EResourceType.VC).amount, VC);
 				int xp = CPlayerManager.Instance.XP;
 				Pass(host, 2 * exhibition.Duration.SecondsTotal);
-				Script(host, "tap 56 60", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_Events/Content/ScrollEntry(Clone)/Claimable/btn_claim");
+				StartTests.Play(host, 30, "tap 56 60", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_Events/Content/ScrollEntry(Clone)/Claimable/btn_claim");
 				Assert.Equal(CExhibitionLink.EState.CLAIMED, producer.ExhibitionLink.State);
 				Assert.True(CPlayerManager.Instance.XP > xp);
 			}

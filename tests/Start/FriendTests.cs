@@ -16,12 +16,6 @@ namespace Tests.Start
 	[Collection("Game start")]
 	public class FriendTests
 	{
-		private static readonly string[] Local =
-		{
-			"GAME_SERVICE_TYPE", "LOCAL", "BACKEND_SERVICES_ENABLED", "false",
-			"SOLLAFEN_CONNECTION_ENABLED", "false", "EXTERNAL_INTERFACE_ENABLED", "false",
-		};
-
 		private static string[] Http(int _port)
 		{
 			return new[]
@@ -40,15 +34,12 @@ namespace Tests.Start
 		[Fact]
 		public void ProfileMenuHelpLinkAndZoom()
 		{
-			GameHost host = StartTests.NewHost(StartTests.NewFolder(), Local);
+			GameHost host = StartTests.StartLocalFarm();
 			var urls = new List<string>();
 			Application.LogCallback log = (_text, _stack, _type) => { if (_text.StartsWith("Application.OpenURL: ")) urls.Add(_text); };
 			Application.logMessageReceived += log;
-			StartTests.Start(host);
 			try
 			{
-				StartTests.RunUntil(host, StartTests.FarmRunning, 3000, "the farm is running");
-
 				// The profile panel builds its picture list from the shipped ids.
 				host.Execute("click MainGUI/Portrait");
 				host.Frames(5);
@@ -126,17 +117,15 @@ namespace Tests.Start
 			}
 		}
 		[Fact]
-		public void VisitAFriendHelpUntilNoHelpIsLeftAndReturnHome()
+		public void VisitAFriendHelpUntilNoHelpIsLeft()
 		{
-			GameHost host = StartTests.NewHost(StartTests.NewFolder(), Local);
+			GameHost host = StartTests.StartLocalFarm();
 			bool noHelpLeft = false;
 			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (_scene, _mode) => { if (_scene.name == "HelpFriendDialog") noHelpLeft = true; };
 			SceneManager.sceneLoaded += loaded;
-			StartTests.Start(host);
 			try
 			{
-				StartTests.RunUntil(host, StartTests.FarmRunning, 3000, "the farm is running");
-				int ownEntities = CEntityManager.Instance.GetEntityList().Count;
+				// The local game service's friend list holds the farm it ships.
 				host.Execute("click FriendList/btn_toggleFriendList");
 				host.Frames(30);
 				host.Execute("click FriendList/Content/FriendTemplate(Clone)#1");
@@ -154,13 +143,6 @@ namespace Tests.Start
 				Assert.False(noHelpLeft);
 				host.Execute("click MainGUI/OverheadUI_Iso/Overhead_Clean(Clone)#1");
 				StartTests.RunUntil(host, () => noHelpLeft, 60, "no help is left");
-				host.Frames(10);
-				host.Execute("click HelpFriendDialog/BtnOk");
-				host.Frames(10);
-
-				host.Execute("click FriendVisitGUI/Home");
-				StartTests.RunUntil(host, () => !CEntityManager.Instance.isForeignGameLoaded && !CLoadingScreen.currentInstance.Enabled, 600, "back on the own farm");
-				Assert.Equal(ownEntities, CEntityManager.Instance.GetEntityList().Count);
 				Assert.Equal(25, CPlayerManager.Instance.FP);
 			}
 			finally

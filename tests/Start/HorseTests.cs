@@ -16,26 +16,9 @@ namespace Tests.Start
 	[Collection("Game start")]
 	public class HorseTests
 	{
-		private static readonly string[] Local =
-		{
-			"GAME_SERVICE_TYPE", "LOCAL",
-			"BACKEND_SERVICES_ENABLED", "false",
-			"SOLLAFEN_CONNECTION_ENABLED", "false",
-			"EXTERNAL_INTERFACE_ENABLED", "false",
-		};
-
 		private static CEntityHorse Horse(int _uid)
 		{
 			return CEntityManager.Instance.GetEntityByUIDOrNull(_uid) as CEntityHorse;
-		}
-
-		// Starts the farm in the folder; a first start leaves it saved there.
-		private static GameHost StartFarm(string _folder)
-		{
-			GameHost host = NewHost(_folder, Local);
-			StartTests.Start(host);
-			RunUntil(host, FarmRunning, 3000, "the farm is running");
-			return host;
 		}
 
 		private static readonly string LocalDbKey = Convert.ToBase64String(Encoding.UTF8.GetBytes("localDB"));
@@ -80,33 +63,25 @@ namespace Tests.Start
 			return CEntityManager.Instance.GetAllEntitiesOfType<CEntityHorse>().FirstOrDefault(h => h.GetName() == _name);
 		}
 
-		private static void Run(GameHost _host, params string[] _script)
-		{
-			foreach (string line in _script)
-			{
-				_host.Execute(line);
-			}
-		}
-
 		[Fact]
 		public void HorsesAreBoughtIntoAStableWithANameAndAnEmptyNameIsRefused()
 		{
-			GameHost host = StartFarm(NewFolder());
+			GameHost host = StartLocalFarm();
 			try
 			{
 				int vc = CPlayerManager.Instance.VC;
-				Run(host, "tap 44 52", "frames 30", "click BuildingHUDMain/btn_HORSEBUY", "frames 60", "click img_FREE(Clone)#1", "frames 30");
+				Play(host, "tap 44 52", "frames 30", "click BuildingHUDMain/btn_HORSEBUY", "frames 60", "click img_FREE(Clone)#1", "frames 30");
 				Assert.NotNull(CLogicManager.Instance.GetLogic<CNameHorse>());
-				Run(host, "type NameHorse/btn_InputName", "frames 10", "click NameHorse/btnOK", "frames 30");
+				Play(host, "type NameHorse/btn_InputName", "frames 10", "click NameHorse/btnOK", "frames 30");
 				Assert.NotNull(CLogicManager.Instance.GetLogic<CNameHorse>());
 				Assert.Equal(vc, CPlayerManager.Instance.VC);
-				Run(host, "type NameHorse/btn_InputName Fury", "frames 10", "click NameHorse/btnOK");
+				Play(host, "type NameHorse/btn_InputName Fury", "frames 10", "click NameHorse/btnOK");
 				RunUntil(host, () => HorseNamed("Fury") != null, 60, "Fury is bought");
 				Assert.Equal(4, HorseNamed("Fury").LinkedEntity.uid);
 				Assert.True(CPlayerManager.Instance.VC < vc);
 
 				vc = CPlayerManager.Instance.VC;
-				Run(host, "frames 30", "tap 62 52", "frames 30", "click BuildingHUDMain/btn_HORSEBUY", "frames 60", "click CombinedGuis/horse_1", "frames 10",
+				Play(host, "frames 30", "tap 62 52", "frames 30", "click BuildingHUDMain/btn_HORSEBUY", "frames 60", "click CombinedGuis/horse_1", "frames 10",
 					"click img_FREE(Clone)#1", "frames 30", "type NameHorse/btn_InputName Wind", "frames 10", "click NameHorse/btnOK");
 				RunUntil(host, () => HorseNamed("Wind") != null, 60, "Wind is bought");
 				Assert.Equal(10, HorseNamed("Wind").LinkedEntity.uid);
@@ -121,16 +96,16 @@ namespace Tests.Start
 		[Fact]
 		public void AHorseMovesToTheOtherStableAndBackButNotIntoItsOwn()
 		{
-			GameHost host = StartFarm(NewFolder());
+			GameHost host = StartLocalFarm();
 			try
 			{
 				// The move list selects its first horse, Bella; the free slot icons are the stables' in uid order.
-				Run(host, "tap 44 52", "frames 30", "click BuildingHUDMain/btn_HORSEMOVE", "frames 60", "click img_FREE(Clone)#2", "frames 30");
+				Play(host, "tap 44 52", "frames 30", "click BuildingHUDMain/btn_HORSEMOVE", "frames 60", "click img_FREE(Clone)#2", "frames 30");
 				Assert.Equal(10, Horse(11).LinkedEntity.uid);
 				Assert.Equal(3, ((CEntityStable)Horse(13).LinkedEntity).NumUsedSlots(CRTypes.ESlotType.HORSE));
-				Run(host, "click img_FREE(Clone)#1", "frames 30");
+				Play(host, "click img_FREE(Clone)#1", "frames 30");
 				Assert.Equal(4, Horse(11).LinkedEntity.uid);
-				Run(host, "click img_FREE(Clone)#1", "frames 30");
+				Play(host, "click img_FREE(Clone)#1", "frames 30");
 				Assert.Equal(4, Horse(11).LinkedEntity.uid);
 				Assert.Equal(2, ((CEntityStable)Horse(11).LinkedEntity).NumUsedSlots(CRTypes.ESlotType.HORSE));
 			}
@@ -143,18 +118,18 @@ namespace Tests.Start
 		[Fact]
 		public void HorsesAreSoldFromTheStablesSlotsForHalfTheirPrice()
 		{
-			GameHost host = StartFarm(NewFolder());
+			GameHost host = StartLocalFarm();
 			try
 			{
 				int vc = CPlayerManager.Instance.VC;
 				// The first slot's sell button, cancelled, then confirmed; then the next horse's.
-				Run(host, "tap 44 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_MoveHorse#1", "frames 30", "click SellDialog/BtnClose", "frames 30");
+				Play(host, "tap 44 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_MoveHorse#1", "frames 30", "click SellDialog/BtnClose", "frames 30");
 				Assert.NotNull(Horse(11));
 				Assert.Equal(vc, CPlayerManager.Instance.VC);
-				Run(host, "click btn_MoveHorse#1", "frames 30", "click SellDialog/BtnOk", "frames 30");
+				Play(host, "click btn_MoveHorse#1", "frames 30", "click SellDialog/BtnOk", "frames 30");
 				Assert.Null(Horse(11));
 				Assert.Equal(vc + 75, CPlayerManager.Instance.VC);
-				Run(host, "click btn_MoveHorse#1", "frames 30", "click SellDialog/BtnOk", "frames 30");
+				Play(host, "click btn_MoveHorse#1", "frames 30", "click SellDialog/BtnOk", "frames 30");
 				Assert.Null(Horse(12));
 				Assert.Equal(vc + 175, CPlayerManager.Instance.VC);
 				Assert.Equal(0, ((CEntityStable)CEntityManager.Instance.GetEntityByUID(4)).NumUsedSlots(CRTypes.ESlotType.HORSE));
@@ -174,25 +149,25 @@ namespace Tests.Start
 		public void TwoHorsesAreTrainedOnTheTrackAndABusyTrackTakesNoOther()
 		{
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
-			GameHost host = StartFarm(NewFolder());
+			GameHost host = StartLocalFarm();
 			try
 			{
 				CBuildingActionProducer lesson = ((CEntityStationaryWithSlots)CEntityManager.Instance.GetEntityByUID(6)).GetProducers<CBuildingActionProducer>()[0];
 				float bella = AttributeSum(Horse(11)), donner = AttributeSum(Horse(14));
 				int vc = CPlayerManager.Instance.VC;
 				// Bella, first in the list, goes to the track: 55 attribute points at 2 coins, the track's wish pays 20.
-				Run(host, "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 60");
+				Play(host, "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 60");
 				Assert.True(lesson.IsRunning);
 				Assert.Equal(vc - 110 + 20, CPlayerManager.Instance.VC);
 				// While she trains the track has no free slot for the next horse: nothing happens, nothing is paid.
-				Run(host, "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 30", "click CombinedGuis/btn_close", "frames 30");
+				Play(host, "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 30", "click CombinedGuis/btn_close", "frames 30");
 				Assert.Equal(vc - 90, CPlayerManager.Instance.VC);
 				SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 61);
 				RunUntil(host, () => !lesson.IsRunning, 3000, "Bella's lesson is over");
 				host.Frames(30);
 				Assert.True(AttributeSum(Horse(11)) >= bella + 5);
 				// Bella rests now, so the list offers Donner first.
-				Run(host, "click TrainingDialog/BtnClose", "frames 30", "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 60");
+				Play(host, "click TrainingDialog/BtnClose", "frames 30", "tap 56 52", "frames 30", "click BuildingHUDMain/btn_TRAINING", "frames 60", "click img_FREE(Clone)#1", "frames 60");
 				Assert.True(lesson.IsRunning);
 				SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 61);
 				RunUntil(host, () => !lesson.IsRunning, 3000, "Donner's lesson is over");
@@ -210,23 +185,23 @@ namespace Tests.Start
 		[Fact]
 		public void TwoPairsAreBredAndTheirNamedFoalsWaitInTheBreedingHouse()
 		{
-			GameHost host = StartFarm(NewFolder());
+			GameHost host = StartLocalFarm();
 			try
 			{
 				int vc = CPlayerManager.Instance.VC;
 				// The breeding house's free slot opens the breeding screen; the mare alone cannot be bred.
-				Run(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60", "click Breeding/cat_grp/btnCAT_1", "frames 10",
+				Play(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60", "click Breeding/cat_grp/btnCAT_1", "frames 10",
 					"click Breeding/horse_11", "frames 10", "click Breeding/btn_BuyParts", "frames 60");
 				Assert.Null(CLogicManager.Instance.GetLogic<CBreedingChance>());
 				Assert.Equal(vc, CPlayerManager.Instance.VC);
-				Run(host, "click Breeding/horse_12", "frames 10", "click Breeding/btn_BuyParts", "frames 60", "click BreedingChance/btn_Random", "frames 200",
+				Play(host, "click Breeding/horse_12", "frames 10", "click Breeding/btn_BuyParts", "frames 60", "click BreedingChance/btn_Random", "frames 200",
 					"type BreedingFoal/btn_InputName Sunny", "frames 10", "click BreedingFoal/btnOK", "frames 60");
 				CEntityHorse sunny = HorseNamed("Sunny");
 				Assert.Equal(5, sunny.LinkedEntity.uid);
 				Assert.True(sunny.CheckPropertyFlag(CRTypes.EHorseProperty.IS_FOAL));
 				Assert.True(CPlayerManager.Instance.VC < vc);
 
-				Run(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60", "click Breeding/cat_grp/btnCAT_1", "frames 10",
+				Play(host, "tap 50 52", "frames 30", "click BuildingHUDMain/btn_INFO", "frames 60", "click btn_Breeding#1", "frames 60", "click Breeding/cat_grp/btnCAT_1", "frames 10",
 					"click Breeding/horse_13", "frames 10", "click Breeding/horse_14", "frames 10", "click Breeding/btn_BuyParts", "frames 60",
 					"click BreedingChance/btn_Random", "frames 200", "type BreedingFoal/btn_InputName Luna", "frames 10", "click BreedingFoal/btnOK", "frames 60");
 				Assert.Equal(5, HorseNamed("Luna").LinkedEntity.uid);
@@ -242,7 +217,7 @@ namespace Tests.Start
 		public void AnOldHorseIsReagedForCoinsOrRetired()
 		{
 			string folder = NewFolder();
-			GameHost host = StartFarm(folder);
+			GameHost host = StartLocalFarm(folder);
 			try
 			{
 				RunUntil(host, () => ProducerSaved(folder, 11) && ProducerSaved(folder, 13), 1800, "the horses' aging is saved");
@@ -263,7 +238,7 @@ namespace Tests.Start
 				}
 			});
 
-			host = StartFarm(folder);
+			host = StartLocalFarm(folder);
 			try
 			{
 				CEntityHorse bella = Horse(11);

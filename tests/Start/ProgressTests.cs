@@ -15,15 +15,6 @@ namespace Tests.Start
 	[Collection("Game start")]
 	public class ProgressTests
 	{
-		private static GameHost LocalHost()
-		{
-			return NewHost(NewFolder(),
-				"GAME_SERVICE_TYPE", "LOCAL",
-				"BACKEND_SERVICES_ENABLED", "false",
-				"SOLLAFEN_CONNECTION_ENABLED", "false",
-				"EXTERNAL_INTERFACE_ENABLED", "false");
-		}
-
 		// The construction of the stable placed last (the farm starts with two) can be claimed.
 		private static bool NewStableBuilt()
 		{
@@ -34,16 +25,10 @@ namespace Tests.Start
 		[Fact]
 		public void BuildingAStableAndMakingACoffeeCompleteTheQuestsAndABoughtHorseEarnsTheFirstAchievement()
 		{
-			GameHost host = NewHost(NewFolder(),
-				"GAME_SERVICE_TYPE", "LOCAL",
-				"BACKEND_SERVICES_ENABLED", "false",
-				"SOLLAFEN_CONNECTION_ENABLED", "false",
-				"EXTERNAL_INTERFACE_ENABLED", "false");
-			StartTests.Start(host);
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
+			GameHost host = StartLocalFarm();
 			try
 			{
-				RunUntil(host, FarmRunning, 3000, "the farm is running");
 				host.Frames(30);
 				CQuest quest = CQuestManager.Instance.GetActiveQuestOrNull(2);
 				CAchievement achievement = CAchievementManager.Instance.GetAchievement("Achievement_FirstHorse");
@@ -113,11 +98,9 @@ namespace Tests.Start
 		[Fact]
 		public void APremiumPackageIsRefusedWithTooFewRcAndBoughtWithEnoughItsItemsReachTheGarageAndTheFarm()
 		{
-			GameHost host = LocalHost();
-			StartTests.Start(host);
+			GameHost host = StartLocalFarm();
 			try
 			{
-				RunUntil(host, FarmRunning, 3000, "the farm is running");
 				RunUntil(host, () => PackageButton() != null, 300, "the starter package is offered in the premium bar");
 				UnityEngine.StandIn.Click(PackageButton().gameObject);
 				host.Frames(10);
@@ -242,11 +225,9 @@ namespace Tests.Start
 		[Fact]
 		public void RewardedXpAndFpRaiseTheLevelsWithTheirDialogsAndLevelThreeAsksForARating()
 		{
-			GameHost host = LocalHost();
-			StartTests.Start(host);
+			GameHost host = StartLocalFarm();
 			try
 			{
-				RunUntil(host, FarmRunning, 3000, "the farm is running");
 				host.Frames(30);
 				Assert.Equal(1, CPlayerManager.Instance.Level);
 				int rc = CPlayerManager.Instance.RC;
@@ -286,11 +267,7 @@ namespace Tests.Start
 		[Fact]
 		public void BuyingRcFromTheStoreWithoutPaymentShowsTheFailedPurchaseDialogAndKeepsTheRc()
 		{
-			GameHost host = NewHost(NewFolder(),
-				"GAME_SERVICE_TYPE", "LOCAL",
-				"BACKEND_SERVICES_ENABLED", "false",
-				"SOLLAFEN_CONNECTION_ENABLED", "false",
-				"EXTERNAL_INTERFACE_ENABLED", "true");
+			GameHost host = NewHost(NewFolder(), Local.Concat(new[] { "EXTERNAL_INTERFACE_ENABLED", "true" }).ToArray());
 			StartTests.Start(host);
 			try
 			{
@@ -316,11 +293,9 @@ namespace Tests.Start
 		[Fact]
 		public void TheTutorialQuestShowsItsDialogAndPaysOnceItIsRead()
 		{
-			GameHost host = LocalHost();
-			StartTests.Start(host);
+			GameHost host = StartLocalFarm();
 			try
 			{
-				RunUntil(host, FarmRunning, 3000, "the farm is running");
 				// The default farm has the tutorial done; it is started again as a quest node starts one.
 				CQuest tutorial = CQuestManager.Instance.CreateAndAddQuest("Tut_Intro");
 				RunUntil(host, () => CLogicManager.Instance.GetLogic<HarborMaster.CTutorialDialogLogic>() != null, 120, "the tutorial's dialog shows");

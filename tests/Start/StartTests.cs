@@ -115,14 +115,19 @@ namespace Tests.Start
 			Assert.Equal(2, horses.Count(h => h.CheckPropertyFlag(CRTypes.EHorseProperty.IS_FEMALE)));
 		}
 
+		// The settings of a start with the local game service and the code's own dummies.
+		internal static readonly string[] Local =
+		{
+			"GAME_SERVICE_TYPE", "LOCAL",
+			"BACKEND_SERVICES_ENABLED", "false",
+			"SOLLAFEN_CONNECTION_ENABLED", "false",
+			"EXTERNAL_INTERFACE_ENABLED", "false",
+		};
+
 		[Fact]
 		public void LocalStartBuildsTheFarmFromTheDefaultSavegame()
 		{
-			GameHost host = NewHost(NewFolder(),
-				"GAME_SERVICE_TYPE", "LOCAL",
-				"BACKEND_SERVICES_ENABLED", "false",
-				"SOLLAFEN_CONNECTION_ENABLED", "false",
-				"EXTERNAL_INTERFACE_ENABLED", "false");
+			GameHost host = NewHost(NewFolder(), Local);
 			Start(host);
 			try
 			{
@@ -135,67 +140,28 @@ namespace Tests.Start
 			}
 		}
 
-		internal static GameHost StartLocalFarm()
+		// Starts the farm in the folder (a new one by default); a first start leaves it saved there.
+		internal static GameHost StartLocalFarm(string _folder = null)
 		{
-			GameHost host = NewHost(NewFolder(),
-				"GAME_SERVICE_TYPE", "LOCAL",
-				"BACKEND_SERVICES_ENABLED", "false",
-				"SOLLAFEN_CONNECTION_ENABLED", "false",
-				"EXTERNAL_INTERFACE_ENABLED", "false");
+			GameHost host = NewHost(_folder ?? NewFolder(), Local);
 			Start(host);
 			RunUntil(host, FarmRunning, 3000, "the farm is running");
 			return host;
 		}
 
-		internal static void Play(GameHost _host, string _script)
+		// The player's script, a command a line (several may stand in one string).
+		internal static void Play(GameHost _host, params string[] _script)
 		{
-			foreach (string line in _script.Split('\n'))
+			Play(_host, 0, _script);
+		}
+
+		// The same, each command followed by _frames frames.
+		internal static void Play(GameHost _host, int _frames, params string[] _script)
+		{
+			foreach (string line in string.Join("\n", _script).Split('\n'))
 			{
 				_host.Execute(line);
-			}
-		}
-
-		// The player taps the cell of a stable (uid 4 at 44,52 in the default savegame) on the farm: the game picks
-		// it through the main camera and its collider and opens its radial menu; a tap on free land opens none.
-		[Fact]
-		public void TapOnAStableOpensItsRadialMenu()
-		{
-			GameHost host = StartLocalFarm();
-			try
-			{
-				host.Execute("tap 52 70");
-				host.Frames(10);
-				Assert.Null(CLogicManager.Instance.GetLogic<CBuildingHUDMain>());
-				host.Execute("tap 44 52");
-				RunUntil(host, () => CLogicManager.Instance.GetLogic<CBuildingHUDMain>() != null, 30, "the stable's radial menu is open");
-			}
-			finally
-			{
-				host.Execute("quit");
-			}
-		}
-
-		// From the HUD's building shop the player places a guest lodge (dragged from the screen's centre to 52,70) and
-		// a small stable (at the screen's centre); a third lodge is over the build limit of two and is refused.
-		[Fact]
-		public void BuildingShopPlacesTwoBuildingsAndRefusesOneOverTheLimit()
-		{
-			GameHost host = StartLocalFarm();
-			try
-			{
-				const string lodge = "click MainGUI/BuildingShop\nframes 60\nclick CombinedGuis/PanelBuildingShop/Categories/btnCAT_2\nframes 30\nclick building_13\nframes 30\n";
-				Play(host, lodge + "drag 56 61 52 70\nclick BuildingHUDConstruction/ButtonConstruct\nframes 60\n"
-					+ "click MainGUI/BuildingShop\nframes 60\nclick building_10\nframes 30\n"
-					+ "click BuildingHUDConstruction/ButtonConstruct\nframes 60\n" + lodge);
-				// (The farm's spawner also fills up its obstacles at the start.)
-				var placed = CEntityManager.Instance.GetAllEntitiesOfType<CEntityStationary>().Where(e => e.uid > 18 && !(e is HarborMaster.CEntityExacavatable)).ToList();
-				Assert.Equal(new[] { "10@56,61", "13@52,70" }, placed.Select(e => e.DescriptionContainer.Id + "@" + e.GridPosition.x + "," + e.GridPosition.y).OrderBy(t => t));
-				Assert.Null(CEntityManager.Instance.SpawnedEntity);
-				Assert.Equal(1000 - 150 - 200, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
-			}
-			finally
-			{
-				host.Execute("quit");
+				_host.Frames(_frames);
 			}
 		}
 
