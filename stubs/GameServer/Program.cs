@@ -386,6 +386,22 @@ namespace GameServer
 			{
 				result[category.Key] = category.Value.DeepClone();
 			}
+			// The helps done on this farm since the last login ("c" false): who helped, and what the helps gave, summed by
+			// resource ({t, s, a}); the owner has them with this answer ("c" true).
+			List<JsonObject> helps = (_user.Game["v"] as JsonArray)?.OfType<JsonObject>().Where(h => Text(h["c"]) == "false").ToList();
+			if (helps?.Count > 0)
+			{
+				var resources = new JsonArray();
+				foreach (IGrouping<string, JsonNode> items in helps.SelectMany(h => h["r"] as JsonArray ?? new JsonArray()).GroupBy(r => Text(r["t"]) + "/" + Text(r["s"])))
+				{
+					JsonObject sum = items.First().DeepClone().AsObject();
+					sum["a"] = items.Sum(r => int.Parse(Text(r["a"])));
+					resources.Add(sum);
+				}
+				var visitors = new JsonArray(helps.Select(h => Text(h["h"])).Distinct().Select(id => (JsonNode)id).ToArray());
+				result["visits"] = new JsonObject { ["visitors"] = visitors, ["r"] = resources };
+				helps.ForEach(h => h["c"] = true);
+			}
 			_user.LastLogin = Now();
 			return result;
 		}
@@ -433,6 +449,12 @@ namespace GameServer
 					string uid = Text(changed["u"]) ?? "0";
 					JsonObject stored = list.OfType<JsonObject>().FirstOrDefault(e => (Text(e["u"]) ?? "0") == uid);
 					bool destroyed = Text(changed["i"]) == "-1" || (category.Key == "g" && changed["d"] != null);
+					if (category.Key == "v" && Text(changed["lc"]) == "true" && Text(stored?["lc"]) != "true")
+					{
+						// a help just done: its helper, and not yet reported to the owner (SignIn)
+						changed["h"] = _user.Id;
+						changed["c"] = false;
+					}
 					if (destroyed)
 					{
 						if (stored != null)

@@ -5,6 +5,7 @@ using System.Text.Json.Nodes;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Start
@@ -180,9 +181,9 @@ namespace Tests.Start
 			return JsonNode.Parse(File.ReadAllText(Path.Combine(_serverData, "users.json"))).AsArray();
 		}
 
-		private static void StartAndQuit(string _persistent, int _port)
+		private static void StartAndQuit(string _persistent, string[] _settings)
 		{
-			GameHost host = StartTests.NewHost(_persistent, Http(_port));
+			GameHost host = StartTests.NewHost(_persistent, _settings);
 			StartTests.Start(host);
 			try
 			{
@@ -201,18 +202,20 @@ namespace Tests.Start
 			int port = StartTests.FreePort();
 			var server = GameServer.Program.Start(port, serverData, Path.Combine(StartTests.RepoRoot(), "001_HarborMaster", "Assets", "Resources", "Data"));
 			string persistentA = StartTests.NewFolder();
+			string persistentB = StartTests.NewFolder();
+			string[] signedIn = Http(port).Concat(new[] { "SOLLAFEN_CONNECTION_ENABLED", "true" }).ToArray();
 			var scenes = new List<string>();
 			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (_scene, _mode) => scenes.Add(_scene.name);
 			SceneManager.sceneLoaded += loaded;
 			try
 			{
-				StartAndQuit(persistentA, port);
+				StartAndQuit(persistentA, Http(port));
 				string a = (string)Users(serverData)[0]["id"];
 
 				// The second user, anonymous, is sent from the invite tile to link a portal account (the portal
 				// stand-in's login fails for a new name, so it registers); signed in after the reload, the tile opens
 				// the add-friend dialog, which sends nothing for an empty name and asks the first user by his name.
-				GameHost second = StartTests.NewHost(StartTests.NewFolder(), Http(port).Concat(new[] { "SOLLAFEN_CONNECTION_ENABLED", "true" }).ToArray());
+				GameHost second = StartTests.NewHost(persistentB, signedIn);
 				StartTests.Start(second);
 				try
 				{
@@ -259,6 +262,22 @@ namespace Tests.Start
 
 					host.Execute("click FriendVisitGUI/Home");
 					StartTests.RunUntil(host, () => !CEntityManager.Instance.isForeignGameLoaded && !CLoadingScreen.currentInstance.Enabled, 600, "back on the own farm");
+				}
+				finally
+				{
+					host.Execute("quit");
+				}
+
+				// The friend's next start shows who helped there and gives him what the help gave.
+				host = StartTests.NewHost(persistentB, signedIn);
+				StartTests.Start(host);
+				try
+				{
+					StartTests.RunUntil(host, () => StartTests.FarmRunning() && scenes.Contains("VisitInfoDialog"), 1800, "the visits are shown");
+					host.Frames(5);
+					Assert.Equal(new[] { "Player" + a }, GameObject.Find("VisitInfoDialog").GetComponentsInChildren<Text>().Where(t => t.name == "tb_FRIENDSname").Select(t => t.text));
+					Assert.Equal(5, CPlayerManager.Instance.FP);
+					host.Execute("click VisitInfoDialog/BtnOk");
 
 					// A long press on the friend opens its action bar, whose delete removes him on both sides.
 					host.Frames(30);
@@ -274,6 +293,9 @@ namespace Tests.Start
 				{
 					host.Execute("quit");
 				}
+				// The start after that shows none.
+				StartAndQuit(persistentB, signedIn);
+				Assert.Single(scenes, "VisitInfoDialog");
 			}
 			finally
 			{
