@@ -3,6 +3,7 @@ using System.Linq;
 using CommonUnity;
 using Host;
 using HorseFarm.Exhibitions;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.Start
@@ -59,7 +60,25 @@ namespace Tests.Start
 		// The reception's guest arrival timer.
 		private static CRProducerBase Arrival
 		{
-			get { return CEntityManager.Instance.GetFirstEntityOfType<CEntityMainBuilding>().Producers.First(_p => _p.GetType().Name == "CBuildingGuestProducer"); }
+			get { return Reception.Producers.First(_p => _p.GetType().Name == "CBuildingGuestProducer"); }
+		}
+
+		private static CEntityMainBuilding Reception
+		{
+			get { return CEntityManager.Instance.GetFirstEntityOfType<CEntityMainBuilding>(); }
+		}
+
+		// The button of the reception list's entry for the slot, checked to be the one that the game made and named
+		// there (a path that finds nothing would click a blank of that name).
+		private static string Entry(string _button, int _slot)
+		{
+			string name = _button + "_" + _slot;
+			Transform entry = CCombinedGui.CurrentInstance.ListComponent.GetListElement<CCombinedCharListEntry>(_slot).RootElement;
+			Transform made = entry.Cast<Transform>().FirstOrDefault(_child => _child.name == name);
+			string path = "CombinedGuis/PanelList/Content/Used_CharListEntry/" + name;
+			Assert.NotNull(made);
+			Assert.Same(made.gameObject, GameObject.Find(path));
+			return path;
 		}
 
 		private static void Script(GameHost _host, params string[] _lines)
@@ -78,12 +97,16 @@ namespace Tests.Start
 			GameHost host = StartTests.StartLocalFarm();
 			try
 			{
-				// The reception's timer brings a guest; the player places it in the lodge's free slot.
+				// The reception's timer brings a guest; the player drags it from its entry in the reception's list:
+				// the cafe refuses it, the lodge takes it.
 				StartTests.RunUntil(host, () => Arrival.IsRunning, 300, "the reception waits for a guest");
 				Pass(host, 200);
 				StartTests.RunUntil(host, () => CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>().Count > 0, 300, "a guest arrives");
 				CEntityHuman guest = CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>()[0];
-				Script(host, "click OverheadUI_Iso/Overhead_Reception(Clone)", "click BuildingHUDSlot/4/img_FREE(Clone)", "tap 40 40");
+				Script(host, "click OverheadUI_Iso/Overhead_Reception(Clone)");
+				Script(host, "drag " + Entry("btn_visitor", 0) + " 50 60");
+				Assert.Same(Reception, guest.LinkedEntity);
+				Script(host, "drag " + Entry("btn_visitor", 0) + " 44 60");
 				Assert.Equal(LodgeUid, guest.LinkedEntity.uid);
 
 				// It wishes a coffee that the cafe does not have: the wish stays. (The cleaner's trash may add coins.)
@@ -133,7 +156,7 @@ namespace Tests.Start
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
 			string folder = StartTests.NewFolder();
 			string[] local = { "GAME_SERVICE_TYPE", "LOCAL", "BACKEND_SERVICES_ENABLED", "false", "SOLLAFEN_CONNECTION_ENABLED", "false", "EXTERNAL_INTERFACE_ENABLED", "false" };
-			Func<int> guests = () => CEntityManager.Instance.GetFirstEntityOfType<CEntityMainBuilding>().NumUsedSlots(CRTypes.ESlotType.HUMAN);
+			Func<int> guests = () => Reception.NumUsedSlots(CRTypes.ESlotType.HUMAN);
 			Func<CLogic> errorScreen = () => CLogicManager.Instance.GetLogicBySceneName<CLogic>("ErrorScreen");
 			GameHost first = StartTests.NewHost(folder, local);
 			StartTests.Start(first);
@@ -204,7 +227,7 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void RCSkipsTheGuestArrivalAndAProductionButNotWithoutTheRC()
+		public void RCSkipsGuestArrivalsAndAProductionButNotWithoutTheRCAndReceptionEntriesActOnTheirOwnGuests()
 		{
 			GameHost host = StartTests.StartLocalFarm();
 			try
@@ -215,14 +238,31 @@ namespace Tests.Start
 				Pass(host, 2);
 				StartTests.RunUntil(host, () => CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>().Count > 0, 300, "the guest arrives at once");
 				Assert.Equal(rc - 1, RC);
+				CEntityHuman first = CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>()[0];
+
+				// In the reception's list, the free slot's entry skips the next arrival; each guest's entry drags and
+				// dismisses its own guest.
+				StartTests.RunUntil(host, () => Arrival.IsRunning, 300, "the reception waits for a second guest");
+				Script(host, "click OverheadUI_Iso/Overhead_Reception(Clone)");
+				Script(host, "click " + Entry("btn_time", 1), "click DialogRCBuyRequest/BtnOk");
+				Pass(host, 2);
+				StartTests.RunUntil(host, () => CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>().Count > 1, 300, "the second guest arrives at once");
+				Assert.Equal(rc - 2, RC);
+				CEntityHuman second = CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>().First(_guest => _guest != first);
+				Script(host, "drag " + Entry("btn_visitor", 1) + " 44 60");
+				Assert.Equal(LodgeUid, second.LinkedEntity.uid);
+				Assert.Same(Reception, first.LinkedEntity);
+				Script(host, "click " + Entry("btn_dismiss", 0), "tap 40 40");
+				Assert.DoesNotContain(first, CEntityManager.Instance.GetAllEntitiesOfType<CEntityHuman>());
+				Assert.Equal(LodgeUid, second.LinkedEntity.uid);
 
 				Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee, "tap 40 40",
 					"click OverheadUI_Iso/OverheadTimeProgressBar(Clone)/BtnRCskip", "click DialogRCBuyRequest/BtnOk");
 				Assert.Equal(1, Cafe.NumUsedSlots(CRTypes.ESlotType.PRODUCT));
-				Assert.Equal(rc - 2, RC);
+				Assert.Equal(rc - 3, RC);
 
 				// All RC traded for coins: the skip asks for RC the player lacks and the coffee keeps running.
-				Script(host, "click MainGUI/PlusVC", "type TradeRCforVCDialog/InputButton " + (rc - 2), "click TradeRCforVCDialog/BtnAccept");
+				Script(host, "click MainGUI/PlusVC", "type TradeRCforVCDialog/InputButton " + (rc - 3), "click TradeRCforVCDialog/BtnAccept");
 				Assert.Equal(0, RC);
 				Script(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)", "click " + StartCoffee, "tap 40 40",
 					"click OverheadUI_Iso/OverheadTimeProgressBar(Clone)/BtnRCskip", "click DialogRCBuyRequest/BtnOk");
