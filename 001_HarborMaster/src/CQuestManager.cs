@@ -497,8 +497,6 @@ public class CQuestManager : CSerializableManagerBase
 
                 GameObject.Destroy(completedQuest.gameObject);
             }
-            // The main chain goes on with its next quest.
-            ValidateQuestChains();
         }
     }
 

@@ -58,12 +58,12 @@ namespace Tests.Start
 				Build(host, 2, 13, 52, 70);
 				CEntityBuilding lodge = Built(13).Single(b => b.GridPosition == new SGridPos(52, 70));
 				Assert.True(lodge.IsDuringConstruction());
-				Assert.Equal(850, CPlayerManager.Instance.VC);
+				Assert.Equal(900, CPlayerManager.Instance.VC);
 
 				// A decoration builds in no time: its construction site becomes the flower bed at once.
 				Build(host, 3, 50, 58, 70);
 				Assert.Equal(1, Built(50).Single(b => b.GridPosition == new SGridPos(58, 70)).CurrentStage);
-				Assert.Equal(800, CPlayerManager.Instance.VC);
+				Assert.Equal(850, CPlayerManager.Instance.VC);
 
 				// The level's limit of two lodges is reached.
 				Build(host, 2, 13, 58, 74);
@@ -91,12 +91,12 @@ namespace Tests.Start
 				Play(host, "tap 50 60", "click BuildingHUDMain/btn_SHOP", "click btnpart_20200101", "click btn_BuyParts",
 					"tap 50 60", "click BuildingHUDMain/btn_SHOP", "click CombinedGuis/PanelBuildingUpgrade/Categories/btnCAT_3", "click btnpart_30200101", "click btn_BuyParts");
 				Assert.Equal(new[] { 10200000, 20200101, 30200101, 40200000, 50200000 }, cafe.BuildingPartsClone);
-				Assert.Equal(900, CPlayerManager.Instance.VC);
+				Assert.Equal(950, CPlayerManager.Instance.VC);
 
 				Play(host, "tap 50 60", "click BuildingHUDMain/btn_SHOP", "click CombinedGuis/PanelBuildingUpgrade/Categories/btnCAT_5", "click btnpart_50200101", "click btn_BuyParts");
 				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CCostDialog");
 				Assert.Equal(50200000, cafe.BuildingPartsClone[4]);
-				Assert.Equal(900, CPlayerManager.Instance.VC);
+				Assert.Equal(950, CPlayerManager.Instance.VC);
 			}
 			finally
 			{
@@ -146,12 +146,12 @@ namespace Tests.Start
 				var lodge = (CEntityStationaryWithSlots)Stationary(7);
 				Assert.Equal(3, lodge.GetSlots(CRTypes.ESlotType.HUMAN).Count(slot => slot.Bought));
 				Assert.Equal(4, ((CEntityStationaryWithSlots)Stationary(StableWithHorses)).GetSlots(CRTypes.ESlotType.HORSE).Count(slot => slot.Bought));
-				Assert.Equal(300, CPlayerManager.Instance.VC);
+				Assert.Equal(350, CPlayerManager.Instance.VC);
 
 				Play(host, "tap 62 52", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_AccomodationHorse" + buy, "click BuyDialog/BtnOk");
 				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CCostDialog");
 				Assert.Equal(3, ((CEntityStationaryWithSlots)Stationary(10)).GetSlots(CRTypes.ESlotType.HORSE).Count(slot => slot.Bought));
-				Assert.Equal(300, CPlayerManager.Instance.VC);
+				Assert.Equal(350, CPlayerManager.Instance.VC);
 			}
 			finally
 			{

@@ -142,6 +142,7 @@ namespace Tests.Start
 				// This play lies ten minutes back (the next start's sign-in sets the clock to now): a guest waits, the next is on its way.
 				StartTests.RunUntil(first, StartTests.FarmRunning, 3000, "the farm is running");
 				SDateTime.m_DiffFromSystemTime = new STimeSpan(-600);
+				StartTests.PlayTutorial(first);
 				StartTests.RunUntil(first, () => Arrival.IsRunning, 300, "the reception waits for a guest");
 				Pass(first, 200);
 				StartTests.RunUntil(first, () => guests() == 1 && Arrival.IsRunning, 300, "a guest waits and the next is on its way");
@@ -249,13 +250,13 @@ namespace Tests.Start
 				Script(host, shop);
 				Script(host, cleaner + "56 44", "click BuyDialog/BtnOk");
 				Assert.Equal(2, CEntityManager.Instance.GetAllEntitiesOfType<CEntityPersonal>().Count);
-				Assert.Equal(900, VC);
+				Assert.Equal(950, VC);
 				Script(host, "tap 40 40");
 				Script(host, shop);
 				Script(host, cleaner + "50 60");
 				Assert.False(LogicOpen("CBuyDialog"));
 				Assert.Equal(2, CEntityManager.Instance.GetAllEntitiesOfType<CEntityPersonal>().Count);
-				Assert.Equal(900, VC);
+				Assert.Equal(950, VC);
 				Script(host, "tap 40 40");
 
 				var staff = (CEntityPersonal)CEntityManager.Instance.GetEntityByUID(StaffUid);
@@ -314,14 +315,14 @@ namespace Tests.Start
 				}
 				Script(host, "click EventOverview/btn_Finish", "click BuyDialog/BtnOk");
 				Assert.False(producer.IsRunning);
-				Assert.Equal(1000 - 190, VC);
+				Assert.Equal(1050 - 190, VC);
 
 				// With RC the premium (2 x 5 RC) is paid with the fee; after the exhibition's time the reward is claimed.
 				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.RC, 20, false, null);
 				Script(host, "click EventOverview/btn_Finish", "click BuyDialog/BtnOk");
 				Assert.True(producer.IsRunning);
 				Assert.Equal(10, RC);
-				Assert.Equal(810 - exhibition.Fee.GetRowByType(CRTypes.EResourceType.VC).amount, VC);
+				Assert.Equal(860 - exhibition.Fee.GetRowByType(CRTypes.EResourceType.VC).amount, VC);
 				int xp = CPlayerManager.Instance.XP;
 				Pass(host, 2 * exhibition.Duration.SecondsTotal);
 				Script(host, "tap 56 60", "click BuildingHUDMain/btn_INFO", "click BuildingInfoMenu/Panel_Slots_Events/Content/ScrollEntry(Clone)/Claimable/btn_claim");

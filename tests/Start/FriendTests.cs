@@ -48,6 +48,7 @@ namespace Tests.Start
 			try
 			{
 				StartTests.RunUntil(host, StartTests.FarmRunning, 3000, "the farm is running");
+				StartTests.PlayTutorial(host);
 
 				// The profile panel builds its picture list from the shipped ids.
 				host.Execute("click MainGUI/Portrait");
@@ -98,6 +99,7 @@ namespace Tests.Start
 				try
 				{
 					StartTests.RunUntil(first, StartTests.FarmRunning, 1800, "the farm runs");
+					StartTests.PlayTutorial(first);
 					StartTests.RunUntil(first, () => shown > 0, 300, "the news shows");
 					first.Frames(30);
 					Assert.Equal(1, shown);
@@ -140,6 +142,7 @@ namespace Tests.Start
 			try
 			{
 				StartTests.RunUntil(host, StartTests.FarmRunning, 3000, "the farm is running");
+				StartTests.PlayTutorial(host);
 				int ownEntities = CEntityManager.Instance.GetEntityList().Count;
 				host.Execute("click FriendList/btn_toggleFriendList");
 				host.Frames(30);
@@ -187,6 +190,7 @@ namespace Tests.Start
 			try
 			{
 				StartTests.RunUntil(host, StartTests.FarmRunning, 1800, "the farm is running");
+				StartTests.PlayTutorial(host);
 			}
 			finally
 			{
@@ -217,6 +221,7 @@ namespace Tests.Start
 				try
 				{
 					StartTests.RunUntil(second, StartTests.FarmRunning, 1800, "the farm is running");
+					StartTests.PlayTutorial(second);
 					StartTests.Play(second, "click FriendList/btn_toggleFriendList\nframes 30\nclick FriendList/Content/AddFriendTemplate(Clone)#1\nframes 30\n"
 						+ "type LoginCreateAccountDialog/BtnImg_Username_InputField anna\nframes 5\ntype LoginCreateAccountDialog/BtnImg_Password_InputField secret1\nframes 5\n"
 						+ "type LoginCreateAccountDialog/BtnImg_Email_InputField anna@example.org\nframes 5\nclick LoginCreateAccountDialog/BtnImgCheckbox_Accept\nframes 5\nclick LoginCreateAccountDialog/BtnLogin");

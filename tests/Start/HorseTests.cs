@@ -91,7 +91,7 @@ namespace Tests.Start
 		[Fact]
 		public void HorsesAreBoughtIntoAStableWithANameAndAnEmptyNameIsRefused()
 		{
-			GameHost host = StartFarm(NewFolder());
+			GameHost host = StartLocalFarm();
 			try
 			{
 				int vc = CPlayerManager.Instance.VC;
@@ -121,7 +121,7 @@ namespace Tests.Start
 		[Fact]
 		public void AHorseMovesToTheOtherStableAndBackButNotIntoItsOwn()
 		{
-			GameHost host = StartFarm(NewFolder());
+			GameHost host = StartLocalFarm();
 			try
 			{
 				// The move list selects its first horse, Bella; the free slot icons are the stables' in uid order.
@@ -143,7 +143,7 @@ namespace Tests.Start
 		[Fact]
 		public void HorsesAreSoldFromTheStablesSlotsForHalfTheirPrice()
 		{
-			GameHost host = StartFarm(NewFolder());
+			GameHost host = StartLocalFarm();
 			try
 			{
 				int vc = CPlayerManager.Instance.VC;
@@ -174,7 +174,7 @@ namespace Tests.Start
 		public void TwoHorsesAreTrainedOnTheTrackAndABusyTrackTakesNoOther()
 		{
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
-			GameHost host = StartFarm(NewFolder());
+			GameHost host = StartLocalFarm();
 			try
 			{
 				CBuildingActionProducer lesson = ((CEntityStationaryWithSlots)CEntityManager.Instance.GetEntityByUID(6)).GetProducers<CBuildingActionProducer>()[0];
@@ -210,7 +210,7 @@ namespace Tests.Start
 		[Fact]
 		public void TwoPairsAreBredAndTheirNamedFoalsWaitInTheBreedingHouse()
 		{
-			GameHost host = StartFarm(NewFolder());
+			GameHost host = StartLocalFarm();
 			try
 			{
 				int vc = CPlayerManager.Instance.VC;
@@ -245,6 +245,7 @@ namespace Tests.Start
 			GameHost host = StartFarm(folder);
 			try
 			{
+				PlayTutorial(host);
 				RunUntil(host, () => ProducerSaved(folder, 11) && ProducerSaved(folder, 13), 1800, "the horses' aging is saved");
 			}
 			finally

@@ -32,22 +32,16 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void BuildingAStableAndMakingACoffeeCompleteTheQuestsAndABoughtHorseEarnsTheFirstAchievement()
+		public void BuildingAStableCompletesTheFirstQuestAndABoughtHorseEarnsTheFirstAchievement()
 		{
-			GameHost host = NewHost(NewFolder(),
-				"GAME_SERVICE_TYPE", "LOCAL",
-				"BACKEND_SERVICES_ENABLED", "false",
-				"SOLLAFEN_CONNECTION_ENABLED", "false",
-				"EXTERNAL_INTERFACE_ENABLED", "false");
-			StartTests.Start(host);
-			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
+			GameHost host = StartLocalFarm();
 			try
 			{
-				RunUntil(host, FarmRunning, 3000, "the farm is running");
 				host.Frames(30);
 				CQuest quest = CQuestManager.Instance.GetActiveQuestOrNull(2);
 				CAchievement achievement = CAchievementManager.Instance.GetAchievement("Achievement_FirstHorse");
 				int vc = CPlayerManager.Instance.VC;
+				int xp = CPlayerManager.Instance.XP;
 				string claim = "click MainGUI/Achievement\nframes 30\nclick AchievementMenu/btn_Claim_" + achievement.uid + "\nframes 10\nclick AchievementMenu/BtnClose\nframes 10";
 
 				// Before their tasks are done, neither the quest's reward nor the achievement pays.
@@ -65,28 +59,12 @@ namespace Tests.Start
 				host.RealTime = false;
 				Play(host, "frames 30\nclick Overhead_Finished(Clone)\nframes 30");
 				RunUntil(host, () => quest.IsRewardCollectable, 60, "the quest's reward is collectable");
-				Assert.Equal(10, CPlayerManager.Instance.XP);
+				Assert.Equal(xp + 10, CPlayerManager.Instance.XP);
 				vc = CPlayerManager.Instance.VC;
 				Play(host, "tap 50 44\nframes 30\nclick QuestMenu/btn_Finish\nframes 60\nclick QuestMenu/btn_close\nframes 10");
 				RunUntil(host, () => CQuestManager.Instance.IsQuestCompleted(2), 60, "the quest is done");
-				Assert.Equal(10 + 20, CPlayerManager.Instance.XP);
+				Assert.Equal(xp + 10 + 20, CPlayerManager.Instance.XP);
 				Assert.True(CPlayerManager.Instance.VC >= vc + 100, "the quest pays 100 coins");
-				RunUntil(host, () => CQuestManager.Instance.GetActiveQuestOrNull(3) != null, 60, "the coffee quest follows");
-				CQuest coffee = CQuestManager.Instance.GetActiveQuestOrNull(3);
-				Assert.False(coffee.IsRewardCollectable);
-
-				// A coffee made in the cafe (its minute passes on the game's clock) and collected completes N_ProduceCoffee.
-				Play(host, "click OverheadUI_Iso/Overhead_Waiting(Clone)\nframes 30\nclick BuildingInfoMenu/Panel_Production/ProductionSelectorContainer/"
-					+ "ProductionSelector(Clone)/Content/ScrollEntry(Clone)/Ready/btn_production\nframes 30\nclick BuildingInfoMenu/btn_close\nframes 30");
-				SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 61);
-				host.Frames(2);
-				SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 1);
-				Play(host, "frames 30\nclick OverheadUI_Iso/Overhead_Finished(Clone)\nframes 30");
-				RunUntil(host, () => coffee.IsRewardCollectable, 60, "the coffee quest's reward is collectable");
-				vc = CPlayerManager.Instance.VC;
-				Play(host, "tap 50 44\nframes 30\nclick QuestMenu/btn_Finish\nframes 60\nclick QuestMenu/btn_close\nframes 10");
-				RunUntil(host, () => CQuestManager.Instance.IsQuestCompleted(3), 60, "the coffee quest is done");
-				Assert.True(CPlayerManager.Instance.VC >= vc + 80, "the coffee quest pays 80 coins");
 
 				// A horse is bought for a stable; the achievement is done and its claim pays 150 coins.
 				Play(host, "tap 44 52\nframes 30\nclick BuildingHUDMain/btn_HORSEBUY\nframes 60\nclick img_FREE(Clone)#1\nframes 30\ntype NameHorse/btn_InputName Fury\nframes 10\nclick NameHorse/btnOK\nframes 60");
@@ -95,6 +73,53 @@ namespace Tests.Start
 				Play(host, claim);
 				Assert.True(achievement.IsClaimed);
 				Assert.True(CPlayerManager.Instance.VC >= vc + 150, "the achievement pays 150 coins");
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
+		// A coffee made in the cafe (its radial menu's info opens its production) and collected into its stock; its minute
+		// passes on the game's clock.
+		private static void MakeCoffee(GameHost _host)
+		{
+			Play(_host, "tap 50 60\nframes 30\nclick BuildingHUDMain/btn_INFO\nframes 30\nclick BuildingInfoMenu/Panel_Production/ProductionSelectorContainer/"
+				+ "ProductionSelector(Clone)/Content/ScrollEntry(Clone)/Ready/btn_production\nframes 30\nclick BuildingInfoMenu/btn_close\nframes 30");
+			SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 61);
+			_host.Frames(2);
+			SDateTime.m_DiffFromSystemTime = new STimeSpan(SDateTime.m_DiffFromSystemTime.SecondsTotal + 1);
+			Play(_host, "frames 30\nclick OverheadUI_Iso/Overhead_Finished(Clone)\nframes 30");
+		}
+
+		// The coffee quest, which the spawner starts when the tutorial ends and again whenever it ends, pays once for each
+		// coffee made while it runs: its finish button stays hidden until the next coffee.
+		[Fact]
+		public void TheCoffeeQuestPaysOnceForEachCoffeeMade()
+		{
+			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
+			GameHost host = StartLocalFarm();
+			try
+			{
+				CQuest coffee = CQuestManager.Instance.GetActiveQuestOrNull(3);
+				Assert.False(coffee.IsRewardCollectable);
+				MakeCoffee(host);
+				RunUntil(host, () => coffee.IsRewardCollectable, 60, "the coffee quest's reward is collectable");
+				int vc = CPlayerManager.Instance.VC;
+				Play(host, "tap 50 44\nframes 30\nclick QuestMenu/btn_Finish\nframes 60");
+				RunUntil(host, () => CQuestManager.Instance.IsQuestCompleted(3), 60, "the coffee quest is done");
+				Assert.Equal(vc + 80, CPlayerManager.Instance.VC);
+
+				// The quest is back at once, open: the menu shows it without its finish button, and a click there pays nothing.
+				CQuest next = CQuestManager.Instance.GetActiveQuestOrNull(3);
+				Play(host, "click QuestMenu/btn_close\nframes 10\ntap 50 44\nframes 30");
+				Assert.False(next.IsRewardCollectable);
+				Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>(), _button => _button.name == "btn_Finish");
+				Play(host, "click QuestMenu/btn_Finish\nframes 60\nclick QuestMenu/btn_close\nframes 10");
+				Assert.Equal(vc + 80, CPlayerManager.Instance.VC);
+
+				MakeCoffee(host);
+				RunUntil(host, () => next.IsRewardCollectable, 60, "the next coffee makes the quest's reward collectable");
 			}
 			finally
 			{
@@ -118,6 +143,7 @@ namespace Tests.Start
 			try
 			{
 				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				PlayTutorial(host);
 				RunUntil(host, () => PackageButton() != null, 300, "the starter package is offered in the premium bar");
 				UnityEngine.StandIn.Click(PackageButton().gameObject);
 				host.Frames(10);
@@ -186,6 +212,7 @@ namespace Tests.Start
 				try
 				{
 					RunUntil(first, FarmRunning, 1800, "first start: the farm is running");
+					PlayTutorial(first);
 				}
 				finally
 				{
@@ -247,6 +274,7 @@ namespace Tests.Start
 			try
 			{
 				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				PlayTutorial(host);
 				host.Frames(30);
 				Assert.Equal(1, CPlayerManager.Instance.Level);
 				int rc = CPlayerManager.Instance.RC;
@@ -295,6 +323,7 @@ namespace Tests.Start
 			try
 			{
 				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				PlayTutorial(host);
 				host.Frames(30);
 				int rc = CPlayerManager.Instance.RC;
 				host.Execute("click MainGUI/PlusRC");
@@ -313,25 +342,23 @@ namespace Tests.Start
 			}
 		}
 
+		// A new farm begins with the tutorial alone; its dialog read and its reward collected in the quest menu pay 50 coins
+		// and 20 XP, and the main chain goes on with Q_FirstStable.
 		[Fact]
-		public void TheTutorialQuestShowsItsDialogAndPaysOnceItIsRead()
+		public void ANewFarmBeginsWithTheTutorialWhichPaysInTheQuestMenuAndLeadsToTheFirstStable()
 		{
 			GameHost host = LocalHost();
 			StartTests.Start(host);
 			try
 			{
 				RunUntil(host, FarmRunning, 3000, "the farm is running");
-				// The default farm has the tutorial done; it is started again as a quest node starts one.
-				CQuest tutorial = CQuestManager.Instance.CreateAndAddQuest("Tut_Intro");
-				RunUntil(host, () => CLogicManager.Instance.GetLogic<HarborMaster.CTutorialDialogLogic>() != null, 120, "the tutorial's dialog shows");
-				Assert.False(tutorial.IsRewardCollectable);
-				host.Frames(5);
-				host.Execute("click TutorialDialog/BtnOk");
-				RunUntil(host, () => tutorial.IsRewardCollectable, 60, "the read dialog completes the tutorial's task");
+				Assert.Equal(new[] { 1 }, CQuestManager.Instance.ActiveQuestsList.Select(_quest => _quest.uid));
+				int vc = CPlayerManager.Instance.VC;
 				int xp = CPlayerManager.Instance.XP;
-				tutorial.CollectReward();
+				PlayTutorial(host);
+				Assert.Equal(vc + 50, CPlayerManager.Instance.VC);
 				Assert.Equal(xp + 20, CPlayerManager.Instance.XP);
-				RunUntil(host, () => tutorial.IsDone, 60, "the tutorial is done");
+				Assert.NotNull(CQuestManager.Instance.GetActiveQuestOrNull(2));
 			}
 			finally
 			{

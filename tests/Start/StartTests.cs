@@ -144,7 +144,17 @@ namespace Tests.Start
 				"EXTERNAL_INTERFACE_ENABLED", "false");
 			Start(host);
 			RunUntil(host, FarmRunning, 3000, "the farm is running");
+			PlayTutorial(host);
 			return host;
+		}
+
+		// A new farm begins with the tutorial: the player reads its welcome dialog and collects its reward in the quest
+		// menu of the mission building (at 50,44).
+		internal static void PlayTutorial(GameHost _host)
+		{
+			RunUntil(_host, () => CLogicManager.Instance.GetLogic<HarborMaster.CTutorialDialogLogic>() != null, 300, "the tutorial's dialog shows");
+			Play(_host, "frames 5\nclick TutorialDialog/BtnOk\nframes 30\ntap 50 44\nframes 30\nclick QuestMenu/btn_Finish\nframes 30\nclick QuestMenu/btn_close\nframes 10");
+			RunUntil(_host, () => CQuestManager.Instance.IsTutorialCompleted(), 60, "the tutorial is done");
 		}
 
 		internal static void Play(GameHost _host, string _script)
@@ -191,7 +201,7 @@ namespace Tests.Start
 				var placed = CEntityManager.Instance.GetAllEntitiesOfType<CEntityStationary>().Where(e => e.uid > 18 && !(e is HarborMaster.CEntityExacavatable)).ToList();
 				Assert.Equal(new[] { "10@56,61", "13@52,70" }, placed.Select(e => e.DescriptionContainer.Id + "@" + e.GridPosition.x + "," + e.GridPosition.y).OrderBy(t => t));
 				Assert.Null(CEntityManager.Instance.SpawnedEntity);
-				Assert.Equal(1000 - 150 - 200, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
+				Assert.Equal(1050 - 150 - 200, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
 			}
 			finally
 			{
@@ -208,10 +218,10 @@ namespace Tests.Start
 			{
 				const string trade = "click MainGUI/PlusVC\nframes 30\ntype TradeRCforVCDialog/InputButton {0}\nframes 30\nclick TradeRCforVCDialog/BtnAccept\nframes 30";
 				Play(host, string.Format(trade, 5));
-				Assert.Equal(1500, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
+				Assert.Equal(1550, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
 				Assert.Equal(15, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.RC));
 				Play(host, string.Format(trade, 50));
-				Assert.Equal(3000, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
+				Assert.Equal(3050, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
 				Assert.Equal(0, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.RC));
 			}
 			finally
@@ -270,6 +280,7 @@ namespace Tests.Start
 				{
 					RunUntil(first, FarmRunning, 1800, "first start: the farm is running");
 					AssertDefaultFarm(true);
+					PlayTutorial(first);
 
 					// The player removes the lodge; the game syncs it to the server.
 					Assert.True(CEntityManager.Instance.RemoveEntity(CEntityManager.Instance.GetEntityByUID(LodgeUid)));
