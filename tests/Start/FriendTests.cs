@@ -86,6 +86,7 @@ namespace Tests.Start
 				try
 				{
 					StartTests.RunUntil(first, StartTests.FarmRunning, 1800, "the farm runs");
+					StartTests.PlayTutorial(first);
 					StartTests.RunUntil(first, () => shown > 0, 300, "the news shows");
 					first.Frames(30);
 					Assert.Equal(1, shown);
@@ -166,6 +167,7 @@ namespace Tests.Start
 			try
 			{
 				StartTests.RunUntil(host, StartTests.FarmRunning, 1800, "the farm is running");
+				StartTests.PlayTutorial(host);
 			}
 			finally
 			{
@@ -198,6 +200,7 @@ namespace Tests.Start
 				try
 				{
 					StartTests.RunUntil(second, StartTests.FarmRunning, 1800, "the farm is running");
+					StartTests.PlayTutorial(second);
 					StartTests.Play(second, "click FriendList/btn_toggleFriendList\nframes 30\nclick FriendList/Content/AddFriendTemplate(Clone)#1\nframes 30\n"
 						+ "type LoginCreateAccountDialog/BtnImg_Username_InputField anna\nframes 5\ntype LoginCreateAccountDialog/BtnImg_Password_InputField secret1\nframes 5\n"
 						+ "type LoginCreateAccountDialog/BtnImg_Email_InputField anna@example.org\nframes 5\nclick LoginCreateAccountDialog/BtnImgCheckbox_Accept\nframes 5\nclick LoginCreateAccountDialog/BtnLogin");
@@ -272,7 +275,17 @@ namespace Tests.Start
 					host.Execute("quit");
 				}
 				// The start after that shows none.
-				StartAndQuit(persistentB, signedIn);
+				host = StartTests.NewHost(persistentB, signedIn);
+				StartTests.Start(host);
+				try
+				{
+					StartTests.RunUntil(host, StartTests.FarmRunning, 1800, "the farm is running");
+					host.Frames(30);
+				}
+				finally
+				{
+					host.Execute("quit");
+				}
 				Assert.Single(scenes, "VisitInfoDialog");
 			}
 			finally

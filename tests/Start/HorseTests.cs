@@ -220,6 +220,7 @@ namespace Tests.Start
 			GameHost host = StartLocalFarm(folder);
 			try
 			{
+				PlayTutorial(host);
 				RunUntil(host, () => ProducerSaved(folder, 11) && ProducerSaved(folder, 13), 1800, "the horses' aging is saved");
 			}
 			finally

@@ -140,13 +140,27 @@ namespace Tests.Start
 			}
 		}
 
-		// Starts the farm in the folder (a new one by default); a first start leaves it saved there.
+		// Starts the farm in the folder; a new farm (no folder given) begins with the tutorial, which the player plays
+		// first. A first start leaves the farm saved in its folder.
 		internal static GameHost StartLocalFarm(string _folder = null)
 		{
 			GameHost host = NewHost(_folder ?? NewFolder(), Local);
 			Start(host);
 			RunUntil(host, FarmRunning, 3000, "the farm is running");
+			if (_folder == null)
+			{
+				PlayTutorial(host);
+			}
 			return host;
+		}
+
+		// A new farm begins with the tutorial: the player reads its welcome dialog and collects its reward in the quest
+		// menu of the mission building (at 50,44).
+		internal static void PlayTutorial(GameHost _host)
+		{
+			RunUntil(_host, () => CLogicManager.Instance.GetLogic<HarborMaster.CTutorialDialogLogic>() != null, 300, "the tutorial's dialog shows");
+			Play(_host, "frames 5\nclick TutorialDialog/BtnOk\nframes 30\ntap 50 44\nframes 30\nclick QuestMenu/btn_Finish\nframes 30\nclick QuestMenu/btn_close\nframes 10");
+			RunUntil(_host, () => CQuestManager.Instance.IsTutorialCompleted(), 60, "the tutorial is done");
 		}
 
 		// The player's script, a command a line (several may stand in one string).
@@ -174,10 +188,10 @@ namespace Tests.Start
 			{
 				const string trade = "click MainGUI/PlusVC\nframes 30\ntype TradeRCforVCDialog/InputButton {0}\nframes 30\nclick TradeRCforVCDialog/BtnAccept\nframes 30";
 				Play(host, string.Format(trade, 5));
-				Assert.Equal(1500, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
+				Assert.Equal(1550, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
 				Assert.Equal(15, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.RC));
 				Play(host, string.Format(trade, 50));
-				Assert.Equal(3000, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
+				Assert.Equal(3050, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.VC));
 				Assert.Equal(0, CPlayerManager.Instance.GetResourceAmount(CRTypes.EResourceType.RC));
 			}
 			finally
@@ -236,6 +250,7 @@ namespace Tests.Start
 				{
 					RunUntil(first, FarmRunning, 1800, "first start: the farm is running");
 					AssertDefaultFarm(true);
+					PlayTutorial(first);
 
 					// The player removes the lodge; the game syncs it to the server.
 					Assert.True(CEntityManager.Instance.RemoveEntity(CEntityManager.Instance.GetEntityByUID(LodgeUid)));
