@@ -197,8 +197,8 @@ public class CAssignHorse : CGuiLogicBase
     /// </summary>
     private void OnAddHudSlotOnDestBuilding(CEntity _entity)
     {
-        // A null destination building ends the method even in stable mode.
-        if (!(_entity is CEntityStationaryWithSlots) || m_Params.m_DestinationBuilding == null || _entity == null)
+        // Entities without slots are skipped.
+        if (!(_entity is CEntityStationaryWithSlots) || _entity == null)
         {
             return;
         }
@@ -207,7 +207,7 @@ public class CAssignHorse : CGuiLogicBase
             m_Params.m_eMode == CAssignHorseParam.EMODE.ASSIGN_TRAINING_OPEN ||
             m_Params.m_eMode == CAssignHorseParam.EMODE.ASSIGN_TRAINING_CLOSED)
         {
-            if (_entity.uid != m_Params.m_DestinationBuilding.uid)
+            if (m_Params.m_DestinationBuilding == null || _entity.uid != m_Params.m_DestinationBuilding.uid)
             {
                 return;
             }
