@@ -227,8 +227,8 @@ public class CAssignHorseObject
 			}
 			else
 			{
-				// defaultObj is not switched off here, unlike the other blocked paths, so it keeps
-				// whatever state it had before.
+				// defaultObj is switched off here, like the other blocked paths.
+				this.defaultObj.SetActive(false);
 				this.runningObj.SetActive(false);
 				this.blockObj.SetActive(true);
 				this.ShowHorseButton(2, false);

@@ -530,9 +530,9 @@ public class CCombinedHorseListEntry : CCombinedBaseListEntry
 					break;
 			}
 
-			// Unlike the branches above, this one leaves m_GrpDefault as it is.
 			if (!bAllowed)
 			{
+				m_GrpDefault.SetActive(false);
 				m_GrpRunning.SetActive(false);
 				m_GrpBlock.SetActive(true);
 
