@@ -1138,7 +1138,7 @@ public class CSlotStatePanelAccomodationHorseBusy : CSlotStatePanelBase
 		CDralaviaDebug.Assert(m_buildingActionProducer != null, "m_buildingActionProducer should not be null");
 		RectTransform timeObject = FindTransform("icon_TIME", true);
 		m_timeText = CUnityUtils.FindScript<Text>(timeObject.gameObject, "Text", true);
-		m_timeText.text = m_buildingActionProducer.GetTimeRemain().GetTimeString();
+		m_timeText.text = m_buildingActionProducer != null ? m_buildingActionProducer.GetTimeRemain().GetTimeString() : "no producer";
 
 		Button skipButton = this.FindElement<Button>("BtnRCskip", true);
 		skipButton.onClick.AddListener(OnSkipButtonClicked);
