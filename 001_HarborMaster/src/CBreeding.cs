@@ -72,6 +72,7 @@ public class CBreeding : CGuiLogicBaseScreenSpaceCamera
     }
 
     private bool m_bRefreshListAfterOverjumpFailed = false;
+    private bool m_bAwaitingOverjumpResult = false;
     public override void OnParams(CLogicParams _Params)
     {
         base.OnParams(_Params);
@@ -188,7 +189,7 @@ public class CBreeding : CGuiLogicBaseScreenSpaceCamera
             case eASSIGN_STATE.STATE_ASSIGN_HORSE:
                 // While the pointer stays down, the overlay follows it across the canvas.
                 // Releasing the pointer ends the drag through OnDropHorse.
-                if (m_HorseDrag.HorseOverlay != null)
+                if (m_HorseDrag.HorseOverlay != null && !m_bAwaitingOverjumpResult)
                 {
                     if (CInputManager.Instance.InputClick)
                     {
@@ -895,6 +896,7 @@ public class CBreeding : CGuiLogicBaseScreenSpaceCamera
                         // and the state stays STATE_ASSIGN_HORSE until then.
                         if (CheckHorseRunningMode(m_HorseDrag.HorseEntity))
                         {
+                            m_bAwaitingOverjumpResult = true;
                             m_HorseDrag.HorseEntity.HandleOverjumpWishOrFinishCurrentAction(OnHandleOverjumpResult);
                         }
                         else
@@ -916,6 +918,7 @@ public class CBreeding : CGuiLogicBaseScreenSpaceCamera
 
                         if (CheckHorseRunningMode(m_HorseDrag.HorseEntity))
                         {
+                            m_bAwaitingOverjumpResult = true;
                             m_HorseDrag.HorseEntity.HandleOverjumpWishOrFinishCurrentAction(OnHandleOverjumpResult);
                         }
                         else
@@ -948,6 +951,7 @@ public class CBreeding : CGuiLogicBaseScreenSpaceCamera
     /// </summary>
     public void OnHandleOverjumpResult(bool _result)
     {
+        m_bAwaitingOverjumpResult = false;
         CAssignHorseObject selectObj = null;
 
         if (_result)
