@@ -379,7 +379,7 @@ public class CBreedingChance : CGuiLogicBaseScreenSpaceCamera
 			{
 				// All buy buttons share one event id, so the pressed button is matched by
 				// reference to find which foal it belongs to.
-				if(_Button != null && _Button == m_DirectBuys[i])
+				if(_Button != null && _Button == m_DirectBuys[i] && m_eState == eASSIGN_STATE.STATE_OPEN)
 				{
 					m_iChoosedFoalIdx = i;
 
