@@ -597,7 +597,7 @@ public class CBuildingHUDSlots : CGuiLogicBase
 
 			// The instance order is fixed at creation. When sorting moves a slot, its anchor is
 			// tweened to the new sorted position instead of rebuilding the icons.
-			if(slot!=usedSlots[i])
+			if(slot!=usedSlots[m_SlotInstances[i].m_iCurIdx])
 			{
 				// SEARCH FOR NEW IDX (IF CHANGED) + drive HOT slot back to used pos
 				bool bFoundIt = false;
@@ -830,12 +830,14 @@ public class CBuildingHUDSlots : CGuiLogicBase
 		{
 			m_RestoreDataWhileInitWait = new CBuildingHUDSlotRestoreDataWhileInitWait();
 			m_RestoreDataWhileInitWait.ClearSourceChar = true;
+			m_iBuyHorseIdx			=	_horseIdx<0 ? -1 : _horseIdx;
+			m_iBuyHorseLevel		=	_horseIdx<0 ? 1 : _horseLevel;
 
 			return;
 		}
 
 		// Selecting a purchase clears the character. A negative index cancels the purchase and
-		// resets the level to 1. Before start, only the clearing is stored; the index is dropped.
+		// resets the level to 1. Before start, the clearing is stored and the index is kept.
 		m_Params.m_SourceCharacter =	null;
 		if (_horseIdx<0)
 		{
