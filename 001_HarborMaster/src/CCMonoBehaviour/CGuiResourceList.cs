@@ -44,6 +44,11 @@ namespace CCMonoBehaviour
 		/// </summary>
 		private List<GameObject> m_addedIcons = new List<GameObject>();
 
+		/// <summary>
+		/// Hand-placed prefab icons made visible since the last ClearResourceList.
+		/// </summary>
+		private List<CGuiResourceIcon> m_shownPrefabIcons = new List<CGuiResourceIcon>();
+
 		//**************************************************************************************
 		// Adding icons needed for the all supported icons in our harbor.
 		// Standard resources have a fixed type name "icon_Resource_<type_name(_<subtype_index>)>" 
@@ -251,6 +256,10 @@ namespace CCMonoBehaviour
 					icon = existingIcon.GetComponent<CGuiResourceIcon>();
 					CDralaviaDebug.Assert(icon != null, "The game object " + iconName + " is missing a CGuiResourceIcon component.");
 					icon.SetVisible(true);
+					if (!m_shownPrefabIcons.Contains(icon))
+					{
+						m_shownPrefabIcons.Add(icon);
+					}
 
 					// A hand-placed prefab icon returns early: it keeps its own position, parent
 					// and image and is not added to ResourceListIcons, so it does not shift the
@@ -309,6 +318,11 @@ namespace CCMonoBehaviour
 			{
 				icon.SetActive(false);
 			}
+			foreach (CGuiResourceIcon prefabIcon in m_shownPrefabIcons)
+			{
+				prefabIcon.SetVisible(false);
+			}
+			m_shownPrefabIcons.Clear();
 		}
 
 		protected CGuiResourceIcon GetExistingGeneratedResourceIcon(string _iconName)
