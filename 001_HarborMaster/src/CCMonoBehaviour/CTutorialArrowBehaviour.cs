@@ -16,8 +16,8 @@ namespace CCMonoBehaviour
 		private CIsoPositionSyncer m_PosSyncer;
 		private CTutorialArrowTargetBase m_ArrowTarget;
 		/// <summary>
-		/// m_Visible is the requested state ANDed with m_CanBeVisible, so RefreshVisibility
-		/// re-applies only what both allow.
+		/// m_Visible is the requested state; RefreshVisibility re-applies it and only what
+		/// m_CanBeVisible also allows is shown.
 		/// </summary>
 		private bool m_Visible = true; //desired visibility state (but can only be shown if m_CanBeVisible)
 		private bool m_CanBeVisible = true;
@@ -51,11 +51,11 @@ namespace CCMonoBehaviour
 		
 		public void UpdateArrowVisibility(bool _bVisible)
 		{
-			// The change check compares against the raw argument, not the combined value, so a
-			// refused show can still write false into m_ActuallyVisible.
-			m_Visible = _bVisible && m_CanBeVisible;
+			// The change check compares against the combined value, so a refused show writes
+			// false into m_ActuallyVisible while m_Visible keeps the request.
+			m_Visible = _bVisible;
 			
-			if(m_ActuallyVisible != _bVisible)
+			if(m_ActuallyVisible != (_bVisible && m_CanBeVisible))
 			{	//only update visibility if it has changed
 				m_ActuallyVisible = _bVisible && m_CanBeVisible;
 				
