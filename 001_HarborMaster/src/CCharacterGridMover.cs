@@ -129,7 +129,9 @@ public class CCharacterGridMover
 			// Writes the field directly, so delegateStateChanged does not fire for DISABLED to
 			// IDLE.
 			m_eState = eSTATE.IDLE;
-			m_fIdleDelay = !bImmediately ? m_fInitialIdleDelay : 0.0f;
+			// StopWay left the initial delay, unless DelayTime set another while stopped.
+			if( bImmediately )
+				m_fIdleDelay = 0.0f;
 		}
 	}
 
