@@ -27,6 +27,7 @@ public class CCombinedBuildingListEntry : CCombinedBaseListEntry
     private Image m_ImgBldPrestige = null;
     private GameObject m_BaseCapacity;
     private Text m_TxtCapacity = null;
+    private Vector3 m_CapacityLocalPos = Vector3.zero;
     private GameObject m_BaseLimit;
     private Text m_TxtLimit = null;
     private GameObject m_Storage;
@@ -94,6 +95,7 @@ public class CCombinedBuildingListEntry : CCombinedBaseListEntry
         m_ImgUpgPrestige = FindElement<Image>( "PrestigeImgUpgShop" );
         m_ImgBldPrestige = FindElement<Image>( "PrestigeImgBldShop" );
         m_BaseCapacity = FindTransform("Capacity").gameObject;
+        m_CapacityLocalPos = m_BaseCapacity.transform.localPosition;
         m_TxtCapacity = CUnityUtils.FindScript<Text>(m_BaseCapacity, "Text");
         m_BaseLimit = FindTransform("Limit").gameObject;
         m_TxtLimit = CUnityUtils.FindScript<Text>(m_BaseLimit, "Text");
@@ -141,6 +143,7 @@ public class CCombinedBuildingListEntry : CCombinedBaseListEntry
         m_ImgUpgPrestige.gameObject.SetActive( false );
         m_ImgBldPrestige.gameObject.SetActive( false );
         m_BaseCapacity.gameObject.SetActive(false);
+        m_BaseCapacity.transform.localPosition = m_CapacityLocalPos;
         m_TxtCapacity.gameObject.SetActive(false);
         m_TxtCapacity.text = string.Empty;
         m_BaseLimit.gameObject.SetActive(false);
@@ -157,6 +160,7 @@ public class CCombinedBuildingListEntry : CCombinedBaseListEntry
         m_LevelIcon.gameObject.SetActive(false);
         m_FriendLevelIcon.gameObject.SetActive(false);
         m_DragImg.gameObject.SetActive( false );
+        m_DragImg.enabled = true;
         m_Selected.SetActive(false);
     }
 
