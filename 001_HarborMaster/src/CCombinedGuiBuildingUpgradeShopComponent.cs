@@ -1482,15 +1482,15 @@ public class CCombinedGuiBuildingUpgradeShopComponent : CGuiLogicComponent
 				Params.Stationary.MinLevel = m_InitialLevel;
 				Params.Stationary.dirty = true;
 				UpdateLevelAndPrestigeToUI();
+
+				// This runs only when the payment succeeded, so the parts are applied with the
+				// pinned level.
+				ApplyPartChanges(false);
+
+				CAudioManager.Instance.Play("sfx_upgrade_finish");
+				CGameLogic.currentInstance.PlayDropParticleOnEntity(Params.Stationary);
+				ProcessClose();
 			}
-
-			// This runs whether or not the payment succeeded, so a declined or failed buy still
-			// applies the parts, with the lower level.
-			ApplyPartChanges(false);
-
-			CAudioManager.Instance.Play("sfx_upgrade_finish");
-			CGameLogic.currentInstance.PlayDropParticleOnEntity(Params.Stationary);
-			ProcessClose();
 		}
 	}
 
@@ -1600,11 +1600,18 @@ public class CCombinedGuiBuildingUpgradeShopComponent : CGuiLogicComponent
 
 	private bool CheckPartListDifferse()
 	{
-		// Only initial parts missing from the current list are checked. Since drops only replace
-		// or fill slots, any change removes some initial id unless an empty slot was filled.
+		// Parts missing from either list are checked, so a filled empty slot also counts as a
+		// change.
 		foreach (var itm in m_InitialPartList)
 		{
 			if (!ArrayListContaines(ref m_CurPartList, itm))
+			{
+				return true;
+			}
+		}
+		foreach (var itm in m_CurPartList)
+		{
+			if (!ArrayListContaines(ref m_InitialPartList, itm))
 			{
 				return true;
 			}
