@@ -125,6 +125,7 @@ public class CCombinedGuiHorseMoveComponent : CGuiLogicComponent
 		InitGuiObjects();		
 		InitHorses();
 		
+		m_HudSlots = new List<CBuildingHUDSlots>();
 		CEntityManager.Instance.ForEachEntityOfType<CEntityStationaryWithSlots>(OnAddHudSlotOnDestBuilding);
 		
 		ParentLogic.AnimHelper.ChangeState(CCombinedAnimHelper.eANIM_STATE.STATE_OPEN);	
@@ -138,6 +139,12 @@ public class CCombinedGuiHorseMoveComponent : CGuiLogicComponent
 	{		
 		CSelectionManager.Instance.RemoveSelectionFilter(m_SelectionFilter);
 		CSelectionManager.Instance.onEmptyClick -= OnEmptyClick;
+
+		ParentLogic.ListComponent.ForeachListElement<CCombinedHorseListEntry>((CCombinedHorseListEntry _elem) => {
+			CEntityHorse c = _elem.GetHorse();
+			if (c != null)
+				c.m_OnWishChanged -= OnHorseWishChanged;
+		});
 
 		CMainGUI.Instance.RemoveAllBuildingHUDSlots();		
 		m_HudSlots = null;
@@ -1101,6 +1108,13 @@ public class CCombinedGuiHorseMoveComponent : CGuiLogicComponent
 		{
 			case CCombinedAnimHelper.eANIM_STATE.STATE_CLOSED:
 				CQuickLinkHandler.Instance.ClearTarget();
+				// The window clears its list before this component is deactivated, so the horses
+				// are deregistered here while the list still holds them.
+				ParentLogic.ListComponent.ForeachListElement<CCombinedHorseListEntry>((CCombinedHorseListEntry _elem) => {
+					CEntityHorse c = _elem.GetHorse();
+					if (c != null)
+						c.m_OnWishChanged -= OnHorseWishChanged;
+				});
 				break;
 			case CCombinedAnimHelper.eANIM_STATE.STATE_CLOSING:
                 m_AnimationPrefHorse.ResetTrigger("OnShowPrefered");
