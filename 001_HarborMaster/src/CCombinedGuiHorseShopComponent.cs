@@ -133,6 +133,7 @@ public class CCombinedGuiHorseShopComponent : CGuiLogicComponent
         }
 
         //create hud slots above stables
+        m_HudSlots = new List<CBuildingHUDSlots>();
         CEntityManager.Instance.ForEachEntityOfType<CEntityStationaryWithSlots>(OnAddHudSlotOnStables);
 
         ParentLogic.AnimHelper.ChangeState(CCombinedAnimHelper.eANIM_STATE.STATE_OPEN);
@@ -887,8 +888,11 @@ public class CCombinedGuiHorseShopComponent : CGuiLogicComponent
             nameHorseParams.parentHorseShop = this;
 
             //needed contructiondescription
-            nameHorseParams.constDesc = m_HorseList[m_CreatedHorseTableId].m_CharDesc.m_ConstructionDesc;
-            nameHorseParams.horseCostTable = m_HorseList[m_CreatedHorseTableId].m_CostTable;
+            if (m_iCurCat == (int)eSHOP_CATEGORY.HORSE_SHOP)
+            {
+                nameHorseParams.constDesc = m_HorseList[m_CreatedHorseTableId].m_CharDesc.m_ConstructionDesc;
+                nameHorseParams.horseCostTable = m_HorseList[m_CreatedHorseTableId].m_CostTable;
+            }
 
             CLogicManager.Instance.AddLogic<CNameHorse>(nameHorseParams);
         }
