@@ -48,7 +48,7 @@ public class CCombinedGuiPersonalShopComponent : CGuiLogicComponent
 
     protected override void OnActivate()
     {
-        base.OnInitGuiElements();
+        base.OnActivate();
 
         CGuiHandler.Instance.ChangeMode(CGuiHandler.MODE.PERSONAL_SHOP);
         CSelectionManager.Instance.AddSelectionFilter(m_SelectionFilter);
@@ -94,9 +94,8 @@ public class CCombinedGuiPersonalShopComponent : CGuiLogicComponent
         }
 
         CMainGUI.Instance.RemoveAllBuildingHUDSlots();
-        // m_HudSlots is left null after this. OnActivate adds slots into it again, so it must be
-        // reassigned before reuse.
-        m_HudSlots = null;
+        // m_HudSlots is emptied here. OnActivate adds slots into it again on the next activation.
+        m_HudSlots.Clear();
 
         CGuiHandler.Instance.ChangeMode(CGuiHandler.MODE.DEFAULT);
         base.OnDeactivate();

@@ -79,9 +79,7 @@ public class CCombinedGuiReceptionComponent : CGuiLogicComponent
 
     protected override void OnActivate()
     {
-        // This calls the base init, not this class's override, so the main-building lookup and
-        // slot list are not rebuilt on every activation.
-        base.OnInitGuiElements();
+        base.OnActivate();
 
         CAudioManager.Instance.Play("sfx_reception_enter");
         CGuiHandler.Instance.ChangeMode(CGuiHandler.MODE.SHOW_RECEPTION);
