@@ -87,6 +87,13 @@ public class CCombinedGuiReceptionComponent : CGuiLogicComponent
         CSelectionManager.Instance.AddSelectionFilter(m_SelectionFilter);
         CSelectionManager.Instance.onEmptyClick += OnEmptyClick;
 
+        // Recreate the HUD slots on lodges that were removed on deactivation
+        if (m_HudSlots == null)
+        {
+            m_HudSlots = new List<CBuildingHUDSlots>();
+            CEntityManager.Instance.ForEachEntityOfType<CEntityStationaryWithSlots>(OnAddHudSlotOnLodges);
+        }
+
         // Disable reception handling in personal manager
         CEntityPersonalManager.DisableReceptionHandling = true;
 
@@ -108,8 +115,7 @@ public class CCombinedGuiReceptionComponent : CGuiLogicComponent
         CSelectionManager.Instance.onEmptyClick -= OnEmptyClick;
 
         CMainGUI.Instance.RemoveAllBuildingHUDSlots();
-        // The list is gone after deactivation, and only OnInitGuiElements fills it; it is never
-        // recreated here.
+        // The list is gone after deactivation; OnActivate recreates and fills it again.
         m_HudSlots = null;
 
         CGuiHandler.Instance.ChangeMode(CGuiHandler.MODE.DEFAULT);
