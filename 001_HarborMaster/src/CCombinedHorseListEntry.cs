@@ -960,8 +960,7 @@ public class CCombinedHorseListEntry : CCombinedBaseListEntry
 	}
 
 	/// <summary>
-	/// Rebuilds the icons from the stored m_CostResource and does not calculate the training cost
-	/// again.
+	/// Calculates the training cost again and rebuilds the icons from it.
 	/// </summary>
 	public void UpdateTraingCost()
 	{
@@ -980,6 +979,7 @@ public class CCombinedHorseListEntry : CCombinedBaseListEntry
 			return;
 		}
 
+		m_CostResource = m_Param.HorseEntity.CalcTrainingCost();
 		m_CostBG.gameObject.SetActive(true);
 		if (m_CostResource.GetNumRows() == 0)
 		{
