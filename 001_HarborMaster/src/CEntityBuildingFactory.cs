@@ -374,7 +374,7 @@ public class CEntityBuildingFactory : CEntityBuilding
         }
         
         //Fetch Free Producer...
-        if(GetProducerOrNull<CBuildingResourceProductProducer>() == null)
+        if(!producers.Exists(p => p != null && p.IsReadyForProduction))
         {
             error.OverrideByHigherPriority(new CIngameError(EIngameError.NO_FREE_PRODUCER));
         }
