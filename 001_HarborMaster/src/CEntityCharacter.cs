@@ -955,6 +955,8 @@ public abstract class CEntityCharacter : CEntityCharacterCore
 
             // The next delay is started before the wish is counted as fulfilled.
             StartWishDelayProducer();
+            // The hard reset above counted this wish as dismissed; it ends as fulfilled instead.
+            m_iWishesDismissed--;
             EncountWish(true);
 
             if (null != m_DelegateForwardOverjump)
