@@ -648,7 +648,7 @@ public class CEntityHorse : CEntityCharacter
         // Destroyed right away, so no frame shows both models and the outfit is applied only to
         // the new one.
         GameObject.DestroyImmediate(curChild);
-        GameObject.DestroyImmediate(visual);
+        GameObject.DestroyImmediate(visual.gameObject);
 
         // The outfit is applied again so the new mesh gets the same coat, mane and size.
         m_OutfitAssigner.AssignOutfit(m_OutfitAssigner.Outfit, true);
