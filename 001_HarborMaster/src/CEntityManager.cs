@@ -790,7 +790,7 @@ public class CEntityManager : CSerializableManagerBase
 	/// <param name="_Entity">Entity to place</param>
 	public void SpawnEntity( CEntityStationary _Entity, bool ignoreGridFlags)
 	{
-		TryPlaceEntityOnGrid ( CSelectionManager.Instance.SelectedEntity as CEntityStationary , ignoreGridFlags );
+		TryPlaceEntityOnGrid ( _Entity , ignoreGridFlags );
 	}
 
     public bool IsSelectedEntitySpawnedFromGarage()
@@ -1054,7 +1054,7 @@ public class CEntityManager : CSerializableManagerBase
 
   	/// <summary>
   	/// Counts placed stationaries and also ones still queued for spawn, so limits hold while a load
-  	/// or placement is pending; extra buildings are never counted.
+  	/// or placement is pending; extra buildings are skipped when _bExcludeExtraStationaries is true.
   	/// </summary>
   	public int GetNumStationariesOfType( int _descriptionId, bool _bExcludeExtraStationaries)
   	{
@@ -1066,7 +1066,7 @@ public class CEntityManager : CSerializableManagerBase
 
 			// FindStationaries below looks only at placed stationaries and includes extra
 			// buildings.
-			if( _ent.DescriptionContainer.Id == _descriptionId && !_ent.IsExtraBuilding )
+			if( _ent.DescriptionContainer.Id == _descriptionId && !(_bExcludeExtraStationaries && _ent.IsExtraBuilding) )
   				_n++;
 		}
 
@@ -1075,7 +1075,7 @@ public class CEntityManager : CSerializableManagerBase
             CEntityStationary _stationary = _ent as CEntityStationary;
             if (_stationary != null)
             {
-                if (_stationary.DescriptionContainer.Id == _descriptionId && !_stationary.IsExtraBuilding)
+                if (_stationary.DescriptionContainer.Id == _descriptionId && !(_bExcludeExtraStationaries && _stationary.IsExtraBuilding))
                     _n++;
             }
         }
