@@ -166,6 +166,10 @@ public class CEntityPersonal : CEntityCharacterSpecial
         if (m_ePostInitState == ePersonalState.MarkToGo)
         {
             this.ChangeState(ePersonalState.MarkToGo);
+            if (this.GridMover != null)
+            {
+                this.GridMover.delegateFixedPosReached += OnFixedPosReached;
+            }
         }
         else
         {
