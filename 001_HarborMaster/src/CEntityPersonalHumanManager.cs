@@ -190,6 +190,10 @@ public class CEntityPersonalHumanManager : CEntityPersonal
                   // The guest is restarted after the product is handed over.
                   desinatedHuman.GridMover.StartWay();
                }
+               else
+               {
+                  desinatedHuman.GridMover.StartWay();
+               }
             }
             else if (desinatedHuman.IsWishBuilding)
             {
