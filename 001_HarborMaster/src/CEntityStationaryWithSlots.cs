@@ -376,7 +376,7 @@ public class CEntityStationaryWithSlots : CEntityStationary
 		// so the shared check below compares it against the building level instead of a wish
 		// level.
 		int num = ((_horseLevel != 0) ? ((int)(-_horseLevel)) : 0);
-		return CanRecieveBuildingWishAction(_type, -num, _humanWish.WishId, _horse);
+		return CanRecieveBuildingWishAction(_type, num, _humanWish.WishId, _horse);
 	}
 
 	private CIngameError CanRecieveBuildingWishAction(CRTypes.ESlotType _type, int _level, int _wishId, CEntityCharacter _char)
