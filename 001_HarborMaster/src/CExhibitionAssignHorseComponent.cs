@@ -35,6 +35,7 @@ public class CExhibitionAssignHorseComponent : CGuiLogicComponent
     private CVisualCharacter m_HorseDragObj;
     private bool m_bRefreshListAfterOverjumpFailed;
     private Vector3 m_vPointerDownPos = Vector3.zero;
+    private bool m_bOverjumpPending;
 
     protected override void OnInitGuiElements()
     {
@@ -559,7 +560,7 @@ public class CExhibitionAssignHorseComponent : CGuiLogicComponent
 
     public void OnDropHorse(bool _OnListClick)
     {
-        if (m_HorseDragObj != null)
+        if (m_HorseDragObj != null && !m_bOverjumpPending)
         {
             if (_OnListClick)
             {
@@ -579,6 +580,7 @@ public class CExhibitionAssignHorseComponent : CGuiLogicComponent
             // show menu is only told on success.
             if (CheckHorseRunningMode(m_draggedHorse))
             {
+                m_bOverjumpPending = true;
                 m_draggedHorse.HandleOverjumpWishOrFinishCurrentAction(OnHandleOverjumpResult);
             }
             else
@@ -590,6 +592,7 @@ public class CExhibitionAssignHorseComponent : CGuiLogicComponent
 
     private void OnHandleOverjumpResult(bool _result)
     {
+        m_bOverjumpPending = false;
         if (_result)
         {
             foreach (CAssignHorseObject entry in m_EntryObjects)
