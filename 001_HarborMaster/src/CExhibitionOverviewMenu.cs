@@ -377,7 +377,7 @@ public class CExhibitionOverviewMenu : CGuiLogicBaseScreenSpaceCamera
 	private void TryStartExhibition()
 	{
 		CDialogHelper.eBUYCHAIN_PREASK_METHOD askMethod = CDialogHelper.eBUYCHAIN_PREASK_METHOD.RC_ASK;
-		CResourceTable cost = Exhibition.Fee.Clone();
+		CResourceTable cost = (Exhibition.Fee != null) ? Exhibition.Fee.Clone() : new CResourceTable();
 
 		if (!ExhibitionLink.IsHorseFulfillingBasicRequirements())
 		{
