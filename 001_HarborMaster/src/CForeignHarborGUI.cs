@@ -45,6 +45,10 @@ public class CForeignHarborGUI : CGuiLogicBase {
 	}
 	
 	public override void OnEnd() {
+		if (m_visitedPlayer != null) {
+			m_visitedPlayer.delegateHelpActionsChanged -= OnFriendHelpActionsChanged;
+			m_visitedPlayer = null;
+		}
 		currentInstance = null;
 		base.OnEnd();
 	}
