@@ -29,7 +29,7 @@ public class CEntityStageDescription
     lNode = lNodeAttributeCollection.GetNamedItem( "efficiency" );
     if( null != lNode ) {
       // A malformed value leaves TryParse writing 0 into m_Efficiency, not keeping 1.0.
-      float.TryParse( lNode.InnerText, out m_Efficiency );
+      float.TryParse( lNode.InnerText, System.Globalization.CultureInfo.InvariantCulture, out m_Efficiency );
     }
     lNode = lNodeAttributeCollection.GetNamedItem( "autoupgrade" );
     if( null != lNode ) {

@@ -33,10 +33,10 @@ public class CGlobalValueSet
 
     static CGlobalValueSet()
     {
-        // Parsing uses the current culture; a missing or malformed value attribute throws when the
-        // XML is parsed.
+        // Int parsing uses the current culture and float parsing the invariant culture; a missing or
+        // malformed value attribute throws when the XML is parsed.
         RegisterValueType("int", typeof(int), t => int.Parse(t.GetAttribute("value")));
-        RegisterValueType("float", typeof(float), t => float.Parse(t.GetAttribute("value")));
+        RegisterValueType("float", typeof(float), t => float.Parse(t.GetAttribute("value"), System.Globalization.CultureInfo.InvariantCulture));
         RegisterValueType("string", typeof(string), t => t.GetAttribute("value"));
     }
 

@@ -22,7 +22,7 @@ public class CGuestGenerationTable
 		public void Parse(XmlElement _element)
 		{
 			guestLevel		= int.Parse(_element.GetAttributeSafe("Level"));
-			randomFactor	= float.Parse(_element.GetAttributeSafe("Random"));
+			randomFactor	= float.Parse(_element.GetAttributeSafe("Random"), System.Globalization.CultureInfo.InvariantCulture);
 			wishesMin		= int.Parse(_element.GetAttributeSafe("WishesMin"));
 			wishesRandom	= int.Parse(_element.GetAttributeSafe("WishesRandom"));
 
@@ -216,9 +216,9 @@ public class CGuestGenerationTable
 
 			CGuestGenerationTimeEntry e = new CGuestGenerationTimeEntry();
 
-			e.fRequiredPrestigeRatio	= float.Parse((elements[i] as XmlElement).GetAttributeSafe("PrestigeRatio"));
-			e.fMinTime					= float.Parse((elements[i] as XmlElement).GetAttributeSafe("MinTime"));
-			e.fTimeOffset				= float.Parse((elements[i] as XmlElement).GetAttributeSafe("Random"));
+			e.fRequiredPrestigeRatio	= float.Parse((elements[i] as XmlElement).GetAttributeSafe("PrestigeRatio"), System.Globalization.CultureInfo.InvariantCulture);
+			e.fMinTime					= float.Parse((elements[i] as XmlElement).GetAttributeSafe("MinTime"), System.Globalization.CultureInfo.InvariantCulture);
+			e.fTimeOffset				= float.Parse((elements[i] as XmlElement).GetAttributeSafe("Random"), System.Globalization.CultureInfo.InvariantCulture);
 
 			// Basic Validation
 			if (e.fMinTime <= 0)

@@ -124,7 +124,7 @@ public class CLevelTable : ILevelTable
 			curLevelData.xp = int.Parse(levelElement.GetAttributeSafe("xp"));
 			if(levelElement.HasAttribute("xpmult"))
 			{
-				float fXpMult = float.Parse(levelElement.GetAttributeSafe("xpmult"));
+				float fXpMult = float.Parse(levelElement.GetAttributeSafe("xpmult"), System.Globalization.CultureInfo.InvariantCulture);
 				curLevelData.xp = (int)(curLevelData.xp * fXpMult);
 			}
 
@@ -235,7 +235,7 @@ public class CLevelTable : ILevelTable
 			for(int subIndex = 0; subIndex < wishValueSplit.Length; subIndex++)
 			{
 				int craftBuildingId = wishId*100 + subIndex; // CraftBuildingId = WishId * 100 + lvl => e.g. wishId=19 lvl=2 ==> 1902
-				float factor = float.Parse(wishValueSplit[subIndex]);
+				float factor = float.Parse(wishValueSplit[subIndex], System.Globalization.CultureInfo.InvariantCulture);
 				
 				// On later levels an inherited key is replaced rather than added twice. Level 0
 				// starts from an empty set.

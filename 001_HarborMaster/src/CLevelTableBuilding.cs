@@ -60,22 +60,22 @@ public class CLevelTableBuilding
 			// only reached once a previous level exists. All the attributes below follow the same
 			// pattern.
 			if(levelElement.HasAttribute("HumanWishDelayFactor") || i==0)
-				curLevelData.humanWishDelayFactor = float.Parse(levelElement.GetAttributeSafe("HumanWishDelayFactor"));
+				curLevelData.humanWishDelayFactor = float.Parse(levelElement.GetAttributeSafe("HumanWishDelayFactor"), System.Globalization.CultureInfo.InvariantCulture);
 			else
 				curLevelData.humanWishDelayFactor = m_LevelData[i-1].humanWishDelayFactor;
 
 			if(levelElement.HasAttribute("HorseWishDelayFactor") || i==0)
-				curLevelData.horseWishDelayFactor = float.Parse(levelElement.GetAttributeSafe("HorseWishDelayFactor"));
+				curLevelData.horseWishDelayFactor = float.Parse(levelElement.GetAttributeSafe("HorseWishDelayFactor"), System.Globalization.CultureInfo.InvariantCulture);
 			else
 				curLevelData.horseWishDelayFactor = m_LevelData[i-1].horseWishDelayFactor;
 
 			if(levelElement.HasAttribute("TrainingTimeFactor") || i==0)
-				curLevelData.trainingTimeFactor = float.Parse(levelElement.GetAttributeSafe("TrainingTimeFactor"));
+				curLevelData.trainingTimeFactor = float.Parse(levelElement.GetAttributeSafe("TrainingTimeFactor"), System.Globalization.CultureInfo.InvariantCulture);
 			else
 				curLevelData.trainingTimeFactor = m_LevelData[i-1].trainingTimeFactor;
 
 			if(levelElement.HasAttribute("ExhibitionTimeFactor") || i==0)
-				curLevelData.exhibitionTimeFactor = float.Parse(levelElement.GetAttributeSafe("ExhibitionTimeFactor"));
+				curLevelData.exhibitionTimeFactor = float.Parse(levelElement.GetAttributeSafe("ExhibitionTimeFactor"), System.Globalization.CultureInfo.InvariantCulture);
 			else
 				curLevelData.exhibitionTimeFactor = m_LevelData[i-1].exhibitionTimeFactor;
 			
@@ -85,17 +85,17 @@ public class CLevelTableBuilding
 				curLevelData.trainingSkillGain = m_LevelData[i-1].trainingSkillGain;
 			
 			if(levelElement.HasAttribute("BreedingCostFactor") || i==0)
-				curLevelData.breedingCostFactor = float.Parse(levelElement.GetAttributeSafe("BreedingCostFactor"));
+				curLevelData.breedingCostFactor = float.Parse(levelElement.GetAttributeSafe("BreedingCostFactor"), System.Globalization.CultureInfo.InvariantCulture);
 			else
 				curLevelData.breedingCostFactor = m_LevelData[i-1].breedingCostFactor;
 
 			if(levelElement.HasAttribute("ProductionTimeFactor") || i==0)
-				curLevelData.productionTimeFactor = float.Parse(levelElement.GetAttributeSafe("ProductionTimeFactor"));
+				curLevelData.productionTimeFactor = float.Parse(levelElement.GetAttributeSafe("ProductionTimeFactor"), System.Globalization.CultureInfo.InvariantCulture);
 			else
 				curLevelData.productionTimeFactor = m_LevelData[i-1].productionTimeFactor;
 
 			if(levelElement.HasAttribute("InteractionTimeFactor") || i==0)
-				curLevelData.interactionTimeFactor = float.Parse(levelElement.GetAttributeSafe("InteractionTimeFactor"));
+				curLevelData.interactionTimeFactor = float.Parse(levelElement.GetAttributeSafe("InteractionTimeFactor"), System.Globalization.CultureInfo.InvariantCulture);
 			else
 				curLevelData.interactionTimeFactor = m_LevelData[i-1].interactionTimeFactor;
 			
@@ -105,7 +105,7 @@ public class CLevelTableBuilding
 				curLevelData.downgradeFixCost = m_LevelData[i-1].downgradeFixCost;
 
 			if(levelElement.HasAttribute("PersonalDelayFactor") || i==0)
-				curLevelData.personalDelayFactor = float.Parse(levelElement.GetAttributeSafe("PersonalDelayFactor"));
+				curLevelData.personalDelayFactor = float.Parse(levelElement.GetAttributeSafe("PersonalDelayFactor"), System.Globalization.CultureInfo.InvariantCulture);
 			else
 				curLevelData.personalDelayFactor = m_LevelData[i-1].personalDelayFactor;
 				

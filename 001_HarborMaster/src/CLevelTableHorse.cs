@@ -55,7 +55,7 @@ public class CLevelTableHorse
 			// Level 0 must give TrainingTimeFactor. Later levels reuse the previous value when
 			// they omit it.
 			if(levelElement.HasAttribute("TrainingTimeFactor") || i==0)
-				curLevelData.trainingTimeFactor = float.Parse(levelElement.GetAttributeSafe("TrainingTimeFactor"));
+				curLevelData.trainingTimeFactor = float.Parse(levelElement.GetAttributeSafe("TrainingTimeFactor"), System.Globalization.CultureInfo.InvariantCulture);
 			else
 				curLevelData.trainingTimeFactor = m_LevelData[i-1].trainingTimeFactor;
 			

@@ -176,19 +176,19 @@ public class CProducerDescription
 		Attrib = Attribs.GetNamedItem("amount");
 		if (Attrib != null)
 		{
-			// Convert.ToSingle uses the current culture, so the decimal separator in the data must
-			// match it.
-			m_Amount = Convert.ToSingle(Attrib.InnerText);
+			// Convert.ToSingle uses the invariant culture, so the decimal separator in the data does
+			// not depend on the device locale.
+			m_Amount = Convert.ToSingle(Attrib.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		Attrib = Attribs.GetNamedItem("claimlimit");
 		if (Attrib != null)
 		{
-			m_ClaimLimit = Convert.ToSingle(Attrib.InnerText);
+			m_ClaimLimit = Convert.ToSingle(Attrib.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		Attrib = Attribs.GetNamedItem("time");
 		if (Attrib != null)
 		{
-			m_Time = Convert.ToSingle(Attrib.InnerText);
+			m_Time = Convert.ToSingle(Attrib.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 		}		
 		Attrib = Attribs.GetNamedItem("autoclaim");
 		if (Attrib != null)

@@ -11,7 +11,7 @@ namespace Dralavia.Utils
 		}
 		protected override float ParseElement(string _string)
 		{
-			return float.Parse(_string);
+			return float.Parse(_string, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		public CWeightedFloatSet Clone()
 		{
