@@ -597,8 +597,8 @@ public class CGuestGenerationTable
 	{
 		int iResult = CPlayerManager.Instance.GetHarborValueInt(CRTypes.EHarborValue.PRESTIGE);
 
-		// This subtracts the count, not m_InitialStreetCorrectionValue as CalcCurrentRatio does.
-		iResult -= m_InitialStreetCorrectionCount;
+		// This subtracts m_InitialStreetCorrectionValue, as CalcCurrentRatio does.
+		iResult -= m_InitialStreetCorrectionValue;
 		
 		return iResult;
 	}
