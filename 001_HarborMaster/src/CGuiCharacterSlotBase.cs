@@ -81,6 +81,15 @@ public abstract class CGuiCharacterSlotBase : CGuiSlotBase
 	protected override void OnSlotDataChanged()
 	{
 		SlotCharacter = EntitySlotData.Entity as CEntityCharacter;
+
+		if (SlotCharacter != null)
+		{
+			m_lastWish	= SlotCharacter.GetCharWishClone;
+		}
+		else
+		{
+			m_lastWish	= CCharacterWish.EmptyWish();
+		}
 		
 		base.OnSlotDataChanged();
 	}
