@@ -126,6 +126,16 @@ public class CGuiHorseInfoElement
 
     public void DoDrop( CEntityHorse _char )
     {
+        if( _char == null )
+        {
+            txtName.text  = string.Empty;
+            txtRace.text  = string.Empty;
+            txtLevel.text = string.Empty;
+            UpdateProperties( null );
+            UpdateAttributes( null );
+            return;
+        }
+
         txtName.text     = _char.GetName(); 
         txtRace.text      = CDralaviaLocaManager.GetInstance().Get( CRTypes.GetLocaIdForHorseType( _char.GetHorseRace() ) );
         imgGenderSwitcher.SwitchImage( (_char.CheckPropertyFlag( CRTypes.EHorseProperty.IS_FEMALE ) == true) ? 1: 0 );
