@@ -9,7 +9,7 @@ public class CGuiInsceneButtons : COverheadElement
 	/// </summary>
 	public override void OnAddToGui( CUGuiScreen _Screen )
 	{
-		Button[] aButtons = this.GetComponentsInChildren<Button>();
+		Button[] aButtons = this.GetComponentsInChildren<Button>( true );
 		for( int i = 0; i < aButtons.Length; ++i )
 		{
 			_Screen.SetupCallbackReceiver( aButtons[i] );
