@@ -37,9 +37,13 @@ public class CGuiSlotAccomodationHorse : CGuiCharacterSlotBase {
 
     /// <summary>
     /// Checked in order: a running producer means busy, then a claimable producer, then a pending
-    /// wish; only if none apply is the slot ready.
+    /// wish; only if none apply is the slot ready. A slot marked used with no character is ready.
     /// </summary>
     protected override EGuiSlotState DetermineGuiStateForUsedSlot() {
+        if( SlotCharacter == null ) {
+            return EGuiSlotState.READY;
+        }
+
         // check if horse is producing
         CBuildingActionProducer accommodationProducer = GetCurrentBuildingWishProducer();
         if (accommodationProducer != null)

@@ -39,6 +39,10 @@ public class CGuiSlotOverviewHorse : CGuiCharacterSlotBase {
     /// Same order as the accommodation slot: busy, then claimable, then wish, then ready.
     /// </summary>
     protected override EGuiSlotState DetermineGuiStateForUsedSlot() {
+		if( SlotCharacter == null ) {
+			return EGuiSlotState.READY;
+		}
+
 		// check if horse is producing
 		CBuildingActionProducer accommodationProducer = GetCurrentBuildingWishProducer();
 		if (accommodationProducer != null) {
