@@ -246,16 +246,20 @@ public class CGuiTextInput
                 m_currentInputForm = item;
                 CDralaviaDebug.Log("change: " + m_currentInputForm.m_InputTextBox.text + " m_currentInputForm.m_sPlainText " + m_currentInputForm.m_sPlainText);
                 m_iMaxChars = m_currentInputForm.m_iMaxChars;
-                // With a null filter, the previous form's filter stays in effect.
+                // A null filter means every character is allowed.
                 if (m_currentInputForm.m_allowedChars != null)
                 {
                     m_allowedChars = new List<char>(m_currentInputForm.m_allowedChars);
                 }
+                else
+                {
+                    m_allowedChars = null;
+                }
 
                 CTextFieldModificationParams lParams = new CTextFieldModificationParams();
-                // The keyboard is seeded from the display text, which for a secret form is the
-                // masked string rather than the plain text.
-                lParams.text = m_currentInputForm.m_InputTextBox.text;
+                // The keyboard is seeded from the plain text, falling back to the display text
+                // when the form has no plain text yet.
+                lParams.text = m_currentInputForm.m_sPlainText ?? m_currentInputForm.m_InputTextBox.text;
                 lParams.keyboardType = m_currentInputForm.m_KeyboardType;
                 lParams.autocorrection = !m_currentInputForm.m_bEnableSecretString;
                 lParams.multiline = false;
