@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Dralavia;
 using Dralavia.Xml;
 using HarborMaster;
@@ -49,9 +50,9 @@ public class CHarborValuesDescription
         {
             throw new GameConfigException("Harbor value table contains a duplicate entry for harbor value " + lId.ToString());
         }
-        // float.Parse uses the current culture, so the decimal separator in "amount" depends on
-        // the device locale.
-        float lHarborValue = float.Parse(lValueElement.GetAttributeSafe("amount"));
+        // float.Parse uses the invariant culture, so the decimal separator in "amount" does not
+        // depend on the device locale.
+        float lHarborValue = float.Parse(lValueElement.GetAttributeSafe("amount"), CultureInfo.InvariantCulture);
         m_Values[lId] = lHarborValue;
     }
 
