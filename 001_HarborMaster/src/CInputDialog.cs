@@ -43,7 +43,7 @@ public class CInputDialog : CGuiLogicBase
         TitleTextBox.text = CDralaviaLocaManager.GetInstance().Get(m_Parameters.titleLocaId, m_Parameters.TitleLocaParams);
         // A title id of -1 hides the title box instead of showing an empty lookup.
         if (m_Parameters.titleLocaId == -1)
-            TitleTextBox.GetComponent<Renderer>().enabled = false;
+            TitleTextBox.enabled = false;
 
 		Text InputTextBox = FindElement("TB_Input") as Text;
         CDralaviaDebug.Assert(InputTextBox != null);
@@ -56,13 +56,13 @@ public class CInputDialog : CGuiLogicBase
         CDralaviaDebug.Assert(HeadTextBox != null);
         HeadTextBox.text = CDralaviaLocaManager.GetInstance().Get(m_Parameters.belowInfoLocaId, m_Parameters.HeadLocaParams);
         if (m_Parameters.belowInfoLocaId == -1)
-            HeadTextBox.GetComponent<Renderer>().enabled = false;
+            HeadTextBox.enabled = false;
 
         Text DescTextBox = FindElement("TB_Desc") as Text;
         CDralaviaDebug.Assert(DescTextBox != null);
         DescTextBox.text = CDralaviaLocaManager.GetInstance().Get( m_Parameters.aboveInfoLocaId, m_Parameters.DescriptionLocaParams);
         if (m_Parameters.aboveInfoLocaId == -1)
-            DescTextBox.GetComponent<Renderer>().enabled = false;
+            DescTextBox.enabled = false;
 
         Button ConfirmationButton = FindElement("GuiButton_ChangeName") as Button;
         CDralaviaDebug.Assert(ConfirmationButton != null);
