@@ -124,6 +124,8 @@ public class CMessageHUD : CGuiLogicBase {
         var canvas = GuiScreens[0].gameObject.GetComponent<Canvas>();
         // A high sorting order keeps notices drawn above other canvases.
         canvas.sortingOrder = 1000;
+        // Notices sent before start were queued; begin draining them.
+        StartPauseTimer();
     }
     //-----------------------------------
     public override void OnEnd() {
