@@ -152,8 +152,10 @@ public class CNewsData
 
         this.m_BackgroundColor = HarborMaster.CMiscUtils.ParseHTMLColor(_NewsJson["bgcolor"]);
 
-        // A missing "scene" key replaces the "NewsDialog" default.
-        this.m_DialogScene = _NewsJson["scene"];
+        // A missing "scene" key keeps the "NewsDialog" default.
+        var strScene = (string)_NewsJson["scene"];
+        if (!string.IsNullOrEmpty(strScene))
+            this.m_DialogScene = strScene;
     }
 
     private int GetNow()
