@@ -313,12 +313,12 @@ public class CPlayerManager : CSerializableManagerBase {
     }
 
     /// <summary>
-    /// Recalculates lazily if the values are dirty, but leaves the flag set and fires no change
-    /// delegate, so OnUpdateManager still runs the full RecalcHarborValues later.
+    /// Recalculates lazily through the full RecalcHarborValues if the values are dirty, which
+    /// reports the changes and clears the flag.
     /// </summary>
     public float GetHarborValueFloat(CRTypes.EHarborValue _harborValue) {
         if (m_HarborValuesDirty) {
-		    m_Player.RecalcHarborValues();
+		    RecalcHarborValues();
 	    }
 	    return m_Player.GetHarborValueFloat( _harborValue );
     }
