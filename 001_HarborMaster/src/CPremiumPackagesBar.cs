@@ -195,9 +195,9 @@ public class CPremiumPackagesBar : CGuiLogicComponent
 
             button.RootElement.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
-            // Y grows with the index. Example: with a template height of 80, the third button sits
-            // at y 160.
-            button.RootElement.localPosition = new Vector3(fXOffset, i * fButtonY, m_ButtonTemplate.transform.localPosition.z);
+            // Y falls with the index. Example: with a template height of 80, the third button sits
+            // at y -160.
+            button.RootElement.localPosition = new Vector3(fXOffset, -i * fButtonY, m_ButtonTemplate.transform.localPosition.z);
         }
         float allButtonHeight = m_Buttons.Count * fButtonY;
 
