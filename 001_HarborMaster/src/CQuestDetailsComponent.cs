@@ -102,6 +102,7 @@ public class CQuestDetailsComponent : CGuiLogicComponent
         if (questGiver != CRTypes.EQuestGiver.NONE)
         {
             m_questGiverImage.sprite = CPortraitSpriteInfo.Instance.GetPortraitSprite(questGiver);
+            m_questGiverImage.gameObject.SetActive(true);
         }
         else
         {
@@ -282,7 +283,10 @@ public class CQuestDetailsComponent : CGuiLogicComponent
             o.Type = MessageHUDType.INSTANT; 
             o.DisplayTime = 5f;
 
-            o.Icon = images[_taskIdx];
+            if (images.Length > _taskIdx)
+            {
+                o.Icon = images[_taskIdx];
+            }
             if (taskTips.Length > _taskIdx)
             {
                 o.AdditionalImage = taskTips[_taskIdx];
