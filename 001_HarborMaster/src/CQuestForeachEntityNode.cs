@@ -29,9 +29,22 @@ public class CQuestForeachEntityNode : VSL.CVSLNode
 		var type = System.Type.GetType(FilterTypeName);
 		if(StopAfterFirstFound)
 		{
-			// Handles at most one entity of the type; the id filter runs after it is chosen, so a
-			// non-matching first entity fires nothing.
-			CEntityManager.Instance.ForOneEntityOfType(type, ForEachStationary);
+			// Handles at most one entity of the type; with the id filter on, the first matching entity is used.
+			if(FilterIdEnabled)
+			{
+				bool found = false;
+				CEntityManager.Instance.ForEachEntityOfType(type, entity =>
+				{
+					if(!found && entity.EntityId == FilterId)
+					{
+						found = true;
+						ForEachStationary(entity);
+					}
+				});
+			}else
+			{
+				CEntityManager.Instance.ForOneEntityOfType(type, ForEachStationary);
+			}
 		}else
 		{
 			CEntityManager.Instance.ForEachEntityOfType(type, ForEachStationary);
