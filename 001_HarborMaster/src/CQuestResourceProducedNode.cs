@@ -125,7 +125,7 @@ public class CQuestResourceProducedNode : CVSLNode
         System.Type producerType = producedResource.Producer.GetType();
 
         // Accepts the exact type or any subclass of it.
-        if(!producerType.Equals(m_ProducerType) && !producerType.IsSubclassOf(m_ProducerType))
+        if(m_ProducerType == null || (!producerType.Equals(m_ProducerType) && !producerType.IsSubclassOf(m_ProducerType)))
         {
             return false;
         }
