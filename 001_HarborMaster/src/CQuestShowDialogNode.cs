@@ -69,6 +69,11 @@ public class CQuestShowDialogNode : CVSLNode
             }
             // Set after showing so the dialog is never queued twice, including after a reload.
             m_Triggered = true;
+
+            if(triggered != null)
+            {
+                triggered.Value = m_Triggered;
+            }
         }
 
         if (trigger != null)
