@@ -195,9 +195,9 @@ public class CQuestStateNode : CVSLNode
 				else
 				{
 					stateValue = false;
-					// Stops at the first incomplete input; sticky inputs after it are not latched
-					// during this update.
-					break;
+					// Keeps scanning past an incomplete input so sticky inputs after it are still
+					// latched during this update.
+					continue;
 				}
 			}
 		}
