@@ -53,7 +53,7 @@ public abstract class CQuickLinkArrowTargetBase : ILogicManagerListener
     this.ArrowBehaviour = _arrow;
     // The initial state is taken directly, since popups opened earlier sent no event to this
     // listener.
-    this.m_bArrowVisible = !this.IsAnyPopupLogicAbove();
+    this.m_bPopupOverlaysArrow = this.IsAnyPopupLogicAbove();
     CLogicManager.Instance.AddListener((ILogicManagerListener) this);
   }
 

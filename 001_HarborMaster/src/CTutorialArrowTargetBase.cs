@@ -77,8 +77,8 @@ public abstract class CTutorialArrowTargetBase : ILogicManagerListener, IUGuiBut
         if (anim != null)
             anim.Play();
         ArrowBehaviour.ArrowTarget = this;
-        // Initial visibility hides the arrow if a popup already covers its target.
-        m_bArrowVisible = !IsAnyPopupLogicAbove();
+        // The initial popup state hides the arrow if a popup already covers its target.
+        m_bPopupOverlaysArrow = IsAnyPopupLogicAbove();
 
         CLogicManager.Instance.AddListener(this);
     }
