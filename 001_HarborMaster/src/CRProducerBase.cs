@@ -330,12 +330,15 @@ public class CRProducerBase : CFactoryItem
             SetHasProgressBarVisible(false);
         }
 
-        // Durations under one second finish at once; with auto claim this also claims and
-        // re-enters the default state within the same call.
+        // Durations under one second finish at once; an autostarting producer with auto claim is
+        // only marked done here and finishes on the next update.
         if (m_TimeSpan.SecondsTotal < 1)
         {
             SetDone();
-            Finish();
+            if (!(m_bAutoClaim && IsAutoStart))
+            {
+                Finish();
+            }
         }
     }
 
