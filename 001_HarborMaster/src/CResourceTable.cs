@@ -651,6 +651,10 @@ public class CResourceTable {
 			{
 				rowL = rowL.Clone();
 			}
+			else
+			{
+				rowL = null;
+			}
 			
 			//default add left side if is not null
 			if (rowL != null) 
