@@ -102,6 +102,8 @@ public class CSerializedEntityList
         {
             if (aIndex < 0 || aIndex >= m_list.Count)
                 throw new System.ArgumentOutOfRangeException("Index " + aIndex + " is out of bounds.");
+            m_dict.Remove(m_list[aIndex].uniqueId);
+            m_dict[value.uniqueId] = value;
             m_list[aIndex] = value;
         }
     }
