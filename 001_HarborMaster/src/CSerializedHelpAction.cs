@@ -70,7 +70,8 @@ public class CSerializedHelpAction : IJsonParseable, IJsonSerializable {
 	}
 
 	/// <summary>
-	/// Always writes the full state and ignores _other; "c" and "h" are read but never written.
+	/// Always writes the full state and ignores _other; "c" and "h" are read but never written,
+	/// as the server sets them.
 	/// </summary>
 	public JSONNode ToJSONDiff(IJsonSerializable _other) {
 		JSONNode data = new JSONClass();
@@ -87,6 +88,9 @@ public class CSerializedHelpAction : IJsonParseable, IJsonSerializable {
 	}
 
 	public IJsonSerializable Clone() {
-		return new CSerializedHelpAction(ToJSON());
+		CSerializedHelpAction copy = new CSerializedHelpAction(ToJSON());
+		copy.claimed = claimed;
+		copy.helperID = helperID;
+		return copy;
 	}
 }
