@@ -114,10 +114,9 @@ public class CStreetManager : CSerializableManagerBase
   {
     CSerializedEntityListContainer sc = new CSerializedEntityListContainer();
 
-    if (m_Streets != null)
+    if (m_Streets != null && m_StreetAmount != null)
     {
-      // Assumes m_StreetAmount was set whenever m_Streets exists, which SyncStreetsToSavegame and
-      // a savegame holding the count record both ensure.
+      // The count record is missing after Clear(), so nothing is written without it.
       sc.AddEntity(ESerializedEntityCategory.STREETS, m_StreetAmount.Serialize());
 
       for (int i = 0; i < m_Streets.Count; i++)
@@ -301,7 +300,15 @@ public class CStreetManager : CSerializableManagerBase
         if (syncUpData != null)
         {
           tk2dRuntime.TileMap.TilePlacer.SplatTileEditor(m_TileMap, x, y, 1, syncUpData.m_iTileId, 0, false);
-          CTerrain.Current.Grid.TryPlaceStreet(pos, true);
+
+          if (syncUpData.m_iTileId >= 0)
+          {
+            CTerrain.Current.Grid.TryPlaceStreet(pos, true);
+          }
+          else
+          {
+            CTerrain.Current.Grid.TryRemoveStreet(pos);
+          }
         }
       }
     }
@@ -466,7 +473,7 @@ public class CStreetManager : CSerializableManagerBase
             newIndex = tk2dRuntime.TileMap.TilePlacer.GetStreetGrpIdByTileId(m_TileMap, actualStreets[indexInActual].m_iTileId);
 
             // A tile id change inside the same street group is not listed.
-            if (oldIndex != -1 && newIndex != -1 && oldIndex != newIndex)
+            if (newIndex != -1 && oldIndex != newIndex)
             {
               difList.Add(new StreetDifData(oldIndex, newIndex, CalcGridPosFromUniqueId(m_Streets[i].m_iUniqueId)));
             }
