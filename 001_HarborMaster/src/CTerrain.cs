@@ -194,10 +194,10 @@ public class CTerrain
                                  UnityEngine.Random.Range((int)_positionLimits.Value.yMin, (int)_positionLimits.Value.yMax - _requiredHeight / 2 - 3));
       numTries++;
     }
-    while ((!Grid.IsInBuildableArea(samplingPos) || !Grid.IsLand(samplingPos.x, samplingPos.y)) && numTries < 100);
+    while ((!Grid.IsInBuildableArea(samplingPos) || !Grid.IsLand(samplingPos.x, samplingPos.y)) && numTries < _numRetries);
 
-    // Reaching the limit counts as failure even when the last sample was valid.
-    if (numTries >= _numRetries)
+    // Only an invalid last sample counts as failure.
+    if (!Grid.IsInBuildableArea(samplingPos) || !Grid.IsLand(samplingPos.x, samplingPos.y))
     {
       CDralaviaDebug.LogWarning("Found no free position even after " + _numRetries + " tries!");
       return SGridPos.Invalid;              // found no free position
