@@ -73,7 +73,7 @@ public class CTipRangeDefinition
       }
 
       // but the xp dirty and fast
-      if (curRow.resource.type == CRTypes.EResourceType.XP)
+      else if (curRow.resource.type == CRTypes.EResourceType.XP)
       {
         // Levels of zero or less count as level 1, so XP is never zero or negative.
         if (_guestLvl <= 0)
@@ -143,7 +143,7 @@ public class CTipRangeDefinition
       }
 
       // Push the rest
-      if (TipPercentRest >= GroupValue)
+      if (TipPercentRest > 0)
       {
         reward.AddRow(new CResourceTable.CTableRow(CRTypes.EResourceType.VC, TipPercentRest));
       }
