@@ -209,10 +209,10 @@ public class CTradeRCToVCDialog : CGuiLogicBase
 	private void acceptInput()
 	{
 		Button button = FindElement("GuiButton_Trade") as Button;
-		// Return simulates a press with identifier "BtnYes", which the button handler matches only
+		// Return simulates a press with identifier "BtnAccept", which the button handler matches only
 		// against its listed identifiers.
 		if (button != null)
-			OnUGuiButtonReleased (button, "BtnYes");
+			OnUGuiButtonReleased (button, "BtnAccept");
 	}
 
 }
