@@ -78,6 +78,7 @@ public class CTutorialArrowTargetButton : CTutorialArrowTargetBase
         {
             (Button as Button).onClick.RemoveListener(OnButtonClicked);
         }
+        Button = null;
     }
 
     public override void Update(CIsoPositionSyncer _Syncer)
