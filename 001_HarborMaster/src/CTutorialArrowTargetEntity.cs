@@ -84,6 +84,7 @@ public class CTutorialArrowTargetEntity : CTutorialArrowTargetBase, ISyncTarget
         if(m_Entity != null)
         {
             m_Entity.m_OnClick -= OnClick;
+            m_Entity = null;
         }
     }
 
