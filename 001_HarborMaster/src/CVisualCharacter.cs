@@ -526,12 +526,14 @@ public class CVisualCharacter : CVisualGridObject
 			CDralaviaDebug.LogError("TRY STOP ANIMATION");
 			m_Animation.Stop();
 			m_AnimSet = set;
+			m_iCurPlayId = -1;
 			return;
 		}
 		
 		if (set == null)
 		{
 			m_AnimSet = set;
+			m_iCurPlayId = -1;
 			return;
 		}
 		
@@ -592,6 +594,10 @@ public class CVisualCharacter : CVisualGridObject
 					}
 					break;
 			}
+		}
+		else if (set.m_ePlayMode == CAnimSetDefinition.ANIM_PLAY_MODE.ONCE)
+		{
+			m_iOnceRepeat = set.m_iOnceRepeat;
 		}
 	
 		m_AnimSet = set;
