@@ -396,9 +396,12 @@ namespace HarborMaster
                         TriggerSyncGameData();
                     }
 
-                    // If the triggered sync is still postponed by the frame counter, that upload
-                    // has not started yet when this line runs.
-                    m_state = EGameServiceState.COMPLETING_LOGOUT;
+                    // While the triggered sync is still postponed by the frame counter, logout
+                    // waits here until that upload has started.
+                    if (m_bSyncGameDataTriggered == false)
+                    {
+                        m_state = EGameServiceState.COMPLETING_LOGOUT;
+                    }
                 }   
             } 
             else if (m_state == EGameServiceState.COMPLETING_LOGOUT) 
@@ -633,6 +636,11 @@ namespace HarborMaster
             }
             else
             {
+                // The batch sent is dropped with the queues, as the relogin that follows does, so
+                // the next sync does not find it still in flight.
+                m_curUpdateGameDataRequest.Destroy();
+                m_curUpdateGameDataRequest = null;
+                ClearAllSyncQueues();
                 HandleIllegalResponse(EGameServiceErrorLevel.RELOGIN, _response);
             }
         }
