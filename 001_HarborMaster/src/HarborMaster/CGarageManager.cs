@@ -164,7 +164,7 @@ namespace HarborMaster
         {
             foreach (CGarageEntity ent in m_Garage.entities)
             {
-                if (GarageEntryTypeAttribute.IsAutoClaim(ent.EntryType))
+                if (!ent.IsMarkedForRemoval && GarageEntryTypeAttribute.IsAutoClaim(ent.EntryType))
                 {
                     CGarageEntityKPI kpi = new CGarageEntityKPI(EKPIType.GARAGE_ENTRY_CLAIMED, EKPIReason.REASON_CLAIMED_FROM_GARAGE,
                         ent.DescriptionId);
