@@ -148,6 +148,13 @@ namespace HarborMaster
 		/// <param name="timer">timer that triggered this method</param>
 		private void DialogDelayElapsed(CTimerManager.STimer timer)
 		{
+			// another dialog is still open, wait again before showing this one
+			if (CLogicManager.Instance.GetLogic<CTutorialDialogLogic>() != null)
+			{
+				CTimerManager.Instance.AddTimer("TutorialDialogDelay", m_DialogDelay, DialogDelayElapsed);
+				return;
+			}
+			
 			// show dialog now
 			ShowTutorialDialog();
 		}
