@@ -142,8 +142,8 @@ namespace HarborMaster.Gui
         // converts a position from the local/relative space of the rect to the screen space
         public static Vector2 LocalToScreen(Vector2 _localPos, RectTransform _rectTransform, Canvas _canvas)
         {
-            // TransformPoint returns a Vector3; its z is dropped when it is assigned to a Vector2.
-            Vector2 worldPos = _rectTransform.TransformPoint(_localPos);
+            // TransformPoint returns a Vector3; its z is kept for the projection.
+            Vector3 worldPos = _rectTransform.TransformPoint(_localPos);
 
             if (_canvas.renderMode == RenderMode.ScreenSpaceCamera || _canvas.renderMode == RenderMode.WorldSpace)
             {
