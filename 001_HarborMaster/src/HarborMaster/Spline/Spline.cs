@@ -387,7 +387,7 @@ namespace HarborMaster.Spline
 				}
 				
 				//sample the arc length map, should work if we have enough resolution
-				position = m_curveMap.Sample(m_currentTime / m_totalTime);
+				position = m_curveMap.Sample(m_totalTime > 0f ? m_currentTime / m_totalTime : 1f);
 			}
 			
 			//update rotation angle
