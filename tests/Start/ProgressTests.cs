@@ -83,15 +83,18 @@ namespace Tests.Start
 			Play(_host, "frames 30\nclick OverheadUI_Iso/Overhead_Finished(Clone)\nframes 30");
 		}
 
-		// The coffee quest, which the spawner starts when the tutorial ends and again whenever it ends, pays once for each
-		// coffee made while it runs: its finish button stays hidden until the next coffee.
+		// The coffee quest, which the spawner starts when the tutorial ends, pays once for each coffee made while it runs.
+		// Once done it does not come back at once (the spawner leaves the just-finished quest's group out), but at the next
+		// start, open: its finish button stays hidden until the next coffee.
 		[Fact]
 		public void TheCoffeeQuestPaysOnceForEachCoffeeMade()
 		{
 			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
-			GameHost host = StartLocalFarm();
+			string folder = NewFolder();
+			GameHost host = StartLocalFarm(folder);
 			try
 			{
+				PlayTutorial(host);
 				CQuest coffee = CQuestManager.Instance.GetActiveQuestOrNull(3);
 				Assert.False(coffee.IsRewardCollectable);
 				MakeCoffee(host);
@@ -101,9 +104,14 @@ namespace Tests.Start
 				RunUntil(host, () => CQuestManager.Instance.IsQuestCompleted(3), 60, "the coffee quest is done");
 				Assert.Equal(vc + 80, CPlayerManager.Instance.VC);
 
-				// The quest is back at once, open: the menu shows it without its finish button, and a click there pays nothing.
+				// The quest is not back at once; the next start brings it back, open: the menu shows it without its finish
+				// button, and a click there pays nothing.
+				Assert.Null(CQuestManager.Instance.GetActiveQuestOrNull(3));
+				Play(host, "click QuestMenu/btn_close\nframes 150");
+				host.Execute("quit");
+				host = StartLocalFarm(folder);
 				CQuest next = CQuestManager.Instance.GetActiveQuestOrNull(3);
-				Play(host, "click QuestMenu/btn_close\nframes 10\ntap 50 44\nframes 30");
+				Play(host, "tap 50 44\nframes 30");
 				Assert.False(next.IsRewardCollectable);
 				Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>(), _button => _button.name == "btn_Finish");
 				Play(host, "click QuestMenu/btn_Finish\nframes 60\nclick QuestMenu/btn_close\nframes 10");

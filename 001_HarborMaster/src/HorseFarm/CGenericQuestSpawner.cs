@@ -221,6 +221,8 @@ namespace HorseFarm
 		{
 			string newQuestPrefabName = _desc.questPrefabName;
 			string newGroup = CQuestManager.Instance.GetGenericQuestGroup(newQuestPrefabName);
+			if(_excludeGroups != null && _excludeGroups.Contains(newGroup))
+				return false;
 			
 			foreach(CQuest quest in CQuestManager.Instance.ActiveQuestsList)
 			{
