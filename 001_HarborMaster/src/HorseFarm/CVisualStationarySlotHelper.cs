@@ -23,9 +23,9 @@ namespace HorseFarm
             bool isSlotBought = false;
             foreach (VisualStationarySlotDesc curSlot in m_Slots)
             {
-                List<CSlotBase> slotList = slotManager.GetSlots(curSlot.m_SlotType);
+                List<CSlotBase> slotList = slotManager.GetSlots(curSlot.m_SlotType) ?? new List<CSlotBase>();
 
-                if (slotList != null && slotList.Count > 0)
+                if (slotList != null)
                 {
                     //Visibility of used, not used slots
                     for (int i = 0; i < slotList.Count; i++)
