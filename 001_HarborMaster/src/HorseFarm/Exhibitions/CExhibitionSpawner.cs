@@ -132,6 +132,8 @@ namespace HorseFarm.Exhibitions
 			// The exhibition level is drawn from a provider chosen by the player's level.
 			IRandomProvider<int> exhibLevelProvider = CStaticDataManager.Instance.GetExhibitionLevels(playerLevel);
 			CExhibition randomExhibition = CExhibitionManager.Instance.RandomExhibitionGenerator.GenerateRandomExhibition(exhibLevelProvider.GetRandomValue(), _bTimeLimited);
+			// Null when every attempt threw: nothing is spawned.
+			if( randomExhibition == null ) return;
 
 			// add exhibition
 			CExhibitionManager.Instance.AddExhibition( randomExhibition , true);

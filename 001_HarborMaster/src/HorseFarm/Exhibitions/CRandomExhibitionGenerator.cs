@@ -33,10 +33,9 @@ namespace HorseFarm.Exhibitions
 		{
 			CExhibition exhib = null;
 
-			// Makes up to 10 attempts when validation fails. Exceptions are caught and retried
-			// without counting, so a template that always throws keeps the loop going. After 10
-			// validation failures the last exhibition is returned anyway, even though it failed
-			// validation.
+			// Makes up to 10 attempts when validation fails. Exceptions are caught, counted and
+			// retried the same way. After 10 failed attempts the last exhibition created is
+			// returned anyway, even though it failed validation, or null if none was created.
 			bool bRetry = false;
 			int retryCount = 0;
 			do
@@ -65,6 +64,7 @@ namespace HorseFarm.Exhibitions
 				{
 					CDralaviaDebug.LogWarning("GenerateRandomExhibition: Retrying due to error during exhibition creation.");
 					bRetry = true;
+					retryCount++;
 				}
 			}
 			while (bRetry && retryCount < 10);
