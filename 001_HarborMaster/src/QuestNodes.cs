@@ -285,15 +285,15 @@ public class CQuestHorseInfo : CQuestCharacterInfo
   {
     base.Update();
 
-    // The legacy Horse input takes over the entity passed to UpdateOutputs; an empty input sends
-    // null, so every output becomes -1.
+    // The legacy Horse input takes over the entity passed to UpdateOutputs; an empty input falls
+    // back to the entity input, and with neither connected every output becomes -1.
     if (m_Horse.Value != null)
     {
       UpdateOutputs(m_Horse.Value);
     }
     else
     {
-      UpdateOutputs(null);
+      UpdateOutputs(m_Entity.Value);
     }
   }
 
