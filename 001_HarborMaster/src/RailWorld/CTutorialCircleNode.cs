@@ -113,9 +113,9 @@ namespace RailWorld
 		{
 			if (_Action == CLogicManager.EAction.eReleasing)
 			{
-				// Uses the target found by the last update; this assumes it was not null when the
-				// listener was added.
-				if (!CMiscUtils.IsAnyPopupLogicAbove(m_GameObject.transform))
+				// Uses the target found by the last update; a missing target is skipped until a
+				// later release.
+				if (m_GameObject != null && !CMiscUtils.IsAnyPopupLogicAbove(m_GameObject.transform))
 				{
 					TriggerShowCircle();
 				}
