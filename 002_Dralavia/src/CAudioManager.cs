@@ -310,8 +310,7 @@ public class CAudioManager : CDralaviaManagerBase
 	/// </param>
 	public CCategorizedAudio TryPlay(string _Name, PlayType _PlayType)
 	{
-		// Both branches call Play, so the result is the same whether or not the sound is already
-		// playing.
+		// A sound that is already playing is returned untouched; otherwise Play is called.
 		GameObject lSoundGO = SearchExistingGameObjects(_Name);
 		if (lSoundGO != null)
 		{
@@ -320,6 +319,7 @@ public class CAudioManager : CDralaviaManagerBase
 			{
 				return Play(_Name, _PlayType);
 			}
+			return lAudio;
 		}
 		return Play(_Name, _PlayType);
 	}
