@@ -104,9 +104,8 @@ public class CCamera2DSmooth : CCamera2D
 
     public virtual void Activate(Vector2 _leftBottomBorderPos, Vector2 _rightTopRightPos, float _borderTolerance, float _borderToleranceSmoothFactor, float _orthoSizeSmoothFactor, float _positionSmoothFactor, float _initOrthoSize, Boolean _cameraFlipped, Int32 _cullingmask)
     {
-        // This overload drops the tolerance and smoothing arguments and forces
-        // CameraType.Vertical, so the fields keep whatever values they already had.
-        Activate(_leftBottomBorderPos, _rightTopRightPos, _initOrthoSize, _cameraFlipped, _cullingmask, CameraType.Vertical);
+        // This overload passes all arguments on and forces CameraType.Vertical.
+        Activate(_leftBottomBorderPos, _rightTopRightPos, _borderTolerance, _borderToleranceSmoothFactor, _orthoSizeSmoothFactor, _positionSmoothFactor, _initOrthoSize, _cameraFlipped, _cullingmask, CameraType.Vertical);
     }
 
     public virtual void Activate(Vector2 _leftBottomBorderPos, Vector2 _rightTopRightPos, float _borderTolerance, float _borderToleranceSmoothFactor, float _orthoSizeSmoothFactor, float _positionSmoothFactor, float _initOrthoSize, Boolean _cameraFlipped, Int32 _cullingmask, CameraType _cameraType)
