@@ -20,8 +20,7 @@ public class CClippingSettings
   private static Shader s_ShaderBlendVertexColor;
   private static Shader s_ShaderPremulVertexColor;
   /// <summary>
-  /// These two are never configured in UpdateClipRect, so Apply assigns them as whatever value they
-  /// already hold.
+  /// These two are configured in UpdateClipRect like the others.
   /// </summary>
   private static Shader s_ShaderTextShader2Colors;
   private static Shader s_ShaderTextShaderRemoveOutline;
@@ -104,6 +103,8 @@ public class CClippingSettings
     ConfigureShader(ref s_ShaderPremulVertexColor, "dralavia/ScissoredPremulVertexColor");    
     ConfigureShader(ref s_ShaderPackedTextMeshOutlineRemoved, "dralavia/ScissoredPackedTextMeshOutlineRemoved");
     ConfigureShader(ref s_ShaderPackedTextMeshOutlined, "dralavia/ScissoredPackedTextMeshOutlined");
+    ConfigureShader(ref s_ShaderTextShader2Colors, "dralavia/ScissoredBlendShader2Colors");
+    ConfigureShader(ref s_ShaderTextShaderRemoveOutline, "dralavia/ScissoredTextShaderRemoveOutline");
   }
 
   public void Apply(GameObject _Target)
