@@ -889,7 +889,12 @@ public class CFixedDragAndDropList<T> : CGuiElement where T : CGuiElement
                     // slot still advances the count so other elements keep their places.
                     if (element == m_DraggingElement)
                     {
-                        dragOffsetDelta += horElementStart;
+                        dragOffsetDelta += horElementSpacing;
+                        if ((count + 1) % m_iNumElementsHorizontal == 0)
+                        {
+                            dragOffsetDelta.x = 0;
+                            dragOffsetDelta += horElementStart;
+                        }
                         count++;
                         if (count % NumElementsPerPage == 0)
                         {
@@ -1510,6 +1515,7 @@ public class CFixedDragAndDropList<T> : CGuiElement where T : CGuiElement
             {
                 GameObject.Destroy(indicator);
             }
+            m_CurPages.Clear();
 
             //and create new indicators:
             for (int i = 0; i < NumPages; ++i)
