@@ -197,7 +197,7 @@ public class CGuiButton
             //mouseover check not required (collected from swipeBegin event)
             if (HitTest(PointerPos))
             {
-                m_totalSwipeDistance += (m_LastSwipePosition - PointerPos).sqrMagnitude;
+                m_totalSwipeDistance += (m_LastSwipePosition - PointerPos).magnitude;
                 m_LastSwipePosition = PointerPos;
             }
         }
