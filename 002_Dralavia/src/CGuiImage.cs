@@ -112,10 +112,10 @@ public class CGuiImage : CGuiElement
         // Example: a measured width of 50 and a target of 100 gives 2, doubling both axes of the
         // sprite scale to keep the aspect ratio.
         float fMultiplier = _fSizeH / m_vSize.x;
-        // Only the x size is updated even though the scale changes on both axes.
+        // Both sizes are updated because the scale changes on both axes.
         m_Sprite.scale *= fMultiplier;
         Vector2 vSize = Size;
-        vSize.x *= fMultiplier;
+        vSize *= fMultiplier;
         Size = vSize;
     }
 
@@ -131,7 +131,7 @@ public class CGuiImage : CGuiElement
         float fMultiplier = _fSizeV / m_vSize.y;
         m_Sprite.scale *= fMultiplier;
         Vector2 vSize = Size;
-        vSize.y *= fMultiplier;
+        vSize *= fMultiplier;
         Size = vSize;
     }
 
