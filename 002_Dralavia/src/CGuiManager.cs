@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// Singleton-style manager: the last added instance is reachable through Instance until it is
@@ -30,6 +31,9 @@ public class CGuiManager : CDralaviaManagerBase
     private CDralaviaGenericDelegate<System.Action> m_OnResolutionChanged = new CDralaviaGenericDelegate<System.Action>();
 
     public Vector2 TargetGuiScalingFactor = new Vector2(1, 1);
+
+    // Design-space position of the last translation per component, so the side of each axis is known on restore.
+    private Dictionary<CGuiPositionAdjComponent, Vector3> m_TranslatedFrom = new Dictionary<CGuiPositionAdjComponent, Vector3>();
 
     //METHODS
     public void SetAnyButtonPressed(CStateObjects.EState _eState)
@@ -229,17 +233,23 @@ public class CGuiManager : CDralaviaManagerBase
         vTranslatedPosition.z = _vPos.z;
 
         // back conversion is done with swapped values for resHalf and resHalfVirt.
+        Vector3 vSide;
+        if (!m_TranslatedFrom.TryGetValue(_posAdjComponent, out vSide))
+        {
+            vSide = _vPos;
+        }
+
         if (_posAdjComponent.m_bAdjustHorizontally)
         {
             // Elements exactly at 0 on an axis are never moved. Elements on either side are
             // shifted by the difference between the two half extents, which keeps their distance
             // to that screen edge.
-            if (_vPos.x > 0)
+            if (vSide.x > 0)
             {
                 vTranslatedPosition.x = _vPos.x - _vGuiResHalfVirt.x;
                 vTranslatedPosition.x = vTranslatedPosition.x + _vGuiResHalf.x;
             }
-            else if (_vPos.x < 0)
+            else if (vSide.x < 0)
             {
                 vTranslatedPosition.x = _vPos.x + _vGuiResHalfVirt.x;
                 vTranslatedPosition.x = vTranslatedPosition.x - _vGuiResHalf.x;
@@ -248,12 +258,12 @@ public class CGuiManager : CDralaviaManagerBase
 
         if (_posAdjComponent.m_bAdjustVertically)
         {
-            if (_vPos.y > 0)
+            if (vSide.y > 0)
             {
                 vTranslatedPosition.y = _vPos.y - _vGuiResHalfVirt.y;
                 vTranslatedPosition.y = vTranslatedPosition.y + _vGuiResHalf.y;
             }
-            else if (_vPos.y < 0)
+            else if (vSide.y < 0)
             {
                 vTranslatedPosition.y = _vPos.y + _vGuiResHalfVirt.y;
                 vTranslatedPosition.y = vTranslatedPosition.y - _vGuiResHalf.y;
@@ -278,6 +288,8 @@ public class CGuiManager : CDralaviaManagerBase
         vTranslatedPosition.x = _vPos.x;
         vTranslatedPosition.y = _vPos.y;
         vTranslatedPosition.z = _vPos.z;
+
+        m_TranslatedFrom[_posAdjComponent] = _vPos;
 
         if (_posAdjComponent.m_bAdjustHorizontally)
         {
