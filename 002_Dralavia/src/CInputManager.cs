@@ -753,7 +753,7 @@ public class CInputManager : CDralaviaManagerBase {
     
     // A zero start position is treated as "no scroll in progress", which restarts the scroll. A
     // real start at exactly the origin would be restarted each frame.
-    if(bFirst || startMousePosition == Vector2.zero) {
+    if(bFirst || (bScrolling && startMousePosition == Vector2.zero)) {
       // With a scroll area set, a scroll only begins when the press lands inside it or its
       // children.
       if( m_ScrollGuiElement == null || CheckScrollAreaContainedInputPosition() ) {
