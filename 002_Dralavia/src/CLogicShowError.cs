@@ -110,7 +110,7 @@ public class CLogicShowError : CLogicGui
 
         // Checked every frame, even before a font is found, so input can dismiss the screen while
         // it is still blank.
-        if (Input.GetButton("Fire1"))
+        if (Input.GetButtonDown("Fire1"))
         {
             if (!m_bFatal)
             {
