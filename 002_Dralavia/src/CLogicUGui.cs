@@ -74,8 +74,10 @@ public class CLogicUGui : CLogic, IGuiCallbackReceiver
     {
         // Cached screens are re-bound to this logic and reactivated, then the entry is removed so
         // OnEnd can cache them again without tripping its assert.
+        bool bRestoredFromCache = false;
         if (!SceneAutoRemove && ms_CachedScenes.ContainsKey(GuiScene))
         {
+            bRestoredFromCache = true;
             CCachedSceneData sd = ms_CachedScenes[GuiScene];
             foreach (CUGuiScreen screen in sd.GuiScreens)
             {
@@ -86,9 +88,9 @@ public class CLogicUGui : CLogic, IGuiCallbackReceiver
         }
 
         // STD UI handling for small screen devices
-        if (CheckSmallScreenFunc != null && CheckSmallScreenFunc())
+        if (!bRestoredFromCache && CheckSmallScreenFunc != null && CheckSmallScreenFunc())
         {
-            // Runs after any cached screens are restored, so they are scaled too.
+            // Skipped for cached screens, which were already scaled on their first start.
             OnSmallScreenDevice();
         }
 
