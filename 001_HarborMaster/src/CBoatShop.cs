@@ -404,9 +404,18 @@ public class CSlotFactory
 		{
 			// Every concrete CSlotFactoryItem subclass in every loaded assembly is registered. Two
 			// classes that return the same ESlotType throw during construction.
-			foreach (Type type in assembly.GetTypes())
+			Type[] types;
+			try
 			{
-				if (type.IsAbstract) // skip abstract/base classes
+				types = assembly.GetTypes();
+			}
+			catch (ReflectionTypeLoadException e)
+			{
+				types = e.Types;
+			}
+			foreach (Type type in types)
+			{
+				if (type == null || type.IsAbstract) // skip unloadable and abstract/base classes
 					continue;
 				if (type.IsSubclassOf(typeof(CSlotFactoryItem)))
 				{

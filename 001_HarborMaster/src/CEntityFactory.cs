@@ -81,10 +81,18 @@ public class CEntityFactory : CDralaviaManagerBase
 		Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
 		foreach ( Assembly assembly in assemblies)
 		{
-			Type[] types = assembly.GetTypes();
+			Type[] types;
+			try
+			{
+				types = assembly.GetTypes();
+			}
+			catch (ReflectionTypeLoadException e)
+			{
+				types = e.Types;
+			}
 			foreach (Type type in types)
 			{
-				if (type.IsSubclassOf(typeof(CFactoryItem)) == true)
+				if (type != null && type.IsSubclassOf(typeof(CFactoryItem)) == true)
 				{
 					Register(type);
 				}

@@ -31,10 +31,15 @@ public class CSerializedEntityTyped : CSerializedEntity {
 			// and remember their ids
 			Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
 			foreach (Assembly assembly in assemblies) {
-				Type[] types = assembly.GetTypes();
+				Type[] types;
+				try {
+					types = assembly.GetTypes();
+				} catch (ReflectionTypeLoadException e) {
+					types = e.Types;
+				}
 
 				foreach (Type t in types) {
-					if (t.IsSubclassOf(typeof(CSerializedEntityTyped))) {
+					if (t != null && t.IsSubclassOf(typeof(CSerializedEntityTyped))) {
 						// construct uid like in the constructor
 						int id = CChecksumCalculator.Instance.ComputeChecksum(t.FullName);
 						// check for double id and print error

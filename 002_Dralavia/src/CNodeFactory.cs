@@ -31,11 +31,21 @@ public static class CNodeFactory
 		Assembly[] asms = AppDomain.CurrentDomain.GetAssemblies( );
 		foreach( Assembly asm in asms )
 		{
-			// GetTypes throws if any type in an assembly cannot be loaded, and that aborts the
-			// static constructor.
-			Type[ ] types = asm.GetTypes( );
+			// GetTypes throws if any type in an assembly cannot be loaded; the types that did
+			// load are still scanned.
+			Type[ ] types;
+			try
+			{
+				types = asm.GetTypes( );
+			}
+			catch( ReflectionTypeLoadException e )
+			{
+				types = e.Types;
+			}
 			foreach( Type type in types )
 			{
+				if( type == null )
+					continue;
 				// CNode is tested first, so a type matches at most one of the three categories.
 				if( type.IsSubclassOf( typeof( CNode ) ) || type == typeof( CNode ) )
 				{
