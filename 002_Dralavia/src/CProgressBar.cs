@@ -165,10 +165,10 @@ public class CProgressBar
     /// </param>
     public void SetValue(float _fValue)
     {
-        // Example: borders 0 and 100 with a value of 25 give (0 + 25) / 100 = 0.25. The minimum is
-        // added here, not subtracted, and m_fMax of 0 gives a division by zero.
-        float fNewValue = m_fMin + _fValue;
-        fNewValue /= m_fMax;
+        // Example: borders 0 and 100 with a value of 25 give (25 - 0) / (100 - 0) = 0.25. Equal
+        // borders give a division by zero.
+        float fNewValue = _fValue - m_fMin;
+        fNewValue /= (m_fMax - m_fMin);
 
         SetValueNormalized(fNewValue);
     }
@@ -245,10 +245,11 @@ public class CProgressBar
         m_Mesh.uv = aUVs;
 
         Vector3[] aVerts = new Vector3[4];
-        // Only these two vertex modes resize the quad; any other mode writes four zero vertices.
+        // Right to left is driven like left to right; _bInverse of Init sets the direction.
         switch (m_eVertMode)
         {
             case EVertMode.GROW_LEFT_TO_RIGHT:
+            case EVertMode.GROW_RIGHT_TO_LEFT:
                 {
                     //yes, its generally slower to create new arrays and asssign in the meshes
                     //vertex, but no, we don't need m_OrigVerts anymore, so we can throw it away
@@ -345,6 +346,7 @@ public class CProgressBar
         switch (m_eVertMode)
         {
             case EVertMode.GROW_LEFT_TO_RIGHT:
+            case EVertMode.GROW_RIGHT_TO_LEFT:
                 {
                     //yes, its generally slower to create new arrays and asssign in the meshes
                     //vertex, but no, we don't need m_OrigVerts anymore, so we can throw it away
