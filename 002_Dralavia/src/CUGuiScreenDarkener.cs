@@ -134,8 +134,8 @@ public class CUGuiScreenDarkener : MonoBehaviour {
             return -1;
         } else {
             // same canvas; check depth
-            float lDepth = _l.Depth;
-            float rDepth = _r.Depth;
+            float lDepth = _l.transform.GetSiblingIndex();
+            float rDepth = _r.transform.GetSiblingIndex();
             // A smaller depth draws earlier, i.e. further back, and ranks higher, so the darkener
             // below its sibling panels wins.
             if(lDepth < rDepth) {

@@ -145,6 +145,11 @@ namespace UnityEngine
 			return m_Children[index];
 		}
 
+		public int GetSiblingIndex()
+		{
+			return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
+		}
+
 		public void SetParent(Transform p)
 		{
 			SetParent(p, true);
