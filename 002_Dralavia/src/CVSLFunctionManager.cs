@@ -29,7 +29,7 @@ public class CVSLFunctionManager : CDralaviaManagerBase
     {
         m_FunctionIds.Clear();
 
-        var resources = Resources.LoadAll<GameObject>(FunctionPrefix);
+        var resources = Resources.LoadAll<TextAsset>(FunctionPrefix);
         
         foreach(var resource in resources)
         {
