@@ -498,7 +498,7 @@ namespace CommonUnity
             CLogicCommand lastCommand = null;
             foreach (CLogicCommand command in m_LogicCommands)
             {
-                if (command.Logic.GetType() == typeof(T))
+                if (command.Logic != null && command.Logic.GetType() == typeof(T))
                 {
                     lastCommand = command;
                 }
@@ -1144,6 +1144,7 @@ namespace CommonUnity
 	            
 	            // Nodes are unlinked only after every OnRemove has run, top first. So each
 	            // OnRemove still sees the stack complete.
+	            if (!bPostpone)
 	            foreach (LinkedListNode<CLogic> cNode in removeLogicNodes)
 	            {
 	                m_ExclusiveLogics.Remove(cNode.Value);
