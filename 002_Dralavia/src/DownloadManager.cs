@@ -364,7 +364,7 @@ public class DownloadManager : MonoBehaviour
                 }
                 break;
             case DownloadState.WaitForCheckFiles:
-                if (m_Mutex.WaitOne(1))
+                if ((m_CheckThread == null || !m_CheckThread.IsAlive) && m_Mutex.WaitOne(1))
                 {
                     WriteLog("CRC-Check done");
                     WriteLog("Need to download " + m_Filelist.Count + " files");
@@ -519,7 +519,10 @@ public class DownloadManager : MonoBehaviour
                     }
                 }
 
-                ActState = DownloadState.CopiedAll;
+                if (ActState == DownloadState.DownloadedAll)
+                {
+                    ActState = DownloadState.CopiedAll;
+                }
                 break;
             case DownloadState.CopiedAll:
                 if (!m_SomethingWentWrong)
@@ -823,6 +826,7 @@ public class DownloadManager : MonoBehaviour
         {
             bzipStream = new BZip2Stream(new MemoryStream(cacheText), SharpCompress.Compressors.CompressionMode.Decompress, false);
 
+            createDir(m_Datapath + m_Filelist[0]);
             writer = File.Create(m_Datapath + m_Filelist[0]);
             buffer = new byte[4096];
 
