@@ -300,6 +300,7 @@ public class CSplineBehaviour : MonoBehaviour
         segment += 2;
 
         AddControlPoint(segment, newPos);
+        m_ArcLengths = null;
         if (m_SplineNormals != null && m_SplineNormals.Length > 0)
         {
             AddControlNormal(segment, m_SplineNormals[segment - 1]);
@@ -384,6 +385,7 @@ public class CSplineBehaviour : MonoBehaviour
         }
         m_Spline.Points = temp;    
 
+        m_ArcLengths = null;
         RemoveNormal(_Idx);
     }
 
@@ -400,14 +402,32 @@ public class CSplineBehaviour : MonoBehaviour
         // for easier eval, start and finish points, wo control with direct neighbours
         newPoints[0] = m_Spline.Points[0];
         newPoints[newPoints.Length - 1] = m_Spline.Points[m_Spline.Points.Length - 1];
+        Vector3[] newNormals = null;
+        if (m_SplineNormals != null && m_SplineNormals.Length > 0)
+        {
+            newNormals = new Vector3[_NumSegments + 3];
+            newNormals[0] = m_SplineNormals[0];
+            newNormals[newNormals.Length - 1] = m_SplineNormals[m_SplineNormals.Length - 1];
+        }
         float _stepval = 1.0f / _NumSegments;
         for (int n = 0; n <= _NumSegments; n++)
         {
             float _val = _stepval * n;
-            newPoints[n + 1] = m_Spline.Interpolate(_val);
+            int segment;
+            float spos;
+            newPoints[n + 1] = m_Spline.Interpolate(_val, out segment, out spos);
+            if (newNormals != null)
+            {
+                newNormals[n + 1] = Vector3.Lerp(m_SplineNormals[segment + 1], m_SplineNormals[segment + 2], spos);
+            }
         }
 
         m_Spline.Points = newPoints;
+        if (newNormals != null)
+        {
+            m_SplineNormals = newNormals;
+        }
+        m_ArcLengths = null;
     }
 
     /// <summary>
@@ -464,8 +484,8 @@ public class CSplineBehaviour : MonoBehaviour
 
         if (n > 0)
         {
-            float oldrange = 1.0f / m_ArcLengths.Length * (n - 1);
-            float newrange = 1.0f / m_ArcLengths.Length * n;
+            float oldrange = 1.0f / (m_ArcLengths.Length - 1) * (n - 1);
+            float newrange = 1.0f / (m_ArcLengths.Length - 1) * n;
                 
             float a2a3 = m_ArcLengths[n - 1];
             float b2b3 = m_ArcLengths[n];
