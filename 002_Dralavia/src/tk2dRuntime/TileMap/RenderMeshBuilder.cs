@@ -89,7 +89,7 @@ namespace tk2dRuntime.TileMap
                     int spriteIdx = tileY * tileMap.partitionSizeX + tileX;
                     int currSprite = chunkSpriteIds[spriteIdx];
                     int currSpriteOrientation = chunkSpriteOrientations[spriteIdx];
-                    switch (currSpriteOrientation)
+                    switch (currSpriteOrientation & (ORIENTATION_FLIP_H | ORIENTATION_FLIP_V))
                     {
                         case ORIENTATION_NONE:
                             uvRemapLookup = s_uvRemappingOrig; break;
