@@ -342,6 +342,7 @@ public class CPaymentAndroidManager : CPaymentManager
             CDralaviaDebug.LogError("Check consumable products: product identifier error");
             return;
         }
+        checkConsumableSucceededEvent -= OnCheckConsumableProducts;
         checkConsumableSucceededEvent += OnCheckConsumableProducts;
         requestConsumableProductsEvent += _callback;
         if (_refreshTransactions)
