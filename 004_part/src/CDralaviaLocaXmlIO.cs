@@ -291,7 +291,7 @@ public class CDralaviaLocaXmlIO : CSingleton<CDralaviaLocaXmlIO>, IDralaviaLocaI
         {
             // Falls back to the default language when the current text is empty, then returns a
             // marker such as "###eng(42)"; an unknown id gives "###(42)".
-            if (_LanguageId < _Text.Length && !string.IsNullOrEmpty(_Text[_LanguageId]))
+            if (_LanguageId >= 0 && _LanguageId < _Text.Length && !string.IsNullOrEmpty(_Text[_LanguageId]))
             {
                 return _Text[_LanguageId];
             }
@@ -301,7 +301,7 @@ public class CDralaviaLocaXmlIO : CSingleton<CDralaviaLocaXmlIO>, IDralaviaLocaI
                 return _Text[_DefaultLanguageId];
             }
 
-            return "###" + Language + "(" + id + ")";
+            return "###" + (_LanguageId >= 0 ? Language : string.Empty) + "(" + id + ")";
         }
 
         return "###(" + id + ")";
@@ -346,7 +346,9 @@ public class CDralaviaLocaXmlIO : CSingleton<CDralaviaLocaXmlIO>, IDralaviaLocaI
     public Dictionary<int, Dictionary<string, string>> Dump()
     {
         var _Dump = new Dictionary<int, Dictionary<string, string>>();
-        // Dump does not call Init itself, so it throws if no text was loaded yet.
+        // Loads the texts first if no text was loaded yet.
+        if (this._Texts == null)
+            Init();
         foreach (var _Key in this._Texts.Keys)
         {
             _Dump.Add(_Key, GetAll(_Key));
@@ -453,6 +455,9 @@ public class CDralaviaLocaXmlIO : CSingleton<CDralaviaLocaXmlIO>, IDralaviaLocaI
         if (this._Texts == null)
             Init();
 
+        if (this._Texts.ContainsKey(id))
+            throw new ArgumentException("That Loca Id already exists. id: " + id);
+
         XmlNode _NewNode = _Document.CreateElement("text");
 
         XmlNode _CommentNode = _Document.CreateElement("comment");
@@ -497,8 +502,7 @@ public class CDralaviaLocaXmlIO : CSingleton<CDralaviaLocaXmlIO>, IDralaviaLocaI
                 _Texts[_Index] = string.Empty;
             }
         }
-        // Runs after the document is saved, so a duplicate id throws here with the new node
-        // already written to disk.
+        // Runs after the document is saved; a duplicate id was already rejected before any change.
         this._Texts.Add(id, _Texts);
 
         return id;
