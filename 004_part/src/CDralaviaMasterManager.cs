@@ -132,11 +132,20 @@ public class CDralaviaMasterManager
 	private static List<KeyValuePair<Type, Type>> m_EditorEntryCache;
 
 	/// <summary>
-	/// Reused scratch array so per-frame iteration does not allocate; CopyTo throws once more than
-	/// 64 managers are registered.
+	/// Reused scratch array so per-frame iteration does not allocate; it grows when more managers
+	/// are registered than it can hold.
 	/// </summary>
 	private CManagerEntry[] m_ManagersCopy = new CManagerEntry[64];
 	private List<CManagerEntry> m_Managers = new List<CManagerEntry>();
+
+	private void CopyManagers ()
+	{
+		if (m_ManagersCopy.Length < m_Managers.Count)
+		{
+			m_ManagersCopy = new CManagerEntry[m_Managers.Count];
+		}
+		m_Managers.CopyTo (m_ManagersCopy, 0);
+	}
 
 	/// <summary>
 	/// The name is set and the entry is registered before OnAddManager runs, so the manager can
@@ -294,7 +303,7 @@ public class CDralaviaMasterManager
 
             // Iterating a snapshot lets managers add or remove entries during their update;
             // entries added this frame run next frame, and removed ones still run once.
-            m_Managers.CopyTo(m_ManagersCopy, 0);
+            CopyManagers();
 
             // Store the count here - since this might be called during the update of a manager.
 
@@ -318,7 +327,7 @@ public class CDralaviaMasterManager
 		{
 			int managerCount = m_Managers.Count;
 
-			m_Managers.CopyTo (m_ManagersCopy, 0);
+			CopyManagers ();
 
 			// Store the count here - since this might be called during the update of a manager.
 			for (int i = 0; i < managerCount; ++i)
@@ -422,7 +431,7 @@ public class CDralaviaMasterManager
 			int iAppQuitCallbackCount = m_Managers.Count;
 
 			// Focus is delivered to every manager regardless of its update flags.
-			m_Managers.CopyTo (m_ManagersCopy, 0);
+			CopyManagers ();
 			for (int iAppQuitCallback = 0; iAppQuitCallback < iAppQuitCallbackCount; ++iAppQuitCallback)
 			{
 				m_ManagersCopy [iAppQuitCallback].m_Manager.OnApplicationFocus (_Focus);
@@ -449,7 +458,7 @@ public class CDralaviaMasterManager
 		{
 			int iAppQuitCallbackCount = m_Managers.Count;
 
-			m_Managers.CopyTo (m_ManagersCopy, 0);
+			CopyManagers ();
 			for (int iAppQuitCallback = 0; iAppQuitCallback < iAppQuitCallbackCount; ++iAppQuitCallback)
 			{
 				m_ManagersCopy [iAppQuitCallback].m_Manager.OnApplicationPause (_PauseStatus);
