@@ -220,7 +220,7 @@ public abstract class CDralaviaHeap<T> : ICollection<T>, IEnumerable<T> where T 
             this.m_Data[idx] = this.m_Data[this.m_Count - 1];
             this.m_Data[--this.m_Count] = default(T); // delete reference for GC
             // Fix structure
-            if (BubbleDown(idx) == idx)
+            if (idx < this.m_Count && BubbleDown(idx) == idx)
                 BubbleUp(idx);
             return true;
         }
@@ -237,7 +237,7 @@ public abstract class CDralaviaHeap<T> : ICollection<T>, IEnumerable<T> where T 
         this.m_Data[index] = this.m_Data[this.m_Count - 1];
         this.m_Data[--this.m_Count] = default(T); // delete reference for GC
         // Fix structure
-        if (BubbleDown(index) == index)
+        if (index < this.m_Count && BubbleDown(index) == index)
             BubbleUp(index);
         return true;
     }
