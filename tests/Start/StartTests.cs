@@ -140,6 +140,27 @@ namespace Tests.Start
 			}
 		}
 
+		// On a device whose culture writes decimals with a comma, the shipped data's "0.8" still reads as 0.8.
+		[Fact]
+		public void LocalStartUnderACommaDecimalCultureReadsTheDataAlike()
+		{
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			GameHost host = NewHost(NewFolder(), Local);
+			try
+			{
+				Start(host);
+				RunUntil(host, FarmRunning, 3000, "the farm is running");
+				Assert.Equal(0.1f, CStaticDataManager.Instance.GetFloat("CustomerTipWishGain"));
+				Assert.Equal(0.8f, CStaticDataManager.Instance.GetBuildingLevelTable().GetProductionTimeFactor(2));
+			}
+			finally
+			{
+				host.Execute("quit");
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
+		}
+
 		// Starts the farm in the folder; a new farm (no folder given) begins with the tutorial, which the player plays
 		// first. A first start leaves the farm saved in its folder.
 		internal static GameHost StartLocalFarm(string _folder = null)
