@@ -69,15 +69,16 @@ namespace Tests.Start
 		public void NewsShowsAtTheStartAndOnceNewsNotAgain()
 		{
 			string serverData = StartTests.NewFolder();
-			// A news read once, and one whose end has passed, which is never shown.
+			// A news read once, one with a picture and no scene of its own, and one whose end has passed, which is never shown.
 			File.WriteAllText(Path.Combine(serverData, "news.json"), "[" +
 				"{\"_id\": 1, \"begin\": {\"sec\": 0}, \"end\": {\"sec\": -1}, \"topic\": \"Welcome\", \"message\": \"Show on Saturday\", \"newstype\": \"Popup\", \"frequency\": \"Once\"}," +
+				"{\"_id\": 3, \"begin\": {\"sec\": 0}, \"end\": {\"sec\": -1}, \"topic\": \"Foals\", \"message\": \"New foals\", \"imagelink\": \"http://127.0.0.1/foals.png\", \"newstype\": \"Popup\", \"frequency\": \"Once\"}," +
 				"{\"_id\": 2, \"begin\": {\"sec\": 0}, \"end\": {\"sec\": 1000}, \"topic\": \"Old\", \"message\": \"Over\", \"newstype\": \"Popup\", \"frequency\": \"Always\"}]");
 			int port = StartTests.FreePort();
 			var server = GameServer.Program.Start(port, serverData, Path.Combine(StartTests.RepoRoot(), "001_HarborMaster", "Assets", "Resources", "Data"));
 			string persistent = StartTests.NewFolder();
-			int shown = 0;
-			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (_scene, _mode) => { if (_scene.name == "NewsDialog_TextOnly") shown++; };
+			int shown = 0, pictureShown = 0;
+			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (_scene, _mode) => { if (_scene.name == "NewsDialog_TextOnly") shown++; if (_scene.name == "NewsDialog") pictureShown++; };
 			SceneManager.sceneLoaded += loaded;
 			try
 			{
@@ -87,6 +88,10 @@ namespace Tests.Start
 				{
 					StartTests.RunUntil(first, StartTests.FarmRunning, 1800, "the farm runs");
 					StartTests.PlayTutorial(first);
+					// The picture news, the newer, shows first, in the news dialog.
+					StartTests.RunUntil(first, () => pictureShown > 0, 300, "the picture news shows");
+					first.Frames(10);
+					first.Execute("click NewsDialog/BtnOk");
 					StartTests.RunUntil(first, () => shown > 0, 300, "the news shows");
 					first.Frames(30);
 					Assert.Equal(1, shown);
@@ -106,6 +111,7 @@ namespace Tests.Start
 					StartTests.RunUntil(second, StartTests.FarmRunning, 1800, "second start: the farm is running");
 					second.Frames(60);
 					Assert.Equal(1, shown);
+					Assert.Equal(1, pictureShown);
 				}
 				finally
 				{
