@@ -194,8 +194,9 @@ namespace Tests.Start
 					"click Breeding/horse_11", "frames 10", "click Breeding/btn_BuyParts", "frames 60");
 				Assert.Null(CLogicManager.Instance.GetLogic<CBreedingChance>());
 				Assert.Equal(vc, CPlayerManager.Instance.VC);
-				Play(host, "click Breeding/horse_12", "frames 10", "click Breeding/btn_BuyParts", "frames 60", "click BreedingChance/btn_Random", "frames 200",
-					"type BreedingFoal/btn_InputName Sunny", "frames 10", "click BreedingFoal/btnOK", "frames 60");
+				// A foal's buy button pressed while the draw runs buys nothing: the drawn foal comes.
+				Play(host, "click Breeding/horse_12", "frames 10", "click Breeding/btn_BuyParts", "frames 60", "click BreedingChance/btn_Random", "frames 5",
+					"click BreedingChance/Fohlen_1/btn_BuyParts", "frames 200", "type BreedingFoal/btn_InputName Sunny", "frames 10", "click BreedingFoal/btnOK", "frames 60");
 				CEntityHorse sunny = HorseNamed("Sunny");
 				Assert.Equal(5, sunny.LinkedEntity.uid);
 				Assert.True(sunny.CheckPropertyFlag(CRTypes.EHorseProperty.IS_FOAL));
