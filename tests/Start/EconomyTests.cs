@@ -319,6 +319,48 @@ namespace Tests.Start
 			}
 		}
 
+		// A cleaner whose contract ran out is saved so; rebought after the next start, it walks to its task and does it.
+		[Fact]
+		public void AnExpiredCleanerReboughtAfterARestartGoesBackToWork()
+		{
+			STimeSpan clock = SDateTime.m_DiffFromSystemTime;
+			string folder = StartTests.NewFolder();
+			GameHost host = StartTests.StartLocalFarm(folder);
+			try
+			{
+				StartTests.PlayTutorial(host);
+				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 50 - VC, false, null);
+				Pass(host, 86400 + 60);
+				StartTests.RunUntil(host, () => LogicOpen("CPersonalRebuyPopupDialog"), 300, "the contract reminder opens");
+				host.Frames(30);
+				host.Execute("click DialogPersonalReminder/BtnOk");
+				host.Frames(200);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+
+			host = StartTests.StartLocalFarm(folder);
+			try
+			{
+				// The reminder of the last start is gone with its process.
+				CEntityPersonal.ResetOpenRebuyRequest();
+				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 1000, false, null);
+				StartTests.RunUntil(host, () => LogicOpen("CPersonalRebuyPopupDialog"), 300, "the contract reminder opens");
+				host.Frames(30);
+				host.Execute("click DialogPersonalReminder/BtnOk");
+				var staff = (CEntityPersonal)CEntityManager.Instance.GetEntityByUID(StaffUid);
+				Pass(host, 120);
+				StartTests.RunUntil(host, () => staff.GetProducer<CPersonalActionDoProducer>().IsRunning, 1800, "the cleaner does a task");
+			}
+			finally
+			{
+				host.Execute("quit");
+				SDateTime.m_DiffFromSystemTime = clock;
+			}
+		}
+
 		[Fact]
 		public void AHorseFailingTheRequirementsEntersAnExhibitionOnlyWithTheRCAndItsRewardIsClaimed()
 		{
