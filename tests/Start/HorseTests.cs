@@ -80,8 +80,11 @@ namespace Tests.Start
 				Assert.Equal(4, HorseNamed("Fury").LinkedEntity.uid);
 				Assert.True(CPlayerManager.Instance.VC < vc);
 
+				// The shop's window shows the building shop, then the horse shop again, and is closed before the next buy.
+				Play(host, "frames 30", "tap 62 52", "frames 30", "click BuildingHUDMain/btn_HORSEBUY", "frames 60", "click MainGUI/BuildingShop", "frames 60",
+					"tap 62 52", "frames 30", "click BuildingHUDMain/btn_HORSEBUY", "frames 60", "click CombinedGuis/btn_close", "frames 60");
 				vc = CPlayerManager.Instance.VC;
-				Play(host, "frames 30", "tap 62 52", "frames 30", "click BuildingHUDMain/btn_HORSEBUY", "frames 60", "click CombinedGuis/horse_1", "frames 10",
+				Play(host, "tap 62 52", "frames 30", "click BuildingHUDMain/btn_HORSEBUY", "frames 60", "click CombinedGuis/horse_1", "frames 10",
 					"click img_FREE(Clone)#1", "frames 30", "type NameHorse/btn_InputName Wind", "frames 10", "click NameHorse/btnOK");
 				RunUntil(host, () => HorseNamed("Wind") != null, 60, "Wind is bought");
 				Assert.Equal(10, HorseNamed("Wind").LinkedEntity.uid);
