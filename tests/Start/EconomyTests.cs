@@ -275,6 +275,9 @@ namespace Tests.Start
 				// A cleaner from the staff shop dragged onto the staff house and paid; one dropped on the cafe is not hired.
 				string cleaner = "drag CombinedGuis/PanelList/Content/Used_CharListEntry/personal_0 ";
 				string[] shop = { "tap 56 44", "click BuildingHUDMain/btn_PERSONAL", "click CombinedGuis/PanelPersonalShop/Categories/btnCAT_5" };
+				// First the shop's window shows the building shop, then the staff shop again, and is closed.
+				StartTests.Play(host, 30, "tap 56 44", "click BuildingHUDMain/btn_PERSONAL", "click MainGUI/BuildingShop", "tap 56 44", "click BuildingHUDMain/btn_PERSONAL",
+					"click CombinedGuis/btn_close");
 				StartTests.Play(host, 30, shop);
 				StartTests.Play(host, 30, cleaner + "56 44", "click BuyDialog/BtnOk");
 				Assert.Equal(2, CEntityManager.Instance.GetAllEntitiesOfType<CEntityPersonal>().Count);
