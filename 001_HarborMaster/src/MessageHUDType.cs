@@ -1,13 +1,3 @@
-using UnityEngine;
-using Dralavia;
-
-public enum MessageHUDStyle
-{
-	MessageBox,
-	MessageBoxQuestHint,
-	MessageBoxError
-}
-
 /// <summary>
 /// Values start at 1, so a zero value is none of these types.
 /// </summary>

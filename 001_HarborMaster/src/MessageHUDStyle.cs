@@ -1,0 +1,9 @@
+using UnityEngine;
+using Dralavia;
+
+public enum MessageHUDStyle
+{
+	MessageBox,
+	MessageBoxQuestHint,
+	MessageBoxError
+}
