@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 
 public class CDialog : CGuiLogicBase
 {
-    protected CDialogParams es;
+    protected CDialogParams m_DialogParams;
     protected Text			TitleTextBox;
     protected Text			DescriptionTextBox;
 	private string			m_OkButtonText;
@@ -28,28 +28,28 @@ public class CDialog : CGuiLogicBase
     public override void OnParams(CLogicParams _Params)
     {
         base.OnParams(_Params);
-		es = _Params as CDialogParams;
-        if( es != null )
+		m_DialogParams = _Params as CDialogParams;
+        if( m_DialogParams != null )
         {
-            if( es.TitleText != null )
+            if( m_DialogParams.TitleText != null )
             {
-                m_titleText = es.TitleText;
+                m_titleText = m_DialogParams.TitleText;
             }
-            else if( es.TitleLocaId > -1 )
+            else if( m_DialogParams.TitleLocaId > -1 )
             {
-                m_titleText = CDralaviaLocaManager.GetInstance().Get(es.TitleLocaId);
+                m_titleText = CDralaviaLocaManager.GetInstance().Get(m_DialogParams.TitleLocaId);
             }
-            if( es.DescriptionText != null )
+            if( m_DialogParams.DescriptionText != null )
             {
-                m_descText = es.DescriptionText;
+                m_descText = m_DialogParams.DescriptionText;
             }
-            else if( es.DescriptionLocaId > -1 )
+            else if( m_DialogParams.DescriptionLocaId > -1 )
             {
-                m_descText = CDralaviaLocaManager.GetInstance().Get(es.DescriptionLocaId, es.DescriptionLocaParams);
+                m_descText = CDralaviaLocaManager.GetInstance().Get(m_DialogParams.DescriptionLocaId, m_DialogParams.DescriptionLocaParams);
             }
-            if( es.OkButtonID > -1 )
+            if( m_DialogParams.OkButtonID > -1 )
             {
-                m_OkButtonText = CDralaviaLocaManager.GetInstance().Get(es.OkButtonID);
+                m_OkButtonText = CDralaviaLocaManager.GetInstance().Get(m_DialogParams.OkButtonID);
             }
         }
     }
@@ -69,8 +69,8 @@ public class CDialog : CGuiLogicBase
 			DescriptionTextBox.text	= m_descText;
 		}
         // When exit is not allowed, the close button and the background click-catcher are hidden,
-        // so the dialog can only be left through OK. This assumes es is not null.
-        if (!es.m_bAllowExit)
+        // so the dialog can only be left through OK. This assumes m_DialogParams is not null.
+        if (!m_DialogParams.m_bAllowExit)
         {
             UIBehaviour close       = FindElement("BtnClose");
             if (close != null)
@@ -83,7 +83,7 @@ public class CDialog : CGuiLogicBase
                 closeBg.gameObject.SetActive(false);
             }
         }
-        if (es.m_bHasOkButton)
+        if (m_DialogParams.m_bHasOkButton)
         {
             m_ButtonOK              = FindElement<Button>("BtnOk");
             CDralaviaDebug.Assert(m_ButtonOK != null, "No BtnOk element in dialog!");
@@ -119,30 +119,30 @@ public class CDialog : CGuiLogicBase
         // allowed, but the dialog stays open and the callback is not invoked.
         if (_EventIdentifier == "BtnClose" || _EventIdentifier == "BtnExit" || _EventIdentifier == "ScreenDarkener")
         {
-            Result = new CDialogResult(es, false);
-            if( es.m_bAllowExit )
+            Result = new CDialogResult(m_DialogParams, false);
+            if( m_DialogParams.m_bAllowExit )
             {
                 // The logic is removed before the callback runs, so the callback may open another
                 // dialog.
                 CLogicManager.Instance.RemoveLogic( this );
-                if( es.DelegateDialogResult != null && es.DelegateDialogResult.Valid )
+                if( m_DialogParams.DelegateDialogResult != null && m_DialogParams.DelegateDialogResult.Valid )
                 {
-                    es.DelegateDialogResult.Invoke( (CDialogResult)Result );
+                    m_DialogParams.DelegateDialogResult.Invoke( (CDialogResult)Result );
                 }
             }
         }
         else if (_EventIdentifier == "BtnOk")
         {
-            Result = new CDialogResult(es, true);
-            if( es.m_bCloseOnOk )
+            Result = new CDialogResult(m_DialogParams, true);
+            if( m_DialogParams.m_bCloseOnOk )
             {
                 CLogicManager.Instance.RemoveLogic( this );
             }
             // OK always reports its result, whether or not the dialog closes. With m_bCloseOnOk
             // false, the dialog stays open and can fire repeatedly.
-            if( es.DelegateDialogResult != null && es.DelegateDialogResult.Valid )
+            if( m_DialogParams.DelegateDialogResult != null && m_DialogParams.DelegateDialogResult.Valid )
             {
-                es.DelegateDialogResult.Invoke( (CDialogResult)Result );
+                m_DialogParams.DelegateDialogResult.Invoke( (CDialogResult)Result );
             }
         }
     }

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Dralavia;
 
 /// <summary>
-/// Confirmation dialog for unlocking an expansion zone; expects the zone entity in es.m_UserData.
+/// Confirmation dialog for unlocking an expansion zone; expects the zone entity in m_DialogParams.m_UserData.
 /// </summary>
 public class CExpansionZoneUnlockDialog : CDialog {
 	// CONSTRUCTOR
@@ -20,7 +20,7 @@ public class CExpansionZoneUnlockDialog : CDialog {
 		
 		// A null here fails the assert below; every later step dereferences the zone, so the
 		// dialog must only be opened for an expansion zone.
-		CEntityExpansionZone zoneEntity = es.m_UserData as CEntityExpansionZone;
+		CEntityExpansionZone zoneEntity = m_DialogParams.m_UserData as CEntityExpansionZone;
 		CDralaviaDebug.Assert(zoneEntity != null);
 		
 		TitleTextBox.text = CDralaviaLocaManager.GetInstance().Get(10400);
@@ -45,7 +45,7 @@ public class CExpansionZoneUnlockDialog : CDialog {
 	/// <param name='_EventIdentifier'>The identifier of the button.</param>
 	public override void OnUGuiButtonReleased(Selectable _Button, string _EventIdentifier) {
 		if (_EventIdentifier == "BtnOk") {
-			CEntityExpansionZone zoneEntity = es.m_UserData as CEntityExpansionZone;
+			CEntityExpansionZone zoneEntity = m_DialogParams.m_UserData as CEntityExpansionZone;
 			
 			CExpansionZoneProducer producer = zoneEntity.GetProducer<CExpansionZoneProducer>();
 			CResourceTable inTable = producer.GetInTable();
@@ -65,7 +65,7 @@ public class CExpansionZoneUnlockDialog : CDialog {
 		// Both branches close the dialog; only a confirmed purchase starts and finishes the unlock
 		// production.
 		if (result == true) {
-			CEntityExpansionZone zoneEntity = es.m_UserData as CEntityExpansionZone;
+			CEntityExpansionZone zoneEntity = m_DialogParams.m_UserData as CEntityExpansionZone;
 			
 			CExpansionZoneProducer producer = zoneEntity.GetProducer<CExpansionZoneProducer>();
 			// The cost comes from the buy dialog params, not the producer's own table, so it is

@@ -11,7 +11,7 @@ public class CYesNoDialog : CGuiLogicBase
 {
     #region Members
 
-        protected CYesNoDialogParams jb;
+        protected CYesNoDialogParams m_DialogParams;
 
     private Text TitleTextBox;
     private Text DescriptionTextBox;
@@ -36,18 +36,18 @@ public class CYesNoDialog : CGuiLogicBase
 
        // Explicit texts take precedence; a null text is looked up by its loca id instead. An empty
        // string counts as set and is shown as is.
-       jb = _Params as CYesNoDialogParams;
-            if (jb != null)
+       m_DialogParams = _Params as CYesNoDialogParams;
+            if (m_DialogParams != null)
             {
-                m_titleText = jb.TitleText;
+                m_titleText = m_DialogParams.TitleText;
                 if (m_titleText == null)
                 {
-                    m_titleText = CDralaviaLocaManager.GetInstance().Get(jb.TitleLocaId);
+                    m_titleText = CDralaviaLocaManager.GetInstance().Get(m_DialogParams.TitleLocaId);
                 }
-                m_descText = jb.DescriptionText;
+                m_descText = m_DialogParams.DescriptionText;
                 if (m_descText == null)
                 {
-                    m_descText = CDralaviaLocaManager.GetInstance().Get(jb.DescriptionLocaId, jb.DescriptionLocaParams);
+                    m_descText = CDralaviaLocaManager.GetInstance().Get(m_DialogParams.DescriptionLocaId, m_DialogParams.DescriptionLocaParams);
                 }
             }
     }
@@ -71,14 +71,14 @@ public class CYesNoDialog : CGuiLogicBase
         var yesButton = FindElement<Text>("TbBtnYes");
         if (yesButton != null)
         {
-            yesButton.text = CDralaviaLocaManager.GetInstance().Get(jb.YesButtonLocaId);
+            yesButton.text = CDralaviaLocaManager.GetInstance().Get(m_DialogParams.YesButtonLocaId);
 
         }
 
         var noButton = FindElement<Text>("TbBtnNo");
         if (noButton != null)
         {
-            noButton.text = CDralaviaLocaManager.GetInstance().Get(jb.NoButtonLocaId);
+            noButton.text = CDralaviaLocaManager.GetInstance().Get(m_DialogParams.NoButtonLocaId);
 
         }
     }
@@ -97,11 +97,11 @@ public class CYesNoDialog : CGuiLogicBase
             // The logic is removed before the callback runs, so the callback sees the dialog
             // already closed and may open another.
             CLogicManager.Instance.RemoveLogic(this);
-            Result = new CYesNoDialogResult(jb, true);
+            Result = new CYesNoDialogResult(m_DialogParams, true);
 
-            if (jb.DelegateDialogResult != null && jb.DelegateDialogResult.Valid)
+            if (m_DialogParams.DelegateDialogResult != null && m_DialogParams.DelegateDialogResult.Valid)
             {
-                jb.DelegateDialogResult.Invoke(Result as CYesNoDialogResult);
+                m_DialogParams.DelegateDialogResult.Invoke(Result as CYesNoDialogResult);
             }
         }
         else if (_EventIdentifier == "BtnNo" || _EventIdentifier == "TbBtnNo" || _EventIdentifier == "BtnClose")
@@ -109,11 +109,11 @@ public class CYesNoDialog : CGuiLogicBase
             CDralaviaDebug.Log("YesNoDialog: No pressed.");
 
             CLogicManager.Instance.RemoveLogic(this);
-            Result = new CYesNoDialogResult(jb, false);
+            Result = new CYesNoDialogResult(m_DialogParams, false);
 
-            if (jb.DelegateDialogResult != null && jb.DelegateDialogResult.Valid)
+            if (m_DialogParams.DelegateDialogResult != null && m_DialogParams.DelegateDialogResult.Valid)
             {
-                jb.DelegateDialogResult.Invoke(Result as CYesNoDialogResult);
+                m_DialogParams.DelegateDialogResult.Invoke(Result as CYesNoDialogResult);
             }
         }
     }
