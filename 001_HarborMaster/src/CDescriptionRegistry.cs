@@ -49,9 +49,9 @@ public class CDescriptionRegistry : CDralaviaManagerBase
         m_XmlDocBuildings	= LoadXml("Assets/Resources/Data/Buildings.xml");
         // Each id in this set names one BuildingParts file, so the file list follows the data
         // table. An id of 7 loads "BuildingParts_007.xml" because of the three-digit zero padding.
-        CWeightedIntSet urppdBuildingIds = CStaticDataManager.Instance.GetValue<CWeightedIntSet>("BuildingsWithPartsShop");
-        m_XmlDocBuildingParts = new List<XmlDocument>(urppdBuildingIds.Elements.Count);
-        foreach( int buildingId in urppdBuildingIds.Elements )
+        CWeightedIntSet partsShopBuildingIds = CStaticDataManager.Instance.GetValue<CWeightedIntSet>("BuildingsWithPartsShop");
+        m_XmlDocBuildingParts = new List<XmlDocument>(partsShopBuildingIds.Elements.Count);
+        foreach( int buildingId in partsShopBuildingIds.Elements )
         {
             m_XmlDocBuildingParts.Add( LoadXml(string.Format("Assets/Resources/Data/BuildingParts_{0:000}.xml", buildingId)) );
         }
