@@ -119,7 +119,7 @@ public class CGameLogic : CLogicBase
     CDralaviaStopWatch.Start("HFSTOP:CGameLogic::OnStart");
     base.OnStart();
     m_LoadingScreen = CLogicManager.Instance.GetLogic<CLoadingScreen>();
-    m_ticksUntilHidingLoadingScreen = 3;
+    m_ticksUntilHidingLoadingScreen = LOADING_SCREEN_HIDE_DELAY;
     CEntityStationary.EntityRootObject = GameObject.Find("Buildings");
     CEntityCharacterCore.EntityRootObject = GameObject.Find("Characters");
     CEntityExpansionZone.EntityRootObject = GameObject.Find("Zones");
@@ -516,7 +516,7 @@ public class CGameLogic : CLogicBase
       CVisitManager.Instance.DeSerialize(_data.visitData, m_curVisitedFriend);
     }
     CMainGUI.Instance.ShowNumHelpActions(CVisitManager.Instance.numHelpActionsLeft, CVisitManager.Instance.maxNumHelpActions);
-    m_ticksUntilHidingLoadingScreen = 3;
+    m_ticksUntilHidingLoadingScreen = LOADING_SCREEN_HIDE_DELAY;
   }
 
   private void OnForeignGameResponseError(int _errorCode)
@@ -526,7 +526,7 @@ public class CGameLogic : CLogicBase
     m_curVisitedFriend = null;
     // On error the screen still hides through the normal countdown, and the current game stays
     // loaded.
-    m_ticksUntilHidingLoadingScreen = 3;
+    m_ticksUntilHidingLoadingScreen = LOADING_SCREEN_HIDE_DELAY;
     CDialogParams cDialogParams = new CDialogParams("ForeignGameCouldNotBeLoaded", 11200, 11401);
     cDialogParams.DescriptionLocaParams = new object[1]
     {
@@ -558,7 +558,7 @@ public class CGameLogic : CLogicBase
     // The game service stays off until tick 1 of the hide countdown turns it back on.
     HarborMaster.CGameServiceManager.Instance.updatingEnabled = false;
     CMainGUI.Instance.ClaimAllClaimIcons();
-    m_ticksUntilHidingLoadingScreen = 3;
+    m_ticksUntilHidingLoadingScreen = LOADING_SCREEN_HIDE_DELAY;
   }
 
   private void OnLoadupAfterSignInComplete()

@@ -23,7 +23,7 @@ namespace Dralavia.Logging
 		private int m_loggedEntriesTotal;
 		private bool m_bEnabled = true;
 		private Queue<CHTTPLogEntry> m_logEntries = new Queue<CHTTPLogEntry>();
-		private float m_secondsUntilNextPush = 5f;
+		private float m_secondsUntilNextPush = PUSH_INTERVAL_SECONDS;
 		public static CHTTPLogManager Instance
 		{
 			get
@@ -48,7 +48,7 @@ namespace Dralavia.Logging
 				return;
 			}
 			// Entries beyond 5 pending are dropped and never queued later.
-			if (this.m_logEntries.Count >= 5)
+			if (this.m_logEntries.Count >= MAX_QUEUE_LENGTH)
 			{
 				return;
 			}
@@ -67,7 +67,7 @@ namespace Dralavia.Logging
 			// Only accepted entries count toward the 20-entry limit. Dropped entries and
 			// duplicates do not.
 			this.m_loggedEntriesTotal++;
-			if (this.m_loggedEntriesTotal >= 20)
+			if (this.m_loggedEntriesTotal >= MAX_LOGS_UNTIL_DEACTIVATION)
 			{
 				this.m_bEnabled = false;
 			}
@@ -90,7 +90,7 @@ namespace Dralavia.Logging
 		{
 			// The timer is reset before the early returns. When nothing can be sent, the next try
 			// is still 5 seconds later.
-			this.m_secondsUntilNextPush = 5f;
+			this.m_secondsUntilNextPush = PUSH_INTERVAL_SECONDS;
 			if (this.m_logEntries.Count == 0)
 			{
 				return;
