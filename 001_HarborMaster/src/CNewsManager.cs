@@ -51,7 +51,7 @@ public class CNewsManager : CSerializableManagerBase
 		if (m_OnRequestDone != null)
 		{
 			// The callback always runs. A null payload is reported as error code -1.
-			m_OnRequestDone(_NewsArray != null ? (CAsyncResponse)(new COkResponse()) : (CAsyncResponse)(new CErrorResponse(-1, "Could not receive news")));
+			m_OnRequestDone(_NewsArray != null ? (CAsyncResponse)(new COkResponse()) : (CAsyncResponse)(new CErrorResponse(CErrorResponse.ERR_GENERAL, "Could not receive news")));
 		}
 	}
 

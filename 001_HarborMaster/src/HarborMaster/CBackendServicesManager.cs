@@ -162,11 +162,11 @@ namespace HarborMaster
             // "false". A numeric body below 0 is passed through as the server's own code.
             if (_request.HasErrors())
             {
-                _checkResponse = new CErrorResponse(-50, _request.GetError());
+                _checkResponse = new CErrorResponse(CErrorResponse.ERR_CONNECTION, _request.GetError());
             }
             else if (string.IsNullOrEmpty(_request.www.text) || _request.www.text == "false")
             {
-                _checkResponse = new CErrorResponse(-70);
+                _checkResponse = new CErrorResponse(CErrorResponse.ERR_UNEXPECTED_RESPONSE);
             }
             else
             {

@@ -75,7 +75,7 @@ namespace HarborMaster
 			int errorCode1 = this.errorCode;
 			if(this.errorCode == ERR_CHEAT)
 			{
-				errorCode1 = -1;
+				errorCode1 = ERR_GENERAL;
 			}
 
 			return 11300 + errorCode1 * -1;

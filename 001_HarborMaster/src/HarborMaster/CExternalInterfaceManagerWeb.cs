@@ -128,7 +128,7 @@ namespace HarborMaster
 				// check skips from then on.
 				if (m_receiveParamsTimeout <= 0)
 				{
-					HandleParamsReceived(new CErrorResponse(-60, "CExternalInterfaceManagerWeb: Timeout calling for website ReceiveParams()!"));
+					HandleParamsReceived(new CErrorResponse(CErrorResponse.ERR_EXTERNAL_INTERFACE, "CExternalInterfaceManagerWeb: Timeout calling for website ReceiveParams()!"));
 				}
 			}
 		}

@@ -442,7 +442,7 @@ namespace HarborMaster {
         public static CErrorResponse ConvertToErrorResponse(CAsyncResponse _response) {
             CErrorResponse error = _response as CErrorResponse;
             if (error == null) {
-                error = new CErrorResponse(-70);
+                error = new CErrorResponse(CErrorResponse.ERR_UNEXPECTED_RESPONSE);
                 error.errorText = "Unexpected response: " + _response;
             }
             return error;
@@ -469,17 +469,17 @@ namespace HarborMaster {
 
             // These codes force FATAL whatever level the caller passed. The codes in the next
             // group force RELOGIN. All other codes keep the caller's level.
-            if (error.errorCode == -5 ||
-                error.errorCode == -2 ||
-                error.errorCode == -8 ||
+            if (error.errorCode == CErrorResponse.ERR_DOUBLE_LOGIN ||
+                error.errorCode == CErrorResponse.ERR_SOLLAFEN ||
+                error.errorCode == CErrorResponse.ERR_BLOCKED_PERMANENTLY ||
                 error.errorCode == -9 ||
-                error.errorCode == -7 ||
-                error.errorCode == -30 ||
-                error.errorCode == -32 ||
-                error.errorCode == -33) {
+                error.errorCode == CErrorResponse.ERR_BLOCKED_TEMPORARY ||
+                error.errorCode == CErrorResponse.ERR_MAINENANCE_MODE ||
+                error.errorCode == CErrorResponse.ERR_SESSION ||
+                error.errorCode == CErrorResponse.ERR_VERSION) {
                 _level = EGameServiceErrorLevel.FATAL;
-            } else if (error.errorCode == -31 ||
-                       error.errorCode == -73) {
+            } else if (error.errorCode == CErrorResponse.ERR_CHEAT ||
+                       error.errorCode == CErrorResponse.ERR_RESPONSE_SEQUENCE) {
                 _level = EGameServiceErrorLevel.RELOGIN;
             }
 
@@ -498,7 +498,7 @@ namespace HarborMaster {
             CErrorResponse error = ConvertToErrorResponse(_response);
             // -32 reloads the game at once, so no log entry and no dialog are made on this path.
             // The -32 case in the switch below is then never reached through this method.
-            if (error.errorCode == -32) {
+            if (error.errorCode == CErrorResponse.ERR_SESSION) {
                 CExternalInterfaceManager.Instance.ReloadGame();
                 return;
             }
@@ -533,21 +533,21 @@ namespace HarborMaster {
                 // on it.
                 dialogParams.m_UserData = error.errorCode;
                 switch (error.errorCode) {
-                    case -30:
+                    case CErrorResponse.ERR_MAINENANCE_MODE:
                         dialogParams.TitleLocaId = 10000;
                         dialogParams.DescriptionLocaId = 11330;
                         break;
-                    case -33:
+                    case CErrorResponse.ERR_VERSION:
                         dialogParams.TitleLocaId = 10000;
                         dialogParams.DescriptionLocaId = 11333;
                         break;
-                    case -53:
-                    case -52:
+                    case CErrorResponse.ERR_SOLLAFEN_REGISTER:
+                    case CErrorResponse.ERR_SOLLAFEN_LOGIN:
                         dialogParams.TitleLocaId = 11200;
                         dialogParams.DescriptionText = CDralaviaLocaManager.GetInstance().Get(
                             error.GetErrorCodeLocaId(), error.errorText);
                         break;
-                    case -32:
+                    case CErrorResponse.ERR_SESSION:
                         dialogParams.TitleLocaId = 10000;
                         dialogParams.DescriptionLocaId = 11332;
                         break;
@@ -581,7 +581,7 @@ namespace HarborMaster {
             switch (userData) {
                 // -33 opens the store URL instead of reloading. Every other fatal code reloads the
                 // game.
-                case -33:
+                case CErrorResponse.ERR_VERSION:
                     CExternalInterfaceManager.Instance.OpenUrl(CRGlobals.STORE_URL);
                     break;
                 default:

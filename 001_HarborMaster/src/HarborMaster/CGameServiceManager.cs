@@ -535,7 +535,7 @@ namespace HarborMaster
                     // request is created. The transactions begun above are not committed.
                     CGameServiceHelper.HTTPLogError("GameDataConsistencyException: " + e.Message, true);
 
-                    var errorResponse = new CErrorResponse(-35);
+                    var errorResponse = new CErrorResponse(CErrorResponse.ERR_GAME_DATA_CONSISTENCY);
                     errorResponse.errorText = e.Message;
                     CGameServiceHelper.HandleErrorResponse(EGameServiceErrorLevel.RELOGIN, errorResponse);
                 }
@@ -623,7 +623,7 @@ namespace HarborMaster
             else if(_response.name == "ErrorResponse") // Workaround for [MongoDb sequence error]
             {
                 var errorResponse =  _response as CErrorResponse;
-                if (errorResponse.errorCode == -4)
+                if (errorResponse.errorCode == CErrorResponse.ERR_SEQUENCE)
                 {
                     CDralaviaDebug.Log("UpdateGameData response: Sequence, but Ok.");
                     okResponse = true;
@@ -800,7 +800,7 @@ namespace HarborMaster
             {
                 // A response that is not an error is wrapped as code -70 so the error handler
                 // always receives a CErrorResponse.
-                error = new CErrorResponse(-70);
+                error = new CErrorResponse(CErrorResponse.ERR_UNEXPECTED_RESPONSE);
                 error.errorText = "GameServiceManager: Unhandled response: " + _response.name + " in state " + m_state;
             }
             CGameServiceHelper.HandleErrorResponse(_level, error);

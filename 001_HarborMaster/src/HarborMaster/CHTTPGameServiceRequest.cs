@@ -116,7 +116,7 @@ public class CHTTPGameServiceRequest : CAsyncRequest, IGameServiceRequest
         if (_request.HasErrors())
         {
             CDralaviaDebug.LogError("CHTTPGameServiceRequest: Received error: " + _request.GetError());
-            errResponse = new CErrorResponse(-50, _request.GetError());
+            errResponse = new CErrorResponse(CErrorResponse.ERR_CONNECTION, _request.GetError());
             DispatchResponse(errResponse);
             return;
         }
@@ -124,7 +124,7 @@ public class CHTTPGameServiceRequest : CAsyncRequest, IGameServiceRequest
         
         if (String.IsNullOrEmpty(_request.www.text))
         {
-            errResponse = new CErrorResponse(-71, "Response is empty");
+            errResponse = new CErrorResponse(CErrorResponse.ERR_PARSING_RESPONSE, "Response is empty");
             DispatchResponse(errResponse);
             return;
         }
@@ -137,7 +137,7 @@ public class CHTTPGameServiceRequest : CAsyncRequest, IGameServiceRequest
         }
         catch(Exception e)
         {
-            errResponse = new CErrorResponse(-71, e.ToString());
+            errResponse = new CErrorResponse(CErrorResponse.ERR_PARSING_RESPONSE, e.ToString());
             DispatchResponse(errResponse);
             return;
         }
@@ -146,14 +146,14 @@ public class CHTTPGameServiceRequest : CAsyncRequest, IGameServiceRequest
 
         if (checksum != responseData.checksum)
         {
-            errResponse = new CErrorResponse(-72, responseData.checksum + " != " + checksum);
+            errResponse = new CErrorResponse(CErrorResponse.ERR_RESPONSE_CHECKSUM, responseData.checksum + " != " + checksum);
             DispatchResponse(errResponse);
             return;
         }
 
         if (responseData.sequenceNumberAsString != m_curRequestSequenceNumber)
         {
-            errResponse = new CErrorResponse(-73, responseData.sequenceNumberAsString + " != " + m_curRequestSequenceNumber);
+            errResponse = new CErrorResponse(CErrorResponse.ERR_RESPONSE_SEQUENCE, responseData.sequenceNumberAsString + " != " + m_curRequestSequenceNumber);
             DispatchResponse(errResponse);
             return;
         }
@@ -170,7 +170,7 @@ public class CHTTPGameServiceRequest : CAsyncRequest, IGameServiceRequest
             }
             catch (JSONException e)
             {
-                errResponse = new CErrorResponse(-71, e.ToString());
+                errResponse = new CErrorResponse(CErrorResponse.ERR_PARSING_RESPONSE, e.ToString());
                 DispatchResponse(errResponse);
                 return;
             }
@@ -213,7 +213,7 @@ public class CHTTPGameServiceRequest : CAsyncRequest, IGameServiceRequest
             break;
 
         default:
-            CErrorResponse res = new CErrorResponse(-70,
+            CErrorResponse res = new CErrorResponse(CErrorResponse.ERR_UNEXPECTED_RESPONSE,
                 "As a response to " + m_curRequestType + " the game did not expect data like: " + data.ToString());
             DispatchResponse(res);
             break;

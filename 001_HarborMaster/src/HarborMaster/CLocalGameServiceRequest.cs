@@ -99,7 +99,7 @@ namespace HarborMaster
 			CTweenUtils.CallDelayed(()=>{
 				if(sm_SimulateHttpError==true)
 				{
-					DispatchResponse(new CErrorResponse(-50));
+					DispatchResponse(new CErrorResponse(CErrorResponse.ERR_CONNECTION));
 					return;
 				}
 				DispatchResponse(_response);

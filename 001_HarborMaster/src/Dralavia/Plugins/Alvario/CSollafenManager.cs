@@ -104,7 +104,7 @@ namespace Dralavia.Plugins.Alvario
 			{
 				// Markup is stripped before the text reaches the error response and the UI.
 				_error = CMiscUtils.RemoveXmlMarkup(_error, " ");
-				response = new CErrorResponse(-52, _error);
+				response = new CErrorResponse(CErrorResponse.ERR_SOLLAFEN_LOGIN, _error);
 			}
 			if (delegateLoginResponse != null && delegateLoginResponse.Valid)
 			{
