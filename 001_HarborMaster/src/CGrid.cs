@@ -358,7 +358,7 @@ public class CGrid
 						// falls back to 1 (Land).
 						int RequiredTileFlagMask = EntityStationary.VisualStationary.GetGridFlags(x, y) & ~(int)EMapFlags.AlwaysWalkable;
 
-						if (RequiredTileFlagMask == (int)0)
+						if (RequiredTileFlagMask == 0)
 							RequiredTileFlagMask = 1;
 
 						if (!_ignoreAllGridFlags && !IsAnyFlagSet(gridPosToBeTested.x, gridPosToBeTested.y, RequiredTileFlagMask))
@@ -445,7 +445,7 @@ public class CGrid
 					CEntityStationary EntityStationary = (CEntityStationary)_Entity;
 					int RequiredTileFlagMask = EntityStationary.VisualStationary.GetGridFlags(x, y) & ~(int)EMapFlags.AlwaysWalkable;
 
-					if (RequiredTileFlagMask == (int)0)
+					if (RequiredTileFlagMask == 0)
 						RequiredTileFlagMask = 1;
 
 					if (!_ignoreAllGridFlags && !IsAnyFlagSet(GridPos.x, GridPos.y, RequiredTileFlagMask))

@@ -73,7 +73,7 @@ public class CQuestTutorialWaitForBuildModeNode : CQuestTutorialNode
     this.m_TransitionFinished = true;
     if (this.TriggerSaving)
       this.ParentContainer.SetDirty();
-    this.ParentContainer.NotifyNodeNeedsUpdate((CVSLNode) this);
+    this.ParentContainer.NotifyNodeNeedsUpdate(this);
   }
 
   public override void SerializeToSavegame(IVSLSerializable serialized)

@@ -115,11 +115,11 @@ public class CQuestTutorialWaitForDialogNode : CQuestTutorialNode, ILogicManager
       if (!this.m_Triggered)
       {
         this.m_Triggered = true;
-        CLogicManager.Instance.AddListener((ILogicManagerListener) this);
+        CLogicManager.Instance.AddListener(this);
       }
       if (this.m_LogicAdded)
       {
-        CLogicManager.Instance.RemoveListener((ILogicManagerListener) this);
+        CLogicManager.Instance.RemoveListener(this);
         output2.Execute();
       }
     }
@@ -130,11 +130,11 @@ public class CQuestTutorialWaitForDialogNode : CQuestTutorialNode, ILogicManager
     if (!this.m_Triggered && input != null && input.Value)
     {
       this.m_Triggered = true;
-      CLogicManager.Instance.AddListener((ILogicManagerListener) this);
+      CLogicManager.Instance.AddListener(this);
     }
     if (!this.m_Triggered || !this.m_LogicAdded)
       return;
-    CLogicManager.Instance.RemoveListener((ILogicManagerListener) this);
+    CLogicManager.Instance.RemoveListener(this);
     // Already set outputs are left alone so the value is written only once.
     if (output1 == null || output1.Value)
       return;
@@ -197,7 +197,7 @@ public class CQuestTutorialWaitForDialogNode : CQuestTutorialNode, ILogicManager
   private void SetLogicAdded()
   {
     this.m_LogicAdded = true;
-    this.ParentContainer.NotifyNodeNeedsUpdate((CVSLNode) this);
+    this.ParentContainer.NotifyNodeNeedsUpdate(this);
     // Saving is marked dirty only for nodes that request it; the update notification is sent
     // regardless.
     if (!this.TriggerSaving)
@@ -212,7 +212,7 @@ public class CQuestTutorialWaitForDialogNode : CQuestTutorialNode, ILogicManager
     {
       string m_Param = this.m_Params[index];
       XmlElement childNode = new XmlElement(myNode);
-      myNode.AddChild((XmlNode) childNode);
+      myNode.AddChild(childNode);
       childNode.Name = "param";
       childNode.InnerText = m_Param;
     }

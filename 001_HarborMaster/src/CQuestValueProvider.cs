@@ -111,7 +111,7 @@ public class CQuestValueProvider : CVSLNode
     // Constants never raise change events, so they push their value once at start.
     if (!this.IsCurrentValueTypeIntConstant() && !this.IsCurrentValueTypeStringConstant())
       return;
-    this.ParentContainer.NotifyNodeNeedsUpdate((CVSLNode) this);
+    this.ParentContainer.NotifyNodeNeedsUpdate(this);
   }
 
   public override void Initialize(int id, string name)
@@ -179,7 +179,7 @@ public class CQuestValueProvider : CVSLNode
 
   private void OnStreetsChanged()
   {
-    this.ParentContainer.NotifyNodeNeedsUpdate((CVSLNode) this);
+    this.ParentContainer.NotifyNodeNeedsUpdate(this);
   }
 
   private void OnStatisticDataChanged(string _key)
@@ -188,22 +188,22 @@ public class CQuestValueProvider : CVSLNode
     // update.
     if ((this.ValueType != CQuestValueProvider.ValueTypeEnum.TotalGuestsDeparted || !(_key == CStatisticsManager.KEY_TOTAL_GUESTS_DEPARTED)) && (this.ValueType != CQuestValueProvider.ValueTypeEnum.TotalGuestWishesFulfilled || !(_key == CStatisticsManager.KEY_TOTAL_GUEST_WISHES_FULFILLED)) && (this.ValueType != CQuestValueProvider.ValueTypeEnum.TotalHorseWishesFulfilled || !(_key == CStatisticsManager.KEY_TOTAL_HORSE_WISHES_FULFILLED)))
       return;
-    this.ParentContainer.NotifyNodeNeedsUpdate((CVSLNode) this);
+    this.ParentContainer.NotifyNodeNeedsUpdate(this);
   }
 
   private void OnExpansionZoneUnlocked(int _zoneId)
   {
-    this.ParentContainer.NotifyNodeNeedsUpdate((CVSLNode) this);
+    this.ParentContainer.NotifyNodeNeedsUpdate(this);
   }
 
   private void OnResourceProduced(HarborMaster.CProducedResource _resource)
   {
-    this.ParentContainer.NotifyNodeNeedsUpdate((CVSLNode) this);
+    this.ParentContainer.NotifyNodeNeedsUpdate(this);
   }
 
   private void OnResourceProductionFinished(CResourceProducer _producer)
   {
-    this.ParentContainer.NotifyNodeNeedsUpdate((CVSLNode) this);
+    this.ParentContainer.NotifyNodeNeedsUpdate(this);
   }
 
   private void OnPlayerDataChanged(CRTypes.EResourceType _resource, int _oldValue, int _newValue)
@@ -212,12 +212,12 @@ public class CQuestValueProvider : CVSLNode
     // node tracks.
     if ((this.ValueType != CQuestValueProvider.ValueTypeEnum.VC || _resource != CRTypes.EResourceType.VC) && (this.ValueType != CQuestValueProvider.ValueTypeEnum.RC || _resource != CRTypes.EResourceType.RC) && (this.ValueType != CQuestValueProvider.ValueTypeEnum.XP || _resource != CRTypes.EResourceType.XP))
       return;
-    this.ParentContainer.NotifyNodeNeedsUpdate((CVSLNode) this);
+    this.ParentContainer.NotifyNodeNeedsUpdate(this);
   }
 
   private void OnPlayerLevelChanged()
   {
-    this.ParentContainer.NotifyNodeNeedsUpdate((CVSLNode) this);
+    this.ParentContainer.NotifyNodeNeedsUpdate(this);
   }
 
   private void OnHarborValuesChanged(Dictionary<CRTypes.EHarborValue, float> _diffValues)
@@ -225,7 +225,7 @@ public class CQuestValueProvider : CVSLNode
     // _diffValues contains only changed harbor values, so prestige must be present for a refresh.
     if (this.ValueType != CQuestValueProvider.ValueTypeEnum.PRESTIGE || !_diffValues.ContainsKey(CRTypes.EHarborValue.PRESTIGE))
       return;
-    this.ParentContainer.NotifyNodeNeedsUpdate((CVSLNode) this);
+    this.ParentContainer.NotifyNodeNeedsUpdate(this);
   }
 
   public void SetConstantValue(float value)
@@ -312,7 +312,7 @@ public class CQuestValueProvider : CVSLNode
     XmlAttribute attribute = new XmlAttribute(myNode);
     attribute.Name = "valueType";
     attribute.InnerText = this.ValueType.ToString();
-    myNode.AddAttribute((XmlNode) attribute);
+    myNode.AddAttribute(attribute);
     if (this.IsCurrentValueTypeIntConstant())
     {
       attribute = new XmlAttribute(myNode);
@@ -320,14 +320,14 @@ public class CQuestValueProvider : CVSLNode
       // Value returns the startup value when that mode is on, so the saved constant follows that
       // reading.
       attribute.InnerText = this.Value.ToString();
-      myNode.AddAttribute((XmlNode) attribute);
+      myNode.AddAttribute(attribute);
     }
     else if (this.IsCurrentValueTypeStringConstant())
     {
       attribute = new XmlAttribute(myNode);
       attribute.Name = "StringValue";
       attribute.InnerText = this.StringValue.ToString();
-      myNode.AddAttribute((XmlNode) attribute);
+      myNode.AddAttribute(attribute);
     }
     XmlHelper.AddAttribute(myNode, "useStartupValue", this.m_UseStartupValue.ToString());
     XmlHelper.AddAttribute(myNode, "triggerOnValueChange", this.TriggerOnValueChange.ToString());

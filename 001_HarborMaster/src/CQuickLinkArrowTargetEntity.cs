@@ -55,7 +55,7 @@ public class CQuickLinkArrowTargetEntity : CQuickLinkArrowTargetBase, ISyncTarge
   {
     if (this.m_Entity != null)
       this.m_Entity.m_OnClick -= new System.Action<CEntity>(this.OnClick);
-    this.m_Entity = (CEntity) null;
+    this.m_Entity = null;
     base.DeInit();
   }
 
@@ -68,7 +68,7 @@ public class CQuickLinkArrowTargetEntity : CQuickLinkArrowTargetBase, ISyncTarge
       // Sync is switched off and this target set as source, so the single Sync call computes the
       // arrow position on demand.
       _Syncer.SyncEnabled = false;
-      _Syncer.SyncToVisual = (ISyncTarget) this;
+      _Syncer.SyncToVisual = this;
       this.m_ArrowPosition = _Syncer.Sync();
     }
     base.Update(_Syncer);

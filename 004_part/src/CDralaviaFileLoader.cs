@@ -231,7 +231,7 @@ public class CDralaviaFileLoader : CSingleton<CDralaviaFileLoader>
             for (int i = 0; i < fileText.Length; i++)
             {
                 //Found '<'
-                if (fileText[i] == (byte)((char)'<'))
+                if (fileText[i] == (byte)'<')
                 {
                     subStrStart = i;
                     break;
