@@ -123,6 +123,7 @@ public class CKeyboardInputLogic : CGuiLogicBase
 		CKeyboardInputLogicResult handyResult = new CKeyboardInputLogicResult();
 		handyResult.Text = PendingText;
 		handyResult.OkPressed = OkPressed;
+		handyResult.Params = Parameters;
 		// OkPressed stays false when the dialog is closed by any other button.
 		if (CDralaviaGenericDelegate<Action<CKeyboardInputLogicResult>>.IsValid(Parameters.ResultCallback))
 			Parameters.ResultCallback.Invoke(handyResult);

@@ -221,6 +221,31 @@ namespace Tests.Start
 			}
 		}
 
+		// The popup keyboard's OK hands the caller's callback the result with the parameters the keyboard was opened with.
+		[Fact]
+		public void KeyboardOkHandsTheCallbackItsOwnParams()
+		{
+			GameHost host = StartLocalFarm();
+			try
+			{
+				CKeyboardInputLogicResult result = null;
+				CKeyboardInputLogicParams keyboard = new CKeyboardInputLogicParams();
+				keyboard.KeyboardType = KeyboardType.Numeric;
+				keyboard.ResultCallback += r => result = r;
+				CLogicManager.Instance.AddLogic<CKeyboardInputLogic>(keyboard);
+				host.Frames(30);
+				// The keyboard's OK button released (a blank screen's button would count as a key).
+				CLogicManager.Instance.GetLogic<CKeyboardInputLogic>().OnUGuiButtonReleased(new GameObject("BtnOk").AddComponent<Button>(), "BtnOk");
+				host.Frames(30);
+				Assert.True(result.OkPressed);
+				Assert.Same(keyboard, result.Params);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
 		private class FaultyLogic : CLogic
 		{
 			public override void OnStart()
