@@ -609,6 +609,16 @@ public class CDataStorage
                 // raw size. For example, block 3 with defaults sits at 8192 + 3*8192 = 32768.
                 while (CurrentBlockIndex >= 0)
                 {
+                    // A link past the last block or back into the chain makes the entry corrupt.
+                    // The header is emptied at once, so its checksum check does not follow the link.
+                    if (CurrentBlockIndex >= m_Blocks.Length || AllDataBlocksInOrder.Contains(CurrentBlockIndex))
+                    {
+                        CDralaviaDebug.LogError("Header: " + i + " datablock link corrupt: " + CurrentBlockIndex);
+                        bHeaderIsRight = false;
+                        m_Headers[i].Clear();
+                        break;
+                    }
+
                     _stream.Position = m_BlocksBegin + CurrentBlockIndex * m_BlockDataSizeRaw;
                     m_Blocks[CurrentBlockIndex] = CDataBlock.FromStream(_stream, m_BlockDataSize);
                     AllDataBlocksInOrder.Add(CurrentBlockIndex);

@@ -146,6 +146,25 @@ namespace Tests.Part004
 			bool[] correct = loaded.Load(path);
 			Assert.False(correct[1]);
 			Assert.Empty(loaded.ReadDataBlock(1, null));
+
+			// A chain of two full blocks whose second link points past the last block, or back to the first.
+			foreach (int link in new[] { 16, 0 })
+			{
+				storage = new CDataStorage(16, 4, 256);
+				storage.Load(path);
+				storage.WriteDataBlock(1, new byte[2 * 244]);
+				storage.Save(path, true);
+				file = File.ReadAllBytes(path);
+				// Blocks start at 256, one per 256 bytes; a block's link follows its used size and checksum.
+				BitConverter.GetBytes(link).CopyTo(file, 256 + 256 + 8);
+				File.WriteAllBytes(path, file);
+
+				loaded = new CDataStorage(16, 4, 256);
+				System.Threading.Tasks.Task<bool[]> load = System.Threading.Tasks.Task.Run(() => loaded.Load(path));
+				Assert.True(load.Wait(10000));
+				Assert.False(load.Result[1]);
+				Assert.Empty(loaded.ReadDataBlock(1, null));
+			}
 		}
 
 		[Fact]
