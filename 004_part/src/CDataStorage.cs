@@ -902,6 +902,8 @@ public class CDataStorage
                 {
                     NewBlockIdx = GetEmptyBlockIdx();
                     ReferenceBlock.m_NextBlockIdx = NewBlockIdx;
+                    // The new link is saved even when the block's bytes are unchanged.
+                    ReferenceBlock.IsDirty = true;
                 }
                 else
                 {

@@ -123,6 +123,16 @@ namespace Tests.Part004
 			Assert.True(correct[2]);
 			Assert.Equal(data, loaded.ReadDataBlock(2, null));
 			Assert.Equal(7, loaded.GetDataBlockVersion(2));
+
+			// An entry that exactly fills its block, saved, then grown with the same first bytes.
+			byte[] grown = Encoding.UTF8.GetBytes(new string('s', 244) + "stable");
+			loaded.WriteDataBlock(0, grown[..244]);
+			loaded.Save(path);
+			loaded.WriteDataBlock(0, grown);
+			loaded.Save(path);
+			CDataStorage reloaded = new CDataStorage(16, 4, 256);
+			Assert.True(reloaded.Load(path)[0]);
+			Assert.Equal(grown, reloaded.ReadDataBlock(0, null));
 		}
 
 		[Fact]
