@@ -874,6 +874,23 @@ public class CDataStorage
         try
         {
             CDataHeader HeaderForId = GetDataHeaderForId(_BlockId);
+
+            // Blocks the entry needs beyond its chain must be free, else it fails before anything
+            // changes.
+            int MissingBlocks = Math.Max(1, (_Data.Length + m_BlockDataSize - 1) / m_BlockDataSize);
+            for (int BlockIdx = HeaderForId.m_StartBlockIdx; BlockIdx >= 0 && MissingBlocks > 0; BlockIdx = m_Blocks[BlockIdx].m_NextBlockIdx)
+                MissingBlocks--;
+            for (int i = 0; i < m_NumBlocks && MissingBlocks > 0; i++)
+            {
+                if (m_Blocks[i].IsFree)
+                    MissingBlocks--;
+            }
+            if (MissingBlocks > 0)
+            {
+                LogError("No more free blocks available");
+                throw new InvalidOperationException("No more free blocks available");
+            }
+
             CDataBlock CurrentDataBlock = GetStartBlockForHeader(HeaderForId);
 
             // The header goes dirty whenever the size, the version, the checksum or any block
@@ -1123,6 +1140,7 @@ public class CDataStorage
             if (EmptyIdx < 0)
             {
                 LogError("No more free blocks available");
+                throw new InvalidOperationException("No more free blocks available");
             }
             StartBlock = m_Blocks[EmptyIdx];
             _DataHeader.m_StartBlockIdx = EmptyIdx;

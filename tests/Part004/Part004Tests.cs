@@ -136,6 +136,27 @@ namespace Tests.Part004
 		}
 
 		[Fact]
+		public void DataStorageFullKeepsTheEntryItCannotGrow()
+		{
+			string path = Path.Combine(m_Dir, "save.dat");
+			byte[] data = Encoding.UTF8.GetBytes(new string('a', 244));
+
+			CDataStorage storage = new CDataStorage(4, 4, 256);
+			storage.Load(path);
+			storage.WriteDataBlock(0, data);
+			storage.WriteDataBlock(1, new byte[3 * 244]);
+
+			// Every block is in use: growing entry 0 fails and leaves it as it was; an id never written can't be read.
+			Assert.Throws<InvalidOperationException>(() => storage.WriteDataBlock(0, Encoding.UTF8.GetBytes(new string('b', 300))));
+			Assert.Equal(data, storage.ReadDataBlock(0, null));
+			Assert.Throws<InvalidOperationException>(() => storage.ReadDataBlock(2, null));
+			storage.Save(path);
+			CDataStorage loaded = new CDataStorage(4, 4, 256);
+			Assert.True(loaded.Load(path)[0]);
+			Assert.Equal(data, loaded.ReadDataBlock(0, null));
+		}
+
+		[Fact]
 		public void DataStorageDropsBlockWithBadChecksum()
 		{
 			string path = Path.Combine(m_Dir, "save.dat");
