@@ -206,12 +206,12 @@ public class CDataStorage
 
 
         /// <summary>
-        /// Also sets UsedSize to the number of bytes copied. The amount copied is limited by the
-        /// room left in _Data, not by the header's DataSize.
+        /// Copies at most the UsedSize bytes the block holds, as far as _Data has room, and sets
+        /// UsedSize to the number of bytes copied.
         /// </summary>
         internal int CopyToArray(byte[] _Data, int _Offset, int _BlockDataSize)
         {
-            int NrBytesToCopy = (int)Math.Min(_Data.Length - _Offset, _BlockDataSize);
+            int NrBytesToCopy = (int)Math.Min(_Data.Length - _Offset, UsedSize);
 
             UsedSize = NrBytesToCopy; 
 
@@ -1008,8 +1008,8 @@ public class CDataStorage
     /// <summary>
     /// Returns null when the header is missing, or when _Version is 0 or above and does not match
     /// the stored version. _Data is reused if it is large enough. A reused buffer can be longer
-    /// than DataSize, and bytes past DataSize are then copied from blocks too. A header with no
-    /// start block gets one allocated here.
+    /// than DataSize, and bytes past DataSize then keep what they held. A header with no start
+    /// block gets one allocated here.
     /// </summary>
     byte[] ReadDataBlock(CDataHeader _Header, byte[] _Data, int _Version)
     {

@@ -124,6 +124,15 @@ namespace Tests.Part004
 			Assert.Equal(data, loaded.ReadDataBlock(2, null));
 			Assert.Equal(7, loaded.GetDataBlockVersion(2));
 
+			// Reused buffers: one read of an id never written, one longer than the entry; a forced save after them keeps the entry.
+			byte[] reused = new byte[1000];
+			Assert.Same(reused, loaded.ReadDataBlock(3, reused));
+			loaded.ReadDataBlock(2, reused);
+			Assert.True(loaded.Save(path, true));
+			CDataStorage again = new CDataStorage(16, 4, 256);
+			Assert.True(again.Load(path)[2]);
+			Assert.Equal(data, again.ReadDataBlock(2, null));
+
 			// An entry that exactly fills its block, saved, then grown with the same first bytes.
 			byte[] grown = Encoding.UTF8.GetBytes(new string('s', 244) + "stable");
 			loaded.WriteDataBlock(0, grown[..244]);
