@@ -43,11 +43,6 @@ public class CCamera2DIsometric : CCamera2DSmooth
 	protected override void CalcScrollingCameraPosition(Vector2 _positionDiff)
 	{
 		base.CalcScrollingCameraPosition (_positionDiff);
-
-
-		// On top of the base class, this raises OnScroll a second time, without the Valid check.
-		if (OnScroll != null)
-			OnScroll.Invoke ();
 	}
 
 	/// delta checking not implemented; attentioon if visible, delta != 0 and motion activated/using
