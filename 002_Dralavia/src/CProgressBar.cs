@@ -291,8 +291,6 @@ public class CProgressBar
     {
         //the UV we need to apply is normalized in this point
         float fNewNormalizedUV = m_fMinNormalized + m_fDifNormalized * _fValueMax;
-        // The lower end is not inverted, only the upper end is, so with m_bInverse set the span no
-        // longer matches the one-value overload.
         float fNewNormalizedUVMin = m_fMinNormalized + m_fDifNormalized * _fValueMin;
 
         //invert, if requested. This will work, because the bar is normalized to be
@@ -300,6 +298,7 @@ public class CProgressBar
         if (m_bInverse)
         {
             fNewNormalizedUV = 1 - fNewNormalizedUV;
+            fNewNormalizedUVMin = 1 - fNewNormalizedUVMin;
         }
 
         Vector2[] aUVs = new Vector2[4];
