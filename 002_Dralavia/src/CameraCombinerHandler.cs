@@ -12,14 +12,14 @@ public class CameraCombinerHandler
     // ---------------------
     private static Camera ms_Camera;
     /// <summary>
-    /// Nothing in this class ever assigns the combiner, so every forwarding method below does
-    /// nothing while it is null.
+    /// Looked up by CameraCombinerName on first use and again once destroyed; while none is found,
+    /// every forwarding method below does nothing.
     /// </summary>
     private static ICameraCombiner m_Combiner;
     // Camera-Combiner
     private static String m_CameraCombinerName = "CCameraCombiner";
     /// <summary>
-    /// Only holds the name; nothing here looks the combiner up by it.
+    /// Name of the game object whose combiner the handler looks up.
     /// </summary>
     public static String CameraCombinerName { get { return CameraCombinerHandler.m_CameraCombinerName; } set { CameraCombinerHandler.m_CameraCombinerName = value; } }
     
@@ -40,6 +40,14 @@ public class CameraCombinerHandler
     {
         get
         {
+            if ((CameraCombinerHandler.m_Combiner as UnityEngine.Object) == null)
+            {
+                GameObject lCombinerObject = GameObject.Find(CameraCombinerHandler.m_CameraCombinerName);
+                if (lCombinerObject != null)
+                {
+                    CameraCombinerHandler.m_Combiner = lCombinerObject.GetComponent<CCameraCombiner>();
+                }
+            }
             return CameraCombinerHandler.m_Combiner;
         }
     }
