@@ -82,9 +82,6 @@ internal class CCostDialog : CDialog
 	
 	private void InitLackingCost( ref CResourceTable _lackingTable )
 	{
-		// Clears the list first so a ReInit does not stack icons from an earlier call.
-		m_costResList.ClearResourceList();
-
 		if( _lackingTable != null )
 		{
 			int numRows = _lackingTable.GetNumRows();
@@ -107,6 +104,9 @@ internal class CCostDialog : CDialog
 		{
 			throw new HarborMaster.GameLogicException("No Cost Table defined !");
 		}
+
+		// Clears the list first so a ReInit does not stack icons from an earlier call.
+		m_costResList.ClearResourceList();
 
 		m_bHasMoney = false;
 		m_bHasRC = false;

@@ -87,6 +87,17 @@ namespace Tests.Start
 				Assert.Contains(CLogicManager.Instance.GetLogics<CDialog>(), d => d.GetType().Name == "CCostDialog");
 				Assert.Equal(50200000, cafe.BuildingPartsClone[4]);
 				Assert.Equal(950, CPlayerManager.Instance.VC);
+
+				// A cost dialog opened with a time span shows the time beside what is lacking.
+				CLogicManager.Instance.RemoveLogic(CLogicManager.Instance.GetLogics<CDialog>().Single(d => d.GetType().Name == "CCostDialog"));
+				host.Frames(10);
+				CResourceTable lacking = new CResourceTable();
+				lacking.AddRow(new CResourceTable.CTableRow(CRTypes.EResourceType.VC, 50));
+				CCostDialogParams delayed = new CCostDialogParams("NotEnoughResources") { m_LackingTable = lacking, m_OrigTable = lacking, m_TimeSpan = new STimeSpan(60) };
+				CLogicManager.Instance.AddLogic(typeof(CCostDialogParams).Assembly.GetType("CCostDialog"), delayed, true);
+				host.Frames(10);
+				Assert.True(UnityEngine.GameObject.Find("CostsDialog/CostResList/icon_TIME").activeSelf);
+				Assert.True(UnityEngine.GameObject.Find("CostsDialog/CostResList/icon_VC").activeSelf);
 			}
 			finally
 			{
