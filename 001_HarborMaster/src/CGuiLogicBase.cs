@@ -287,8 +287,9 @@ public class CGuiLogicBase : CLogicUGui , ILogicQuestParameters
 
         if (NoClaimicon)
         {
-            // Runs only when icons existed and all are marked, so an empty list never fires it.
-            if (hasIcons)
+            // Runs when icons existed and all are marked, or when the logic waits to close and no
+            // icon is left to wait for; an empty list alone never fires it.
+            if (hasIcons || m_bWaitForClaimIconsAndRemove)
             {
                 OnAllClaimIconAnimationsFinished();
 

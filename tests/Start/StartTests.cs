@@ -272,6 +272,29 @@ namespace Tests.Start
 			}
 		}
 
+		// The info dialog of a bonus (as the e-mail verification's) that holds no resources closes on its button and
+		// reports, with no claim icons to wait for.
+		[Fact]
+		public void ResourcesInfoDialogWithoutResourcesClosesAndReports()
+		{
+			GameHost host = StartLocalFarm();
+			try
+			{
+				int reports = 0;
+				CResourcesInfoDialogParams info = new CResourcesInfoDialogParams();
+				info.bAnimateClaimIcons = true;
+				info.delegateDialogResult += (CResourcesInfoDialogResult _result) => reports++;
+				CLogicManager.Instance.AddLogic<CResourcesInfoDialog>(info);
+				Play(host, 10, "frames 10", "click ResourcesInfoDialog/BtnExit");
+				RunUntil(host, () => CLogicManager.Instance.GetLogic<CResourcesInfoDialog>() == null, 60, "the dialog is closed");
+				Assert.Equal(1, reports);
+			}
+			finally
+			{
+				host.Execute("quit");
+			}
+		}
+
 		[Fact]
 		public void HttpStartSyncsTheFarmToTheServerAndASecondStartFindsIt()
 		{
