@@ -147,5 +147,9 @@ public class CTweenedTextfield : ITweenedGuiValue
     {
         this.m_Tweener = null;
         this.m_CurrentValue = m_TargetValue;
+        if (m_delegateTweeningComplete != null && m_delegateTweeningComplete.Valid)
+        {
+            m_delegateTweeningComplete.Invoke(this);
+        }
     }
 }

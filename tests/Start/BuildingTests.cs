@@ -181,6 +181,10 @@ namespace Tests.Start
 				Play(host, 10, "click MainGUI/OverheadUI_Iso/Overhead_Clean(Clone)");
 				Assert.Null(Stationary(17));
 				Assert.Equal(vc + 5, CPlayerManager.Instance.VC);
+				// Coins spent while the HUD still counts: once the count ends, the HUD shows the coins held.
+				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, -1, true, null);
+				host.Frames(300);
+				Assert.Equal(CPlayerManager.Instance.VC.ToString(), CMainGUI.Instance.GetResourceGuiElement(CRTypes.EResourceType.VC).GetComponent<UnityEngine.UI.Text>().text);
 
 				// Clearing the rock costs 20 coins: with 10 it does not start.
 				CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 10 - CPlayerManager.Instance.VC, false, null);
